@@ -1,0 +1,64 @@
+using Android.App;
+using Com.Yandex.Metrica;
+using Com.Yandex.Metrica.Profile;
+using Lanmerio.Common.Analytics.YandexAppMetrica;
+using Lanmerio.Common.PersonalCabinet;
+using System;
+using CSharpFunctionalExtensions;
+using Attribute = Com.Yandex.Metrica.Profile.Attribute;
+
+namespace Lanmerio.Android.AppAnalytics.Appmetrica
+{
+    public class YandexMetricaAndroidSdk : IMetricaPlatformSdk
+    {
+        private IUserContext _userContext;
+
+        public YandexMetricaAndroidSdk(IUserContext userContext)
+        {
+            _userContext = userContext;
+        }
+
+        public void InitMetrica()
+        {
+            var profile = _userContext.Profile;
+            // The loyalty id is preferred as the display name, then the full name, then an empty
+            // string.
+            var userName = profile?.LoyaltyId ?? profile?.FullName ?? string.Empty;
+
+            // Any gender value outside these three throws, so no profile is reported at all.
+            var gender = profile.Gender switch
+            {
+                Lanmerio.Common.PersonalCabinet.DomainModels.Gender.Male => Com.Yandex.Metrica.Profile.GenderAttribute.Gender.Male,
+                Lanmerio.Common.PersonalCabinet.DomainModels.Gender.Female => Com.Yandex.Metrica.Profile.GenderAttribute.Gender.Female,
+                Lanmerio.Common.PersonalCabinet.DomainModels.Gender.Other => Com.Yandex.Metrica.Profile.GenderAttribute.Gender.Other,
+                _ => throw new ArgumentOutOfRangeException()
+            };
+
+            // The birth date is required here. Without one, Value throws before anything is sent.
+            var birthday = profile.Birthday.Value;
+            var day = birthday.Day;
+            var month = birthday.Month;
+            var year = birthday.Year;
+
+            var isEmployee = profile.IsLanmerioEmployee;
+            var isSocial = profile.IsConfirmedSocialStatus;
+
+            // Notifications are always reported as disabled, whatever the shopper has set.
+            var userProfile = UserProfile.NewBuilder()
+                .Apply(((StringAttribute)Attribute.Name()).WithValue(userName))
+                .Apply(Attribute.Gender().WithValue(gender))
+                .Apply(Attribute
+                    .BirthDate()
+                    .WithBirthDate(year, month, day))
+                .Apply(((BooleanAttribute)Attribute.NotificationsEnabled()).WithValue(false))
+                .Apply(Attribute.CustomBoolean("FLAG_EMPLOYEE").WithValue(isEmployee))
+                .Apply(Attribute.CustomBoolean("FLAG_SOCIAL").WithValue(isSocial))
+                .Build();
+
+            // The profile id is set before reporting so that the profile is filed under the
+            // online-store account number. An empty string is sent when there is no profile.
+            YandexMetrica.SetUserProfileID(_userContext.Profile?.MagentoAccountId.ToString() ?? "");
+            YandexMetrica.ReportUserProfile(userProfile);
+        }
+    }
+}

@@ -1,0 +1,134 @@
+using System;
+using System.Reactive;
+using Android.OS;
+using Android.Text;
+using Android.Util;
+using Android.Views;
+using Android.Widget;
+using AndroidX.AppCompat.Widget;
+using AndroidX.Fragment.App;
+using AndroidX.Lifecycle;
+using AndroidX.RecyclerView.Widget;
+using Lanmerio.Android.Base;
+using Lanmerio.Android.Captchas;
+using Lanmerio.Android.Common;
+using Lanmerio.Android.Deeplinks;
+using Lanmerio.Android.Extensions;
+using Lanmerio.Android.InfoPages;
+using Lanmerio.Android.Menu;
+using Lanmerio.Android.Menu.Model;
+using Lanmerio.Android.QtyDialog;
+using Lanmerio.Android.Reviews;
+using Lanmerio.Common.Ecom.Products.ViewModels;
+using ZeroBranch.SwipeLayout;
+using CSharpFunctionalExtensions;
+using Google.Android.Material.Tabs;
+using R = Lanmerio.Android.Common.R;
+using Android.Runtime;
+using Lanmerio.Android.Extensions.RecyclerViews;
+using Lanmerio.Android.Extensions.RecyclerViews.Layouts;
+using Lanmerio.Android.Extensions.RecyclerViews.Layouts.LayoutProviders;
+using Lanmerio.Android.Extensions.RecyclerViews.ViewDelegates;
+using Lanmerio.Android.InfoPages.ItemDelegates;
+
+namespace Lanmerio.Android.Catalog
+{
+    internal sealed partial class ProductDetailsFragment :
+        BaseToolbarFragment<ProductDetailsViewModel>,
+        TabLayout.IOnTabSelectedListener
+    {
+        private const float FirstInfoTabEndMargin = 12f;
+
+        private readonly IDeeplinkManager _deeplinkManager;
+        private readonly FragmentFactory _fragmentFactory;
+
+        protected override int LayoutId => Resource.Layout.fragment_product;
+
+        private View? _recommendationsExtraSpacer;
+        private RecyclerView? _reviewsList;
+        private TextView? _descriptionLabel;
+        private TextView? availableInShopLabel;
+        private RecyclerView? _characteristicList;
+        private TextView? _allCharacteristicsButton;
+        private RecyclerView? _availableShopsList;
+        private ImageView? _favoriteButton;
+        private ProductRateView? _productRateView;
+        private View? _smallRateLayout;
+        private ImageView? _smallRateStarView;
+        private TextView? _smallRateRatingTextView;
+        private TextView? _smallRateReviewCountTextView;
+        private ImageView? _chevronImageDown;
+
+        private TabLayout.Tab? _descriptionTab;
+        private bool _favoritesBound;
+        private bool _availableshopsclicked = false;
+        protected override bool HasNavigationButton() => true;
+
+        public ProductDetailsFragment(
+            Func<ProductDetailsViewModel.Parameter, ProductDetailsViewModel> newViewModel,
+            IDeeplinkManager deeplinkManager,
+            FragmentFactory fragmentFactory)
+            : base((thisFragment)=>newViewModel(thisFragment.RequireNavParam<ProductDetailsViewModel.Parameter>()))
+        {
+            _deeplinkManager = deeplinkManager;
+            _fragmentFactory = fragmentFactory;
+        }
+
+        #region Notification
+        private TextView? _notifyWhenGoodsArriveLabel;
+        private AppCompatButton? _subscribeProductButton;
+        private bool _waitListBound;
+        #endregion
+
+
+        /// <summary>
+        /// Reselecting or unselecting a tab needs no handling because visibility depends only on
+        /// the newly selected tab.
+        /// </summary>
+        public void OnTabSelected(TabLayout.Tab? tab)
+        {
+            // Tab position 0 is the characteristics tab; any other position shows the description.
+            // The all-characteristics button goes invisible rather than gone when hidden, so it
+            // keeps its layout space and the tab content below it does not shift.
+            _allCharacteristicsButton!.Visibility = (ViewModel.AllCharacteristicsButtonVisible && tab!.Position == 0).ToInvisibleVisibility();
+            _characteristicList!.SetVisibility(tab!.Position == 0);
+            _descriptionLabel!.SetVisibility(tab.Position != 0);
+        }
+        public void OnTabReselected(TabLayout.Tab? tab)
+        {
+
+        }
+
+        public void OnTabUnselected(TabLayout.Tab? tab)
+        {
+
+        }
+
+        public override void OnCreate(Bundle? savedInstanceState)
+        {
+            base.OnCreate(savedInstanceState);
+
+            // Command subscriptions are made in OnCreate, not in view creation, so they are tied
+            // to the fragment's lifetime and are not duplicated when the view is recreated.
+            ViewModel.NavigateToCategoryCommand.SafeSubscribe(NavigateToCategory, this);
+
+            ViewModel.NavigateToProductsByBrandCommand.SafeSubscribe(NavigateToProductsByBrand, this);
+
+            // Debounced so repeated taps on the cart resolve the deeplink only once; the
+            // subscription is disposed when the fragment is destroyed.
+            ViewModel.OpenCartCommand.PerformDebouncingTask(_ => _deeplinkManager.ResolveDeeplink(this, ViewModel.LinkToCart))
+                .Subscribe()
+                .AutoDisposeOnDestroy(this);
+
+            // Closing pops this fragment from the parent manager's back stack, returning to
+            // whatever screen opened it.
+            ViewModel.CloseProductDetailsCommand.SafeSubscribe(_ => ParentFragmentManager.PopBackStack(), this);
+
+            ViewModel.OpenInternalDocumentCommand.SafeSubscribe(NavigateTo<InfoPageFragment, InfoPageViewModel.Parameter>, this);
+
+            ViewModel.OpenPageInBrowserCommand.SafeSubscribe(url => LaunchSystemBrowser(url), this);
+
+            ViewModel.ShowQtyDialogCommand.SafeSubscribe(ShowQtyInputDialog, this);
+        }
+    }
+}

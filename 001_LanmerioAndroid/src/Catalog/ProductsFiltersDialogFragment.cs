@@ -1,0 +1,98 @@
+using Android.OS;
+using Android.Views;
+using Android.Widget;
+using AndroidX.RecyclerView.Widget;
+using Lanmerio.Android.Base;
+using Lanmerio.Android.Extensions;
+using Lanmerio.Common.Common;
+using Lanmerio.Common.Ecom.Products.ViewModels;
+using CSharpFunctionalExtensions;
+using EBind;
+using Google.Android.Material.BottomSheet;
+using Google.Android.Material.Card;
+using Google.Android.Material.Dialog;
+using SkiaSharp;
+using System;
+using Lanmerio.Common.Ecom.Products.ViewModels.Filters;
+using System.Reactive.Disposables;
+
+namespace Lanmerio.Android.Catalog;
+
+/// <summary>
+/// Top-level sheet listing filters with per-item counts and checkboxes, plus apply, close and clear
+/// actions.
+/// </summary>
+internal class ProductsFiltersDialogFragment : BaseBottomSheetDialogFragment<ProductsFilterViewModel>
+{
+    public ProductsFiltersDialogFragment(Func<BrokerToken, ProductsFilterViewModel> newViewModel) : base(
+        thisFragment => newViewModel(thisFragment.RequireNavToken()))
+    {
+    }
+
+    public override int Theme => 2131951913;
+
+    protected override int LayoutId => 2131492962;
+
+    /// <summary>
+    /// The close subscription is tied to the fragment rather than the view lifecycle, so it is made
+    /// once per fragment instance in OnCreate.
+    /// </summary>
+    public override void OnCreate(Bundle? savedInstanceState)
+    {
+        base.OnCreate(savedInstanceState);
+
+        ViewModel.CloseDialogCommand
+            .SafeSubscribe(_ => Dismiss(), this);
+    }
+
+    public override void OnViewCreated(View view, Bundle? savedInstanceState)
+    {
+        base.OnViewCreated(view, savedInstanceState);
+
+        var titleText = view.FindViewById<TextView>(2131298330);
+        var closeButton = view.FindViewById<TextView>(2131296696);
+        var filterItems = view.FindViewById<RecyclerView>(2131297022);
+        var applyButton = view.FindViewById<Button>(2131296410);
+        var clearButton = view.FindViewById<TextView>(2131296688);
+
+        titleText.Text = ViewModel.Title;
+        applyButton.Text = ViewModel.ApplyButtonTitle;
+        closeButton.Text = ViewModel.CloseButtonTitle;
+        clearButton.Text = ViewModel.ClearButtonTitle;
+
+        var filteringAdapter = new ObservableRecyclerAdapter<ProductsFilterItemViewModel, CachingViewHolder>
+        {
+            CellLayoutId = 2131493150,
+            BindViewHolderDelegate = BindFilterOption,
+            DataSource = ViewModel.FilterOptions
+        };
+
+        filterItems.SetAdapter(filteringAdapter);
+
+        new EBinding()
+            .Add(applyButton, nameof(applyButton.Click), ViewModel.ApplyButtonClick)
+            .Add(closeButton, nameof(closeButton.Click), ViewModel.CloseButtonClick)
+            .Add(clearButton, nameof(clearButton.Click), ViewModel.ClearButtonClick)
+            .AutoDisposeOnDestroy(ViewLifecycleOwner);
+    }
+
+    /// <summary>
+    /// Binds a filter row; the EBinding is disposed with the per-bind disposable when the holder is
+    /// rebound.
+    /// </summary>
+    private void BindFilterOption(CachingViewHolder vh, ProductsFilterItemViewModel item, int index, CompositeDisposable disposable)
+    {
+        var checkbox = vh.FindCachedView<AndroidX.AppCompat.Widget.AppCompatCheckBox>(2131296671);
+        var countView = vh.FindCachedView<TextView>(2131297203);
+
+        checkbox.Text = item.Title;
+        countView.Text = item.Count.ToString();
+
+        // The row click only toggles the checkbox; the two-way binding then carries Checked into
+        // item.Selected and back.
+        new EBinding()
+            .Add(vh.ItemView, nameof(View.Click), () => checkbox.Toggle())
+            .Add(() => checkbox.Checked == item.Selected)
+            .AddTo(disposable);
+    }
+}

@@ -1,0 +1,111 @@
+using System;
+using System.Diagnostics.CodeAnalysis;
+using Android.Views;
+using Android.Widget;
+using AndroidX.Core.Content;
+using AndroidX.Fragment.App;
+using Lanmerio.Android.Base;
+using static Lanmerio.Android.Base.Widgets.OutlinedTextInput;
+using Lanmerio.Android.Extensions;
+using Lanmerio.Common.LoyaltyProgram.Enums;
+using Lanmerio.Common.LoyaltyProgram.ViewModels.PointsTransfer;
+using Lanmerio.Common.LoyaltyProgram.ViewModels.PointsTransfer.AccomplishedTransfer;
+using Lanmerio.Common.LoyaltyProgram.ViewModels.PointsTransfer.Points;
+using Google.Android.Material.Button;
+
+namespace Lanmerio.Android.LoyaltyProgram.PointsTransfer
+{
+    class LoyaltyPointsTransferToCharityFragment
+        : BaseToolbarFragment<LoyaltyPointsTransferToCharityViewModel>,
+          IFragmentResultReceiver<int>
+    {
+        /// <summary>
+        /// Lets OnResult tell this dialog's result apart from others sent to this fragment.
+        /// </summary>
+        private const int FinalDialogRequestCode = 19101;
+
+        private readonly FragmentFactory _fragmentFactory;
+
+        private EditText _amountInput;
+
+        private ViewGroup _pointsTab;
+        private ViewGroup _stampsTab;
+
+        protected override int LayoutId => Resource.Layout.loyalty_points_transfer_to_charity_layout;
+
+        public LoyaltyPointsTransferToCharityFragment(
+            Func<LoyaltyPointsTransferNavigationParameter, LoyaltyPointsTransferToCharityViewModel> newViewModel,
+            FragmentFactory fragmentFactory)
+            : base(thisFragment =>
+                   {
+                       // The view model is built from the navigation bundle, so the fragment must
+                       // always be added with arguments from ToNavBundle.
+                       var parameter = thisFragment.RequireNavParam<LoyaltyPointsTransferNavigationParameter>();
+                       return newViewModel.Invoke(parameter);
+                   })
+            => _fragmentFactory = fragmentFactory;
+
+        protected override bool HasNavigationButton()
+            => true;
+
+        /// <summary>
+        /// Only Clear is handled; other button styles leave the amount as it is.
+        /// </summary>
+        private void AmountInputButtonTapped(ButtonStyle style)
+        {
+            switch (style)
+            {
+                case ButtonStyle.Clear:
+                    ViewModel.PointsAmount = string.Empty;
+                    break;
+            }
+        }
+
+        private void UpdateLoyaltyTabs(LoyaltyPointType pointType)
+        {
+            _pointsTab.Activated = pointType == LoyaltyPointType.LoyaltyPoints;
+            _stampsTab.Activated = pointType == LoyaltyPointType.PartnerStamps;
+            _stampsTab.Visibility = ViewModel.ShowStamps.ToInvisibleVisibility();
+        }
+
+        private void OnNavigateToTransferSuccess(LoyaltyPointsSentToCharityNavigationParameter obj)
+        {
+            var dialog = _fragmentFactory.Instantiate<LoyaltyPointsSentToCharityFragment>();
+            dialog.Arguments = obj.ToNavBundle();
+            // The target link is what routes the success dialog's result back to OnResult.
+            dialog.SetTargetFragment(this, FinalDialogRequestCode);
+            dialog.Show(ParentFragmentManager, null);
+        }
+
+        /// <summary>
+        /// The error dialog has no target, so closing it leaves the user on this screen to try
+        /// again.
+        /// </summary>
+        private void OnNavigateToTransferFailure(LoyaltyTransferErrorViewModel.Parameter parameter)
+        {
+            var dialog = _fragmentFactory.Instantiate<LoyaltyPointTransferErrorFragment>();
+            dialog.Arguments = parameter.ToNavBundle();
+            dialog.Show(ParentFragmentManager, null);
+        }
+
+        protected override void OnNavigationButtonClick()
+        {
+            var im = global::Android.Views.InputMethods.InputMethodManager.FromContext(Context);
+            // The keyboard is closed first, while the view and its window token still exist before
+            // the pop.
+            im.HideSoftInputFromWindow(View.WindowToken, 0);
+
+            ParentFragmentManager.PopBackStack();
+        }
+
+        /// <summary>
+        /// Flag 1 is PopBackStackInclusive: the entry named NavTag is popped too, which also
+        /// removes the options screen and ends the transfer flow.
+        /// </summary>
+        public void OnResult(int requestCode, int value)
+            => ParentFragmentManager.PopBackStack(LoyaltyPointsTransferOptionsFragment.NavTag, 1);
+
+        private void NavigateToCharityDetails(string url)
+            => LaunchSystemBrowser(url);
+    }
+}

@@ -1,0 +1,24 @@
+using AndroidX.ConstraintLayout.Widget;
+namespace Lanmerio.Android.Profile.UserCards
+{
+    public static class UserCardsHelper
+    {
+        /// <summary>
+        /// Hides both views for one second and then shows them again. Does nothing unless both
+        /// views are given.
+        /// </summary>
+        public static async System.Threading.Tasks.Task ShowRemoveLabel(global::Android.Widget.FrameLayout? deleteView = null,
+            ConstraintLayout? contentView = null)
+        {
+            if (deleteView != null && contentView != null)
+            {
+                contentView.Visibility = global::Android.Views.ViewStates.Invisible;
+                deleteView.Visibility = global::Android.Views.ViewStates.Invisible;
+                // The awaiting caller is held up for this full second before it continues.
+                await System.Threading.Tasks.Task.Delay(1000);
+                contentView.Visibility = global::Android.Views.ViewStates.Visible;
+                deleteView.Visibility = global::Android.Views.ViewStates.Visible;
+            }
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using Lanmerio.Android.Base;
+using Lanmerio.Common.UnderDevelopment;
+
+namespace Lanmerio.Android.UnderDevelopment
+{
+    /// <summary>
+    /// Placeholder screen that only inflates its layout.
+    /// </summary>
+    internal class UnderDevelopmentFragment : BaseFragment
+    {
+        protected override int LayoutId => Resource.Layout.fragment_under_development;
+    }
+}

@@ -1,0 +1,7 @@
+namespace Lanmerio.Common.Base.Errors.Service
+{
+    /// <summary>
+    /// Fallback when no connectivity condition matches the exception.
+    /// </summary>
+    public class UnknownServiceError : ServiceError { }
+}

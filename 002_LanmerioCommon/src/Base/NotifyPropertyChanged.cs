@@ -1,0 +1,25 @@
+using System.ComponentModel;
+
+namespace Lanmerio.Common.Base
+{
+    /// <summary>
+    /// Abstract class that implements PropertyChanged event for all viewmodels
+    /// </summary>
+    public abstract class NotifyPropertyChanged : INotifyPropertyChanged
+    {
+        /// <summary>
+        /// The PropertyChangedEventHandler will be fired for any children
+        /// </summary>
+        public event PropertyChangedEventHandler PropertyChanged;
+
+
+        /// <summary>
+        /// Does nothing when no handler is attached; pass nameof(Property) so renames keep the name
+        /// in step.
+        /// </summary>
+        protected void RaisePropertyChanged(string propertyName)
+        {
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+        }
+    }
+}

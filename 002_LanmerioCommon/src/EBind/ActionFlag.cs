@@ -1,0 +1,14 @@
+using System;
+
+namespace EBind;
+
+[Flags]
+public enum ActionFlag
+{
+    /// <summary>
+    /// Zero, so Default sets no option. OneTime | NoInitialTrigger equals 3.
+    /// </summary>
+    Default = 0,
+    OneTime = 1,
+    NoInitialTrigger = 2,
+}

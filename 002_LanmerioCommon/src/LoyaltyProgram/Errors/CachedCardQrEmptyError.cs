@@ -1,0 +1,14 @@
+using Lanmerio.Common.Base.Errors.Domain;
+
+namespace Lanmerio.Common.LoyaltyProgram.Errors
+{
+	/// <summary>
+	/// A domain error type with no payload; callers identify it by type alone.
+	/// </summary>
+	public class CachedCardQrEmptyError : DomainError
+	{
+        public CachedCardQrEmptyError() : base()
+        {
+        }
+    }
+}

@@ -1,0 +1,20 @@
+using Lanmerio.Common.Common;
+using Lanmerio.Common.Common.Utils;
+using Lanmerio.Common.Ecom;
+using Lanmerio.Common.Ecom.Model;
+
+namespace Lanmerio.Common.LoyaltyProgram.Models
+{
+    /// <summary>
+    /// LoyaltyId is null when no loyalty id is known.
+    /// </summary>
+    public class LoyaltyEnrollmentModel
+    {
+        public LoyaltyEnrollmentModel(int? loyaltyId)
+        {
+            LoyaltyId = loyaltyId;
+        }
+        
+        public int? LoyaltyId { get; }
+    }
+}

@@ -1,0 +1,17 @@
+namespace Lanmerio.Common.Profile.Orders.Enums;
+
+/// <summary>
+/// Values start at 1, so 0 (the default) is not a named status. The numbers must match the server's
+/// codes.
+/// </summary>
+public enum CustomerStatus
+{
+    InForm          = 1, // Новый
+    InProcessBuild  = 2, // В сборке
+    OnWay           = 3, // В пути
+    Delivered       = 4, // Доставлен
+    ReadyToIssue    = 5, // Выдачa
+    Completed       = 6, // Обработан
+    Canceled        = 7, // Отменен
+    Takeout         = 8, // Выдан
+}
