@@ -1,3 +1,4 @@
+// Part of the stand-in for the EBind package (not served by the registry); moved here from the project's src/EBind.
 using System;
 
 namespace EBind;
