@@ -1,4 +1,5 @@
 using Lanmerio.Common.Networking;
+using Environment = Lanmerio.Common.Networking.Environment;
 
 namespace Lanmerio.Common.Ecom
 {

@@ -110,7 +110,7 @@ namespace Lanmerio.Common.Reviews
           imageId = media != null ? new int?(media.FirstOrDefault<int>()) : new int?();
         }
         else
-          imageId = new int?(this._parameter.Product.Image.Id);
+          imageId = (int?)this._parameter.Product.Image.Id;
         int? productImageId = imageId;
         return this._ecomImageLinkProvider.BuildLink(productImageId.HasValue ? new long?((long) productImageId.GetValueOrDefault()) : new long?()) ?? "";
       }

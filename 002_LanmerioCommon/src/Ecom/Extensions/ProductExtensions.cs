@@ -11,7 +11,7 @@ public static class ProductExtensions
     /// Joins category names with "/", e.g. names A, B, C give "A/B/C"; returns null, not an empty
     /// string, when there are no categories.
     /// </summary>
-    public static string GetPlainCategory(ProductOffer offer)
+    public static string GetPlainCategory(this ProductOffer offer)
     {
         var categoryCodes = offer.CategoryCodes;
 
@@ -35,7 +35,7 @@ public static class ProductExtensions
     /// <summary>
     /// Same path building as the offer overload, for a Product.
     /// </summary>
-    public static string GetPlainCategory(Product offer)
+    public static string GetPlainCategory(this Product offer)
     {
         var categoryCodes = offer.CategoryCodes;
 

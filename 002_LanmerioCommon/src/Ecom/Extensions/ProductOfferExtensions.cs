@@ -5,6 +5,7 @@ using Lanmerio.Common.Ecom.Cart;
 using Lanmerio.Common.Ecom.DTO;
 using Lanmerio.Common.Ecom.ProducModels;
 using Lanmerio.Common.Ecom.Products;
+using Lanmerio.Common.Extensions;
 
 namespace Lanmerio.Common.Ecom.Extensions;
 
@@ -14,7 +15,7 @@ static class ProductOfferExtensions
     /// Builds an offer from a catalogue product; qty defaults to the product's basket step, so one
     /// tap adds one step.
     /// </summary>
-    public static ProductOffer CreateOffer(Product product, double? qty = null, List<SelectedModification> modifications = null)
+    public static ProductOffer CreateOffer(this Product product, double? qty = null, List<SelectedModification> modifications = null)
     {
         return new ProductOffer(
             offerId: product.Id,

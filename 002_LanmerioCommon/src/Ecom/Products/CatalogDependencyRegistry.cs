@@ -1,7 +1,6 @@
 using System.Net.Http;
 using Lanmerio.Common.Base;
 using Lanmerio.Common.Ecom.Cart;
-using Lanmerio.Common.Ecom.Catalog;
 using Lanmerio.Common.Ecom.Products.Modifications;
 using Lanmerio.Common.Networking;
 using Akavache;

@@ -1,3 +1,4 @@
+using Description = Lanmerio.Common.Profile.Description;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -8,7 +8,7 @@ namespace Lanmerio.Common.Ecom.Products
         /// Gives the label that a per-unit price is quoted against. Any enum value not listed
         /// throws, so a new unit type needs a case here.
         /// </summary>
-        public static string ToPerUnitString(ProductUnitType productUnitType)
+        public static string ToPerUnitString(this ProductUnitType productUnitType)
         {
             return productUnitType switch
             {

@@ -14,7 +14,7 @@ public static class ProductsConverter
     /// Price is formatted with the current culture's currency; for Gram_100 it is divided by 10,
     /// e.g. 250 becomes 25,00 per 100 g.
     /// </summary>
-    public static string FromProductOfferToPricePerUnit(ProductOffer product)
+    public static string FromProductOfferToPricePerUnit(this ProductOffer product)
     {
         var result = product.UnitType switch
         {
@@ -31,7 +31,7 @@ public static class ProductsConverter
     /// Unit quantities are truncated toward zero, so 2.7 shows as 2 шт; weights show two decimals
     /// in ru-RU, using a comma.
     /// </summary>
-    public static string FromProductToQty(double qty, ProductUnitType unitType, bool addDot = false, bool withFraction = true)
+    public static string FromProductToQty(this double qty, ProductUnitType unitType, bool addDot = false, bool withFraction = true)
     {
         var result = unitType switch
         {
@@ -59,7 +59,7 @@ public static class ProductsConverter
         return result;
     }
 
-    public static string QuantityAlias(ProductUnitType unitType)
+    public static string QuantityAlias(this ProductUnitType unitType)
     {
         var result = unitType switch
         {
@@ -123,7 +123,7 @@ public static class ProductsConverter
     /// <summary>
     /// Only the promo and cashback lists have a title; other list types get an empty string.
     /// </summary>
-    public static string FromProductsTypeToTitle(ProductsToLoad type)
+    public static string FromProductsTypeToTitle(this ProductsToLoad type)
     {
         var result = type switch
         {

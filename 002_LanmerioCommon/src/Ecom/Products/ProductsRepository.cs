@@ -5,7 +5,6 @@ using Lanmerio.Common.PersonalCabinet;
 using Lanmerio.Common.Ecom.Search.Infrastructure;
 using Lanmerio.Common.Ecom.ProducModels.Filters;
 using Lanmerio.Common.Base.Errors.Service;
-using Lanmerio.Common.CategoryIcons;
 using Lanmerio.Common.Networking;
 using CSharpFunctionalExtensions;
 using Lanmerio.Common.Base.Errors;
@@ -132,7 +131,7 @@ public class ProductsRepository : IProductsRepository
         return result.Map(dto => Mapper.Map(dto), err => err.ToBaseDomainError());
     }
 
-    public async Task<Result<ProducModels.Product, DomainError>> GetProductDetailAsync(string productCode, int storeId, string gimaId, string channel = "online")
+    public async Task<Result<ProducModels.Product, DomainError>> GetProductDetailAsync(string productCode, int storeId, string gimaId = null, string channel = "online")
     {
         // With a saved token the detail endpoint that takes the token is called, and without one
         // the tokenless endpoint is called. Both results map the same way.
@@ -200,7 +199,7 @@ public class ProductsRepository : IProductsRepository
             .ConfigureAwait(false);
     }
 
-    public async Task<Result<List<Review>, DomainError>> GetProductReviewsAsync(string productCode, string gimaId)
+    public async Task<Result<List<Review>, DomainError>> GetProductReviewsAsync(string productCode, string gimaId = null)
     {
         var body = new ReviewsRequestBodyDto
         {

@@ -171,7 +171,7 @@ namespace Lanmerio.Common.Ecom.Search
             // The query is typed one character at a time, so hints and history filtering run
             // through the debounced path, not on each keystroke. The history captured here is the
             // same instance the collection subscription watches.
-            OnPropertyChanges(x => x.SearchQuery)
+            this.OnPropertyChanges(x => x.SearchQuery)
                 .PerformDebouncingTask(_ =>
                 {
                     _autohintsService.UpdateAutohints(SearchQuery).SafeFireAndForget();

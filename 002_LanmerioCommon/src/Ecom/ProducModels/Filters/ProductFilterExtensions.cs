@@ -2,18 +2,18 @@ namespace Lanmerio.Common.Ecom.ProducModels.Filters
 {
     public static class ProductFilterExtensions
     {
-        public static bool IsCanBeDisplayed(ProductFilter @this)
+        public static bool IsCanBeDisplayed(this ProductFilter @this)
         {
-            // Checkbox, list and any other type need only IsForActive; Disabled is ignored for
+            // Check, radio and any other type need only IsForActive; Disabled is ignored for
             // them.
             switch (@this.Type)
             {
-                case ProductFilterType.checkbox:
-                case ProductFilterType.list:
+                case ProductFilterType.Check:
+                case ProductFilterType.Radio:
                     return @this.IsForActive;
 
-                case ProductFilterType.multi:
-                case ProductFilterType.range:
+                case ProductFilterType.MultiCheck:
+                case ProductFilterType.Range:
                     // Comparing to false makes a null Disabled hide the filter, not show it.
                     return @this.IsForActive && @this.Disabled == false;
 

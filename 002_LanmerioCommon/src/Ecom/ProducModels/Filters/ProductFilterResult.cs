@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Lanmerio.Common.Ecom.ProducModels.Filters.InputParams;
 using Lanmerio.Common.Extensions;
 
 namespace Lanmerio.Common.Ecom.ProducModels.Filters

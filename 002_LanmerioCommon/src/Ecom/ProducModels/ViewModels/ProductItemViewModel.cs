@@ -484,7 +484,7 @@ namespace Lanmerio.Common.Ecom.ProducModels.ViewModels
             // nothing is added after login either.
             if (!_userContext.Authorized)
             {
-                _loginManager.LoginAsync();
+                _loginManager.LoginAsync(false, true);
                 return;
             }
 
@@ -521,7 +521,9 @@ namespace Lanmerio.Common.Ecom.ProducModels.ViewModels
         /// </summary>
         protected virtual async Task<bool> AddOneItemToCartAsync()
         {
-            return await _cart.AddItemAsync(ProductOffer, Product.BasketStep);
+            var offer = ProductOffer;
+            offer.Qty = Product.BasketStep;
+            return await _cart.AddItem(offer);
         }
 
         private async Task RemoveOneItemFromCartAsync()

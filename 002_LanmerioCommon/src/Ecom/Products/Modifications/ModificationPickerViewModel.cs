@@ -2,14 +2,14 @@ namespace Lanmerio.Common.Ecom.Products.Modifications;
 
 using System;
 using Base;
-using Extensions;
+using Lanmerio.Common.Extensions;
 
 public class ModificationPickerViewModel : BaseItemViewModel
 {
     private bool _isNotAllModsWarningEnabled;
 
-    public Action<ProductDetailsModificationItemViewModel_D, ModificationValueViewModel> WriteSelected { get; }
-    public ProductDetailsModificationItemViewModel_D ModificationItem { get; }
+    public Action<ProductModificationItemViewModel, ModificationValueViewModel> WriteSelected { get; }
+    public ProductModificationItemViewModel ModificationItem { get; }
     /// <summary>
     /// The warning shows only when the group-wide signal reports missing selections and this item
     /// has no value.
@@ -18,7 +18,7 @@ public class ModificationPickerViewModel : BaseItemViewModel
     public string ModificationName => ModificationItem.Modification.Name + ":";
     public string ModificationValue => ModificationItem.ModificationValue;
 
-    public ModificationPickerViewModel(Action<ProductDetailsModificationItemViewModel_D, ModificationValueViewModel> writeSelected, ProductDetailsModificationItemViewModel_D modificationItemVm, IObservable<bool> isNotAllModsSelectedObservable)
+    public ModificationPickerViewModel(Action<ProductModificationItemViewModel, ModificationValueViewModel> writeSelected, ProductModificationItemViewModel modificationItemVm, IObservable<bool> isNotAllModsSelectedObservable)
     {
         WriteSelected = writeSelected;
         ModificationItem = modificationItemVm;

@@ -1,7 +1,7 @@
 namespace Lanmerio.Common.Ecom.Products.Modifications;
 
 using Base;
-using Extensions;
+using Lanmerio.Common.Extensions;
 using ProducModels;
 using System;
 using System.Collections.Generic;

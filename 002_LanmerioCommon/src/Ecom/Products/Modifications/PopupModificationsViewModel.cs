@@ -9,7 +9,6 @@ using System.Threading.Tasks;
 using AsyncAwaitBestPractices;
 using Lanmerio.Common.Analytics.YandexAppMetrica;
 using Lanmerio.Common.Base;
-using Lanmerio.Common.Base.Converters;
 using Lanmerio.Common.Common;
 using Lanmerio.Common.Ecom.Cart;
 using Lanmerio.Common.Ecom.Extensions;
@@ -234,7 +233,9 @@ public class PopupModificationsViewModel : ScreenViewModel, IModificationsViewMo
 
     private async Task AddOneItemToCartAsync()
     {
-        await _cart.AddItem(ProductOffer, 1);
+        var offer = ProductOffer;
+        offer.Qty = _product.BasketStep;
+        await _cart.AddItem(offer);
     }
 
     private async Task RemoveOneItemFromCartAsync()

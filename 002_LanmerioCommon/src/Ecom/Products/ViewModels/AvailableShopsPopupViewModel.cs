@@ -1,11 +1,10 @@
 using System.Collections.Generic;
 using Lanmerio.Common.Base;
 using Lanmerio.Common.Common.Binding;
-using Lanmerio.Common.Device;
 using Lanmerio.Common.Ecom.ProducModels;
+using Lanmerio.Common.Ecom.ProducModels.ViewModels;
 using Lanmerio.Common.Ecom.Products;
 using Lanmerio.Common.Platforms.Resources;
-using Lanmerio.Common.Utils;
 
 namespace Lanmerio.Common.Ecom.Products.ViewModels;
 
@@ -40,11 +39,17 @@ public class AvailableShopsPopupViewModel : ScreenViewModel
     public string Title => "Список магазинов";
 
     /// <summary>
-    /// AvailableShops has no setter or constructor here, so it keeps its default unless set some
-    /// other way.
+    /// The shops of a product tile that have the product, with their quantity in its unit.
     /// </summary>
     public class Parameter
     {
+        public Parameter(ProductItemViewModel productItem)
+        {
+            var unitType = productItem.Product.Price?.UnitType ?? ProductUnitType.Unit;
+            AvailableShops = productItem.Product.Stock?.Shops ?? new List<AvailableShop>();
+            AvailableShops.ForEach(shop => shop.QtyText ??= ProductsConverter.FromProductToQty(shop.Qty ?? 0, unitType));
+        }
+
         public List<AvailableShop> AvailableShops { get; }
     }
 }

@@ -12,13 +12,8 @@ using Lanmerio.Common.Base.Errors;
 using Lanmerio.Common.Base.Errors.Domain;
 using Lanmerio.Common.Common;
 using Lanmerio.Common.Common.Binding;
-using Lanmerio.Common.Converters.DataTemplates;
-using Lanmerio.Common.Converters.Values;
-using Lanmerio.Common.Ecom.Address.Components.AddressButtonComponent;
-using Lanmerio.Common.Ecom.Delivery;
 using Lanmerio.Common.Ecom.DTO;
 using Lanmerio.Common.Ecom.ProducModels;
-using Lanmerio.Common.Ecom.ProducModels.DieselProduct;
 using Lanmerio.Common.Ecom.ProducModels.Filters;
 using Lanmerio.Common.Ecom.ProducModels.ViewModels;
 using Lanmerio.Common.Ecom.Products.ViewModels.Filters;
@@ -26,18 +21,12 @@ using Lanmerio.Common.Ecom.Reviews.ViewModels;
 using Lanmerio.Common.Extensions;
 using Lanmerio.Common.Logs;
 using Lanmerio.Common.Managers.Dialogs;
-using Lanmerio.Common.Messages.ViewModels;
-using Lanmerio.Common.Messages.ViewModels.Promotion;
 using Lanmerio.Common.PersonalCabinet;
-using Lanmerio.Common.PersonalCabinet.DiscountButton;
-using Lanmerio.Common.PersonalCabinet.Loyalty.ViewModels.History;
 using Lanmerio.Common.Recommendations;
 using Lanmerio.Common.Recommendations.ViewModels;
-using Lanmerio.Common.Utils;
 using CSharpFunctionalExtensions;
 using JetBrains.Annotations;
 using Microsoft.Maui.ApplicationModel;
-using Personalization.Core;
 
 namespace Lanmerio.Common.Ecom.Products.ViewModels;
 
@@ -87,6 +76,17 @@ public sealed class CatalogProductsViewModel
             )
         {
             Brand = product.Brand;
+        }
+
+        /// <summary>
+        /// Opens the products of a catalogue category, with the names of the categories leading
+        /// to it as breadcrumbs.
+        /// </summary>
+        public Parameter(Category category, List<string> breadcrumbs = null)
+            : this(category.Name, category.Code, ProductsToLoad.ByCategory, category.Id,
+                category.DefaultSortMap?.GetValueOrDefault(category.CategoryLevel))
+        {
+            Breadcrumbs = breadcrumbs;
         }
 
         #endregion
@@ -505,10 +505,10 @@ public sealed class CatalogProductsViewModel
 
         var request = new RecommendationBuilder()
             .AddPopularInCategoryByPath(
-                recommenderName: "Хиты продаж из категории",
-                currentTab: "product_list",
-                store: _ecomContext.ActiveStore.Id.ToString(),
-                categoryPaths: new[] { _recommendationsCategoryPath })
+                "Хиты продаж из категории",
+                "product_list",
+                _ecomContext.ActiveStore.Id.ToString(),
+                new[] { _recommendationsCategoryPath })
             .Build();
 
         return Recommendations.Load(request);
@@ -758,7 +758,7 @@ public sealed class CatalogProductsViewModel
                     _selectedSort,
                     _isAdult,
                     ProductFilterResult?.GetSelectedFiltersForRequest(),
-                    count: ItemsPerPage)),
+                    perPage: ItemsPerPage)),
             ProductsToLoad.ByBrand => LoadProductsByCategory(offset),
             _ => Task.FromResult(Result.Failure<ProductResult, DomainError>(new UnknownError()))
         };
@@ -768,7 +768,7 @@ public sealed class CatalogProductsViewModel
     {
         return Task.Run(() =>
             _productsManager.GetProductsByCategoryAsync(Argument.Code, offset, _selectedSort, _isAdult,
-                ProductFilterResult?.GetSelectedFiltersForRequest(), count: ItemsPerPage));
+                ProductFilterResult?.GetSelectedFiltersForRequest(), perPage: ItemsPerPage));
     }
 
     /// <summary>

@@ -3,14 +3,13 @@ using System.Collections.Generic;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using System.Threading.Tasks;
+using AsyncAwaitBestPractices;
 using Lanmerio.Common.Analytics;
 using Lanmerio.Common.Base;
 using Lanmerio.Common.Base.Errors;
 using Lanmerio.Common.Common;
 using Lanmerio.Common.Common.Binding;
-using Lanmerio.Common.Const;
 using Lanmerio.Common.Ecom.AddressStoreSelection.ViewModels;
-using Lanmerio.Common.Ecom.Products.Managers;
 using Lanmerio.Common.Extensions;
 using Lanmerio.Common.Home;
 using Lanmerio.Common.Logs;
@@ -170,8 +169,8 @@ namespace Lanmerio.Common.Ecom.Products.ViewModels
                     _navigateToProducts.OnNext(new ProductsViewModel.Parameter(
                         title: itemViewModel.Category.Name,
                         code: itemViewModel.Code,
-                        productsToLoad: ProductsToLoad.Promotion,
-                        defaultSort: itemViewModel.Category.DefaultSortMap?[itemViewModel.Category.CategoryLevel]));
+                        productsToLoadType: ProductsToLoad.Promotion,
+                        sortSelection: itemViewModel.Category.DefaultSortMap?[itemViewModel.Category.CategoryLevel]));
                     break;
                 case CategoryType.None:
                     _navigateNext.OnNext(new CategoryViewModel.Parameter(itemViewModel.Category)
@@ -186,8 +185,8 @@ namespace Lanmerio.Common.Ecom.Products.ViewModels
                     _navigateToProducts.OnNext(new ProductsViewModel.Parameter(
                         title: itemViewModel.Category.Name,
                         code: itemViewModel.Code,
-                        productsToLoad: ProductsToLoad.Cashback,
-                        defaultSort: itemViewModel.Category.DefaultSortMap?[itemViewModel.Category.CategoryLevel]));
+                        productsToLoadType: ProductsToLoad.Cashback,
+                        sortSelection: itemViewModel.Category.DefaultSortMap?[itemViewModel.Category.CategoryLevel]));
                     break;
                 default:
                     _navigateNext.OnNext(new CategoryViewModel.Parameter(itemViewModel.Category)
@@ -214,8 +213,8 @@ namespace Lanmerio.Common.Ecom.Products.ViewModels
             {
                 State = VisualState.Error;
                 var error = _errorTranslator.Translate(getCategoriesResult.Error);
-                ErrorTitle = error.title;
-                ErrorMessage = error.message;
+                ErrorTitle = error.Title;
+                ErrorMessage = error.Description;
                 return;
             }
 

@@ -10,7 +10,6 @@ using Lanmerio.Common.Base;
 using Lanmerio.Common.Base.Errors;
 using Lanmerio.Common.Common;
 using Lanmerio.Common.Ecom.Address.Models;
-using Lanmerio.Common.Ecom.Products.Managers;
 using Lanmerio.Common.Extensions;
 using Lanmerio.Common.Logs;
 using Lanmerio.Common.Managers.Dialogs;

@@ -6,13 +6,9 @@ using System.Web;
 using Lanmerio.Common.AdminTool;
 using Lanmerio.Common.Analytics;
 using Lanmerio.Common.Analytics.YandexAppMetrica;
-using Lanmerio.Common.Banners;
 using Lanmerio.Common.Base;
 using Lanmerio.Common.Base.Errors;
 using Lanmerio.Common.Base.Errors.Domain;
-using Lanmerio.Common.Benefits;
-using Lanmerio.Common.Benefits.Views;
-using Lanmerio.Common.Cards;
 using Lanmerio.Common.Common;
 using Lanmerio.Common.Common.Binding;
 using Lanmerio.Common.Deeplinks;
@@ -21,7 +17,6 @@ using Lanmerio.Common.Ecom.Cart;
 using Lanmerio.Common.Ecom.Cart.Managers;
 using Lanmerio.Common.Ecom.DTO;
 using Lanmerio.Common.Ecom.Extensions;
-using Lanmerio.Common.Ecom.Products.Cashback;
 using Lanmerio.Common.Ecom.Products.Gluings;
 using Lanmerio.Common.Ecom.Products.Modifications;
 using Lanmerio.Common.Ecom.Products.ViewModels;
@@ -29,11 +24,9 @@ using Lanmerio.Common.Ecom.ProducModels;
 using Lanmerio.Common.Ecom.Reviews.Model;
 using Lanmerio.Common.Ecom.Reviews.ViewModels;
 using Lanmerio.Common.Ecom.ViewModels;
-using Lanmerio.Common.Exceptions;
 using Lanmerio.Common.Extensions;
 using Lanmerio.Common.Helpers;
 using Lanmerio.Common.InfoPages;
-using Lanmerio.Common.Loyalty;
 using Lanmerio.Common.Managers.Dialogs;
 using Lanmerio.Common.PersonalCabinet;
 using Lanmerio.Common.PersonalCabinet.Authorization.Managers;
@@ -1158,7 +1151,7 @@ public sealed partial class ProductDetailsViewModel : ScreenViewModel, IModifica
         // well.
         var productCode = _parameter.Product?.Code ?? _parameter.ProductCode;
         var storeId = _ecomContext.ActiveStore.Id;
-        var (isSuccess, product, error) = await _productsRepository.GetProductDetailAsync(productCode, storeId,
+        var (isSuccess, _, product, error) = await _productsRepository.GetProductDetailAsync(productCode, storeId,
             _parameter.GimaId, _parameter.OfflinePurchase ? "offline" : "online");
 
         if (isSuccess)

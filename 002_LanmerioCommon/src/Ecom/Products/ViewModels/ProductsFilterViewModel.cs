@@ -6,11 +6,8 @@ using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using System.Threading.Tasks;
 using Lanmerio.Common.Base;
-using Lanmerio.Common.Catalog.Models;
 using Lanmerio.Common.Common;
 using Lanmerio.Common.Common.Binding;
-using Lanmerio.Common.Ecom.Services.V2.ProductApi.Catalog.ReadModels;
-using Lanmerio.Common.Utils;
 using CSharpFunctionalExtensions;
 
 namespace Lanmerio.Common.Ecom.Products.ViewModels;

@@ -3,12 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Lanmerio.Common.Base;
-using Lanmerio.Common.Catalog.Models;
 using Lanmerio.Common.Common;
 using Lanmerio.Common.Common.Binding;
 using Lanmerio.Common.Ecom.ProducModels;
-using Lanmerio.Common.Ecom.Services.V2.ProductApi.Catalog.ReadModels;
-using Lanmerio.Common.Utils;
 using CSharpFunctionalExtensions;
 
 namespace Lanmerio.Common.Ecom.Products.ViewModels;

@@ -5,6 +5,7 @@ using System.Reactive;
 using System.Reactive.Concurrency;
 using System.Reactive.Subjects;
 using System.Threading.Tasks;
+using AsyncAwaitBestPractices;
 using Lanmerio.Common.AdminTool;
 using Lanmerio.Common.Analytics;
 using Lanmerio.Common.Analytics.YandexAppMetrica;
@@ -512,10 +513,10 @@ public class ProductsViewModel : ScreenViewModel, IYandexMetricaScreenViewModel
 
         var request = builder
             .AddPopularInCategoryByPath(
-                title: "Хиты продаж из категории",
-                analyticPlace: "product_list",
-                siteId: _ecomContext.ActiveStore.Id.ToString(),
-                categoryPath: new[] { _recommendationsCategoryPath })
+                "Хиты продаж из категории",
+                "product_list",
+                _ecomContext.ActiveStore.Id.ToString(),
+                new[] { _recommendationsCategoryPath })
             .Build();
 
         await Recommendations.Load(request);
@@ -689,7 +690,7 @@ public class ProductsViewModel : ScreenViewModel, IYandexMetricaScreenViewModel
 
                 break;
             case ProductsToLoad.ByCashbackAvailable:
-                var cashbackResult = await _categoryRepository.TopCategories(cashbackAvailable: true);
+                var cashbackResult = await _categoryRepository.TopCategories(cashbackOnly: true);
                 if (cashbackResult.IsFailure)
                 {
                     _ = cashbackResult.Error;

@@ -180,7 +180,7 @@ namespace Lanmerio.Common.Ecom.Reviews.ViewModels
             State = VisualState.InProgress;
             var regionId = _ecomContext.ActiveStore.Id;
             var productTask = _productsRepository.GetProductDetailAsync(productCode: ProductCode, storeId: regionId);
-            var reviewsTask = _productsRepository.GetProductReviewsAsync(code: ProductCode);
+            var reviewsTask = _productsRepository.GetProductReviewsAsync(productCode: ProductCode);
             
             await Task.WhenAll(productTask, reviewsTask);
 

@@ -1,3 +1,4 @@
+using Lanmerio.Common.Base;
 using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;

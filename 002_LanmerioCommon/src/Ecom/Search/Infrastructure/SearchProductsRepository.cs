@@ -1,7 +1,7 @@
+using Lanmerio.Common.Base;
 using System.ComponentModel;
 using Newtonsoft.Json.Linq;
 using PropertyChanged;
-using Lanmerio.Common.Base.Extensions;
 using Lanmerio.Common.Ecom.ProducModels;
 using Lanmerio.Common.Ecom.Search.FilterViewModels;
 using Lanmerio.Common.Ecom.Search.Models;
@@ -10,7 +10,7 @@ using Lanmerio.Common.Extensions;
 namespace Lanmerio.Common.Ecom.Search.Infrastructure;
 
 [AddINotifyPropertyChangedInterface]
-public class SearchProductsRepository
+public class SearchProductsRepository : INotifyPropertyChanged
 {
     public SearchProductsRepository()
     {

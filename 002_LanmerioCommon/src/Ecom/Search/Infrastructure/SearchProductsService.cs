@@ -2,7 +2,6 @@ using Lanmerio.Common.Ecom.Search.DTO;
 using Lanmerio.Common.Ecom.Search.Models;
 using Lanmerio.Common.Extensions;
 using Lanmerio.Common.Networking;
-using Lanmerio.Common.Networking.Extensions;
 using CSharpFunctionalExtensions;
 
 namespace Lanmerio.Common.Ecom.Search.Infrastructure;
@@ -27,7 +26,7 @@ public class SearchProductsService
         // A reply with no items, or with null Items, becomes a NotFound status error, so callers
         // get a failure instead of an empty result.
         var productResult = (await _requestExecutor.Execute(t => _searchAPI.ProductsBySearchQuery(query, storeId, isAdult, request, 0, "M", t)).ConfigureAwait(false))
-            .Ensure(res  => res.Items is { Count: > 0 },  new Base.Errors.Service.UnsuccessfulStatusCodeError(System.Net.HttpStatusCode.NotFound));
+            .Ensure(res  => res.Items is { Count: > 0 },  new Base.Errors.Service.UnsuccessfulStatusCodeError(System.Net.HttpStatusCode.NotFound, null));
         return productResult.Map(
             dto => SearchMapper.Map(dto),
             err => err.ToBaseDomainError());

@@ -1,3 +1,4 @@
+using Lanmerio.Common.Base;
 using Lanmerio.Common.Cache;
 using Lanmerio.Common.Extensions;
 

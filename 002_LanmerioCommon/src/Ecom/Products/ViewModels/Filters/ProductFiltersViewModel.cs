@@ -199,12 +199,12 @@ namespace Lanmerio.Common.Ecom.Products.ViewModels.Filters
             // entry resets only its filter and drops that entry. Both paths then reload.
             if (ivm.IsDeleteAll)
             {
-                Filters.ForEach(f => f.ResetFilter(silent: false));
+                Filters.ForEach(f => f.ResetFilter(raiseFilterChanged: true));
                 SelectedFilters.Clear();
             }
             else
             {
-                ivm.Filter?.ResetFilter(silent: true);
+                ivm.Filter?.ResetFilter(raiseFilterChanged: false);
                 SelectedFilters.Remove(ivm);
             }
 

@@ -4,7 +4,7 @@ using Base;
 using CSharpFunctionalExtensions;
 using Common;
 using Common.Binding;
-using Extensions;
+using Lanmerio.Common.Extensions;
 using ProducModels.Filters;
 using System.Collections.Generic;
 using System.Linq;

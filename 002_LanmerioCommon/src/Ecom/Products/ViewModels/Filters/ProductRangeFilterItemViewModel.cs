@@ -1,6 +1,6 @@
 namespace Lanmerio.Common.Ecom.Products.ViewModels.Filters;
 
-using Extensions;
+using Lanmerio.Common.Extensions;
 using Newtonsoft.Json.Linq;
 using ProducModels.Filters;
 using System;

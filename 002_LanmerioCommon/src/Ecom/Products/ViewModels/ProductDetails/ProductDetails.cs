@@ -1,6 +1,5 @@
 using Lanmerio.Common.Base;
 using Lanmerio.Common.Ecom.ProducModels;
-using Lanmerio.Common.Ecom.ProducModels.Detail;
 
 namespace Lanmerio.Common.Ecom.Products.ViewModels.ProductDetails
 {

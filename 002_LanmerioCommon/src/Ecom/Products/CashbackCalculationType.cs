@@ -1,0 +1,7 @@
+namespace Lanmerio.Common.Ecom.Products;
+
+public enum CashbackCalculationType
+{
+    Percent,
+    Points
+}
