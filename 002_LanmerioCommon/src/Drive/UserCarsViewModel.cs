@@ -189,11 +189,11 @@ public class UserCarsViewModel : ScreenViewModel
     {
         if (userCars == null)
         {
-            UserCars.ReplaceRange(new[] {new UserCarsItemViewModel(UserCarsItemViewType.AddNewUserCar)});
+            UserCars.ReplaceRange(new[] {new UserCarsItemViewModel(UserCarsItemViewType.AddNewCar)});
             return;
         }
 
-        userCars.Add(new UserCarsItemViewModel(UserCarsItemViewType.AddNewUserCar));
+        userCars.Add(new UserCarsItemViewModel(UserCarsItemViewType.AddNewCar));
         UserCars.ReplaceRange(userCars);
     }
 }

@@ -10,7 +10,6 @@ using CSharpFunctionalExtensions;
 using Lanmerio.Common.Addresses;
 using Lanmerio.Common.Base.Errors.Domain;
 using Lanmerio.Common.Extensions;
-using Lanmerio.Common.Models;
 using DryIoc;
 using System;
 
@@ -92,7 +91,7 @@ namespace Lanmerio.Common.Ecom.Address
                  
                 // Refreshing the cart before adding merges it for the new store, so the item lands
                 // in the refreshed cart.
-                await _cart.Update(allowMergeCarts: true);
+                await _cart.Update(forCheckout: true);
                 var addProductToCartResult = await AddProductToCart(productOffer);
 
                 if (addProductToCartResult.IsFailure)
@@ -103,7 +102,7 @@ namespace Lanmerio.Common.Ecom.Address
             
             // The final refresh runs on the success path only; a failed product add returns early
             // and skips it.
-            await _cart.Update(allowMergeCarts: true);
+            await _cart.Update(forCheckout: true);
             return Result.Success();
         }
 
@@ -120,7 +119,7 @@ namespace Lanmerio.Common.Ecom.Address
             }
 
             var offer = productForAddResult.Value.CreateOffer(
-                selectedModifications: productOffer.SelectedModifications
+                modifications: productOffer.SelectedModifications
             );
             
             var result = await _cart.AddItem(offer);

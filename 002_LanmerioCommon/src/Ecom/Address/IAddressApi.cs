@@ -1,7 +1,6 @@
 using System.Threading;
 using System.Threading.Tasks;
 using Lanmerio.Common.Ecom.AddressStoreSelection;
-using Lanmerio.Common.Ecom.AddressStoreSelection.DTO;
 using Lanmerio.Common.Ecom.DTO;
 using Refit;
 

@@ -102,7 +102,7 @@ namespace Lanmerio.Common.Ecom.Address
                     ? AddressViewModel.NavigatedFrom.Cart
                     : ParentViewModel is CatalogViewModel
                         ? AddressViewModel.NavigatedFrom.Catalog
-                        : AddressViewModel.NavigatedFrom.Undefined;
+                        : AddressViewModel.NavigatedFrom.Unknown;
 
             // A 2000 ms debounce, so only the last of several quick taps on a method gets acted
             // on.
@@ -327,7 +327,7 @@ namespace Lanmerio.Common.Ecom.Address
         private async Task UpdateReceivingMethod()
         {
             // No method in the context: show Empty and let the server answer decide.
-            if (_ecomContext.ReceivingMethod == ReceivingMethod.Undefined)
+            if (_ecomContext.ReceivingMethod == ReceivingMethod.RegionDefault)
             {
                 State = VisualState.Empty;
                 LoadReceiveMethodsCommand.Trigger();

@@ -12,7 +12,6 @@ using Lanmerio.Common.Ecom.Address.Models;
 using Lanmerio.Common.Ecom.AddressStoreSelection;
 using Lanmerio.Common.Ecom.DTO;
 using Lanmerio.Common.Extensions;
-using Lanmerio.Common.Network.Api;
 using Lanmerio.Common.Networking;
 using Lanmerio.Common.Logs;
 using Lanmerio.Common.Base.Errors;
@@ -140,7 +139,7 @@ public class StoreService:IStoreService
     /// Cities are loaded first because a store model needs its City; a cities failure stops before
     /// the current-shop request is made.
     /// </summary>
-    public async Task<Result<(ReceivingMethod? ReceivingMethod, Store Store), DomainError>> CurrentUserStore()
+    public async Task<Result<(ReceivingMethod? receivingMethod, Store store), DomainError>> CurrentUserStore()
     {
         var citiesResult = await Cities().ConfigureAwait(false);
 

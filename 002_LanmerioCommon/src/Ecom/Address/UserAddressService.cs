@@ -36,7 +36,7 @@ public class UserAddressService : IUserAddressService
                             .ExecuteWithToken(
                                               async (cancellationToken, tokenModel) =>
                                               {
-                                                  return await _api.Addresses(token: tokenModel.Token,
+                                                  return await _api.Addresses(token80: tokenModel.Token,
                                                                               cancellationToken: cancellationToken)
                                                                    .ConfigureAwait(false);
                                               }, TokenLevel.L80)
@@ -70,8 +70,8 @@ public class UserAddressService : IUserAddressService
         return (await _requestExecutor.ExecuteWithToken(async (cancellationToken, tokenModel) =>
                                                         {
                                                             return await _api.UpdateAddress(
-                                                                                            token: tokenModel.Token,
-                                                                                            address:
+                                                                                            token80: tokenModel.Token,
+                                                                                            request:
                                                                                             new SetAddressRequest(addressDto),
                                                                                             cancellationToken:
                                                                                             cancellationToken)

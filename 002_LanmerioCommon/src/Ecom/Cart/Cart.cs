@@ -11,7 +11,9 @@ using Lanmerio.Common.Base.Errors.Domain;
 using Lanmerio.Common.Cache;
 using Lanmerio.Common.Common;
 using Lanmerio.Common.Common.Binding;
+using Lanmerio.Common.Base;
 using Lanmerio.Common.Ecom.Cart.Errors;
+using Lanmerio.Common.Ecom.Products;
 using Lanmerio.Common.Extensions;
 using Lanmerio.Common.Managers.Dialogs;
 using Lanmerio.Common.PersonalCabinet;
@@ -792,7 +794,7 @@ namespace Lanmerio.Common.Ecom.Cart
         {
             foreach (var item in _items)
             {
-                if (item.UnitType != EcomUnitType.NORMAL)
+                if (item.UnitType != ProductUnitType.Unit)
                 {
                     var shouldNormalize = ShouldNormalizeQuantity(item.Qty, item.BasketStep);
 
@@ -855,7 +857,7 @@ namespace Lanmerio.Common.Ecom.Cart
             {
                 switch (item.UnitType)
                 {
-                    case EcomUnitType.NORMAL:
+                    case ProductUnitType.Unit:
                         sum += (int)item.Qty;
                         break;
                     default:

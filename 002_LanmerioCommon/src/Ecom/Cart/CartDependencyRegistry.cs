@@ -1,10 +1,10 @@
 using DryIoc;
+using Lanmerio.Common.Common;
 using Lanmerio.Common.Networking;
 using System.Net.Http;
 using Microsoft.Maui.Devices;
 using Lanmerio.Common.Ecom.Cart.Managers;
 using Refit;
-using Lanmerio.Common.Ecom.ApiClient;
 using Lanmerio.Common.Extensions;
 
 namespace Lanmerio.Common.Ecom.Cart

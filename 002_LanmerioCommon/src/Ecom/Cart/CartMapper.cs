@@ -17,8 +17,8 @@ namespace Lanmerio.Common.Ecom.Cart
         /// </summary>
         public static (CartModel cart, List<ProductOffer> itemsFromSearch) ValidateAndMap(CartDto dto)
         {
-            var offers = dto.Items.Select(p => p.ToProductModel(false)).ToList();
-            var itemsUnavailable = dto.ItemsUnavailable.Select(p => p.ToProductModel(true)).ToList();
+            var offers = dto.Items.Select(p => CartItemDtoMapper.ToProductModel(p, false)).ToList();
+            var itemsUnavailable = dto.ItemsUnavailable.Select(p => CartItemDtoMapper.ToProductModel(p, true)).ToList();
 
             var model = new CartModel(
                 offers.SelectNotNull(t => t.Item1),
@@ -52,7 +52,7 @@ namespace Lanmerio.Common.Ecom.Cart
 
         }
 
-        public static List<SelectedModificationDto> ToDto(List<SelectedModification> modifications)
+        public static List<SelectedModificationDto> ToDto(this List<SelectedModification> modifications)
         {
             // Null or empty input yields null rather than an empty list.
             if (modifications is null || !modifications.Any()) return null;

@@ -1,4 +1,3 @@
-using Lanmerio.Common.Base.Errors.Technical;
 using Lanmerio.Common.Ecom.Cart.Managers;
 
 namespace Lanmerio.Common.Ecom.Cart

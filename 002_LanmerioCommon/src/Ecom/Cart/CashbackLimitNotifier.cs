@@ -74,6 +74,20 @@ namespace Lanmerio.Common.Ecom.Cart
             .SafeFireAndForget();
         }
 
+        /// <summary>
+        /// The quantity in the cart is compared in the limit's own unit: kilograms for weighed
+        /// goods, pieces otherwise. Products without a limit are not checked.
+        /// </summary>
+        private Task HandleNotification(ProductOffer product)
+        {
+            if (product.Cashback == null || product.Cashback.LimitType == LimitType.None)
+            {
+                return Task.CompletedTask;
+            }
+
+            return CompareCashbackLimitThenShowSnack(product, product.Qty);
+        }
+
         private async Task CompareCashbackLimitThenShowSnack(ProductOffer product, double valueToCompare)
         {
             // Products without cashback are ignored, and each GimaId is warned about at most once
@@ -130,7 +144,7 @@ namespace Lanmerio.Common.Ecom.Cart
         private void ShowSnackbar(ProductOffer product)
         {
             // The unit is "кг" for weight limits and "штук" for every other limit type.
-            _infoMessageService.ShowSnackbar($"Кешбэк на выбранный товар будет начислен только на первые {product.Cashback!.Limit} {(product.Cashback.LimitType == LimitType.Kg ? "кг" : "штук")}.", SnackbarImage.Warning, duration: 5);
+            _infoMessageService.ShowSnackbar($"Кешбэк на выбранный товар будет начислен только на первые {product.Cashback!.Limit} {(product.Cashback.LimitType == LimitType.Kg ? "кг" : "штук")}.", SnackbarImage.Warning, seconds: 5);
         }
 
         private async Task<bool> WasNotifiedProductInSession(string gimaId)

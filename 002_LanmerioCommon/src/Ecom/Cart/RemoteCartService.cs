@@ -3,6 +3,7 @@ using Lanmerio.Common.Base.Errors.Domain;
 using Lanmerio.Common.Base.Errors.Service;
 using Lanmerio.Common.Ecom.Cart.Errors;
 using Lanmerio.Common.Ecom.DTO;
+using Lanmerio.Common.Ecom.Products;
 using Lanmerio.Common.Ecom.Cart.StampsWithdraw;
 using Lanmerio.Common.Extensions;
 using Lanmerio.Common.Networking;
@@ -149,7 +150,7 @@ public class RemoteCartService
                                     {
                                         OfferId = product.Id,
                                         ProductId = product.ProductId == 0 ? null : product.ProductId,
-                                        Count = product.UnitType is not UnitType.P && product.BasketStep != 0 ? product.BasketStep : 1,
+                                        Count = product.UnitType is not ProductUnitType.Piece && product.BasketStep != 0 ? product.BasketStep : 1,
                                         BasketStep = product.BasketStep,
                                         SelectedModifications = product.SelectedModifications.ToDto()
                                     },

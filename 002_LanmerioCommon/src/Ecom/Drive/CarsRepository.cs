@@ -1,3 +1,4 @@
+using Lanmerio.Common.Base;
 using Lanmerio.Common.Base.Errors.Domain;
 using Lanmerio.Common.Ecom.Drive;
 using CSharpFunctionalExtensions;

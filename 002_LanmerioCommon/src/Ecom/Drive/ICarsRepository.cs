@@ -1,3 +1,4 @@
+using Lanmerio.Common.Base;
 using System.Threading.Tasks;
 using CSharpFunctionalExtensions;
 using System.Collections.Generic;

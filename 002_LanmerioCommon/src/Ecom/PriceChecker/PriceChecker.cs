@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
 using Lanmerio.Common.AdminTool;
 using Lanmerio.Common.DependencyInjection;
 using Lanmerio.Common.Ecom.Products;
@@ -81,6 +83,50 @@ namespace Lanmerio.Common.Ecom.PriceChecker
             // must already be registered when this object is built.
             _productsRepository = DI.ResolverBecauseConstructorInjectionIsNotPossible.Resolve<IProductsRepository>();
 
+        }
+
+        /// <summary>
+        /// Looks the barcode up in the price checker's store and returns the product with its
+        /// price there, or null when the code is not a number, no store is chosen, or nothing is
+        /// found. Each lookup is reported as an event when the admin config enables them.
+        /// </summary>
+        public async Task<ProducModels.Product?> Validate(string barcode)
+        {
+            var store = _priceCheckerContext.PriceCheckerStore;
+            if (store == null || !long.TryParse(barcode, out var ean))
+            {
+                return null;
+            }
+
+            var lookup = await _priceCheckerService.ProductsByEan(new PriceCheckerRequestDto { Eans = new List<long> { ean } });
+            var found = lookup.IsSuccess
+                ? lookup.Value.FirstOrDefault(x => !string.IsNullOrEmpty(x.Code))
+                : null;
+
+            if (_adminContext.AppConfig?.PriceCheckerMWEventsEnabled ?? false)
+            {
+                await _priceCheckerService.Events(new PriceCheckerMiddleWareEventDto
+                {
+                    Name = "price_check_scan",
+                    ValueDto = new ValueDto
+                    {
+                        ClientId = _userContext.Profile?.ClientAccountId ?? string.Empty,
+                        StoreId = store.Id.ToString(),
+                        Ean = barcode,
+                        Name = found?.Name ?? string.Empty,
+                        ResponseCode = lookup.IsSuccess ? 200 : lookup.Error.statusCode
+                    }
+                });
+            }
+
+            if (found == null)
+            {
+                return null;
+            }
+
+            var product = await _productsRepository.GetProductDetailAsync(found.Code, store.Id, null);
+
+            return product.IsSuccess ? product.Value : null;
         }
     }
 }

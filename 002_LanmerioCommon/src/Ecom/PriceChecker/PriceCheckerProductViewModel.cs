@@ -4,7 +4,6 @@ using Lanmerio.Common.Common.Binding;
 using Lanmerio.Common.DynamicFeedback;
 using Lanmerio.Common.Ecom.ProducModels;
 using Lanmerio.Common.Ecom.Products;
-using Microsoft.Maui.Graphics;
 
 
 namespace Lanmerio.Common.Ecom.PriceChecker;

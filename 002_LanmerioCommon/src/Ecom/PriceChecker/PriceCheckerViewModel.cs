@@ -3,6 +3,7 @@ using System.Reactive;
 using System.Reactive.Concurrency;
 using System.Reactive.Linq;
 using System.Threading.Tasks;
+using AsyncAwaitBestPractices;
 using Lanmerio.Common.AdminTool;
 using Lanmerio.Common.BarcodeScanner;
 using Lanmerio.Common.Base;

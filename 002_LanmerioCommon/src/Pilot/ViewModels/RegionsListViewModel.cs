@@ -21,7 +21,7 @@ public class RegionsListViewModel : ScreenViewModel
     private readonly IEnumerable<City>        _regions;
     private readonly Action<Result>           _onResult;
     private readonly Subject<Unit>            _onSelect = new();
-    public System.Collections.ObjectModel.ObservableRangeCollection<StoresFilterRegionItemViewModel>   Regions { get; } = [];
+    public ObservableRangeCollection<StoresFilterRegionItemViewModel>   Regions { get; } = [];
 
     public RegionsListViewModel(IEnumerable<City> regions, Action<Result> onResult)
     {

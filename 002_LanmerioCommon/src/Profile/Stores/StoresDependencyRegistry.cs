@@ -5,7 +5,7 @@ using Lanmerio.Common.Profile.Stores.Services;
 using DryIoc;
 using Refit;
 
-namespace Lanmerio.Common.Profile.Stores;
+namespace Lanmerio.Common.Profile.Stores.Infrastructure;
 
 internal static class StoresDependencyRegistry
 {

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Reactive;
 using System.Reactive.Subjects;
 using Lanmerio.Common.Base;
@@ -73,5 +74,21 @@ public partial class StoresItemViewModel : BaseItemViewModel
     public void BuildRoute()
     {
         _buildRouteCommand.OnNext(new Location(_store.Latitude, _store.Longitude));
+    }
+
+    /// <summary>
+    /// Empty while no distance from the user is known (zero, or the largest value for stores
+    /// without coordinates); beyond 5 km a fixed label, otherwise kilometres with two decimals.
+    /// </summary>
+    private string GetDistanceText()
+    {
+        var distance = _store.Distance;
+        if (distance <= 0 || distance == double.MaxValue)
+            return string.Empty;
+
+        if (distance > 5)
+            return "более 5 км";
+
+        return distance.ToString("0.00", CultureInfo.InvariantCulture) + " км";
     }
 }

@@ -2,12 +2,9 @@ using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using Akavache;
 using Lanmerio.Common.Addresses;
-using Lanmerio.Common.Addresses.Abstractions;
 using Lanmerio.Common.Analytics;
 using Lanmerio.Common.Base;
-using Lanmerio.Common.Base.Interfaces;
 using Lanmerio.Common.Common.Binding;
-using Lanmerio.Common.Common.Extensions;
 using Lanmerio.Common.Ecom.Address;
 using Lanmerio.Common.Ecom.Address.Models;
 using Lanmerio.Common.Ecom.AddressStoreSelection.ViewModels.Abstract;
@@ -18,10 +15,8 @@ using CSharpFunctionalExtensions;
 using Result = CSharpFunctionalExtensions.Result;
 using Lanmerio.Common.Base.Errors.Domain;
 using Lanmerio.Common.Common;
-using Lanmerio.Common.Common.Interfaces;
 using Lanmerio.Common.DependencyInjection;
 using Lanmerio.Common.Ecom.AddressStoreSelection.Logic;
-using Lanmerio.Common.Services;
 using AsyncAwaitBestPractices;
 using DryIoc;
 using Microsoft.Maui.ApplicationModel;
@@ -794,7 +789,7 @@ namespace Lanmerio.Common.Ecom.AddressStoreSelection.ViewModels
                 return;
             }
             await TryLocateRegionAtStart(locationResult)
-                .OnFailure(_ => SetDefaultActiveRegionAndStore());
+                .TapError(_ => SetDefaultActiveRegionAndStore());
         }
         
         private async Task OnChangeReceivingMethod(ReceivingMethod receivingMethod)
@@ -967,7 +962,7 @@ namespace Lanmerio.Common.Ecom.AddressStoreSelection.ViewModels
             ExpressDeliveryTime = deliveryStore?.ExpressDeliveryTime ?? 0;
             
             StandardDeliveryCostFree = deliveryStore?.MinCosts.MinCostForFreeDelivery ?? 0;
-            StandardDeliveryCostMin = deliveryStore?.MinCosts.GetMinCost(ReceivingMethod.Delivery) ?? 0;
+            StandardDeliveryCostMin = deliveryStore?.MinCosts.GetMinCost(ReceivingMethod.Delivery, false) ?? 0;
             
             // A missing or unparsable start time leaves day and time empty, which hides the
             // standard subtitle. A parsed value is shown in 24-hour form such as 09:00.
@@ -1082,7 +1077,7 @@ namespace Lanmerio.Common.Ecom.AddressStoreSelection.ViewModels
             
             // The region follows the geolocated address even when that address then proves
             // invalid.
-            var cityPosition = await _regionLocator.GetSelectedRegionPosition(addressLocationResult, fromDeliveryAddress: true);
+            var cityPosition = await _regionLocator.GetSelectedRegionPosition(addressLocationResult);
             
             if (cityPosition.HasValue)
                 SetSelectedCityPosition(cityPosition.Value, manual: false, setDefaultStore: true, emptyAddress: false);

@@ -1,4 +1,3 @@
-using Lanmerio.Common.Base.Errors.Technical;
 
 namespace Lanmerio.Common.Ecom.Cart.Managers
 {

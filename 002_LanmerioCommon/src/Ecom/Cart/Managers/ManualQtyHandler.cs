@@ -20,7 +20,7 @@ namespace Lanmerio.Common.Ecom.Cart.Managers
 
         public string OnQtyEnteredManually(ProductOffer productOffer, CartItemViewModel cartItemViewModel, string newQtyWithAlias)
         {
-            if (productOffer.UnitType == UnitType.Unit)
+            if (productOffer.UnitType == ProductUnitType.Unit)
             {
                 return UnitInput(cartItemViewModel, productOffer, newQtyWithAlias);
             }
@@ -30,7 +30,7 @@ namespace Lanmerio.Common.Ecom.Cart.Managers
 
         public double NormalizeQtyIfNeeded(CartItemViewModel cartItemViewModel, ProductOffer productOffer)
         {
-            var newQtyString = CleanInputQtyString(cartItemViewModel.ManualInputQty, productOffer.UnitType != UnitType.Unit);
+            var newQtyString = CleanInputQtyString(cartItemViewModel.ManualInputQty, productOffer.UnitType != ProductUnitType.Unit);
             var newQty = string.IsNullOrEmpty(newQtyString) ? 0 : Convert.ToDouble(newQtyString, CultureInfo.InvariantCulture);
 
             return NormalizeRound(productOffer, newQty);
@@ -73,7 +73,7 @@ namespace Lanmerio.Common.Ecom.Cart.Managers
 
         public string OnQtyEnteredManually(ProductOffer productOffer, string manualInputQty, string newQtyWithAlias)
         {
-            if (productOffer.UnitType == UnitType.Unit)
+            if (productOffer.UnitType == ProductUnitType.Unit)
             {
                 return UnitInput(manualInputQty, productOffer, newQtyWithAlias);
             }
@@ -83,7 +83,7 @@ namespace Lanmerio.Common.Ecom.Cart.Managers
 
         public double NormalizeQtyIfNeeded(string manualInputQty, ProductOffer productOffer)
         {
-            var newQtyString = CleanInputQtyString(manualInputQty, productOffer.UnitType != UnitType.Unit);
+            var newQtyString = CleanInputQtyString(manualInputQty, productOffer.UnitType != ProductUnitType.Unit);
             var newQty = string.IsNullOrEmpty(newQtyString) ? 0 : Convert.ToDouble(newQtyString, CultureInfo.InvariantCulture);
 
             return NormalizeRound(productOffer, newQty);
@@ -117,7 +117,7 @@ namespace Lanmerio.Common.Ecom.Cart.Managers
 
         public string OnQtyEnteredManually(ProductOffer productOffer, ProductItemViewModel cartItemViewModel, string newQtyWithAlias)
         {
-            if (productOffer.UnitType == UnitType.Unit)
+            if (productOffer.UnitType == ProductUnitType.Unit)
             {
                 return UnitInput(cartItemViewModel, productOffer, newQtyWithAlias);
             }
@@ -127,7 +127,7 @@ namespace Lanmerio.Common.Ecom.Cart.Managers
 
         public double NormalizeQtyIfNeeded(ProductItemViewModel cartItemViewModel, ProductOffer productOffer)
         {
-            var newQtyString = CleanInputQtyString(cartItemViewModel.ManualInputQty, productOffer.UnitType != UnitType.Unit);
+            var newQtyString = CleanInputQtyString(cartItemViewModel.ManualInputQty, productOffer.UnitType != ProductUnitType.Unit);
             var newQty = string.IsNullOrEmpty(newQtyString) ? 0 : Convert.ToDouble(newQtyString, CultureInfo.InvariantCulture);
 
             return NormalizeRound(productOffer, newQty);

@@ -1,4 +1,4 @@
-using Lanmerio.Common.Ecom.Cart.StampsWithdrawViewModel;
+using static Lanmerio.Common.Ecom.Cart.StampsWithdrawViewModel;
 
 namespace Lanmerio.Common.Ecom.Cart.StampsWithdraw
 {

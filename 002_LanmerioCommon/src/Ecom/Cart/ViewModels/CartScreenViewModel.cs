@@ -17,12 +17,11 @@ namespace Lanmerio.Common.Ecom.Cart.ViewModels
     using Lanmerio.Common.Ecom.AddressStoreSelection.ViewModels;
     using Lanmerio.Common.Ecom.Cart.Managers;
     using Lanmerio.Common.Ecom.Cart.StampsWithdraw;
-    using Lanmerio.Common.Ecom.Cart.StampsWithdrawViewModel;
+    using static Lanmerio.Common.Ecom.Cart.StampsWithdrawViewModel;
     using Lanmerio.Common.Ecom.Products;
     using Lanmerio.Common.Ecom.Products.ViewModels;
     using Lanmerio.Common.Extensions;
     using Lanmerio.Common.Helpers;
-    using Lanmerio.Common.Helpers.Extensions;
     using Lanmerio.Common.InfoPages;
     using Lanmerio.Common.Logs;
     using Lanmerio.Common.Profile;
@@ -2286,8 +2285,8 @@ namespace Lanmerio.Common.Ecom.Cart.ViewModels
             var request = new RecommendationBuilder()
             .AddRelated(
                     title: "С этим покупают",
-                    blockId: "cart_related",
-                    storeId: _ecomContext.ActiveStore.Id.ToString(),
+                    identifier: "cart_related",
+                    stockId: _ecomContext.ActiveStore.Id.ToString(),
                     productIds: ids)
             .Build();
 
@@ -2306,16 +2305,16 @@ namespace Lanmerio.Common.Ecom.Cart.ViewModels
             var request = new RecommendationBuilder()
                         .AddPersonalViewed(
                             title: "Вы смотрели",
-                            blockId: "empty_cart_personal_viewed",
-                            storeId: storeId)
+                            identifier: "empty_cart_personal_viewed",
+                            stockId: storeId)
                         .AddPersonal(
                             title: "Вам может понравиться",
-                            blockId: "cart_empty_screen",
-                            storeId: storeId)
+                            identifier: "cart_empty_screen",
+                            stockId: storeId)
                         .AddPersonalOrdered(
                             title: "Уже покупали",
-                            blockId: "empty_cart_personal_ordered",
-                            storeId: storeId)
+                            identifier: "empty_cart_personal_ordered",
+                            stockId: storeId)
                         .SetRefreshMode(RefreshMode.ReplaceExisting)
                         .ShowShevronButton(false)
                         .Build();

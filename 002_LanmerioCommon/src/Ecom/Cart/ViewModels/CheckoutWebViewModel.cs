@@ -281,7 +281,7 @@ namespace Lanmerio.Common.Ecom.Cart.ViewModels
             if (string.IsNullOrEmpty(orderId))
                 this._logService.LogError("CheckoutWebViewModel", "Пустой orderId в " + url, LogType.ApiRequest, SystemType.ECom);
             else
-                this._logService.Log("CheckoutWebViewModel", string.Format("Результат оплаты заказа: {0}", (object) CheckoutSuccessType.PaymentCompleted), (await this._checkoutService.OrderData(orderId)).IsSuccess ? LogLevel.INFO : LogLevel.ERROR, LogType.ApiRequest, SystemType.ECom);
+                this._logService.Log("CheckoutWebViewModel", string.Format("Результат оплаты заказа: {0}", (object) CheckoutSuccessType.PaymentCompleted), (await this._checkoutService.OrderData(orderId)).IsSuccess ? LogLevel.Info : LogLevel.Error, LogType.ApiRequest, SystemType.ECom);
             // The success parameter carries the order ids passed to the screen, not the orderId
             // read from the query string.
             this._successfulPaymentSubject.OnNext(new CheckoutSuccessViewModel.Parameter(CheckoutSuccessType.PaymentCompleted, this._parameter.OrderIds, PaymentType.NotDefined));

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Lanmerio.Common.Base;
-using Lanmerio.Common.Di;
 using Lanmerio.Common.Ecom.ProducModels;
 using Lanmerio.Common.Ecom.ProducModels.ViewModels;
 

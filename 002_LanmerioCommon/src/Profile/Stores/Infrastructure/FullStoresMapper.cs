@@ -28,7 +28,7 @@ public static class FullStoresMapper
 		}).ToList();
 	}
 
-	public static List<FullStoreModel> ToModel(IEnumerable<FullStoreDto> stores)
+	public static List<FullStoreModel> ToModel(this IEnumerable<FullStoreDto> stores)
 	{
 		return stores.Select(store => new FullStoreModel
 		{
@@ -47,7 +47,7 @@ public static class FullStoresMapper
 			PublicTransport = store.PublicTransport,
 			Schedule = MakeSchedule(store.Schedules),
 			StoreFormat = store.StoreFormat,
-			StoreType = store.StoreFormat == "Супермаркет" ? StoreType.Market : StoreType.Store,
+			StoreType = store.StoreFormat == "Супермаркет" ? StoreType.Supermarket : StoreType.Gipermarket,
 			Region = new RegionModel
 			{
 				Id = store.Region?.Id ?? 0,
@@ -65,7 +65,7 @@ public static class FullStoresMapper
 	/// <summary>
 	/// Unlike the list overload, this one leaves RegionFias unset on the region.
 	/// </summary>
-	public static FullStoreModel ToModel(FullStoreDto store)
+	public static FullStoreModel ToModel(this FullStoreDto store)
 	{
 		return new FullStoreModel
 		{
@@ -81,7 +81,7 @@ public static class FullStoresMapper
 			Name = store.Name,
 			Phone = store.Phone,
 			PrivateTransport = store.PrivateTransport,
-			StoreType = store.StoreFormat == "Супермаркет" ? StoreType.Market : StoreType.Store,
+			StoreType = store.StoreFormat == "Супермаркет" ? StoreType.Supermarket : StoreType.Gipermarket,
 			PublicTransport = store.PublicTransport,
 			Schedule = MakeSchedule(store.Schedules),
 			StoreFormat = store.StoreFormat,
@@ -99,7 +99,7 @@ public static class FullStoresMapper
 		};
 	}
 
-	public static IEnumerable<RegionModel> ToModel(List<FullRegionDto> regions)
+	public static IEnumerable<RegionModel> ToModel(this List<FullRegionDto> regions)
 	{
 		return regions.Select(c => new RegionModel
 		{
@@ -108,7 +108,7 @@ public static class FullStoresMapper
 			RegionFias = c.FiasId,
 		});
 	}
-	public static RegionModel ToModel(FullRegionDto region)
+	public static RegionModel ToModel(this FullRegionDto region)
 	{
 		return new RegionModel
 		{
@@ -238,7 +238,7 @@ public static class FullStoresMapper
 	}
 
 	public static IEnumerable<FullStoreServiceModel>
-		ToModel(IEnumerable<FullStoreServiceDto> services)
+		ToModel(this IEnumerable<FullStoreServiceDto> services)
 	{
 		return services.Select(c => new FullStoreServiceModel
 		{

@@ -5,6 +5,7 @@ using Lanmerio.Common.Cache;
 using Lanmerio.Common.Logs;
 using Lanmerio.Common.Profile.Stores.Models;
 using Lanmerio.Common.Profile.Stores.Services;
+using Microsoft.Maui.Devices.Sensors;
 
 namespace Lanmerio.Common.Profile.Stores.Repositories;
 
@@ -49,5 +50,35 @@ public class SelfScanStoresRepository : ISelfScanStoresRepository
 			// Released in finally so a throwing cache or service call cannot leave the lock held.
 			_syncLock.Release();
 	    }
+    }
+
+    /// <summary>
+    /// Nearest stores first; stores without coordinates are left out when a distance limit is
+    /// given and otherwise sort to the end.
+    /// </summary>
+    public async Task<Result<List<FullStoreModel>, DomainError>> GetSelfScanStores(double            latitude,
+                                                                                   double            longitude,
+                                                                                   float?            maxDistanceInKm = null,
+                                                                                   int?              maxCount        = null,
+                                                                                   CancellationToken token           = default)
+    {
+	    var storesResult = await GetSelfScanStores(token).ConfigureAwait(false);
+	    if (storesResult.IsFailure)
+		    return storesResult;
+
+	    var from = new Location(latitude, longitude);
+	    IEnumerable<(FullStoreModel Store, double Distance)> stores = storesResult.Value
+		    .Select(store => (store, store.Latitude != 0.0 && store.Longitude != 0.0
+			    ? Location.CalculateDistance(from, new Location(store.Latitude, store.Longitude), DistanceUnits.Kilometers)
+			    : double.MaxValue))
+		    .OrderBy(x => x.Item2);
+
+	    if (maxDistanceInKm.HasValue)
+		    stores = stores.Where(x => x.Distance <= maxDistanceInKm.Value);
+
+	    if (maxCount.HasValue)
+		    stores = stores.Take(maxCount.Value);
+
+	    return Result.Success<List<FullStoreModel>, DomainError>(stores.Select(x => x.Store).ToList());
     }
 }

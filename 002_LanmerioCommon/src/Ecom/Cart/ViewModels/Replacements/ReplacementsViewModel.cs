@@ -1,3 +1,4 @@
+using Lanmerio.Common.Base;
 using System.ComponentModel;
 using System.Linq;
 
