@@ -5,6 +5,7 @@ using Lanmerio.Common.Navigation;
 using Lanmerio.Common.Networking;
 using Lanmerio.Common.PersonalCabinet;
 using System.Threading.Tasks;
+using Environment = Lanmerio.Common.Networking.Environment;
 
 namespace Lanmerio.Common.DeveloperMenu
 {

@@ -41,6 +41,7 @@ using static Microsoft.Maui.ApplicationModel.Permissions;
 using Refit;
 using DryIoc;
 using Unit = System.Reactive.Unit;
+using Environment = System.Environment;
 
 namespace Lanmerio.Common.Logs
 {

@@ -15,6 +15,6 @@ public interface IPolicyProvider
     /// stops waiting even if it does not.
     /// </summary>
     AsyncPolicy<Result<TResult, ServiceError>> DefaultPolicy<TResult>(
-        int seconds, 
+        int seconds = Timeouts.DEFAULT_REQUEST, 
         TimeoutStrategy timeoutStrategy = TimeoutStrategy.Optimistic);
 }

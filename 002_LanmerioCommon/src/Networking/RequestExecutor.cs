@@ -14,6 +14,7 @@ using System;
 using System.Threading;
 using System.Threading.Tasks;
 using Lanmerio.Common.PersonalCabinet.DomainModels;
+using ConnectionError = Lanmerio.Common.Base.Errors.Service.ConnectionError;
 
 namespace Lanmerio.Common.Networking;
 

@@ -1,6 +1,5 @@
 using Lanmerio.Common.PersonalCabinet.DomainModels;
 using Lanmerio.Common.PersonalCabinet.DTO;
-using Lanmerio.Common.PersonalCabinet.Services;
 using Refit;
 
 namespace Lanmerio.Common.PersonalCabinet;

@@ -1,7 +1,6 @@
 #nullable enable
 using System.Threading.Tasks;
 using Lanmerio.Common.Base.Errors.Domain;
-using Lanmerio.Common.Base.Errors.Domain.PersonalCabinet;
 using System.Reactive;
 using Lanmerio.Common.PersonalCabinet.DomainModels;
 using CSharpFunctionalExtensions;

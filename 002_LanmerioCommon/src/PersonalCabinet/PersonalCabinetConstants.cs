@@ -19,6 +19,10 @@ public static class PersonalCabinetConstants
 	public const          int     LoyaltyCardCvcLength   = 3;
 	public const          string  DateMask               = "[00].[00].[00]";
 	public const          string  DateTimeMask           = "[00].[00].[00], [00]:[00]";
+	// The feedback form's date fields take the same input as the profile ones ("##.##.##" and
+	// "##.##.##, ##:##" when sent).
+	public const          string  DateFeedbackMask       = DateMask;
+	public const          string  DateTimeFeedbackMask   = DateTimeMask;
 	public const          int     SecondsToRetryPinGetting = 60;
 	/// <summary>
 	/// 900 seconds is a 15-minute wait, compared with 60 seconds between ordinary retries.

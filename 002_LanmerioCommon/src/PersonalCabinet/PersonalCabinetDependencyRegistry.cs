@@ -34,6 +34,7 @@ internal static class PersonalCabinetDependencyRegistry
         // so they are not shared like the singletons.
         registrator.Register<IPersonalCabinetService, PersonalCabinetService>();
         registrator.Register<ITokenService, TokenService>(Reuse.Singleton);
+        registrator.Register<IPersistence, Persistence>(Reuse.Singleton);
         registrator.Register<IUserContext, UserContext>(Reuse.Singleton);
 
         registrator.Register<IRequestExecutor, RequestExecutor>(Reuse.Singleton);

@@ -12,7 +12,7 @@ namespace Lanmerio.Common.PersonalCabinet;
 /// </summary>
 public static class PersonalCabinetErrorExtensions
 {
-    public static DomainError ToGetTokenError(ServiceError serviceError)
+    public static DomainError ToGetTokenError(this ServiceError serviceError)
     {
         if (serviceError is IUnsuccessfulStatusCodeError<TokenDto> error)
         {
@@ -35,7 +35,7 @@ public static class PersonalCabinetErrorExtensions
         return serviceError.ToBaseDomainError();
     }
 
-    public static DomainError ToUpdateProfileError(ServiceError serviceError)
+    public static DomainError ToUpdateProfileError(this ServiceError serviceError)
     {
         if (serviceError is IUnsuccessfulStatusCodeError<BasePersonalCabinetResponseDto> error)
         {
@@ -54,7 +54,7 @@ public static class PersonalCabinetErrorExtensions
         return serviceError.ToBaseDomainError();
     }
 
-    public static DomainError ToProfileByDeviceError(ServiceError serviceError)
+    public static DomainError ToProfileByDeviceError(this ServiceError serviceError)
     {
         if (serviceError is IUnsuccessfulStatusCodeError<TokenDto> error)
         {
@@ -70,7 +70,7 @@ public static class PersonalCabinetErrorExtensions
         return serviceError.ToBaseDomainError();
     }
 
-    public static DomainError ToValidateTokenError(ServiceError serviceError)
+    public static DomainError ToValidateTokenError(this ServiceError serviceError)
     {
         if (serviceError is IUnsuccessfulStatusCodeError<ValidateTokenDto> error)
         {
@@ -84,7 +84,7 @@ public static class PersonalCabinetErrorExtensions
         return serviceError.ToBaseDomainError();
     }
 
-    public static DomainError ToCheckAccountError(ServiceError serviceError)
+    public static DomainError ToCheckAccountError(this ServiceError serviceError)
     {
         if (serviceError is IUnsuccessfulStatusCodeError<BasePersonalCabinetResponseDto> error)
         {
@@ -101,7 +101,7 @@ public static class PersonalCabinetErrorExtensions
         return serviceError.ToBaseDomainError();
     }
 
-    public static DomainError ToBeginVerifyPhoneError(ServiceError serviceError)
+    public static DomainError ToBeginVerifyPhoneError(this ServiceError serviceError)
     {
         if (serviceError is IUnsuccessfulStatusCodeError<BasePersonalCabinetResponseDto> error)
         {
@@ -116,7 +116,7 @@ public static class PersonalCabinetErrorExtensions
         return serviceError.ToBaseDomainError();
     }
 
-    public static DomainError ToVerifyPhoneError(ServiceError serviceError)
+    public static DomainError ToVerifyPhoneError(this ServiceError serviceError)
     {
         if (serviceError is IUnsuccessfulStatusCodeError<BasePersonalCabinetResponseDto> error)
         {
@@ -136,7 +136,7 @@ public static class PersonalCabinetErrorExtensions
         return serviceError.ToBaseDomainError();
     }
 
-    public static DomainError ToRecoverPasswordError(ServiceError serviceError)
+    public static DomainError ToRecoverPasswordError(this ServiceError serviceError)
     {
         // This check uses the concrete UnsuccessfulStatusCodeError type instead of the interface,
         // so an error that only implements the interface falls through to the base mapping.
@@ -153,7 +153,7 @@ public static class PersonalCabinetErrorExtensions
         return serviceError.ToBaseDomainError();
     }
 
-    public static DomainError ToChangePasswordError(ServiceError serviceError)
+    public static DomainError ToChangePasswordError(this ServiceError serviceError)
     {
         if (serviceError is IUnsuccessfulStatusCodeError<PasswordExistResponseDto> error)
         {

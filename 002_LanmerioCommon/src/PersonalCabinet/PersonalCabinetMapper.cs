@@ -14,7 +14,7 @@ namespace Lanmerio.Common.PersonalCabinet {
         /// A plain cast with no range check, so any integer result from the service passes through
         /// as a PhoneStatus value, defined or not.
         /// </summary>
-        public static PhoneStatus ToPhoneStatus(CheckPhoneDto dto) {
+        public static PhoneStatus ToPhoneStatus(this CheckPhoneDto dto) {
             return (PhoneStatus) dto.Result;
         }
 
@@ -23,7 +23,7 @@ namespace Lanmerio.Common.PersonalCabinet {
         /// no birthday, an empty Subscribes list, zero or false for the numeric and flag fields,
         /// and an empty LoyaltyId.
         /// </summary>
-        public static ProfileModel ToProfileModel(ProfileResponseDto responseDto) {
+        public static ProfileModel ToProfileModel(this ProfileResponseDto responseDto) {
             return new ProfileModel {
                 FirstName = responseDto.Profile?.GivenName,
                 LastName = responseDto.Profile?.Sn,
@@ -56,7 +56,7 @@ namespace Lanmerio.Common.PersonalCabinet {
         /// Unlike ToProfileModel, this does not map LoyaltyFlag or LoyaltyId, so those keep the
         /// model's defaults.
         /// </summary>
-        public static ProfileWithTokenModel ToProfileWithTokenModel(CreateNewAccountResponseDto responseDto) {
+        public static ProfileWithTokenModel ToProfileWithTokenModel(this CreateNewAccountResponseDto responseDto) {
             return new ProfileWithTokenModel {
                 Token = responseDto.AccessToken,
                 FirstName = responseDto.Profile?.GivenName,
@@ -87,7 +87,7 @@ namespace Lanmerio.Common.PersonalCabinet {
         /// <summary>
         /// Both source lists must be non-null. An empty list maps to an empty list.
         /// </summary>
-        public static SubscriptionsListModel ToSubscriptionModel(SubscriptionsListDto dto) {
+        public static SubscriptionsListModel ToSubscriptionModel(this SubscriptionsListDto dto) {
             return new SubscriptionsListModel {
                 SubscriptionTypes = dto.SubscriptionTypes.Select(x => new SubscriptionTypeModel {
                     Id = x.Id,
@@ -118,7 +118,7 @@ namespace Lanmerio.Common.PersonalCabinet {
         /// Birthday goes out as day.month.year, for example 5 March 1990 becomes "05.03.1990".
         /// Subscribes must not be null or Select throws.
         /// </summary>
-        public static ProfileDto ToProfileDto(ProfileModel model) {
+        public static ProfileDto ToProfileDto(this ProfileModel model) {
             return new ProfileDto {
                 GivenName = model.FirstName,
                 Sn = model.LastName,
@@ -148,7 +148,7 @@ namespace Lanmerio.Common.PersonalCabinet {
         /// CommunicationType and Type on the model must be non-null. Each nested object is rebuilt,
         /// not reused.
         /// </summary>
-        public static SubscriptionDto ToSubscriptionDto(SubscriptionModel model) {
+        public static SubscriptionDto ToSubscriptionDto(this SubscriptionModel model) {
             return new SubscriptionDto {
                 Id = model.Id,
                 StartDate = model.StartDate,
@@ -164,7 +164,7 @@ namespace Lanmerio.Common.PersonalCabinet {
             };
         }
 
-        public static Gender ToGender(string genderString) {
+        public static Gender ToGender(this string genderString) {
             // Any name that fails to parse, including an empty string, maps to Unknown.
             // Enum.TryParse also accepts numeric strings, so "7" yields the cast value 7 whether
             // or not Gender defines it.
@@ -180,32 +180,32 @@ namespace Lanmerio.Common.PersonalCabinet {
         /// lowercased, for example Female becomes "female". ToGender parses case-insensitively, so
         /// the two directions round-trip.
         /// </summary>
-        public static string? ToGenderString(Gender gender) {
+        public static string? ToGenderString(this Gender gender) {
             return gender == Gender.Unknown ? null : gender.ToString().ToLower();
         }
 
-        public static string ToApiBoolString(bool flag) {
+        public static string ToApiBoolString(this bool flag) {
             return flag ? "1" : "0";
         }
 
         /// <summary>
         /// Only the exact string "1" is true. Null, "0", "true" or " 1" all give false.
         /// </summary>
-        public static bool FromApiBoolString(string flag) {
+        public static bool FromApiBoolString(this string flag) {
             return "1".Equals(flag) ? true : false;
         }
 
         /// <summary>
         /// Only 1 is true. 0, 2 and negative values are all false.
         /// </summary>
-        public static bool FromIntBoolString(int flag) {
+        public static bool FromIntBoolString(this int flag) {
             return flag == 1;
         }
 
         /// <summary>
         /// Despite the name, this returns an int (1 or 0) because the DTO's LoyaltyFlag is numeric.
         /// </summary>
-        public static int ToIntBoolString(bool flag) {
+        public static int ToIntBoolString(this bool flag) {
             return flag ? 1 : 0;
         }
 

@@ -1,4 +1,3 @@
-using Lanmerio.Common.Models.Pasieki;
 using Lanmerio.Common.Networking;
 using Lanmerio.Common.PersonalCabinet.DomainModels;
 using Lanmerio.Common.PersonalCabinet.DTO;

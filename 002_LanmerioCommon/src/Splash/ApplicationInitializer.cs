@@ -25,7 +25,7 @@ using Lanmerio.Common.PersonalCabinet.Authorization.Managers;
 using Lanmerio.Common.PersonalCabinet.DomainModels;
 using Lanmerio.Common.PersonalCabinet.Errors;
 using Lanmerio.Common.PersonalCabinet.Interactors;
-using Lanmerio.Common.PersonalCabinet.Requests;
+using Lanmerio.Common.SafeEntrance.Enums;
 using Lanmerio.Common.SafeEntrance.Managers;
 using Lanmerio.Common.Vpn;
 
@@ -161,7 +161,7 @@ public class ApplicationInitializer : IApplicationInitializer
         // also sets up the device key.
         Task syncAppConfig = _adminContext.AppConfigIsNotNull ? _adminContext.SyncAppConfig() : InitializeAdminApiRequest();
         Task<Result<LoyaltyCardEntity, DomainError>> syncLoyalty = _loyaltyCardManager
-           .GetLoyaltyCard(CancellationToken.None, true, PersonalCabinet.Requests.ProfileRequest.ExpandOption.LoyaltyCardType);
+           .GetLoyaltyCard(CancellationToken.None, true);
 
         var tasks = new List<Task> { syncAppConfig, syncLoyalty };
 
@@ -264,7 +264,7 @@ public class ApplicationInitializer : IApplicationInitializer
             }
 
             await Task.WhenAll(_adminContext.UpdateExtraPromotions()).ConfigureAwait(false);
-            await _adminContext.GetPromotions(refreshCache: true);
+            await _adminContext.GetPromotions(forceUpdate: true);
 
             if (_loginManager.ShouldNavigateToProfile)
             {
@@ -388,7 +388,7 @@ public class ApplicationInitializer : IApplicationInitializer
 
         // Offers extra safety once for each new major version. For example, stored 2 and running 3
         // stores 3 and asks. A later start on 3 skips the prompt.
-        if (_safeEntranceContext.ExtraSafeState == ExtraSafeState.None && AppInfo.Version.Major > _safeEntranceContext.CurrentAppVersion)
+        if (_safeEntranceContext.ExtraSafeState == (int)ExtraSafeStates.NotAnswered && AppInfo.Version.Major > _safeEntranceContext.CurrentAppVersion)
         {
             _safeEntranceContext.CurrentAppVersion = AppInfo.Version.Major;
             return new AppInitializationResult(State, SplashScreenNextNavigation.AskForExtraSafe, null);

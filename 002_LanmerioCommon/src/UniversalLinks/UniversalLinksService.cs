@@ -358,7 +358,7 @@ namespace Lanmerio.Common.UniversalLinks
                     return null;
                 }
 
-                category = getTreeResult.Value.FirstOrDefaultRecursive(x => x.Id == id, x => x.Items, maxLevel: 10);
+                category = getTreeResult.Value.FirstOrDefaultRecursive(x => x.Id == id, x => x.Items, maxDepth: 10);
             }
             // When both "id" and "code" are given, the code lookup runs last and its result
             // replaces the id match, even when it is null.
@@ -370,7 +370,7 @@ namespace Lanmerio.Common.UniversalLinks
                     return null;
                 }
 
-                category = getTreeResult.Value.FirstOrDefaultRecursive(x => x.Code == query["code"], x => x.Items, maxLevel: 10);
+                category = getTreeResult.Value.FirstOrDefaultRecursive(x => x.Code == query["code"], x => x.Items, maxDepth: 10);
             }
 
             if (category is not null)
@@ -419,7 +419,7 @@ namespace Lanmerio.Common.UniversalLinks
                 // that page.
                 if (types?.Contains(",") == true)
                 {
-                    return new InfoPageIntermediateViewModel.Parameter(types.Split(',').ToList());
+                    return new InfoPageIntermediateViewModel.Parameter { InfoTypeSlugs = types.Split(',').ToList() };
                 }
                 else
                 {

@@ -3,7 +3,7 @@ using System.Linq;
 using System.Reactive;
 using System.Reactive.Subjects;
 using System.Threading.Tasks;
-using Lanmerio.Common.Analytics.AppAnalytics;
+using static Lanmerio.Common.Analytics.AppAnalytics;
 using Lanmerio.Common.Base;
 using Lanmerio.Common.Base.Errors.Domain;
 using Lanmerio.Common.Common;
@@ -224,11 +224,14 @@ public class AttachToEmailViewModel : ScreenViewModel
         // Confirmation alert; only the positive button opens card rollout, with isNewRegistration
         // true.
         _infoMessageService.ShowAlert("Уверены, что хотите создать новый аккаунт?", " Ваши данные и накопленный кешбэк при этом перенесены не будут.",
-            new AlertButton {Title = "Отмена", Type = ActionType.Negative},
-            new AlertButton
+            new[]
             {
-                Title = "Продолжить", Type = ActionType.Positive,
-                Action = () => _openCardRolloutScreen.OnNext(new SignUpViewModel.Parameter(true))
+                new AlertButton {Title = "Отмена", Type = ActionType.Negative},
+                new AlertButton
+                {
+                    Title = "Продолжить", Type = ActionType.Positive,
+                    Action = () => _openCardRolloutScreen.OnNext(new SignUpViewModel.Parameter(true))
+                }
             });
     }
 

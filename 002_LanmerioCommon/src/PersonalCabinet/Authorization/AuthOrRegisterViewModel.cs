@@ -1,7 +1,8 @@
 using System;
 using System.Reactive;
 using System.Reactive.Subjects;
-using Lanmerio.Common.Analytics.AppAnalytics;
+using Lanmerio.Common.Analytics;
+using static Lanmerio.Common.Analytics.AppAnalytics;
 using Lanmerio.Common.Base;
 using Lanmerio.Common.DynamicFeedback.Services;
 using Lanmerio.Common.Extensions;

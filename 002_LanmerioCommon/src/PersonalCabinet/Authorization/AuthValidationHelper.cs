@@ -31,9 +31,9 @@ public static class AuthValidationHelper
         pw => pw.Any(c => char.IsSymbol(c) || char.IsPunctuation(c))
     };
 
-    public static bool IsValidFirstName(string value) => ValidateName(value);
+    public static bool IsValidFirstName(this string value) => ValidateName(value);
     
-    public static bool IsValidLastName(string value) => ValidateName(value);
+    public static bool IsValidLastName(this string value) => ValidateName(value);
 
     public static bool IsValidDateOfBirth(DateTime? value)
     {
@@ -41,7 +41,7 @@ public static class AuthValidationHelper
         return value != null && value < DateTime.Now.Date.YearsAgo(18);
     }
 
-    public static bool IsValidEmail(string value)
+    public static bool IsValidEmail(this string value)
     {
         if (string.IsNullOrWhiteSpace(value))
             return false;
@@ -53,7 +53,7 @@ public static class AuthValidationHelper
             Regex.Match(value[..^1], _emailPattern, RegexOptions.None, TimeSpan.FromSeconds(60)).Success;
     }
 
-    public static bool IsValidPhone(string phone)
+    public static bool IsValidPhone(this string phone)
     {
         // Formatting is stripped before counting digits, so "+7 (900) 123-45-67" gives 11 digits
         // and passes.

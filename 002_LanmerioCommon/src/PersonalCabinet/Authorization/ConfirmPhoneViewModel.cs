@@ -6,9 +6,7 @@ using System.Reactive.Subjects;
 using System.Threading.Tasks;
 using Lanmerio.Common.Analytics;
 using Lanmerio.Common.Base;
-using Lanmerio.Common.Basket;
 using Lanmerio.Common.Common;
-using Lanmerio.Common.Common.Api;
 using Lanmerio.Common.Common.Binding;
 using Lanmerio.Common.Extensions;
 using Lanmerio.Common.InfoPages;
@@ -16,7 +14,6 @@ using Lanmerio.Common.Navigation;
 using Lanmerio.Common.PersonalCabinet.DomainModels;
 using Lanmerio.Common.PersonalCabinet.Errors;
 using Lanmerio.Common.PersonalCabinet.Interactors;
-using Lanmerio.Common.TimeSlot;
 using CSharpFunctionalExtensions;
 
 namespace Lanmerio.Common.PersonalCabinet.Authorization;

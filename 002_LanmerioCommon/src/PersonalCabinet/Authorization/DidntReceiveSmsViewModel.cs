@@ -3,7 +3,6 @@ using System.Reactive.Linq;
 using System.Threading.Tasks;
 using Lanmerio.Common.Analytics;
 using Lanmerio.Common.Base;
-using Lanmerio.Common.Common.Api;
 using Lanmerio.Common.Common.Binding;
 using Lanmerio.Common.Extensions;
 using Lanmerio.Common.Navigation;

@@ -182,12 +182,12 @@ public class LoginViewModel : ScreenViewModel
     {
         await base.Start().ConfigureAwait(continueOnCapturedContext: true);
         this.OnPropertyChanges((LoginViewModel p) => p.EmailText)
-            .SkipFirst()
+            .Skip(1)
             .PerformSamplingTask(SaveEmail)
             .Subscribe()
             .AddTo(CloseDisposable);
         this.OnPropertyChanges((LoginViewModel p) => p.PhoneText)
-            .SkipFirst()
+            .Skip(1)
             .PerformSamplingTask(SavePhone)
             .Subscribe()
             .AddTo(CloseDisposable);
@@ -509,13 +509,13 @@ public class LoginViewModel : ScreenViewModel
             {
                 _infoMessageService.ShowSnackbar("Произошла неизвестная ошибка");
             }
-            _infoMessageService.ShowSuccessfulLogin(new SuccessfulLoginViewModel.Parameter(null, forceLoyaltySuccess: true));
+            _infoMessageService.ShowSuccessfulLogin(new SuccessfulLoginViewModel.Parameter(null));
             return;
         }
         switch (await _loyaltyCardManager.GetCardState().ConfigureAwait(continueOnCapturedContext: true))
         {
             case LoyaltyCardState.NotRollout:
-                _openCardRolloutScreen.OnNext(new SignUpViewModel.Parameter(isEmailSignupWasSuccessful: false, forceLoyaltySuccess: false));
+                _openCardRolloutScreen.OnNext(new SignUpViewModel.Parameter(isNewRegistration: false));
                 break;
             case LoyaltyCardState.Blocked:
                 _openCardBlockedScreen.OnNext(Unit.Default);

@@ -108,7 +108,7 @@ public class RegisterViewModel : ScreenViewModel
         // SkipFirst drops the current value at subscription, so the startup empty text is not
         // written to the cache.
         this.OnPropertyChanges(p => p.PhoneText)
-            .SkipFirst()
+            .Skip(1)
             .PerformSamplingTask(SavePhone)
             .Subscribe()
             .AddTo(CloseDisposable);

@@ -1,3 +1,4 @@
+using AsyncAwaitBestPractices;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -602,10 +603,10 @@ namespace Lanmerio.Common.PersonalCabinet.Authorization
                 .Subscribe()
                 .AddTo(CloseDisposable);
 
-            // SkipFirst drops the first resume signal. The deleted-profile check therefore runs
+            // Skip(1) drops the first resume signal. The deleted-profile check therefore runs
             // only when the screen is resumed again later.
             _verifyProfileSubject
-                .SkipFirst()
+                .Skip(1)
                 .PerformSamplingTask(CheckProfile)
                 .Subscribe()
                 .AddTo(CloseDisposable);
@@ -898,7 +899,7 @@ namespace Lanmerio.Common.PersonalCabinet.Authorization
 
                 // Analytics receives the error type name and message, with an empty message when
                 // none is set.
-                AppAnalytics.AppMetrica.TrackEvent("registrationNewAccScreenNieventError", new(
+                AppAnalytics.AppMetrica.TrackEvent("registrationNewAccScreenNieventError", (
                     "errorId", sendProfileResult.Error.GetType().Name + ": " + (sendProfileResult.Error.Message ?? string.Empty)));
                 return;
             }

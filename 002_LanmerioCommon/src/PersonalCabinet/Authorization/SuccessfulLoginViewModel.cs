@@ -1,6 +1,6 @@
 using Lanmerio.Common.Base;
 using Lanmerio.Common.Common;
-using Lanmerio.Common.Analytics.AppAnalytics;
+using static Lanmerio.Common.Analytics.AppAnalytics;
 using Lanmerio.Common.Extensions;
 using System.Reactive;
 using System.Reactive.Subjects;

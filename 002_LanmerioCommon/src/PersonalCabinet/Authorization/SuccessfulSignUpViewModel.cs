@@ -1,7 +1,8 @@
 using System.Reactive;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
-using Lanmerio.Common.Analytics.AppAnalytics;
+using Lanmerio.Common.Analytics;
+using static Lanmerio.Common.Analytics.AppAnalytics;
 using Lanmerio.Common.Base;
 using Lanmerio.Common.Common;
 using Lanmerio.Common.Extensions;

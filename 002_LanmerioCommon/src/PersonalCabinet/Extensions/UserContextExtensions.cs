@@ -27,7 +27,7 @@ public static class UserContextExtensions
         (Gender.Male, new(1963, 1, 1), DateTime.MaxValue, 65),
     };
 
-    public static bool IsRetiredUser(ProfileModel profile)
+    public static bool IsRetiredUser(this ProfileModel profile)
     {
         // A null or default birthday counts as not retired.
         if (profile.Birthday is not null && profile.Birthday != default)
@@ -53,7 +53,7 @@ public static class UserContextExtensions
         return false;
     }
 
-    public static bool IsAudienceOf(ProfileModel profile, AudienceType audience)
+    public static bool IsAudienceOf(this ProfileModel profile, AudienceType audience)
     {
         // All matches everyone, whatever the employee flag.
         if (audience == AudienceType.All)

@@ -1,3 +1,4 @@
+using System.Reactive;
 using Lanmerio.Common.Base.Errors.Domain;
 using Lanmerio.Common.Logs;
 using Lanmerio.Common.PersonalCabinet.DomainModels;

@@ -1,3 +1,4 @@
+using System.Reactive;
 using Lanmerio.Common.Base.Errors.Domain;
 using Lanmerio.Common.Common;
 using Lanmerio.Common.PersonalCabinet.DomainModels;
@@ -53,7 +54,7 @@ public class PinInteractor
     
     /// <summary>
     /// MailRequired takes priority over a missing first name; a profile with no first name yields
-    /// RequireUpdate.
+    /// New (its profile still has to be filled in).
     /// </summary>
     public async Task<Result<PhoneStatus, DomainError>> VerifyPin(string token80)
     {
@@ -68,8 +69,8 @@ public class PinInteractor
             return PhoneStatus.MailRequired;
 
         return string.IsNullOrEmpty(getProfileResult.Value.FirstName)
-            ? PhoneStatus.RequireUpdate
-            : PhoneStatus.Ok;
+            ? PhoneStatus.New
+            : PhoneStatus.Registered;
     }
 
     public async Task<Result<Unit, DomainError>> BeginVerifyPhone(string phone, string token80, bool needHash)

@@ -1,5 +1,5 @@
+using System.Reactive;
 using Lanmerio.Common.Base.Errors.Domain;
-using Lanmerio.Common.LoyaltyProgram.DomainModels;
 using Lanmerio.Common.LoyaltyProgram.Errors;
 using Lanmerio.Common.LoyaltyProgram.Managers;
 using Lanmerio.Common.PersonalCabinet.DomainModels;
@@ -33,7 +33,7 @@ public class ProfileInteractor
         if (serviceResult.IsSuccess)
         {
             _userContext.Profile = serviceResult.Value;
-            await _loyaltyManager.UpdateSocialStatus(IsNeedNotification: false);
+            await _loyaltyManager.UpdateSocialStatus(updateProfile: false);
         }
         return serviceResult;
     }
@@ -51,7 +51,7 @@ public class ProfileInteractor
         if (serviceResult.IsSuccess)
         {
             _userContext.Profile = serviceResult.Value;
-            await _loyaltyManager.UpdateSocialStatus(IsNeedNotification: false);
+            await _loyaltyManager.UpdateSocialStatus(updateProfile: false);
         }
         return serviceResult;
     }

@@ -15,7 +15,7 @@ using Lanmerio.CommonRefitInternalGenerated;
 
 namespace Refit.Implementation
 {
-    internal static partial class Generated
+    internal static partial class GeneratedLanmerio_Common
     {
         private partial class LanmerioCommonLoyaltyProgramServicesILoyaltyProgramApi : global::Lanmerio.Common.LoyaltyProgram.Services.ILoyaltyProgramApi
         {

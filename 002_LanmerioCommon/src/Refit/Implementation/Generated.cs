@@ -7,7 +7,7 @@ namespace Refit.Implementation
     [global::Lanmerio.CommonRefitInternalGenerated.Preserve]
     [global::System.Reflection.Obfuscation(Exclude=true)]
     [global::System.ComponentModel.EditorBrowsable(global::System.ComponentModel.EditorBrowsableState.Never)]
-    internal static partial class Generated
+    internal static partial class GeneratedLanmerio_Common
     {
         /// <inheritdoc />
         [global::System.Diagnostics.CodeAnalysis.ExcludeFromCodeCoverage]

@@ -1,28 +1,4 @@
 using Lanmerio.Common;
-using Lanmerio.Common.Admin;
-using Lanmerio.Common.Admin.Auth;
-using Lanmerio.Common.Admin.Auth.DTO;
-using Lanmerio.Common.Admin.Capabilities;
-using Lanmerio.Common.Admin.Capabilities.DTO;
-using Lanmerio.Common.Admin.Config;
-using Lanmerio.Common.Admin.Config.DTO;
-using Lanmerio.Common.Admin.Dashboard;
-using Lanmerio.Common.Admin.Dashboard.DTO;
-using Lanmerio.Common.Admin.Products;
-using Lanmerio.Common.Admin.Products.DTO;
-using Lanmerio.Common.Admin.Services;
-using Lanmerio.Common.Admin.Services.DTO;
-using Lanmerio.Common.Admin.Stores;
-using Lanmerio.Common.Admin.Stores.DTO;
-using Lanmerio.Common.Admin.Users;
-using Lanmerio.Common.Admin.Users.DTO;
-using Lanmerio.Common.DTO;
-using Lanmerio.Common.ErrorLog;
-using Lanmerio.Common.Net.Capabilities;
-using Lanmerio.Common.Net.Enums;
-using Lanmerio.Common.Net.Errors;
-using Lanmerio.Common.Net.Exceptions;
-using Lanmerio.Common.Security;
 using Microsoft.Maui.ApplicationModel.Communication;
 using Refit;
 using System;
@@ -33,7 +9,7 @@ using System.Diagnostics.CodeAnalysis;
 #nullable enable
 #pragma warning disable
 namespace Refit.Implementation {
-    internal static partial class Generated {
+    internal static partial class GeneratedLanmerio_Common {
         partial class LanmerioCommonEcomProductsIProductsApi
             : global::Lanmerio.Common.Ecom.Products.IProductsApi
         {
@@ -98,7 +74,7 @@ namespace Refit.Implementation {
 }
 
 namespace Refit.Implementation {
-    internal static partial class Generated {
+    internal static partial class GeneratedLanmerio_Common {
         /// <summary>
         /// These attributes make the debugger step over this class, keep it out of coverage figures
         /// and hide it from IntelliSense. Callers should go through the interface, not this type.
@@ -193,7 +169,7 @@ namespace Refit.Implementation {
 }
 
 namespace Refit.Implementation {
-    internal static partial class Generated {
+    internal static partial class GeneratedLanmerio_Common {
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
         [global::System.Diagnostics.CodeAnalysis.ExcludeFromCodeCoverageAttribute]
         [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Never)]
@@ -282,7 +258,7 @@ namespace Refit.Implementation {
 }
 
 namespace Refit.Implementation {
-    internal static partial class Generated {
+    internal static partial class GeneratedLanmerio_Common {
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
         [global::System.Diagnostics.CodeAnalysis.ExcludeFromCodeCoverageAttribute]
         [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Never)]
@@ -362,7 +338,7 @@ namespace Refit.Implementation {
 }
 
 namespace Refit.Implementation {
-    internal static partial class Generated {
+    internal static partial class GeneratedLanmerio_Common {
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
         [global::System.Diagnostics.CodeAnalysis.ExcludeFromCodeCoverageAttribute]
         [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Never)]
@@ -407,7 +383,7 @@ namespace Refit.Implementation {
 }
 
 namespace Refit.Implementation {
-    internal static partial class Generated {
+    internal static partial class GeneratedLanmerio_Common {
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
         [global::System.Diagnostics.CodeAnalysis.ExcludeFromCodeCoverageAttribute]
         [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Never)]

@@ -10,7 +10,7 @@ using Lanmerio.Common.Recommendations.API;
 namespace Refit.Implementation
 {
 #pragma warning disable
-partial class Generated
+partial class GeneratedLanmerio_Common
 {
     // Lanmerio.Common.Recommendations.API.IRecommendationApi
     partial class LanmerioCommonRecommendationsAPIIRecommendationApi

@@ -12,7 +12,7 @@ using Lanmerio.Common.Recommendations.API.Requests;
 namespace Refit.Implementation
 {
 #pragma warning disable
-partial class Generated
+partial class GeneratedLanmerio_Common
 {
     // Lanmerio.Common.Recommendations.API.ITrackingApi
     [global::System.Diagnostics.CodeAnalysis.ExcludeFromCodeCoverage]

@@ -11,7 +11,7 @@ using Lanmerio.Common.Reviews;
 namespace Refit.Implementation
 {
 #pragma warning disable
-partial class Generated
+partial class GeneratedLanmerio_Common
 {
     // Lanmerio.Common.Reviews.IReviewsEcomApi
     [global::System.Diagnostics.CodeAnalysis.ExcludeFromCodeCoverage]

@@ -12,7 +12,7 @@ namespace Refit.Implementation {
     using System.Threading;
     using System.Threading.Tasks;
 
-    internal static partial class Generated
+    internal static partial class GeneratedLanmerio_Common
     {
         private partial class LanmerioCommonEcomAddressIStoreApi : Lanmerio.Common.Ecom.Address.IStoreApi
         {
@@ -28,54 +28,6 @@ namespace Refit.Implementation {
                 // same name, same parameter types, same order. A mismatch fails at call time, not
                 // at build time.
                 return ((Task<Lanmerio.Common.Ecom.Address.DTO.ReceiveMethodsResponseDTO>)requestBuilder.BuildRestResultFuncForMethod("GetReceiveMethods", new Type[] { typeof(string), typeof(double?), typeof(double?), typeof(CancellationToken) })(Client, arguments));
-            }
-
-            Task<Lanmerio.Common.Ecom.DTO.RegionsResponse> IStoreApi.Regions(string userAgent, System.Threading.CancellationToken cancellationToken)
-            {
-                var arguments = new object[] { userAgent, cancellationToken };
-                // The cast target must equal the interface's declared return type. The builder
-                // returns an untyped delegate whose task is created for that declared type, so a
-                // different T throws InvalidCastException.
-                return (Task<Lanmerio.Common.Ecom.DTO.RegionsResponse>)requestBuilder.BuildRestResultFuncForMethod("Regions", new Type[] { typeof(string), typeof(CancellationToken) })(Client, arguments);
-            }
-
-            Task<Lanmerio.Common.Ecom.DTO.ShopsResponse> IStoreApi.Shops(double? lat, double? lon, System.Threading.CancellationToken cancellationToken)
-            {
-                var arguments = new object[] { lat, lon, cancellationToken };
-                // This Shops overload differs from the float one only in the Type array. Keep
-                // typeof(double?) so the lookup stays on the nullable signature. A null lat or lon
-                // is boxed as null in the arguments array.
-                return (Task<Lanmerio.Common.Ecom.DTO.ShopsResponse>)requestBuilder.BuildRestResultFuncForMethod("Shops", new Type[] { typeof(double?), typeof(double?), typeof(CancellationToken) })(Client, arguments);
-            }
-
-            Task<Lanmerio.Common.Ecom.DTO.ShopsResponse> IStoreApi.ShopsGeo(double? lat, double? lon, System.Threading.CancellationToken cancellationToken)
-            {
-                var arguments = new object[] { lat, lon, cancellationToken };
-                // ShopsGeo takes the same parameter types as the nullable Shops overload. Only the
-                // method name string separates them.
-                return (Task<Lanmerio.Common.Ecom.DTO.ShopsResponse>)requestBuilder.BuildRestResultFuncForMethod("ShopsGeo", new Type[] { typeof(double?), typeof(double?), typeof(CancellationToken) })(Client, arguments);
-            }
-
-            Task<Lanmerio.Common.Ecom.DTO.ShopsResponse> IStoreApi.Shops(float lat, float lon, System.Threading.CancellationToken cancellationToken)
-            {
-                var arguments = new object[] { lat, lon, cancellationToken };
-                // The Type array is what tells this Shops overload apart from the nullable-double
-                // one above. Both pass the name "Shops", so typeof(float) here must match the
-                // interface parameters exactly, or the builder resolves the other overload and
-                // formats the coordinates differently.
-                return (Task<Lanmerio.Common.Ecom.DTO.ShopsResponse>)requestBuilder.BuildRestResultFuncForMethod("Shops", new Type[] { typeof(float), typeof(float), typeof(CancellationToken) })(Client, arguments);
-            }
-
-            Task<Lanmerio.Common.Ecom.DTO.CurrentShopResponse> IStoreApi.CurrentOrDefault(string token80, System.Threading.CancellationToken cancellationToken)
-            {
-                var arguments = new object[] { token80, cancellationToken };
-                return (Task<Lanmerio.Common.Ecom.DTO.CurrentShopResponse>)requestBuilder.BuildRestResultFuncForMethod("CurrentOrDefault", new Type[] { typeof(string), typeof(CancellationToken) })(Client, arguments);
-            }
-
-            Task<Lanmerio.Common.Ecom.DTO.SetShopResponse> IStoreApi.SetCurrentShop(string token80, Lanmerio.Common.Ecom.DTO.SetShopRequest request, System.Threading.CancellationToken cancellationToken)
-            {
-                var arguments = new object[] { token80, request, cancellationToken };
-                return (Task<Lanmerio.Common.Ecom.DTO.SetShopResponse>)requestBuilder.BuildRestResultFuncForMethod("SetCurrentShop", new Type[] { typeof(string), typeof(Lanmerio.Common.Ecom.DTO.SetShopRequest), typeof(CancellationToken) })(Client, arguments);
             }
 
             /// <summary>

@@ -1,7 +1,7 @@
 #pragma warning disable
 namespace Refit.Implementation
 {
-    internal static partial class Generated
+    internal static partial class GeneratedLanmerio_Common
     {
         /// <summary>
         /// The attributes keep this class out of coverage and debugger stepping and hide it from

@@ -1,5 +1,5 @@
 namespace Refit.Implementation {
-    static partial class Generated {
+    static partial class GeneratedLanmerio_Common {
         partial class LanmerioCommonPersonalCabinetIPersonalCabinetApi : global::Lanmerio.Common.PersonalCabinet.IPersonalCabinetApi
         {
             /// <inheritdoc />

@@ -8,12 +8,8 @@ namespace Refit.Implementation
     /// Preserve keeps the linker from trimming these types, since they are reached only through
     /// reflection. DebuggerNonUserCode makes the debugger step over them.
     /// </summary>
-    [global::System.Diagnostics.CodeAnalysis.ExcludeFromCodeCoverageAttribute]
-    [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
-    [Lanmerio.CommonRefitInternalGenerated.Preserve]
     [global::System.Reflection.ObfuscationAttribute(Exclude = true)]
-    [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Never)]
-    internal static class Generated
+    internal static partial class GeneratedLanmerio_Common
     {
         /// <summary>
         /// This class is private, so callers obtain it only as IReviewsMneniyaApi through the Refit

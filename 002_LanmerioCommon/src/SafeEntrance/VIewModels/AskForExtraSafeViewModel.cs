@@ -4,6 +4,7 @@ using System.Reactive.Subjects;
 using System.Threading.Tasks;
 using Lanmerio.Common.Base;
 using Lanmerio.Common.Navigation;
+using Lanmerio.Common.SafeEntrance.Enums;
 using Lanmerio.Common.SafeEntrance.Managers;
 
 namespace Lanmerio.Common.SafeEntrance.VIewModels;
@@ -42,21 +43,21 @@ public class AskForExtraSafeViewModel : ScreenViewModel
     public override async Task Start()
     {
         await base.Start();
-        _safeEntranceContext.ExtraSafeState = ExtraSafeStates.AlreadyAsked;
+        _safeEntranceContext.ExtraSafeState = (int)ExtraSafeStates.Reject;
     }
 
     public void UseClick()
     {
-        // The safe entrance screen signal fires before ExtraSafeState changes to Using, so
-        // subscribers to it still see AlreadyAsked.
+        // The safe entrance screen signal fires before ExtraSafeState changes to Use, so
+        // subscribers to it still see Reject.
         _openSafeEntranceScreen.OnNext(Unit.Default);
-        _safeEntranceContext.ExtraSafeState = ExtraSafeStates.Using;
+        _safeEntranceContext.ExtraSafeState = (int)ExtraSafeStates.Use;
         _use.OnNext(Unit.Default);
     }
 
     public void RejectClick()
     {
-        _safeEntranceContext.ExtraSafeState = ExtraSafeStates.AlreadyAsked;
+        _safeEntranceContext.ExtraSafeState = (int)ExtraSafeStates.Reject;
         _reject.OnNext(Unit.Default);
     }
 }

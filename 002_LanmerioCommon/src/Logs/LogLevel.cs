@@ -1,0 +1,8 @@
+namespace Lanmerio.Common.Logs
+{
+    public enum LogLevel
+    {
+        Info,
+        Error
+    }
+}

@@ -1,0 +1,10 @@
+namespace Lanmerio.Common.Logs
+{
+    public enum LogType
+    {
+        Common,
+        UserAction,
+        ApiRequest,
+        Crash
+    }
+}

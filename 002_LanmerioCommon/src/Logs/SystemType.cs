@@ -1,0 +1,14 @@
+namespace Lanmerio.Common.Logs
+{
+    /// <summary>
+    /// The system a log entry is about.
+    /// </summary>
+    public enum SystemType
+    {
+        MobileApp,
+        ECom,
+        PersonalAccount,
+        YandexAppMetrica,
+        RocketRetail
+    }
+}
