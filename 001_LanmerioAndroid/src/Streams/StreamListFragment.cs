@@ -58,7 +58,7 @@ namespace Lanmerio.Android.Streams
             // RequireView, unlike the lookups above, is used for the loyalty card button inside
             // the error view.
             var showLoyaltyCardButton =
-                errorView.RequireView<Button>(Android.Resource.Id.Button1);
+                errorView.RequireView<Button>(global::Android.Resource.Id.Button1);
 
             // Texts are set once before binding so the error view is filled even before the first
             // binding update.

@@ -34,7 +34,7 @@ namespace Lanmerio.Android.Ecom.Cart
 
         protected override int LayoutId => Lanmerio.Cart.Droid.Resource.Layout.delivery_date_time_dialog;
 
-        public override int Theme => Base.Resource.Style.LanmerioBottomSheetDialogStyle;
+        public override int Theme => Resource.Style.LanmerioBottomSheetDialogStyle;
 
         /// <summary>
         /// The view model is built from this fragment's own navigation parameter, so each instance
@@ -130,8 +130,8 @@ namespace Lanmerio.Android.Ecom.Cart
         /// </summary>
         void UpdateView(bool isSelected, View root, params TextView[] textViews)
         {
-            root.Background = ContextCompat.GetDrawable(Context, isSelected ? Base.Resource.Drawable.bg_date_selected : Base.Resource.Drawable.bg_date_unselected);
-            var selectedColor = new Color(ContextCompat.GetColor(Context, isSelected ? Base.Resource.Color.main_color : Base.Resource.Color.text_black));
+            root.Background = ContextCompat.GetDrawable(Context, isSelected ? Resource.Drawable.bg_date_selected : Resource.Drawable.bg_date_unselected);
+            var selectedColor = new Color(ContextCompat.GetColor(Context, isSelected ? Resource.Color.main_color : Resource.Color.text_black));
             foreach (var textView in textViews)
             {
                 textView.SetTextColor(selectedColor);

@@ -22,7 +22,7 @@ namespace Lanmerio.Android.Ecom.Cart
     {
         protected override int LayoutId => Lanmerio.Cart.Droid.Resource.Layout.delivery_weight_dialog;
 
-        public override int Theme => Base.Resource.Style.LanmerioBottomSheetDialogStyle;
+        public override int Theme => Resource.Style.LanmerioBottomSheetDialogStyle;
 
         public DeliveryWeightFragment(Func<DeliveryWeightViewModel.Parameter, DeliveryWeightViewModel> newViewModel) : base(
             thisFragment => newViewModel(thisFragment.NavParam<DeliveryWeightViewModel.Parameter>()))
