@@ -2,16 +2,17 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using Lanmerio.Common.AdminTool.Models;
+using Lanmerio.Common.Base;
 using Lanmerio.Common.Ecom;
 using Lanmerio.Common.Extensions;
 using Lanmerio.Common.PersonalCabinet;
 using CSharpFunctionalExtensions;
-using DesignSystem;
 using Microsoft.Maui.Storage;
 
 namespace Lanmerio.Common.AdminTool;
 
 using System.Reactive;
+using System.Reactive.Linq;
 using System.Linq;
 using Lanmerio.Common.Analytics;
 using Lanmerio.Common.Base.Errors.Domain;

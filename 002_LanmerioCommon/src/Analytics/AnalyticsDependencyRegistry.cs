@@ -29,7 +29,7 @@ internal static class AnalyticsDependencyRegistry
         // CoreHttpMessageHandler; as a singleton the client is built once on first resolve.
         registrator.RegisterDelegate(resolverContext =>
         {
-            return RestService.For<IMetricaApi>(httpClient: new EnvironmentHttpClient(new MetricaBaseUrlProvider(),
+            return RestService.For<IMetricaApi>(client: new EnvironmentHttpClient(new MetricaBaseUrlProvider(),
                 resolverContext.Resolve<IEnvironmentManager>(),
                 resolverContext.Resolve<CoreHttpMessageHandler>()), resolverContext.Resolve<RefitSettings>());
         }, reuse: Reuse.Singleton);
@@ -48,7 +48,7 @@ internal static class AnalyticsDependencyRegistry
         // of resolved.
         registrator.RegisterDelegate(resolverContext =>
         {
-            return RestService.For<IDigeneticaApi>(httpClient: new EnvironmentHttpClient(new DigeneticaBaseUrlProvider(),
+            return RestService.For<IDigeneticaApi>(client: new EnvironmentHttpClient(new DigeneticaBaseUrlProvider(),
                 resolverContext.Resolve<IEnvironmentManager>(),
                 resolverContext.Resolve<CoreHttpMessageHandler>()),
                 resolverContext.Resolve<RefitSettings>());
@@ -64,7 +64,7 @@ internal static class AnalyticsDependencyRegistry
         // registered above this delegate.
         registrator.RegisterDelegate(resolverContext =>
         {
-            return RestService.For<ILoymaxApi>(httpClient: new EnvironmentHttpClient(
+            return RestService.For<ILoymaxApi>(client: new EnvironmentHttpClient(
                     resolverContext.Resolve<LoymaxBaseUrlProvider>(),
                     resolverContext.Resolve<IEnvironmentManager>(),
                     resolverContext.Resolve<CoreHttpMessageHandler>()),

@@ -11,6 +11,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using Product = Lanmerio.Common.Ecom.ProducModels.Product;
 
 namespace Lanmerio.Common.Analytics
 {

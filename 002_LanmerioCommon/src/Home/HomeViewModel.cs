@@ -15,7 +15,6 @@ using Lanmerio.Common.Base.Errors;
 using Lanmerio.Common.Base.Errors.Domain;
 using Lanmerio.Common.Common;
 using Lanmerio.Common.Common.Binding;
-using Lanmerio.Common.Common.Events;
 using Lanmerio.Common.Deeplinks;
 using Lanmerio.Common.Ecom;
 using Lanmerio.Common.Ecom.Address;
@@ -40,13 +39,11 @@ using Lanmerio.Common.Profile.WaitList;
 using Lanmerio.Common.Promotions;
 using Lanmerio.Common.Promotions.ExtraPromotions;
 using Lanmerio.Common.Recommendations;
-using Lanmerio.Common.Recommendations.Common.Errors;
 using Lanmerio.Common.Recommendations.Models;
 using Lanmerio.Common.Recommendations.ViewModels;
 using Lanmerio.Common.Tooltips;
 using Lanmerio.Common.UniversalLinks;
 using AsyncAwaitBestPractices;
-using AsyncAwaitBestPractices.MVVM;
 using CSharpFunctionalExtensions;
 using Microsoft.Maui.ApplicationModel;
 using Command = System.Windows.Input.ICommand;
@@ -597,8 +594,8 @@ public class HomeViewModel : ScreenViewModel, IYandexMetricaScreenViewModel
         LoadRecommendations().SafeFireAndForget();
         var loadPersonalGreeting = LoadPersonalGreeting();
         var getTooltips = _tooltipsManager.GetTooltips();
-        // Cars are fetched with ignoreCache so the list reflects the server on every start.
-        var getCars = _carsRepository.GetCars(ignoreCache: true);
+        // Cars are fetched with forceUpdate so the list reflects the server on every start.
+        var getCars = _carsRepository.GetCars(forceUpdate: true);
         var onboardingsTask = _onboardingsManager.ShouldShowOnboardings(OnboardingPositionType.HomePage);
         var loadOrders = OrdersHomeViewModel.Load();
 
@@ -1042,7 +1039,7 @@ public class HomeViewModel : ScreenViewModel, IYandexMetricaScreenViewModel
         // Positions are 1-based: a banner at index 0 of the first slider gives
         // "main_tap_on_banner_up_1". A banner not in the first slider is looked up in the second
         // one; if it is in neither, IndexOf gives -1 and the position becomes 0.
-        var bannerPosition = (isFirstSlider ? FirstSlider.IndexOf(banner) : SecondSlider.IndexOf(banner)) + 1;
+        var bannerPosition = (isFirstSlider ? FirstSlider.ToList().IndexOf(banner) : SecondSlider.ToList().IndexOf(banner)) + 1;
         AppAnalytics.Firebase.ButtonClick(isFirstSlider
             ? $"main_tap_on_banner_up_{bannerPosition}"
             : $"main_tap_on_banner_down_{bannerPosition}");

@@ -9,7 +9,7 @@ namespace Lanmerio.Common.InfoPages
         /// Throws InvalidEnumArgumentException for any InfoType not listed here, so every new enum
         /// value needs a slug added.
         /// </summary>
-        public static string InfoTypeToSlug(InfoType infoType)
+        public static string InfoTypeToSlug(this InfoType infoType)
         {
             return infoType switch
             {
@@ -97,7 +97,7 @@ namespace Lanmerio.Common.InfoPages
         /// <summary>
         /// Positions with no category title return an empty string rather than throwing.
         /// </summary>
-        public static string PositionToCategoryTitle(InfoPagePosition position)
+        public static string PositionToCategoryTitle(this InfoPagePosition position)
         {
             return position switch
             {

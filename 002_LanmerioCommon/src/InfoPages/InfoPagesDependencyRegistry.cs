@@ -1,4 +1,5 @@
 using Lanmerio.Common.AdminTool;
+using Lanmerio.Common.Cache;
 using Lanmerio.Common.Networking;
 using DryIoc;
 using Refit;
@@ -32,6 +33,7 @@ namespace Lanmerio.Common.InfoPages
                     resolver.Resolve<RefitSettings>());
             }, Reuse.Singleton);
 
+            registrator.Register<IMemoryCache, MemoryCache>(Reuse.Singleton);
             registrator.Register<IInfoPagesRepository, InfoPagesRepository>(Reuse.Singleton);
         }
     }

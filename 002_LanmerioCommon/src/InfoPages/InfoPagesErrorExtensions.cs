@@ -12,7 +12,7 @@ namespace Lanmerio.Common.InfoPages
         /// Only the FAQ-specific "no data" service error becomes its own domain error. Every other
         /// service error goes through the general base mapping.
         /// </summary>
-        public static DomainError ToNoFAQDataError(ServiceError serviceError)
+        public static DomainError ToNoFAQDataError(this ServiceError serviceError)
         {
             return serviceError is ServiceErrors.NoFaqDataError
                 ? new InfoPages.DomainErrors.NoFaqDataError()
@@ -23,7 +23,7 @@ namespace Lanmerio.Common.InfoPages
         /// Same pattern as the FAQ method: the tutorial "no data" error is mapped to its own domain
         /// error, and anything else falls back to the base domain error.
         /// </summary>
-        public static DomainError ToNoTutorialsDataError(ServiceError serviceError)
+        public static DomainError ToNoTutorialsDataError(this ServiceError serviceError)
         {
             return serviceError is ServiceErrors.NoTutorialsDataError
                 ? new InfoPages.DomainErrors.NoTutorialsDataError()

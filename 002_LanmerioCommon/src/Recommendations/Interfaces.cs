@@ -22,12 +22,12 @@ public interface IProductPostService
     Task<Result<Unit, DomainError>> ProductPost(
         long soldadexId,
         Product product,
-        CancellationToken token);
+        CancellationToken token = default);
     
     Task<Result<Unit, DomainError>> ProductPost(
         long soldadexId,
         ProductOffer product,
-        CancellationToken token);
+        CancellationToken token = default);
 }
 
 /// <summary>
@@ -37,11 +37,11 @@ public interface ITrackingService
 {
     Task<Result<Unit, DomainError>> ViewProduct(
         long soldadexId,
-        CancellationToken token);
+        CancellationToken token = default);
 
     Task<Result<Unit, DomainError>> AddToCart(
         long soldadexId,
-        CancellationToken token);
+        CancellationToken token = default);
 
     /// <summary>
     /// Reports a placed order with its products, store and transaction id.
@@ -50,19 +50,19 @@ public interface ITrackingService
         ProductShort[] products,
         int storeId,
         string transactionId,
-        CancellationToken token);
+        CancellationToken token = default);
 
     Task<Result<Unit, DomainError>> ViewCategory(
         long categoryId,
-        CancellationToken token);
+        CancellationToken token = default);
 
     Task<Result<Unit, DomainError>> ViewCategoryByPath(
         string categoryPath,
-        CancellationToken token);
+        CancellationToken token = default);
 
     Task<Result<Unit, DomainError>> Search(
         string query,
-        CancellationToken token);
+        CancellationToken token = default);
 
     /// <summary>
     /// The blockId ties a tap or basket add to the recommendation block it came from.

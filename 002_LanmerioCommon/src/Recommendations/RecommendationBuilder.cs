@@ -39,7 +39,7 @@ internal sealed class RecommendationBuilder
         return Add(new RecommendationSection(
             title: title,
             identifier: identifier,
-            order: _order++,
+            priority: _order++,
             algorithm: algorithm));
     }
 

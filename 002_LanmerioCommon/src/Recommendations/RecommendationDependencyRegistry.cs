@@ -14,6 +14,7 @@ internal static class RecommendationDependencyRegistry
     public static void Register(IRegistrator registrator)
     {
         registrator.Register<RecomProductItemViewModel>();
+        registrator.Register<RecommendationsViewModel>();
         // The interceptor is registered transient, and each API client below resolves its own
         // instance for its HTTP client.
         registrator.Register<RocketRetailRequestInterceptor>();

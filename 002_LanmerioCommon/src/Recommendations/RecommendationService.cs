@@ -139,7 +139,7 @@ internal class RecommendationService : IRecommendationService
     private void Log(string message, bool isError = false)
     {
         _logService.Log(Tag, message,
-            logLevel: isError ? LogLevel.Error : LogLevel.Information,
+            logLevel: isError ? LogLevel.Error : LogLevel.Info,
             logType: LogType.ApiRequest,
             systemType: SystemType.RocketRetail);
     }

@@ -1,5 +1,5 @@
 using Refit;
-using StreamsDtos;
+using static Lanmerio.Common.Streams.StreamsDtos;
 using System.Threading;
 using System.Threading.Tasks;
 using Lanmerio.Common.Base;

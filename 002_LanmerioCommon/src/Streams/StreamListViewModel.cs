@@ -3,6 +3,7 @@ using Lanmerio.Common.Base.Errors;
 using Lanmerio.Common.Common;
 using Lanmerio.Common.Common.Binding;
 using Lanmerio.Common.Networking;
+using Environment = Lanmerio.Common.Networking.Environment;
 using AsyncAwaitBestPractices;
 
 namespace Lanmerio.Common.Streams;

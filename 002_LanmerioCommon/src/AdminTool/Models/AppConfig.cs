@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Lanmerio.Common.Common;
 using Lanmerio.Common.LoyaltyProgram.Models;
-using StampsConfig = Lanmerio.Common.LoyaltyProgram.Models.StampsConfig;
 
 namespace Lanmerio.Common.AdminTool.Models
 {

@@ -15,7 +15,15 @@ namespace Lanmerio.Common.AdminTool.Onboardings
         HomePage,
 
         [EnumMember(Value = "loyalty_page")]
-        LoyaltyPage
+        LoyaltyPage,
+
+        [EnumMember(Value = "before_app_buy_one_click_searching")]
+        BeforeAppBuyOneClickSearching,
+
+        /// <summary>
+        /// The onboardings shown at app start, before sign-in.
+        /// </summary>
+        AppStart = BeforeAuth
     }
 
     /// <summary>

@@ -62,9 +62,9 @@ public class OnboardingsManager
                 .Where(o => o.Positions.Contains(position))
                 .Where(o => GetShowCount(o.Id) < o.ShowCount);
 
-            // Unknown method is treated as Delivery, so delivery-only onboardings still match
-            // before the user picks a method.
-            var receivingMethod = _ecomContext.ReceivingMethod != ReceivingMethod.Unknown
+            // The region default (no method picked yet) is treated as Delivery, so delivery-only
+            // onboardings still match before the user picks a method.
+            var receivingMethod = _ecomContext.ReceivingMethod != ReceivingMethod.RegionDefault
                 ? _ecomContext.ReceivingMethod
                 : ReceivingMethod.Delivery; // default if no ReceivingMethod is set in ecom context
 

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Reactive.Linq;
 using System.Threading.Tasks;
 using Lanmerio.Common.AdminTool.Onboardings.Models;
-using Lanmerio.Common.Analytics.AppAnalytics;
+using static Lanmerio.Common.Analytics.AppAnalytics;
 using Lanmerio.Common.Base;
 using Lanmerio.Common.Base.Errors;
 using Lanmerio.Common.Base.Errors.Domain;
@@ -12,6 +12,7 @@ using Lanmerio.Common.Common;
 using Lanmerio.Common.Common.Binding;
 using Lanmerio.Common.Extensions;
 using Lanmerio.Common.UniversalLinks;
+using AsyncAwaitBestPractices;
 
 namespace Lanmerio.Common.AdminTool.Onboardings
 {

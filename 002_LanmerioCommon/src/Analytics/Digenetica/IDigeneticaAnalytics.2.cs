@@ -1,14 +1,11 @@
 using System.Collections.Generic;
 using Refit;
-using Lanmerio.Common.Base.Models;
 using Lanmerio.Common.Ecom.Cart;
 using System;
 using System.Net.Http;
 using Lanmerio.Common.Ecom.ProducModels;
 using Lanmerio.Common.Ecom.DTO;
-using Lanmerio.Common.Analytics.DTO;
 using System.Net.Http.Json;
-using Lanmerio.Common.Analytics.YandexAppMetrica.EventProcessor;
 using System.Text.Json;
 
 namespace Lanmerio.Common.Analytics.Digenetica

@@ -171,7 +171,7 @@ public class LoymaxPushTokenService
     {
         var loyaltyId = _userContext.Profile?.LoyaltyId ?? string.Empty;
         if (string.IsNullOrWhiteSpace(loyaltyId)) return;
-        var pushClickToken = PreferencesEx.Get(FirebaseMessageIdCacheKey, (string) null);
+        var pushClickToken = PreferencesEx.Get<string>(FirebaseMessageIdCacheKey, (string) null);
         if (string.IsNullOrWhiteSpace(pushClickToken)) return;
 
         var body = new

@@ -1,7 +1,6 @@
 using Lanmerio.Common.AdminTool;
 using Lanmerio.Common.AdminTool.Enums;
-using Lanmerio.Common.Analytics.Abstractions;
-using Lanmerio.Common.Analytics.AppAnalytics;
+using static Lanmerio.Common.Analytics.AppAnalytics;
 using Lanmerio.Common.Base;
 using Lanmerio.Common.Base.Errors.Domain;
 using Lanmerio.Common.Common;
@@ -9,7 +8,6 @@ using Lanmerio.Common.Ecom;
 using Lanmerio.Common.Ecom.Cart.ViewModels;
 using Lanmerio.Common.Ecom.Products.ViewModels;
 using Lanmerio.Common.Extensions;
-using Lanmerio.Common.IdentityServer;
 using Lanmerio.Common.LoyaltyProgram;
 using Lanmerio.Common.Navigation;
 using Lanmerio.Common.Profile;
@@ -17,7 +15,6 @@ using Lanmerio.Common.Profile.Stores;
 using CSharpFunctionalExtensions;
 using Microsoft.AppCenter.Analytics;
 using System;
-using Lanmerio.Common.Navigation.Abstractions;
 using System.Linq;
 using System.Reactive.Subjects;
 using System.Threading.Tasks;
@@ -150,8 +147,7 @@ public class ExtraPromotionViewModel : ScreenViewModel
 
     private async Task<Result<(Type? destination, object? parameter), DomainError>> ResolveCategory(string categoryCode)
     {
-        // forceApiLoad makes the category tree load from the API rather than any cached copy.
-        var categoryResult = await _categoryRepository.GetCategoriesTree(categoryCode, forceApiLoad: true);
+        var categoryResult = await _categoryRepository.GetCategoriesTree(categoryCode);
 
         if (categoryResult.IsFailure)
         {

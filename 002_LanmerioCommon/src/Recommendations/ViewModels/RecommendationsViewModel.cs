@@ -126,7 +126,7 @@ namespace Lanmerio.Common.Recommendations.ViewModels
 
             // In Replace mode, existing blocks are cleared before the slow load, so old blocks are
             // not shown while new ones arrive.
-            if (mode == RefreshMode.Replace && HasItems)
+            if (mode == RefreshMode.ReplaceExisting && HasItems)
             {
                 await MainThread.InvokeOnMainThreadAsync(() => Sections.Clear());
             }
@@ -136,7 +136,7 @@ namespace Lanmerio.Common.Recommendations.ViewModels
             {
                 // For Replace, the list was already emptied above, so appending leaves only the
                 // new blocks. Other modes swap the whole list in a single ReplaceRange call.
-                if (mode == RefreshMode.Replace)
+                if (mode == RefreshMode.ReplaceExisting)
                 {
                     await MainThread.InvokeOnMainThreadAsync(() => Sections.AddRange(sections));
                 }

@@ -13,7 +13,7 @@ namespace Lanmerio.Common.AdminTool.Onboardings.Infrastructure
         /// A straight copy of every field. Lists are passed by reference, and nothing is validated
         /// or given a default.
         /// </summary>
-        public static OnboardingModel ToModel(OnboardingDTO dto)
+        public static OnboardingModel ToModel(this OnboardingDTO dto)
         {
             return new OnboardingModel(
                 dto.Id,
