@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using Lanmerio.Common.Base;
 using Lanmerio.Common.Logs;
 using Lanmerio.Common.PersonalCabinet;

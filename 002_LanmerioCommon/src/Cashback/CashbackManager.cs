@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using Lanmerio.Common.Base.Errors.Domain;
 using Lanmerio.Common.Cashback.Models;
 using Lanmerio.Common.PersonalCabinet;

@@ -509,10 +509,10 @@ namespace Lanmerio.Common.LoyaltyProgram
 			PointsBurningAvailable = result.IsSuccess;
 			if (result.IsFailure) return;
 
-			if (BalanceControlType == BalanceControlType.Points)
+			if (BalanceControlType == BalanceControlType.Burning)
 			{
 				PointsBurningText =
-					$"Потратьте {result.Value.Points.ToPointsString("#####0.00", true)} {result.Value.Points.DeclineNoun("балл ", "балла ", "баллов ")}до {result.Value.ExpirationDate:M}";
+					$"Потратьте {result.Value.Points.ToPointsString("#####0.00", true)} {GrammarHelper.DeclineNoun(result.Value.Points, "балл ", "балла ", "баллов ")}до {result.Value.ExpirationDate:M}";
 			}
 
 			if (BalanceControlType == BalanceControlType.Balance)
@@ -540,7 +540,7 @@ namespace Lanmerio.Common.LoyaltyProgram
 			var toBeActivatedPoints = result.Value.DelayedPoints.Select(p => p.Points).FirstOrDefault();
 			DelayedPointsAvailable = ParentViewModel is LoyaltyTabViewModel && result.Value.DelayedPoints.Any();
 			// Verb, adjective and noun are each declined to agree with the point count.
-			DelayedPointsText = $"Скоро {toBeActivatedPoints.DeclineNoun("станет", "станут", "станут")} { toBeActivatedPoints.DeclineNoun("активен", "активны", "активны")} {toBeActivatedPoints.ToPointsString("#####0.00", true)} {toBeActivatedPoints.DeclineNoun("балл ", "балла ", "баллов ")}";
+			DelayedPointsText = $"Скоро {GrammarHelper.DeclineNoun(toBeActivatedPoints, "станет", "станут", "станут")} { GrammarHelper.DeclineNoun(toBeActivatedPoints, "активен", "активны", "активны")} {toBeActivatedPoints.ToPointsString("#####0.00", true)} {GrammarHelper.DeclineNoun(toBeActivatedPoints, "балл ", "балла ", "баллов ")}";
 		}
 	}
 }

@@ -10,6 +10,7 @@ using Lanmerio.Common.Analytics.YandexAppMetrica;
 using Lanmerio.Common.PersonalCabinet;
 using Lanmerio.Common.Base;
 using Lanmerio.Common.Extensions;
+using AsyncAwaitBestPractices;
 using Lanmerio.Common;
 using Lanmerio.Common.LoyaltyProgram.Extensions;
 using Lanmerio.Common.LoyaltyProgram.ViewModels;
@@ -319,8 +320,8 @@ namespace Lanmerio.Common.LoyaltyProgram
         /// </summary>
         private ProductsViewModel.Parameter CashbackProductsNavigationParameter => cashbackProductsNavigationParameter 
                                                                                     ??= new ProductsViewModel.Parameter(
-            screenTitle: "Мой Кешбэк",
-            search: string.Empty, ProductsToLoad.ByCashbackAvailable, null, null);
+            title: "Мой Кешбэк",
+            code: string.Empty, ProductsToLoad.ByCashbackAvailable, null, null);
 
         private bool _firstStart = true;
         private bool _onboardingWasAddedToQueue = false;
@@ -538,7 +539,7 @@ namespace Lanmerio.Common.LoyaltyProgram
 
         private async Task LoadPromotions()
         {
-            var promotionsResult = await _adminContext.GetPromotions(forceLoadData: false);
+            var promotionsResult = await _adminContext.GetPromotions(forceUpdate: false);
             // On failure the current banners stay unchanged rather than being cleared.
             if (promotionsResult.IsFailure)
                 return;

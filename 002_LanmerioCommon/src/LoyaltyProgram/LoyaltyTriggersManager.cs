@@ -1,5 +1,6 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
 using Lanmerio.Common.AdminTool;
-using Lanmerio.Common.AdminTool.AdminConfig;
 using Lanmerio.Common.Cashback.Cache;
 using Lanmerio.Common.LoyaltyProgram.Enums;
 using Lanmerio.Common.LoyaltyProgram.Models;

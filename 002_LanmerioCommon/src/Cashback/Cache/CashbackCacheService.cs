@@ -1,3 +1,5 @@
+using System;
+using System.Threading.Tasks;
 using System.Globalization;
 using System.Reactive;
 using System.Reactive.Subjects;
@@ -6,6 +8,7 @@ using Lanmerio.Common.Cashback.Models;
 using Lanmerio.Common.Common;
 using Lanmerio.Common.Extensions;
 using Lanmerio.Common.PersonalCabinet;
+using Lanmerio.Common.Platforms.Resources;
 using Newtonsoft.Json;
 
 namespace Lanmerio.Common.Cashback.Cache;

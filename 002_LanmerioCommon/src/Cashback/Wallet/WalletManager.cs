@@ -1,3 +1,5 @@
+using System;
+using System.Threading.Tasks;
 using Lanmerio.Common.Base.Errors.Domain;
 using Lanmerio.Common.Cashback.DTO;
 using Lanmerio.Common.Cashback.Wallet.DTO;

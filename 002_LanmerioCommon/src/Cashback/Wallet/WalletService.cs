@@ -1,3 +1,7 @@
+using System;
+using System.Net.Http;
+using System.Threading;
+using System.Threading.Tasks;
 using Lanmerio.Common.Base.Errors;
 using Lanmerio.Common.Base.Errors.Domain;
 using Lanmerio.Common.Base.Errors.Service;

@@ -2,6 +2,7 @@ using Lanmerio.Common.LoyaltyProgram.Services;
 using Lanmerio.Common.LoyaltyProgram.Services.Infrastructure;
 using Lanmerio.Common.LoyaltyProgram.Services.TransactionDetails;
 using Lanmerio.Common.AdminTool;
+using Lanmerio.Common.Feedback;
 using Lanmerio.Common.LoyaltyProgram.Managers;
 using Lanmerio.Common.LoyaltyProgram.ViewModels;
 using Lanmerio.Common.LoyaltyProgram.ViewModels.PointsExpiration.DataProviders;
@@ -58,6 +59,8 @@ namespace Lanmerio.Common.LoyaltyProgram.DependencyRegistry
 
             registrator.Register<IPointsTransferService, PointsTransferService>(Reuse.Singleton);
             registrator.Register<IPointsTransferManager, PointsTransferManager>(Reuse.Singleton);
+
+            registrator.Register<IFeedbackContactsProvider, FeedbackContactsProvider>(Reuse.Singleton);
 
             // Item view models are transient: each resolve gives a fresh instance.
             registrator.Register<NewLoyaltyBalanceItemViewModel>();

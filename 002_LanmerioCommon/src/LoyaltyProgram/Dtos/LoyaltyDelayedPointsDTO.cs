@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Newtonsoft.Json;
 
 namespace Lanmerio.Common.LoyaltyProgram.Dtos {

@@ -1,3 +1,4 @@
+using System;
 using Lanmerio.Common.PersonalCabinet;
 
 namespace Lanmerio.Common.LoyaltyProgram.Extensions;

@@ -14,7 +14,7 @@ public static class StringHelpers
 
     private const string RubleSign = " ₽";
 
-    public static string GetFormattedMoneyAmount(decimal money, QualifiedLoyaltyOperationType operationType)
+    public static string GetFormattedMoneyAmount(this decimal money, QualifiedLoyaltyOperationType operationType)
     {
         // Space as the group separator and comma as the decimal separator: 1234.5 formats as "1
         // 234,50".

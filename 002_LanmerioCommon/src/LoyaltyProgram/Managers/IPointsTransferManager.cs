@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using Lanmerio.Common.Base.Errors.Custom;
 using Lanmerio.Common.LoyaltyProgram.Dtos;
 using Lanmerio.Common.LoyaltyProgram.Services;

@@ -1,6 +1,7 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
 using Lanmerio.Common.LoyaltyProgram.Services;
 using Lanmerio.Common.LoyaltyProgram.Models;
-using Lanmerio.Common.Services;
 using CSharpFunctionalExtensions;
 using Lanmerio.Common.Base.Errors.Domain;
 using System.Linq;

@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using Lanmerio.Common.LoyaltyProgram.Dtos;
 using Lanmerio.Common.LoyaltyProgram.Services;
 using Lanmerio.Common.Base.Errors.Custom;

@@ -1,6 +1,6 @@
+using System.Collections.Generic;
 using Lanmerio.Common.Base.Errors.Domain;
 using Lanmerio.Common.Base.Errors.Service;
-using Lanmerio.Common.LoyaltyProgram.Mappers.Errors.DefaultCardExceptions;
 
 namespace Lanmerio.Common.LoyaltyProgram.Mappers;
 

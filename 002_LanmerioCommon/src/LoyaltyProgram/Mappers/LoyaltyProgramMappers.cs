@@ -68,7 +68,7 @@ public static class LoyaltyProgramMappers
         return entity;
     }
 
-    public static LoyaltyCardEntity Map(LoyaltyProgramQrCodeResponseDto dto)
+    public static LoyaltyCardEntity Map(this LoyaltyProgramQrCodeResponseDto dto)
     {
         // A null response gives a card with no QR code instead of throwing.
         return dto == null ? new LoyaltyCardEntity() :
@@ -99,7 +99,7 @@ public static class LoyaltyProgramMappers
         );
     }
 
-    public static LoyaltyTransactionDetails Map(TransactionDetailsDto dto)
+    public static LoyaltyTransactionDetails Map(this TransactionDetailsDto dto)
     {
         return new LoyaltyTransactionDetails(
             dto.TypeName ?? string.Empty,

@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 namespace Lanmerio.Common.LoyaltyProgram.Models
 {
     /// <summary>

@@ -1,3 +1,4 @@
+using System;
 using Lanmerio.Common.LoyaltyProgram.Enums;
 using Newtonsoft.Json;
 

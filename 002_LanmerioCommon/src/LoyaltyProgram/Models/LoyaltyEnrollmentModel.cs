@@ -1,7 +1,5 @@
 using Lanmerio.Common.Common;
-using Lanmerio.Common.Common.Utils;
 using Lanmerio.Common.Ecom;
-using Lanmerio.Common.Ecom.Model;
 
 namespace Lanmerio.Common.LoyaltyProgram.Models
 {

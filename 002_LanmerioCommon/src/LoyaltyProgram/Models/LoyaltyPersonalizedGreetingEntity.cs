@@ -1,4 +1,3 @@
-using Lanmerio.Common.PersonalCabinet.LocalDbEntities;
 
 namespace Lanmerio.Common.LoyaltyProgram.Models
 {

@@ -1,5 +1,4 @@
 using Lanmerio.Common.Base;
-using Lanmerio.Common.Common.Utils;
 using Lanmerio.Common.Ecom;
 
 

@@ -1,3 +1,4 @@
+using System;
 using Lanmerio.Common.LoyaltyProgram.Enums;
 
 namespace Lanmerio.Common.LoyaltyProgram.Models

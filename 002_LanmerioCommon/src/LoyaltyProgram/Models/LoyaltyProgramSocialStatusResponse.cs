@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 namespace Lanmerio.Common.LoyaltyProgram.Models;
 
 /// <summary>

@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using System.Collections.Generic;
 using Lanmerio.Common.Base.Errors.Domain;
 using Lanmerio.Common.LoyaltyProgram.Models;

@@ -1,5 +1,3 @@
-using Lanmerio.Common.Base.Abstractions;
-using Lanmerio.Common.LoyaltyProgram.Prototypes;
 using Refit;
 using Lanmerio.Common.LoyaltyProgram.Dtos;
 using System.Collections.Generic;

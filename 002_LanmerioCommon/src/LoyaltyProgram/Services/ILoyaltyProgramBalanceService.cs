@@ -1,10 +1,10 @@
+using System.Threading.Tasks;
 using Lanmerio.Common.Base.Errors;
 using Lanmerio.Common.Base.Errors.Domain;
 using Lanmerio.Common.Base.Errors.Service;
 using Lanmerio.Common.LoyaltyProgram.Dtos;
 using Lanmerio.Common.LoyaltyProgram.Dtos.Balance;
 using Lanmerio.Common.LoyaltyProgram.Mappers;
-using Lanmerio.Common.LoyaltyProgram.Mappers.Errors;
 using Lanmerio.Common.LoyaltyProgram.Models;
 using CSharpFunctionalExtensions;
 

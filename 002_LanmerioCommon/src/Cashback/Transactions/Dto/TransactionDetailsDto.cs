@@ -1,3 +1,4 @@
+using System;
 using Lanmerio.Common.Cashback.Transactions.Enums;
 using Newtonsoft.Json;
 

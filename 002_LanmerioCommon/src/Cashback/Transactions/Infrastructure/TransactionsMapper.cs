@@ -1,3 +1,4 @@
+using System.Linq;
 using Lanmerio.Common.Cashback.Transactions.Dto;
 using Lanmerio.Common.Cashback.Transactions.Models;
 

@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using Lanmerio.Common.Cashback.Transactions.Enums;
 
 namespace Lanmerio.Common.Cashback.Transactions.Models;

@@ -1,3 +1,4 @@
+using System;
 using Lanmerio.Common.Base.Errors.Domain;
 using Lanmerio.Common.Cashback.Transactions.Models;
 using Lanmerio.Common.Networking;
@@ -30,8 +31,8 @@ public class TransactionsService : ITransactionsService
     public async Task<Result<TransactionDetailsModel, DomainError>> GetTransactionDetailsAsync(long transactionId)
     {
         var dtoResult = (await _requestExecutor.ExecuteWithToken(async (cancellationToken, tokenModel) => 
-            await _api.GetTransactionDetailsAsync(transactionId, _userContext.Profile?.MagentoAccountId.ToString() ?? string.Empty,
-            tokenModel.Token, cancellationToken).ConfigureAwait(false)
+            await _api.GetTransactionDetailsAsync(transactionId, tokenModel.Token,
+            _userContext.Profile?.MagentoAccountId.ToString() ?? string.Empty, cancellationToken).ConfigureAwait(false)
             , TokenLevel.L80).ConfigureAwait(false)).Ensure(x => x is not null, new UnknownServiceError());
 
         var modelResult = dtoResult.Map(dto => dto.ToModel())

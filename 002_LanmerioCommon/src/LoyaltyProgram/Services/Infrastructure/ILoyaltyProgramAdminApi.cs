@@ -1,5 +1,7 @@
+using System.Collections.Generic;
+using System.Threading;
+using System.Threading.Tasks;
 using Lanmerio.Common.LoyaltyProgram.Dtos;
-using Lanmerio.Common.LoyaltyProgram.Prototypes;
 using Refit;
 
 namespace Lanmerio.Common.LoyaltyProgram.Services.Infrastructure;

@@ -1,6 +1,5 @@
+using System.Threading.Tasks;
 using Lanmerio.Common.Base.Errors.Domain;
-using Lanmerio.Common.Ecom.CommonSources;
-using Lanmerio.Common.Ecom.PersonalCabinetServices;
 using Lanmerio.Common.LoyaltyProgram.Dtos;
 using Lanmerio.Common.LoyaltyProgram.Models;
 using Lanmerio.Common.PersonalCabinet;

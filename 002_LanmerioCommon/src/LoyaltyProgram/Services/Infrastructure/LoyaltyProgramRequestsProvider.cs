@@ -1,3 +1,5 @@
+using System.Linq;
+using System.Threading.Tasks;
 using Lanmerio.Common.Base.Errors.Domain;
 using Lanmerio.Common.Extensions;
 using Lanmerio.Common.LoyaltyProgram.Dtos;

@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using CSharpFunctionalExtensions;
 using Lanmerio.Common.Base.Errors.Domain;
 using Lanmerio.Common.LoyaltyProgram.Models;

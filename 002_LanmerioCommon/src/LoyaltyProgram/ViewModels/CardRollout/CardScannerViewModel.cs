@@ -3,7 +3,7 @@ using System.Reactive;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using System.Threading.Tasks;
-using Lanmerio.Common.Analytics.AppAnalytics;
+using Lanmerio.Common.Analytics;
 using Lanmerio.Common.Analytics.AppCenter;
 using Lanmerio.Common.BarcodeScanner;
 using Lanmerio.Common.Base;

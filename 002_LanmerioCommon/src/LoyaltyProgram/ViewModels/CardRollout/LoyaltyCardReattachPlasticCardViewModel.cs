@@ -15,7 +15,6 @@ using Lanmerio.Common.LoyaltyProgram.Errors;
 using Lanmerio.Common.LoyaltyProgram.Managers;
 using Lanmerio.Common.LoyaltyProgram.Models;
 using Lanmerio.Common.LoyaltyProgram.ViewModels.Component;
-using Lanmerio.Common.LoyaltyProgram.ViewModels.Navigation;
 using Lanmerio.Common.Navigation;
 using Lanmerio.Common.PersonalCabinet;
 using Lanmerio.Common.PersonalCabinet.DomainModels;

@@ -9,7 +9,6 @@ using Lanmerio.Common.Common;
 using Lanmerio.Common.Extensions;
 using Lanmerio.Common.LoyaltyProgram.Enums;
 using Lanmerio.Common.LoyaltyProgram.Managers;
-using Lanmerio.Common.LoyaltyProgram.ViewModels.Navigation;
 using Lanmerio.Common.PersonalCabinet;
 using Lanmerio.Common.PersonalCabinet.Authorization;
 

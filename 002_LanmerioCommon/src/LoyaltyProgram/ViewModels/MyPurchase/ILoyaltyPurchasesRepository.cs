@@ -1,3 +1,6 @@
+using System;
+using System.Threading;
+using System.Threading.Tasks;
 using Lanmerio.Common.Base.Errors.Domain;
 using Lanmerio.Common.LoyaltyProgram.Enums;
 using CSharpFunctionalExtensions;
@@ -16,5 +19,5 @@ public interface ILoyaltyPurchasesRepository: IDisposable
     Task<Result<LoyaltyPurchases, DomainError>> GetHistoryAsync(
         QualifiedLoyaltyOperationType[] operationTypes,
         bool includeStamps,
-        CancellationToken cancellationToken);
+        CancellationToken cancellationToken = default);
 }

@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using Lanmerio.Common.LoyaltyProgram.ViewModels.Abstract;
 
 namespace Lanmerio.Common.LoyaltyProgram.ViewModels.MyPurchase;

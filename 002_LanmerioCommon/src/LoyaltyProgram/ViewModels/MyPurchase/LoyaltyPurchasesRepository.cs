@@ -1,3 +1,8 @@
+using System.Linq;
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using System.Threading.Tasks;
 using Lanmerio.Common.Base.Errors.Domain;
 using Lanmerio.Common.Cache;
 using Lanmerio.Common.LoyaltyProgram.Enums;
@@ -5,7 +10,6 @@ using Lanmerio.Common.LoyaltyProgram.Managers;
 using Lanmerio.Common.LoyaltyProgram.Models;
 using Lanmerio.Common.LoyaltyProgram.ViewModels.Abstract;
 using Lanmerio.Common.LoyaltyProgram.ViewModels.MyPurchase.FeedItems;
-using Lanmerio.Common.LoyaltyProgram.Services.ExceptionHandling;
 using Lanmerio.Common.LoyaltyProgram.Services;
 using CSharpFunctionalExtensions;
 
@@ -56,7 +60,7 @@ public class LoyaltyPurchasesRepository(
     {
         // Sorting by date only keeps the service order within a day. Unknown operations are
         // dropped before day headers are inserted.
-        var transactionsByDate = purchaseHistory.Where(purchaseItem => purchaseItem.OperationType != QualifiedLoyaltyOperationType.Unknown).OrderByDescending(p => p.OperationTime.Date);
+        var transactionsByDate = purchaseHistory.Where(purchaseItem => purchaseItem.OperationType != LoyaltyPurchaseOperationTypeDto.Undefined).OrderByDescending(p => p.OperationTime.Date);
         var lastDayInHistory = new DateTime();
         var temporaryPurchaseHistory = new List<LoyaltyProgramPurchase>();
         foreach (var transaction in transactionsByDate)

@@ -251,7 +251,10 @@ public sealed class PurchaseDetailsViewModel : ScreenViewModel
     {
         Default,
         InProgress,
-        Error
+        Error,
+        Full = Default,
+        Loading = InProgress,
+        NetworkError = Error
     }
 
     public class Parameter

@@ -264,7 +264,7 @@ namespace Lanmerio.Common.LoyaltyProgram.ViewModels.NewLoyaltyCard
 
             // The expiration message is built only in ExpiringPoints mode; in Balance mode the
             // update-time text below is shown instead.
-            if (callResult.IsSuccess && balanceControlType == BalanceControlType.ExpiringPoints)
+            if (callResult.IsSuccess && balanceControlType == BalanceControlType.Burning)
             {
                 var expirationPoints = callResult.Value;
                 // The trailing space in each word form lets the template put "до" straight after

@@ -157,6 +157,8 @@ public class LoyaltyCardPointsExpirationViewModel : FeedViewModel<FeedItemViewMo
         Default,
         Error,
         Empty,
-        InProgress
+        InProgress,
+        None = Default,
+        Loading = InProgress
     }
 }

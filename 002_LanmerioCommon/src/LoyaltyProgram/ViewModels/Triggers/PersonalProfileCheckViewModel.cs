@@ -1,3 +1,4 @@
+using System;
 using System.Reactive.Subjects;
 using Lanmerio.Common.Base;
 using Lanmerio.Common.Extensions;

@@ -1,3 +1,4 @@
+using System;
 namespace Lanmerio.Common.Cashback.Transactions.Enums.Extensions;
 
 public static class TransactionTypeExtensions
@@ -6,7 +7,7 @@ public static class TransactionTypeExtensions
     /// Types listed here add money to the balance and get a plus sign; every other type gets a
     /// minus.
     /// </summary>
-    public static bool IsPositiveTransaction(TransactionType type)
+    public static bool IsPositiveTransaction(this TransactionType type)
     {
         return type is 
             TransactionType.Refund 
@@ -16,7 +17,7 @@ public static class TransactionTypeExtensions
             or TransactionType.Apreg;
     }
 
-    public static string GetAmountString(TransactionType type, decimal amount)
+    public static string GetAmountString(this TransactionType type, decimal amount)
     {
         // Whole amounts drop the decimals with a fixed rouble sign, e.g. 150.00 gives "150 ₽";
         // fractions use the current culture's currency format.

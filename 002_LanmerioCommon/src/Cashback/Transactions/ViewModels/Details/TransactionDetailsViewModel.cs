@@ -1,3 +1,5 @@
+using System;
+using System.Threading.Tasks;
 using Lanmerio.Common.Base;
 using Lanmerio.Common.Base.Errors;
 using Lanmerio.Common.Cashback.Transactions.Services;

@@ -1,3 +1,6 @@
+using System.Linq;
+using System.Collections.Generic;
+using System.Threading.Tasks;
 using Lanmerio.Common.Base;
 using Lanmerio.Common.Base.Errors;
 using Lanmerio.Common.Cashback.Transactions.Services;

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
 using Lanmerio.Common.Base.Errors.Domain;
 using Lanmerio.Common.LoyaltyProgram.ViewModels.Abstract;
 using CSharpFunctionalExtensions;

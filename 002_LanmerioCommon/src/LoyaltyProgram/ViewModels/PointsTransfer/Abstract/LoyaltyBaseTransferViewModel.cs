@@ -209,6 +209,8 @@ public abstract class LoyaltyBaseTransferViewModel : ScreenViewModel
         var result = await InfoMessageService.ShowDialogAsync(
             $"Вы уверены, что хотите перевести {(PointsType == LoyaltyPointType.Points ? "баллы" : "марки")}?",
             ConfirmationDialogBody(amount),
+            new[]
+            {
             new AlertButton
             {
                 Title = "Да",
@@ -218,7 +220,7 @@ public abstract class LoyaltyBaseTransferViewModel : ScreenViewModel
             {
                 Title = "Отмена",
                 Type = ActionType.Negative
-            });
+            }});
         
         // A null result, such as a dismissed dialog, is treated as a cancel.
         if (result?.Type is not ActionType.Positive)

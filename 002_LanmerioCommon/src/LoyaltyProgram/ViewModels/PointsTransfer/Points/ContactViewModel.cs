@@ -1,11 +1,6 @@
-using Lanmerio.Common.Base.Extensions;
-using Lanmerio.Common.Base.ViewModels;
 using Lanmerio.Common.LoyaltyProgram.Managers;
 using Lanmerio.Common.LoyaltyProgram.ViewModels.PointsTransfer.Abstract;
 using Lanmerio.Common.Navigation;
-using Lanmerio.Common.UiKitShared.ButtonBlock;
-using Lanmerio.Common.UiKitShared.ButtonBlock.CommonTypes;
-using Lanmerio.Common.UiKitShared.ButtonBlock.Services;
 using DryIoc;
 using System.Reactive;
 using System.Reactive.Subjects;
@@ -17,13 +12,9 @@ using Lanmerio.Common.Base.Errors.Custom;
 using Lanmerio.Common.Analytics;
 using Unit = System.Reactive.Unit;
 using Lanmerio.Common.Common;
-using Lanmerio.Common.Adapters;
 using Lanmerio.Common.LoyaltyProgram.Enums;
-using Lanmerio.Common.LoyaltyProgram.ViewModels.TransferData.Base;
 using Lanmerio.Common.PersonalCabinet;
 using Lanmerio.Common.LoyaltyProgram.ViewModels.PointsTransfer.AccomplishedTransfer;
-using Lanmerio.Common.LoyaltyProgram.ViewModels.TransferData;
-using Lanmerio.Common.Common.Logging;
 
 namespace Lanmerio.Common.LoyaltyProgram.ViewModels.PointsTransfer.Points;
 

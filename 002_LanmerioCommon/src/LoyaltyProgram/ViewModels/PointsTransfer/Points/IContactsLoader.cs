@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
 namespace Lanmerio.Common.LoyaltyProgram.ViewModels.PointsTransfer.Points;
 
 /// <summary>

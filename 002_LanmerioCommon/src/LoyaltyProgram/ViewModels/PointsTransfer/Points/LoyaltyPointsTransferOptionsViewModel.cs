@@ -1,4 +1,4 @@
-using Lanmerio.Common.Adapters;
+using System;
 using Lanmerio.Common.Common;
 using Lanmerio.Common.Common.Binding;
 using Lanmerio.Common.LoyaltyProgram.Managers;
@@ -6,11 +6,9 @@ using Lanmerio.Common.LoyaltyProgram.ViewModels.PointsTransfer.Abstract;
 using Lanmerio.Common.Navigation;
 using Lanmerio.Common.LoyaltyProgram.Enums;
 using Lanmerio.Common.InfoPages;
-using Lanmerio.Common.IoC;
 using Lanmerio.Common.LoyaltyProgram.ViewModels.PointsTransfer.Points;
 using Lanmerio.Common.LoyaltyProgram.ViewModels;
 using Lanmerio.Common.AdminTool;
-using Lanmerio.Common.Base.Factories;
 using System.Reactive.Concurrency;
 using System.Reactive.Subjects;
 using Lanmerio.Common.Analytics;

@@ -1,3 +1,5 @@
+using System;
+using System.Threading.Tasks;
 using AsyncAwaitBestPractices;
 using Lanmerio.Common.Common;
 using Lanmerio.Common.Common.Binding;

@@ -1,8 +1,8 @@
+using System;
+using System.Threading.Tasks;
 using AsyncAwaitBestPractices;
 using CSharpFunctionalExtensions;
 using Lanmerio.Common.Base.Errors.Custom;
-using Lanmerio.Common.Base.Common.Extensions;
-using Lanmerio.Common.Base.Extensions;
 using Lanmerio.Common.Analytics;
 using Unit = System.Reactive.Unit;
 using Lanmerio.Common.Common;
@@ -11,14 +11,10 @@ using Lanmerio.Common.Extensions;
 using Lanmerio.Common.LoyaltyProgram.Enums;
 using Lanmerio.Common.LoyaltyProgram.Extensions;
 using System.Reactive.Subjects;
-using Lanmerio.Common.LoyaltyProgram.ViewModels.TransferData.Base;
 using Lanmerio.Common.PersonalCabinet;
 using Lanmerio.Common.LoyaltyProgram.ViewModels.PointsTransfer.AccomplishedTransfer;
-using Lanmerio.Common.LoyaltyProgram.ViewModels.TransferData;
-using Lanmerio.Common.Common.Logging;
 using Lanmerio.Common.LoyaltyProgram.Managers;
 using Lanmerio.Common.AdminTool;
-using Lanmerio.Common.Base.Errors.Exceptions;
 
 namespace Lanmerio.Common.LoyaltyProgram.ViewModels.PointsTransfer.Points;
 

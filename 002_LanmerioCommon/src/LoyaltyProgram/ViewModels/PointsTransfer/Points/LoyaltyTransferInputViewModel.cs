@@ -6,7 +6,6 @@ using System.Reactive.Subjects;
 using System.Threading.Tasks;
 using Lanmerio.Common.AdminTool;
 using Lanmerio.Common.Common;
-using Lanmerio.Common.Common.Navigation.Parameters;
 using Lanmerio.Common.Extensions;
 using Lanmerio.Common.LoyaltyProgram.Enums;
 using Lanmerio.Common.LoyaltyProgram.Extensions;

@@ -1,0 +1,7 @@
+namespace Lanmerio.Common.LoyaltyProgram.Enums;
+
+public enum LoyaltyCardRolloutType
+{
+    Virtual,
+    Plastic
+}

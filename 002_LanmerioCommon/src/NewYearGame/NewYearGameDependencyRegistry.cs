@@ -1,0 +1,11 @@
+using DryIoc;
+
+namespace Lanmerio.Common.NewYearGame;
+
+public static class NewYearGameDependencyRegistry
+{
+    public static void Register(IRegistrator registrator)
+    {
+        registrator.Register<INewYearGameService, NewYearGameService>(Reuse.Singleton);
+    }
+}
