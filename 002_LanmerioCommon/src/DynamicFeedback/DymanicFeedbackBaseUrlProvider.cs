@@ -1,4 +1,3 @@
-using Lanmerio.Common.Ecom.Models;
 using Lanmerio.Common.Extensions;
 using Lanmerio.Common.Networking;
 using Environment = Lanmerio.Common.Networking.Environment;

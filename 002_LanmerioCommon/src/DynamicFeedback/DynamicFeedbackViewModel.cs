@@ -7,17 +7,15 @@ using System.Reactive;
 using System.Reactive.Subjects;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
-using Lanmerio.Common.Analytics.AppAnalytics;
+using static Lanmerio.Common.Analytics.AppAnalytics;
 using Lanmerio.Common.Base;
 using Lanmerio.Common.Common;
 using Lanmerio.Common.Common.Binding;
 using Lanmerio.Common.Controls.ListPicker;
-using Lanmerio.Common.DynamicFeedback.Common;
 using Lanmerio.Common.DynamicFeedback.Dto;
 using Lanmerio.Common.DynamicFeedback.Responses;
 using Lanmerio.Common.DynamicFeedback.Services;
 using Lanmerio.Common.Extensions;
-using Lanmerio.Common.Extensions.Localization;
 using Lanmerio.Common.InfoPages;
 using Lanmerio.Common.Logs;
 using Lanmerio.Common.Networking;
@@ -26,6 +24,7 @@ using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Devices;
 using Plugin.Media;
 using Plugin.Media.Abstractions;
+using Environment = Lanmerio.Common.Networking.Environment;
 
 namespace Lanmerio.Common.DynamicFeedback
 {
@@ -637,7 +636,7 @@ namespace Lanmerio.Common.DynamicFeedback
             // The id depends on ForCase first, and only for the remaining cases on the
             // environment. It is kept in a field because CreateRespondObjectToSend uses it later
             // to find the topic id.
-            _serviceSrmIdForNotAuthFeedback = _parameter.ForCase == ForCase.PriceChecker ? "48b3427f-0077-45cc-81a4-aaf9ddf74c05" : _parameter.ForCase == ForCase.SocialStatus ? "f15d0c36-65bf-4f81-839a-f6051c3e9489" : _environmentManager.CurrentEnvironment == Environment.Development ? "d5be5b5f-2c0d-47c5-a312-d33a0656c49c" : "772c2efe-da54-42ba-9022-fa46f2462fc4";
+            _serviceSrmIdForNotAuthFeedback = _parameter.ForCase == ForCase.PriceChecker ? "48b3427f-0077-45cc-81a4-aaf9ddf74c05" : _parameter.ForCase == ForCase.SocialStatus ? "f15d0c36-65bf-4f81-839a-f6051c3e9489" : _environmentManager.CurrentEnvironment == Environment.Dev ? "d5be5b5f-2c0d-47c5-a312-d33a0656c49c" : "772c2efe-da54-42ba-9022-fa46f2462fc4";
             var feedbackFieldsResult = await _dynamicFeedbackService.GetFields(_serviceSrmIdForNotAuthFeedback);
 
             if (feedbackFieldsResult.IsSuccess)

@@ -1,14 +1,9 @@
 using AsyncAwaitBestPractices;
 using Lanmerio.Common.Base.Errors.Domain;
 using Lanmerio.Common.Common;
-using Lanmerio.Common.Content;
-using Lanmerio.Common.CorpContent;
-using Lanmerio.Common.Ecom.BasketModels;
 using Lanmerio.Common.Ecom.ProducModels;
 using Lanmerio.Common.PersonalCabinet;
 using Lanmerio.Common.PersonalCabinet.Authorization.Managers;
-using Lanmerio.Common.PersonalCabinet.Authorization.Pages;
-using Lanmerio.Common.PersonalCabinet.UserServices;
 
 namespace Lanmerio.Common.Profile
 {

@@ -1,10 +1,10 @@
 using Lanmerio.Common.Base;
+using Lanmerio.Common.Base.Errors;
 using Lanmerio.Common.Base.Errors.Domain;
 using Lanmerio.Common.Base.Errors.Service;
 using Lanmerio.Common.Ecom.DTO;
 using Lanmerio.Common.Ecom.ProducModels;
 using Lanmerio.Common.Extensions;
-using Lanmerio.Common.Interface;
 using Lanmerio.Common.Networking;
 using CSharpFunctionalExtensions;
 using Newtonsoft.Json;

@@ -1,5 +1,4 @@
 using Lanmerio.Common.Common;
-using Lanmerio.Common.Common.Extensions;
 using Lanmerio.Common.DynamicFeedback.Dto;
 using Lanmerio.Common.DynamicFeedback.Responses;
 using Lanmerio.Common.DynamicFeedback.Services;
@@ -8,6 +7,7 @@ using Lanmerio.Common.Base.Errors.Domain;
 using Lanmerio.Common.PersonalCabinet;
 using Lanmerio.Common.PersonalCabinet.Interactors;
 using CSharpFunctionalExtensions;
+using Environment = Lanmerio.Common.Networking.Environment;
 
 namespace Lanmerio.Common.Profile;
 
@@ -105,7 +105,7 @@ public class UserAccountDeletionService : IUserAccountDeletionService
         
         // The deletion topic is matched by its CRM service id, and that id differs between
         // production and the other environments.
-        var deleteServiceCrmId = _environmentManager.CurrentEnvironment == Environment.Prod ? 
+        var deleteServiceCrmId = _environmentManager.CurrentEnvironment == Environment.Production ? 
             "e888f4c1-70fe-403a-aa89-9e0f9d1b0c13" : 
             "5321d97c-7947-4d5a-8f92-b80c55019d8d";
         
@@ -157,12 +157,12 @@ public class UserAccountDeletionService : IUserAccountDeletionService
     {
         // The all-devices logout runs first. The local logout runs only if that one succeeds, and
         // the result is true only when both succeed.
-        var logoutAllResult = await _logoutInteractor.Logout(everywhere: true);
+        var logoutAllResult = await _logoutInteractor.Logout(fromAll: true);
         
         if(!logoutAllResult.IsSuccess)
             return false;
         
-        var logoutCurrentResult = await _logoutInteractor.Logout(everywhere: false);
+        var logoutCurrentResult = await _logoutInteractor.Logout(fromAll: false);
 
         return logoutCurrentResult.IsSuccess;
     }

@@ -10,7 +10,6 @@ using Lanmerio.Common.Common;
 using Lanmerio.Common.Common.Binding;
 using Lanmerio.Common.DynamicFeedback.Services;
 using Lanmerio.Common.Extensions;
-using Lanmerio.Common.Info;
 using Lanmerio.Common.InfoPages;
 using Lanmerio.Common.Navigation;
 using Lanmerio.Common.Networking;
@@ -696,7 +695,7 @@ public sealed class UserDataViewModel : ScreenViewModel
 
     // A single-device logout restarts the app on success; BeforeRestartAppCommand fires first so
     // the view can prepare.
-    var result = await _logoutInteractor.Logout(autologoutAll: false);
+    var result = await _logoutInteractor.Logout(fromAll: false);
     State = VisualState.Default;
 
     if (result.IsSuccess)
@@ -716,7 +715,7 @@ public sealed class UserDataViewModel : ScreenViewModel
     AppAnalytics.Firebase.ButtonClick("auth_my_info_tap_on_exit_all");
 
     // Logging out everywhere else keeps this session, so no restart follows.
-    var result = await _logoutInteractor.Logout(autologoutAll: true);
+    var result = await _logoutInteractor.Logout(fromAll: true);
     State = VisualState.Default;
 
     if (result.IsFailure)

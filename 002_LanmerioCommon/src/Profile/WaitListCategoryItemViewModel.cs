@@ -1,5 +1,5 @@
 using Lanmerio.Common.Base;
-using Lanmerio.Common.Profile.WaitList.Api.WaitListDtos;
+using static Lanmerio.Common.Profile.WaitList.Api.WaitListDtos;
 
 namespace Lanmerio.Common.Profile;
 

@@ -1,6 +1,5 @@
 using System;
 using Lanmerio.Common.Base.Errors;
-using Lanmerio.Common.Base.Errors.Impl;
 using Lanmerio.Common.DynamicFeedback.Responses;
 
 namespace Lanmerio.Common.DynamicFeedback.Mappers;

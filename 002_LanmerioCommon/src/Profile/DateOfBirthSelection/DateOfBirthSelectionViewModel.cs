@@ -1,7 +1,6 @@
 using Lanmerio.Common.Base;
 using Lanmerio.Common.Common;
 using Lanmerio.Common.Extensions;
-using Lanmerio.Common.Profile.DateOfBirthSelection.Factory;
 using Lanmerio.Common.Profile.DateOfBirthSelection.Items.Contracts;
 using System;
 using System.Collections.Generic;
@@ -354,12 +353,12 @@ public partial class DateOfBirthSelectionViewModel : ScreenViewModel
     private async Task ShowWrongSystemDateError(DateOfBirthSelectorInitializationErrorType errorType)
     {
         await _infoMessageService.ShowDialogAsync(
-            localizedTitle: "Ошибка",
-            localizedMessage: "Не удалось инициализировать форму выбора даты рождения. " +
+            title: "Ошибка",
+            message: "Не удалось инициализировать форму выбора даты рождения. " +
                               (errorType == DateOfBirthSelectorInitializationErrorType.WrongSettings
                                   ? "Пожалуйста, проверьте настройки Даты и Времени устройства и убедитесь, что установлена актуальная дата."
                                   : "Текущая дата рождения содержит недопустимое значение!"),
-            buttons: new[]
+            alertButtons: new[]
             {
                 new AlertButton
                 {

@@ -2,7 +2,6 @@ using System.Reactive;
 using System.Reactive.Linq;
 using Lanmerio.Common.Base;
 using Lanmerio.Common.Base.Errors;
-using Lanmerio.Common.Common.Attributes;
 using Lanmerio.Common.Common.Binding;
 using Lanmerio.Common.DynamicFeedback;
 using Lanmerio.Common.Extensions;

@@ -27,7 +27,6 @@ using Lanmerio.Common.Profile.Orders.Enums;
 using Lanmerio.Common.Profile.Orders.Extensions;
 using Lanmerio.Common.Profile.Orders.Models;
 using Lanmerio.Common.Profile.Orders.Services;
-using Lanmerio.Settings;
 using CSharpFunctionalExtensions;
 using DryIoc.ImTools;
 using Microsoft.Maui.ApplicationModel;

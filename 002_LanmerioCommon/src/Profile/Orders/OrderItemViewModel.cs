@@ -1,5 +1,4 @@
 using Lanmerio.Common.Base;
-using Lanmerio.Common.Delivery.Payment.Extensions;
 using Lanmerio.Common.Extensions;
 using Lanmerio.Common.Helpers;
 using Lanmerio.Common.Profile.Orders.Enums;

@@ -17,6 +17,7 @@ using Lanmerio.Common.Logs;
 using Lanmerio.Common.Navigation;
 using Lanmerio.Common.Profile.Orders.Models;
 using Lanmerio.Common.Profile.Orders.Services;
+using AsyncAwaitBestPractices;
 using Unit = System.Reactive.Unit;
 
 namespace Lanmerio.Common.Profile.Orders;

@@ -1,6 +1,7 @@
 namespace Lanmerio.Common.Profile.SalesAndNews;
 
 using Lanmerio.Common.AdminTool;
+using Lanmerio.Common.Base;
 
 public interface ISalesAndNewsSource
 {

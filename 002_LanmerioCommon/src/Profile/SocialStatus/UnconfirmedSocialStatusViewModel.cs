@@ -2,7 +2,7 @@ using System.Reactive;
 using System.Reactive.Subjects;
 using System.Threading.Tasks;
 using Lanmerio.Common.Analytics;
-using Lanmerio.Common.Analytics.AppAnalytics;
+using static Lanmerio.Common.Analytics.AppAnalytics;
 using Lanmerio.Common.Base;
 using Lanmerio.Common.Extensions;
 using Lanmerio.Common.UniversalLinks;

@@ -11,7 +11,8 @@ using Lanmerio.Common.Ecom.Products;
 using Lanmerio.Common.PersonalCabinet;
 using Lanmerio.Common.PersonalCabinet.Authorization.Managers;
 using Lanmerio.Common.Profile.WaitList.Api;
-using Lanmerio.Common.Profile.WaitList.Api.WaitListDtos;
+using static Lanmerio.Common.Profile.WaitList.Api.WaitListDtos;
+using Mapper = Lanmerio.Common.Ecom.Products.Mapper;
 
 namespace Lanmerio.Common.Profile.WaitList
 {

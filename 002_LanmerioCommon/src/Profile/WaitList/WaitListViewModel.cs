@@ -15,7 +15,7 @@ using Lanmerio.Common.Ecom.Products.ViewModels;
 using Lanmerio.Common.Ecom.Reviews.ViewModels;
 using Lanmerio.Common.Extensions;
 using Lanmerio.Common.Managers.Dialogs;
-using Lanmerio.Common.Profile.WaitList.Api.WaitListDtos;
+using static Lanmerio.Common.Profile.WaitList.Api.WaitListDtos;
 using EBind;
 
 namespace Lanmerio.Common.Profile.WaitList;

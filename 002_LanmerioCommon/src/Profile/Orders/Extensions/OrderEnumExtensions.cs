@@ -13,7 +13,7 @@ public static class OrderEnumExtensions
     /// Any status not listed, including values added later, gets an empty label instead of an
     /// exception.
     /// </summary>
-    public static string ConvertToString(CustomerStatus status)
+    public static string ConvertToString(this CustomerStatus status)
     {
         return status switch
         {
@@ -31,7 +31,7 @@ public static class OrderEnumExtensions
 
    
 
-    public static string ConvertToString(DeliveryMethod method)
+    public static string ConvertToString(this DeliveryMethod method)
     {
         return method switch
         {
@@ -46,7 +46,7 @@ public static class OrderEnumExtensions
     /// <summary>
     /// Only address and express delivery count as delivery; self pickup and car pickup do not.
     /// </summary>
-    public static bool IsDelivery(DeliveryMethod deliveryMethod)
+    public static bool IsDelivery(this DeliveryMethod deliveryMethod)
     {
         return deliveryMethod is DeliveryMethod.Delivery or DeliveryMethod.ExpressDelivery;
     }
@@ -54,7 +54,7 @@ public static class OrderEnumExtensions
     /// <summary>
     /// Unlisted methods fall back to the region's default receiving method instead of throwing.
     /// </summary>
-    public static ReceivingMethod ConvertToReceivingMethod(DeliveryMethod method)
+    public static ReceivingMethod ConvertToReceivingMethod(this DeliveryMethod method)
     {
         return method switch
         {
@@ -68,7 +68,7 @@ public static class OrderEnumExtensions
     /// <summary>
     /// Unknown payment methods get an empty label.
     /// </summary>
-    public static string ConvertToString(PaymentMethod method)
+    public static string ConvertToString(this PaymentMethod method)
     {
         return method switch
         {

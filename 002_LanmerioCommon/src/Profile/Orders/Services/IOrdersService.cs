@@ -1,9 +1,7 @@
 using System.Collections.Generic;
 using System.Reactive;
 using System.Threading.Tasks;
-using Lanmerio.Common.Base.Errors.Common;
 using Lanmerio.Common.Base.Errors.Domain;
-using Lanmerio.Common.Ecom.Order.Services;
 using Lanmerio.Common.Profile.Orders.Dto;
 using Lanmerio.Common.Profile.Orders.Models;
 using CSharpFunctionalExtensions;
