@@ -120,6 +120,7 @@ public static class Setup
 		container.Register<IApplicationStateManager, ApplicationStateManager>(Reuse.Singleton);
 		container.Register<IViewModelStateManager, ViewModelStateManager>(Reuse.Singleton);
 		container.Register<INavigationContext, NavigationContext>(Reuse.Singleton);
+		container.Register<IExternalAppsLinkCreator, ExternalAppsLinkCreator>(Reuse.Singleton);
 		container.Register<IUniversalLinksService, UniversalLinksService>(Reuse.Singleton);
 		container.Register<IApplicationSettings, ApplicationSettings>(Reuse.Singleton);
 		

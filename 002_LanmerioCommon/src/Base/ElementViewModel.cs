@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Runtime.CompilerServices;
 using System.Reactive.Disposables;
 using System.Threading.Tasks;
 
@@ -47,7 +48,7 @@ namespace Lanmerio.Common.Base
         public virtual Task OnResumed() => Task.CompletedTask;
 
         public virtual Task OnPaused() => Task.CompletedTask;
-        protected void RaisePropertyChanged(string property)
+        protected void RaisePropertyChanged([CallerMemberName] string property = null)
         {
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(property));
         }

@@ -1,4 +1,5 @@
 using System.ComponentModel;
+using System.Runtime.CompilerServices;
 
 namespace Lanmerio.Common.Base
 {
@@ -17,7 +18,7 @@ namespace Lanmerio.Common.Base
         /// Does nothing when no handler is attached; pass nameof(Property) so renames keep the name
         /// in step.
         /// </summary>
-        protected void RaisePropertyChanged(string propertyName)
+        protected void RaisePropertyChanged([CallerMemberName] string propertyName = null)
         {
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }

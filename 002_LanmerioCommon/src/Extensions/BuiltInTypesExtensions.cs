@@ -13,11 +13,11 @@ public static class BuiltInTypesExtensions
 
     private const string Base36Alphabet = "0123456789ABCDEFGHIJKLMNOPQRSTUVWXYZ";
     
-    public static bool? ToNullIfTrue(bool value) => value ? null : false;
+    public static bool? ToNullIfTrue(this bool value) => value ? null : false;
 
-    public static float Clamp(float value, float min, float max) => Math.Min(Math.Max(value, min), max);
+    public static float Clamp(this float value, float min, float max) => Math.Min(Math.Max(value, min), max);
 
-    public static string ToBase36(long value)
+    public static string ToBase36(this long value)
     {
         const int @base = 36;
             
@@ -31,7 +31,7 @@ public static class BuiltInTypesExtensions
         return sb.ToString();
     }
 
-    public static string ToPointsString(decimal val, string format = "#####0.00", bool removeDecimals = true)
+    public static string ToPointsString(this decimal val, string format = "#####0.00", bool removeDecimals = true)
     {
         // Fractional values keep the full format; for example 12.5 gives "12.50".
         if (val % 1 > 0)

@@ -7,7 +7,7 @@ public static class CollectionExtensions
     /// <summary>
     /// Adds items one by one, so duplicates are kept and a null collection throws.
     /// </summary>
-    public static void AddCollection<T>(ICollection<T> source, IEnumerable<T> collection)
+    public static void AddCollection<T>(this ICollection<T> source, IEnumerable<T> collection)
     {
         foreach(var x in collection)
         {

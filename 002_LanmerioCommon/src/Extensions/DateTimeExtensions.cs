@@ -6,17 +6,17 @@ namespace Lanmerio.Common.Extensions;
 
 public static class DateTimeExtensions
 {
-    public static DateTime YearsAgo(DateTime dateTime, int years)
+    public static DateTime YearsAgo(this DateTime dateTime, int years)
     {
         return dateTime.AddYears(-years);
     }
 
-    public static string ToShortDate(DateTime dateTime)
+    public static string ToShortDate(this DateTime dateTime)
     {
         return dateTime.ToString("dd.MM.yyyy");
     }
 
-    public static string ToLongDate(DateTime dateTime)
+    public static string ToLongDate(this DateTime dateTime)
     {
         return dateTime.ToString("dd.MM.yyyy HH:mm:ss.ffff");
     }
@@ -24,12 +24,12 @@ public static class DateTimeExtensions
     /// <summary>
     /// Fixed +3 hour offset with no time zone lookup; the Kind of the input is not changed.
     /// </summary>
-    public static DateTime UTCToMoscow(DateTime dateTime)
+    public static DateTime UTCToMoscow(this DateTime dateTime)
     {
         return dateTime.AddHours(3);
     }
 
-    public static string ToLongDateWithFullMonth(DateTime dateTime)
+    public static string ToLongDateWithFullMonth(this DateTime dateTime)
     {
         var culture = new CultureInfo("ru-RU");
         // Genitive month names are used for "d MMMM", so these are the ones capitalised; a fresh
@@ -39,7 +39,7 @@ public static class DateTimeExtensions
         return dateTime.ToString("d MMMM yyyy", culture);
     }
 
-    public static string ToDayAndMonth(DateTime dateTime)
+    public static string ToDayAndMonth(this DateTime dateTime)
     {
         var culture = new CultureInfo("ru-RU");
         culture.DateTimeFormat.MonthGenitiveNames = culture.DateTimeFormat.MonthGenitiveNames
@@ -47,7 +47,7 @@ public static class DateTimeExtensions
         return dateTime.ToString("d MMMM", culture);
     }
 
-    public static string ToTransactionDateTime(DateTime dateTime)
+    public static string ToTransactionDateTime(this DateTime dateTime)
     {
         var culture = new CultureInfo("ru-RU");
         culture.DateTimeFormat.MonthGenitiveNames = culture.DateTimeFormat.MonthGenitiveNames
@@ -56,18 +56,18 @@ public static class DateTimeExtensions
         return dateTime.ToString("d MMMM yyyy — hh:mm", culture);
     }
 
-    public static string ToProcessingFormat(DateTime dateTime)
+    public static string ToProcessingFormat(this DateTime dateTime)
     {
         return dateTime.ToString("yyyy-MM-ddTH:mm:ss.fffZ");
     }
 
-    public static int ToTimestamp(DateTime dateTime)
+    public static int ToTimestamp(this DateTime dateTime)
     {
         // Uses the current UTC time, not the argument; the int cast overflows after 2038.
         return (int)(DateTime.UtcNow.Subtract(new DateTime(1970, 1, 1))).TotalSeconds;
     }
 
-    public static string ToMonthAndYear(DateTime dateTime)
+    public static string ToMonthAndYear(this DateTime dateTime)
     {
         var culture = new CultureInfo("ru-RU");
         // "MMMM, yyyy" has no day, so the nominative month names are used and capitalised here.
@@ -76,7 +76,7 @@ public static class DateTimeExtensions
         return dateTime.ToString("MMMM, yyyy", culture);
     }
 
-    public static string ToTimeDayMonthFormat(DateTime dateTime)
+    public static string ToTimeDayMonthFormat(this DateTime dateTime)
     {
         var culture = new CultureInfo("ru-RU");
         // Month names stay lower case here, unlike the other Russian formats.
@@ -87,12 +87,12 @@ public static class DateTimeExtensions
     /// <summary>
     /// Both bounds are inclusive.
     /// </summary>
-    public static bool IsDateIntersected(DateTime date, DateTime start, DateTime end)
+    public static bool IsDateIntersected(this DateTime date, DateTime start, DateTime end)
     {
         return start <= date && date <= end;
     }
 
-    public static decimal GetYearsFromDate(DateTime dateEnd, DateTime dateStart)
+    public static decimal GetYearsFromDate(this DateTime dateEnd, DateTime dateStart)
     {
         // Counts whole months, dropping one when the end day has not reached the start day; for
         // example 15 Jan 2020 to 10 Jul 2021 gives 17 months, 1.4166 years.
@@ -105,13 +105,13 @@ public static class DateTimeExtensions
         return diffMonth / 12M;
     }
         
-    public static int GetDifferenceMonths(DateTime from, DateTime to)
+    public static int GetDifferenceMonths(this DateTime from, DateTime to)
     {
         // Ignores days, so 31 Jan to 1 Feb counts as one month.
         return (to.Year - from.Year) * 12 + to.Month - from.Month;
     }
 
-    public static string GetTodayTomorrowOrDate(DateTimeOffset dateTime)
+    public static string GetTodayTomorrowOrDate(this DateTimeOffset dateTime)
     {
         var result = string.Empty;
         // Only the day of year is compared, so dates in other years can match; past days and

@@ -7,7 +7,7 @@ public static class DictionaryExtensions
     /// <summary>
     /// Entries of b overwrite equal keys in a; a is changed in place and returned.
     /// </summary>
-    public static IDictionary<TKey, TValue> AddOrReplace<TKey, TValue>(IDictionary<TKey, TValue> a, IReadOnlyDictionary<TKey, TValue> b)
+    public static IDictionary<TKey, TValue> AddOrReplace<TKey, TValue>(this IDictionary<TKey, TValue> a, IReadOnlyDictionary<TKey, TValue> b)
     {
 
         foreach(var kv in b)
@@ -28,7 +28,7 @@ public static class DictionaryExtensions
     /// <summary>
     /// Overload for IDictionary sources, with the same overwrite rule as above.
     /// </summary>
-    public static IDictionary<TKey, TValue> AddOrReplace<TKey, TValue>(IDictionary<TKey, TValue> a, IDictionary<TKey, TValue> b)
+    public static IDictionary<TKey, TValue> AddOrReplace<TKey, TValue>(this IDictionary<TKey, TValue> a, IDictionary<TKey, TValue> b)
     {
 
         foreach(var kv in b)

@@ -11,7 +11,7 @@ public static class EnumExtensions
     /// <summary>
     /// Get code from enum
     /// </summary>
-    public static string GetDescription<T>(T source) where T : Enum
+    public static string GetDescription<T>(this T source) where T : Enum
     {
         // Throws for values that are not a single declared member, such as combined flags.
         var fi = source.GetType().GetField(source.ToString()) ?? 
@@ -26,7 +26,7 @@ public static class EnumExtensions
         return attributes[0].Description;
     }
 
-    public static string GetEnumMemberValue<T>(T value) where T : Enum
+    public static string GetEnumMemberValue<T>(this T value) where T : Enum
     {
         // Returns null when the member has no EnumMember attribute or no match is found.
         var memberInfo = typeof(T).GetTypeInfo().DeclaredMembers.SingleOrDefault(x => x.Name == value.ToString());

@@ -10,7 +10,7 @@ public static class FunctionalExtensions
     /// caller's context.
     /// </summary>
     public static async Task<TResult> ToAsync<TSource, TResult>(
-        Task<TSource> sourceTask,
+        this Task<TSource> sourceTask,
         Func<TSource, Task<TResult>> function)
     {
         var func = function;
@@ -20,7 +20,7 @@ public static class FunctionalExtensions
     }
         
     public static async Task<TResult> ToAsync<TSource, TResult>(
-        Task<TSource> sourceTask,
+        this Task<TSource> sourceTask,
         Func<TSource, TResult> function)
     {
         var func = function;
@@ -29,7 +29,7 @@ public static class FunctionalExtensions
     }
 
     public static async Task<TResult> ToAsync<TSource, TResult>(
-        TSource source,
+        this TSource source,
         Func<TSource, Task<TResult>> function)
     {
         return await function(source).ConfigureAwait(false);
@@ -45,7 +45,7 @@ public static class FunctionalExtensions
     /// <summary>
     /// The task is awaited a second time, which returns the result it already completed with.
     /// </summary>
-    public static async Task<TSource> DoAsync<TSource>(Task<TSource> sourceTask, 
+    public static async Task<TSource> DoAsync<TSource>(this Task<TSource> sourceTask, 
         Func<TSource, Task> asyncAction)
     {
         var action = asyncAction;

@@ -9,7 +9,7 @@ namespace Lanmerio.Common.Extensions
         /// <summary>
         /// Any read failure is swallowed and reported as null, so callers must handle null.
         /// </summary>
-        public static async Task<string> GetContentAsyncSafe(HttpResponseMessage httpResponse)
+        public static async Task<string> GetContentAsyncSafe(this HttpResponseMessage httpResponse)
         {
             try
             {

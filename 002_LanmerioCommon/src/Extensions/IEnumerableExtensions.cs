@@ -8,12 +8,12 @@ namespace Lanmerio.Common.Extensions
 {
     public static class IEnumerableExtensions
     {
-        public static IEnumerable<T> Yield<T>(T item)
+        public static IEnumerable<T> Yield<T>(this T item)
         {
             yield return item;
         }
 
-        public static int IndexOf<T>(IEnumerable<T> source, T item)
+        public static int IndexOf<T>(this IEnumerable<T> source, T item)
         {
             var i = 0;
             foreach (var t in source)
@@ -31,7 +31,7 @@ namespace Lanmerio.Common.Extensions
         /// </summary>
         /// <param name="enumerable"></param>
         /// <returns></returns>
-        public static int Count(IEnumerable enumerable)
+        public static int Count(this IEnumerable enumerable)
         {
             if (enumerable == null)
                 return 0;
@@ -48,7 +48,7 @@ namespace Lanmerio.Common.Extensions
             return count;
         }
 
-        public static object ElementAt(IEnumerable items, int position)
+        public static object ElementAt(this IEnumerable items, int position)
         {
             if (items == null)
                 return null;
@@ -66,14 +66,14 @@ namespace Lanmerio.Common.Extensions
         /// <summary>
         /// Returns a new enumerable removing nulls
         /// </summary>
-        public static IEnumerable<T> WhereNotNull<T>(IEnumerable<T> enumerable) where T : class =>
+        public static IEnumerable<T> WhereNotNull<T>(this IEnumerable<T> enumerable) where T : class =>
             enumerable.Where(e => e != null).Select(e => e);
 
-        public static IEnumerable<TResult> SelectNotNull<TSource, TResult>(IEnumerable<TSource> enumerable,
+        public static IEnumerable<TResult> SelectNotNull<TSource, TResult>(this IEnumerable<TSource> enumerable,
             Func<TSource, TResult> selector) where TResult : class =>
             enumerable.Select(selector).Where(x => x != null).Cast<TResult>();
 
-        public static TSource? FirstOrDefaultRecursive<TSource>(IEnumerable<TSource> self, Func<TSource, bool> predicate,
+        public static TSource? FirstOrDefaultRecursive<TSource>(this IEnumerable<TSource> self, Func<TSource, bool> predicate,
             Func<TSource, IEnumerable<TSource>> childEnumerableSelector,
             int maxDepth = 10) where TSource : class
         {
@@ -109,7 +109,7 @@ namespace Lanmerio.Common.Extensions
             return null;
         }
 
-        public static ICollection<T> TakeSafe<T>(ICollection<T> collection, int count)
+        public static ICollection<T> TakeSafe<T>(this ICollection<T> collection, int count)
         {
             // Returns the same instance when nothing needs trimming; only a shorter result is a
             // new list.
@@ -119,12 +119,12 @@ namespace Lanmerio.Common.Extensions
             return collection.Take(count).ToList();
         }
 
-        public static ObservableCollection<T> ToObservableCollection<T>(IEnumerable<T> source)
+        public static ObservableCollection<T> ToObservableCollection<T>(this IEnumerable<T> source)
         {
             return new ObservableCollection<T>(source);
         }
 
-        public static IEnumerable<T> ForEach<T>(IEnumerable<T> enumerable, Action<T> action)
+        public static IEnumerable<T> ForEach<T>(this IEnumerable<T> enumerable, Action<T> action)
         {
             foreach (var item in enumerable)
                 action(item);
@@ -135,7 +135,7 @@ namespace Lanmerio.Common.Extensions
         /// <summary>
         /// Take last count items of an enumerable faster than collection.Skip(collection.Count - count)
         /// </summary>
-        public static IEnumerable<T> TakeEnd<T>(IEnumerable<T> enumerable, int count)
+        public static IEnumerable<T> TakeEnd<T>(this IEnumerable<T> enumerable, int count)
         {
             var c = Count(enumerable);
             // Sequences that are not an ICollection are enumerated twice, once to count and once
@@ -147,7 +147,7 @@ namespace Lanmerio.Common.Extensions
         /// <summary>
         /// Take last count items of an enumerable with an end offset faster than collection.Skip(collection.Count - offset - count)
         /// </summary>
-        public static IEnumerable<T> TakeEnd<T>(IEnumerable<T> enumerable, int count, int endOffset)
+        public static IEnumerable<T> TakeEnd<T>(this IEnumerable<T> enumerable, int count, int endOffset)
         {
             // Offset items are left out of the length before comparing with count, so a short
             // sequence yields everything except its last endOffset items.
@@ -160,7 +160,7 @@ namespace Lanmerio.Common.Extensions
             return TakeEnd(enumerable, count + endOffset).Take(count);
         }
 
-        public static bool ContainsIgnoreCase(IEnumerable<string> enumerable, string str)
+        public static bool ContainsIgnoreCase(this IEnumerable<string> enumerable, string str)
         {
             return enumerable.Any(s => StringExtensions.EqualsIgnoreCase(s, str));
         }

@@ -9,7 +9,7 @@ public static class IntExtensions
     /// Russian plural form of "товар": 1 and 21 take no ending, 2 to 4 take "а", 5 to 20 and 0 take
     /// "ов"; for example 22 gives "22 товара" and 111 gives "111 товаров".
     /// </summary>
-    public static string ToProductsCount(int count)
+    public static string ToProductsCount(this int count)
     {
         var stringCount = $"{count} товар";
         // For negative counts this still works, since the last character is a digit.
@@ -30,7 +30,7 @@ public static class IntExtensions
         return stringCount;
     }
 
-    public static T Clamp<T>(T val, T min, T max) where T : IComparable<T>
+    public static T Clamp<T>(this T val, T min, T max) where T : IComparable<T>
     {
         if (val.CompareTo(min) < 0)
         {

@@ -10,7 +10,7 @@ public static class LinkedListExtensions
     /// Yields nodes lazily, so Next is read after each yield; removing the current node during the
     /// loop ends it early.
     /// </summary>
-    public static IEnumerable<LinkedListNode<T>> EnumerateNodes<T>(LinkedList<T> list)
+    public static IEnumerable<LinkedListNode<T>> EnumerateNodes<T>(this LinkedList<T> list)
     {
         var node = list.First;
         while (node != null)

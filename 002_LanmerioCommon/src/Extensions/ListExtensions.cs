@@ -6,27 +6,27 @@ namespace Lanmerio.Common.Extensions;
 
 public static class ListExtensions
 {
-    public static bool IsNullOrEmpty<T>(IReadOnlyList<T> list)
+    public static bool IsNullOrEmpty<T>(this IReadOnlyList<T> list)
     {
         return list == null || list.Count <= 0;
     }
 
-    public static bool IsNullOrEmpty<T>(List<T> list)
+    public static bool IsNullOrEmpty<T>(this List<T> list)
     {
         return list == null || list.Count <= 0;
     }
         
-    public static bool IsNotNullOrEmpty<T>(List<T> list)
+    public static bool IsNotNullOrEmpty<T>(this List<T> list)
     {
         return list != null && list.Count > 0;
     }
 
-    public static bool IsNotNullOrEmpty(IList list)
+    public static bool IsNotNullOrEmpty(this IList list)
     {
         return list != null && list.Count > 0;
     }
         
-    public static int IndexOfIgnoreCase(IList<string> @this, string str)
+    public static int IndexOfIgnoreCase(this IList<string> @this, string str)
     {
         for (int i = 0; i < @this.Count; i++)
         {

@@ -8,12 +8,12 @@ namespace Lanmerio.Common.Extensions;
 
 public static class ObservableCollectionExtensions
 {
-    public static ReadOnlyObservableCollection<T> AsReadOnly<T>(ObservableCollection<T> source)
+    public static ReadOnlyObservableCollection<T> AsReadOnly<T>(this ObservableCollection<T> source)
     {
         return new ReadOnlyObservableCollection<T>(source);
     }
         
-    public static void SubscribeToCollectionChanged<TItem>(ObservableCollection<TItem> collection,
+    public static void SubscribeToCollectionChanged<TItem>(this ObservableCollection<TItem> collection,
                                                            Action<NotifyCollectionChangedEventArgs> action,
                                                            ICollection<IDisposable> disposables) 
     {

@@ -5,7 +5,7 @@ namespace Lanmerio.Common.Extensions
         /// <summary>
         /// A null reference or a collected target is skipped without calling the action.
         /// </summary>
-        public static void Invoke<T>(WeakReference<T>? @this, Action<T> action) where T : class
+        public static void Invoke<T>(this WeakReference<T>? @this, Action<T> action) where T : class
         {
             if (@this == null)
             {
@@ -22,7 +22,7 @@ namespace Lanmerio.Common.Extensions
         /// The func always runs; it gets null when the reference is null or its target was
         /// collected, so it must handle null.
         /// </summary>
-        public static R Invoke<T, R>(WeakReference<T>? @this, Func<T?, R> func) where T : class
+        public static R Invoke<T, R>(this WeakReference<T>? @this, Func<T?, R> func) where T : class
         {
             if (@this == null)
             {
@@ -41,7 +41,7 @@ namespace Lanmerio.Common.Extensions
         /// Returns a completed task instead of running the action when there is no live target, so
         /// callers can always await the result.
         /// </summary>
-        public static Task InvokeAsync<T>(WeakReference<T>? @this, Func<T, Task> asyncAction) where T : class
+        public static Task InvokeAsync<T>(this WeakReference<T>? @this, Func<T, Task> asyncAction) where T : class
         {
             if (@this == null)
             {

@@ -14,6 +14,19 @@ internal class ObservableConcatCollection<T> : ObservableCollection<T>
 
     protected new List<T> Items => (List<T>)base.Items;
 
+    public ObservableConcatCollection(IEnumerable<IList<T>> sources)
+    {
+        _sources = sources.ToArray();
+        _lastCounts = new Dictionary<IList<T>, int>();
+        foreach (var source in _sources)
+        {
+            _lastCounts[source] = source.Count;
+            Items.AddRange(source);
+            ((INotifyCollectionChanged)source).CollectionChanged += OnSourceCollectionChanged;
+            ((INotifyPropertyChanged)source).PropertyChanged += OnSourcePropertyChanged;
+        }
+    }
+
     #region Methods
 
     private int GetCollectionOffset(IList<T> collection)

@@ -23,7 +23,7 @@ namespace Lanmerio.Common.Base.Errors.Service
         /// Never throws for a failed call: any exception from awaiting the task becomes a failed
         /// Result carrying a ServiceError.
         /// </summary>
-        public static async Task<CSharpFunctionalExtensions.Result<T, ServiceError>> CatchErrors<T>(Task<T> apiCall) where T : class
+        public static async Task<CSharpFunctionalExtensions.Result<T, ServiceError>> CatchErrors<T>(this Task<T> apiCall) where T : class
         {
             try
             {
@@ -35,7 +35,7 @@ namespace Lanmerio.Common.Base.Errors.Service
             }
         }
 
-        public static async Task<CSharpFunctionalExtensions.Result<T, ServiceError>> ExceptionToFailure<T>(Exception @this)
+        public static async Task<CSharpFunctionalExtensions.Result<T, ServiceError>> ExceptionToFailure<T>(this Exception @this)
             where T : class
         {
             var error = await IdentifyServiceError<T>(@this).ConfigureAwait(false);

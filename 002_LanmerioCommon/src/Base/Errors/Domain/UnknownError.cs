@@ -1,0 +1,7 @@
+namespace Lanmerio.Common.Base.Errors.Domain
+{
+    /// <summary>
+    /// No other error matches.
+    /// </summary>
+    public class UnknownError : DomainError { }
+}

@@ -1,0 +1,11 @@
+namespace Lanmerio.Common.Base.Errors.Service
+{
+    public enum ConnectionErrorType
+    {
+        NoInternet,
+        HostConnectionProblem,
+        UntrustedCertificate,
+        QratorError,
+        NetworkChangedError
+    }
+}

@@ -1,0 +1,9 @@
+namespace Lanmerio.Common.Common
+{
+	public enum FullscreenErrorType
+	{
+		UnknownError,
+		Retry,
+		IncorrectAddress
+	}
+}

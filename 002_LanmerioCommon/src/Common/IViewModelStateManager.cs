@@ -1,0 +1,9 @@
+using Lanmerio.Common.Base;
+
+namespace Lanmerio.Common.Common
+{
+	public interface IViewModelStateManager
+	{
+		void Started(ScreenViewModel vm);
+	}
+}

@@ -1,0 +1,12 @@
+namespace Lanmerio.Common.Common
+{
+	public enum SnackbarImage
+	{
+		None,
+		NoImage,
+		Attention,
+		Error,
+		Success,
+		Warning
+	}
+}
