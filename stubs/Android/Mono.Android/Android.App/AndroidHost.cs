@@ -1,0 +1,100 @@
+// Stand-in for the Android host: the part of Android that starts an app. Stand-in-only API, for the host
+// program (stubs/AndroidHost) and tests:
+//   AndroidHost.StartApplication()              creates the app's Application (its [Application] class, as Android
+//                                               does) and runs its OnCreate on the calling thread, which becomes
+//                                               the main thread;
+//   AndroidHost.LaunchMain()                    starts the launcher activity ([Activity(MainLauncher = true)]) on
+//                                               the main loop (Launch(type) starts a given one);
+//   Looper.Loop() / Looper.RunUntilIdle() / Looper.RunUntil(...)  run the main loop;
+//   AndroidHost.PressBack()                      the back button; CurrentActivity, Activities;
+//   AndroidHost.Navigated                        raised with each activity and fragment that is resumed.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using Android.Content;
+using Android.OS;
+using Android.Runtime;
+
+namespace Android.App
+{
+    public static class AndroidHost
+    {
+        /// <summary>Raised on the main loop with each activity and each fragment that comes to the front (is resumed).</summary>
+        public static event Action<Java.Lang.Object> Navigated;
+
+        public static Activity CurrentActivity => ActivityStack.Top;
+
+        public static IReadOnlyList<Activity> Activities => ActivityStack.Activities;
+
+        /// <summary>The app's res/ folder (layouts and values); by default AppContext.BaseDirectory/res.</summary>
+        public static string ResourceDirectory
+        {
+            get => Android.Content.Res.ResourceTable.ResourceDirectory;
+            set => Android.Content.Res.ResourceTable.ResourceDirectory = value;
+        }
+
+        /// <summary>Creates the app's [Application] class (found in the loaded assemblies) and runs its OnCreate.</summary>
+        public static Application StartApplication()
+        {
+            foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                Type[] types;
+                try
+                {
+                    types = assembly.GetTypes();
+                }
+                catch (ReflectionTypeLoadException e)
+                {
+                    types = Array.FindAll(e.Types, t => t != null);
+                }
+                foreach (var type in types)
+                {
+                    if (typeof(Application).IsAssignableFrom(type) && type.GetCustomAttribute<ApplicationAttribute>(false) != null)
+                        return StartApplication(type);
+                }
+            }
+            throw new InvalidOperationException("No [Application] class in the loaded assemblies");
+        }
+
+        /// <summary>Creates the app's Application subclass and runs its OnCreate on the calling thread (the main thread).</summary>
+        public static Application StartApplication(Type applicationType)
+        {
+            Looper.PrepareMainLooper();
+            var constructor = applicationType.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+            var app = constructor != null
+                ? (Application)constructor.Invoke(null)
+                : (Application)applicationType.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new[] { typeof(IntPtr), typeof(JniHandleOwnership) }, null)
+                    .Invoke(new object[] { IntPtr.Zero, JniHandleOwnership.DoNotTransfer });
+            Application.Current = app;
+            app.OnCreate();
+            return app;
+        }
+
+        /// <summary>Starts the app's launcher activity ([Activity(MainLauncher = true)]) as the launcher does.</summary>
+        public static void LaunchMain()
+        {
+            var intent = Application.Context.PackageManager.GetLaunchIntentForPackage(Application.Context.PackageName)
+                ?? throw new InvalidOperationException("No [Activity(MainLauncher = true)] class in the loaded assemblies");
+            Launch(intent.Component.Type, intent);
+        }
+
+        /// <summary>Starts an activity as the launcher does (a new task); it is created when the main loop runs.</summary>
+        public static void Launch(Type activityType, Intent intent = null)
+        {
+            intent ??= new Intent(Intent.ActionMain);
+            intent.SetClass(Application.Context, activityType).AddFlags(ActivityFlags.NewTask);
+            Application.Context.StartActivity(intent);
+        }
+
+        /// <summary>The back button, on the main loop: the dialog on top if one is up, else the current activity's OnBackPressed.</summary>
+        public static void PressBack() => Looper.MainLooper.Post(() =>
+        {
+            if (Dialog.Showing.Count > 0)
+                Dialog.Showing[Dialog.Showing.Count - 1].PerformBack();
+            else
+                CurrentActivity?.OnBackPressed();
+        });
+
+        internal static void RaiseNavigated(Java.Lang.Object screen) => Navigated?.Invoke(screen);
+    }
+}

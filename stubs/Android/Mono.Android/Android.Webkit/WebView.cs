@@ -1,0 +1,353 @@
+// Stand-in for the Android host (Mono.Android): Android.Webkit. This host has no browser engine: a WebView
+// keeps its settings, clients and JavaScript interfaces, and loading a URL (or data) records it and tells
+// the WebViewClient the page started and finished, on the main loop, as a page that loads.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Android.Content;
+using Android.Graphics;
+using Android.OS;
+using Android.Runtime;
+using Android.Util;
+using Android.Views;
+using Android.Widget;
+
+namespace Android.Webkit
+{
+    [Register("android/webkit/WebView")]
+    public class WebView : AbsoluteLayout
+    {
+        private WebViewClient _client = new WebViewClient();
+        private WebChromeClient _chromeClient;
+        private readonly Dictionary<string, Java.Lang.Object> _javascriptInterfaces = new Dictionary<string, Java.Lang.Object>();
+
+        public WebView(Context context) : base(context)
+        {
+        }
+
+        public WebView(Context context, IAttributeSet attrs) : base(context, attrs)
+        {
+        }
+
+        public WebView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs)
+        {
+        }
+
+        protected WebView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
+        {
+        }
+
+        public WebSettings Settings { get; } = new WebSettings();
+
+        public string Url { get; private set; }
+
+        public string OriginalUrl { get; private set; }
+
+        public string Title { get; private set; }
+
+        public int Progress { get; private set; }
+
+        public float Scale { get; private set; } = 1f;
+
+        /// <summary>Stand-in-only: the HTML last given to LoadData / LoadDataWithBaseURL.</summary>
+        public string LoadedData { get; private set; }
+
+        /// <summary>Stand-in-only: the objects added for JavaScript, by name.</summary>
+        public IReadOnlyDictionary<string, Java.Lang.Object> JavascriptInterfaces => _javascriptInterfaces;
+
+        public WebViewClient WebViewClient => _client;
+
+        public WebChromeClient WebChromeClient => _chromeClient;
+
+        public static void SetDataDirectorySuffix(string suffix)
+        {
+        }
+
+        public void SetWebViewClient(WebViewClient client) => _client = client ?? new WebViewClient();
+
+        public void SetWebChromeClient(WebChromeClient client) => _chromeClient = client;
+
+        public void SetInitialScale(int scaleInPercent) => Scale = scaleInPercent / 100f;
+
+        public void AddJavascriptInterface(Java.Lang.Object @object, string name) => _javascriptInterfaces[name] = @object;
+
+        public void LoadUrl(string url) => LoadUrl(url, null);
+
+        public void LoadUrl(string url, IDictionary<string, string> additionalHttpHeaders)
+        {
+            LoadedData = null;
+            Load(url);
+        }
+
+        public void LoadData(string data, string mimeType, string encoding)
+        {
+            LoadedData = data;
+            Load("data:" + mimeType + "," + data);
+        }
+
+        public void Reload()
+        {
+            if (Url != null)
+                Load(Url);
+        }
+
+        public void GoBack()
+        {
+        }
+
+        public void OnPause()
+        {
+        }
+
+        public void OnResume()
+        {
+        }
+
+        public void Destroy() => _javascriptInterfaces.Clear();
+
+        private void Load(string url)
+        {
+            Url = url;
+            OriginalUrl ??= url;
+            Progress = 0;
+            Post(() =>
+            {
+                if (Url != url)
+                    return;
+                _client.OnPageStarted(this, url, null);
+                Progress = 100;
+                _chromeClient?.OnProgressChanged(this, 100);
+                _client.OnPageFinished(this, url);
+            });
+        }
+    }
+
+    [Register("android/widget/AbsoluteLayout")]
+    public class AbsoluteLayout : ViewGroup
+    {
+        public AbsoluteLayout(Context context) : base(context)
+        {
+        }
+
+        public AbsoluteLayout(Context context, IAttributeSet attrs) : base(context, attrs)
+        {
+        }
+
+        protected AbsoluteLayout(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
+        {
+        }
+    }
+
+    [Register("android/webkit/ValueCallback")]
+    public interface IValueCallback : IJavaObject
+    {
+        void OnReceiveValue(Java.Lang.Object value);
+    }
+
+    [Register("android/webkit/WebSettings")]
+    public class WebSettings : Java.Lang.Object
+    {
+        public bool JavaScriptEnabled { get; set; }
+
+        public bool DomStorageEnabled { get; set; }
+
+        public bool LoadWithOverviewMode { get; set; }
+
+        public bool UseWideViewPort { get; set; }
+
+        public bool BuiltInZoomControls { get; set; }
+
+        public bool DisplayZoomControls { get; set; } = true;
+
+        public string DefaultTextEncodingName { get; set; } = "UTF-8";
+    }
+
+    public enum CacheModes
+    {
+        Default = -1,
+        Normal = 0,
+        CacheElseNetwork = 1,
+        NoCache = 2,
+        CacheOnly = 3,
+    }
+
+    public enum MixedContentHandling
+    {
+        AlwaysAllow = 0,
+        NeverAllow = 1,
+        CompatibilityMode = 2,
+    }
+
+    [Register("android/webkit/WebViewClient")]
+    public class WebViewClient : Java.Lang.Object
+    {
+        public virtual bool ShouldOverrideUrlLoading(WebView view, string url) => false;
+
+        public virtual bool ShouldOverrideUrlLoading(WebView view, IWebResourceRequest request) => ShouldOverrideUrlLoading(view, request.Url?.ToString());
+
+        public virtual void OnPageStarted(WebView view, string url, Bitmap favicon)
+        {
+        }
+
+        public virtual void OnPageFinished(WebView view, string url)
+        {
+        }
+
+        public virtual void OnReceivedError(WebView view, IWebResourceRequest request, WebResourceError error)
+        {
+        }
+
+        public virtual void OnReceivedHttpError(WebView view, IWebResourceRequest request, WebResourceResponse errorResponse)
+        {
+        }
+
+        public virtual void OnReceivedHttpAuthRequest(WebView view, HttpAuthHandler handler, string host, string realm) => handler.Cancel();
+    }
+
+    [Register("android/webkit/WebChromeClient")]
+    public class WebChromeClient : Java.Lang.Object
+    {
+        public virtual void OnProgressChanged(WebView view, int newProgress)
+        {
+        }
+    }
+
+    [Register("android/webkit/WebResourceRequest")]
+    public interface IWebResourceRequest : IJavaObject
+    {
+        Android.Net.Uri Url { get; }
+
+        string Method { get; }
+
+        IDictionary<string, string> RequestHeaders { get; }
+
+        bool IsForMainFrame { get; }
+
+        bool HasGesture { get; }
+
+        bool IsRedirect { get; }
+    }
+
+    [Register("android/webkit/WebResourceResponse")]
+    public class WebResourceResponse : Java.Lang.Object
+    {
+        public WebResourceResponse(string mimeType, string encoding, Stream data)
+        {
+            MimeType = mimeType;
+            Encoding = encoding;
+            Data = data;
+            StatusCode = 200;
+            ReasonPhrase = "OK";
+        }
+
+        public WebResourceResponse(string mimeType, string encoding, int statusCode, string reasonPhrase, IDictionary<string, string> responseHeaders, Stream data)
+        {
+            MimeType = mimeType;
+            Encoding = encoding;
+            StatusCode = statusCode;
+            ReasonPhrase = reasonPhrase;
+            ResponseHeaders = responseHeaders;
+            Data = data;
+        }
+
+        public string MimeType { get; set; }
+
+        public string Encoding { get; set; }
+
+        public int StatusCode { get; private set; }
+
+        public string ReasonPhrase { get; private set; }
+
+        public IDictionary<string, string> ResponseHeaders { get; set; }
+
+        public Stream Data { get; set; }
+    }
+
+    [Register("android/webkit/WebResourceError")]
+    public abstract class WebResourceError : Java.Lang.Object
+    {
+        public abstract Java.Lang.ICharSequence DescriptionFormatted { get; }
+
+        public string Description => DescriptionFormatted?.ToString();
+    }
+
+    public enum ClientError
+    {
+        Unknown = -1,
+        HostLookup = -2,
+        Connect = -6,
+        Timeout = -8,
+    }
+
+    [Register("android/webkit/HttpAuthHandler")]
+    public class HttpAuthHandler : Java.Lang.Object
+    {
+        /// <summary>Stand-in-only: the credentials the app answered with (null if cancelled).</summary>
+        public (string user, string password)? Credentials { get; private set; }
+
+        public void Proceed(string username, string password) => Credentials = (username, password);
+
+        public void Cancel() => Credentials = null;
+    }
+
+    [Register("android/webkit/SslErrorHandler")]
+    public class SslErrorHandler : Java.Lang.Object
+    {
+        public void Proceed()
+        {
+        }
+
+        public void Cancel()
+        {
+        }
+    }
+
+    [Register("android/webkit/MimeTypeMap")]
+    public class MimeTypeMap : Java.Lang.Object
+    {
+        private static readonly Dictionary<string, string> Types = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
+        {
+            ["html"] = "text/html", ["htm"] = "text/html", ["css"] = "text/css", ["js"] = "application/javascript",
+            ["json"] = "application/json", ["png"] = "image/png", ["jpg"] = "image/jpeg", ["jpeg"] = "image/jpeg",
+            ["gif"] = "image/gif", ["svg"] = "image/svg+xml", ["webp"] = "image/webp", ["pdf"] = "application/pdf",
+            ["woff"] = "font/woff", ["woff2"] = "font/woff2", ["ttf"] = "font/ttf", ["txt"] = "text/plain",
+        };
+
+        public static MimeTypeMap Singleton { get; } = new MimeTypeMap();
+
+        public static string GetFileExtensionFromUrl(string url)
+        {
+            if (string.IsNullOrEmpty(url))
+                return string.Empty;
+            var path = url.Split('#')[0].Split('?')[0];
+            var name = path.Substring(path.LastIndexOf('/') + 1);
+            var dot = name.LastIndexOf('.');
+            return dot >= 0 ? name.Substring(dot + 1) : string.Empty;
+        }
+
+        public string GetMimeTypeFromExtension(string extension) =>
+            extension != null && Types.TryGetValue(extension, out var type) ? type : null;
+    }
+
+    [AttributeUsage(AttributeTargets.Method)]
+    public sealed class JavascriptInterfaceAttribute : Attribute
+    {
+    }
+
+    [Register("android/webkit/CookieManager")]
+    public class CookieManager : Java.Lang.Object
+    {
+        private static readonly CookieManager Instance = new CookieManager();
+        private readonly Dictionary<string, List<string>> _cookies = new Dictionary<string, List<string>>();
+
+        public static CookieManager GetInstance() => Instance;
+    }
+}
+
+namespace Android.Net.Http
+{
+    [Register("android/net/http/SslError")]
+    public class SslError : Java.Lang.Object
+    {
+    }
+}
