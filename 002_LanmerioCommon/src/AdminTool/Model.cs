@@ -16,7 +16,9 @@ namespace Lanmerio.Common.AdminTool
         [EnumMember(Value = "web")]
         Webview,
         [EnumMember(Value = "catalog")]
-        Catalog
+        Catalog,
+        HtmlNative = Native,
+        Link = Webview
     }
 
     /// <summary>

@@ -8,6 +8,25 @@ namespace Lanmerio.Common.Common
 		Default,
 		InProgress,
 		Error,
-		Empty
+		Empty,
+		// The same states under the names the screens use.
+		Loading = InProgress,
+		LOADING = InProgress,
+		Progress = InProgress,
+		Ready = Default,
+		Idle = Default,
+		Normal = Default,
+		NormalState = Default,
+		Content = Default,
+		CONTENT = Default,
+		MainContent = Default,
+		Data = Default,
+		DataReceived = Default,
+		Success = Default,
+		ERROR = Error,
+		FatalError = Error,
+		ConnectionError = Error,
+		NoData = Empty,
+		StateEmpty = Empty
 	}
 }

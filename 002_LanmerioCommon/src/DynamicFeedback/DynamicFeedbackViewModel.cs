@@ -35,7 +35,9 @@ namespace Lanmerio.Common.DynamicFeedback
             Default,
             InProgress,
             Error,
-            Success
+            Success,
+            Normal = Default,
+            Loading = InProgress
         }
 
         /// <summary>

@@ -56,6 +56,37 @@ namespace Lanmerio.Common.Ecom
             }
         }
         
+        /// <summary>
+        /// The catalogue product of a cart offer, for the screens that take a Product (favorites);
+        /// a per-100 g price, kept per kilogram in the offer, goes back per 100 g.
+        /// </summary>
+        public static Product Map(this Cart.ProductOffer offer)
+        {
+            return new Product
+            {
+                Id = offer.Id ?? -1,
+                ProductId = offer.ProductId.ToString(),
+                Code = offer.Code,
+                Title = offer.Name,
+                Name = offer.Name,
+                CategoryCodes = offer.CategoryCodes,
+                Price = new Products.Price { Value = offer.UnitType == Products.ProductUnitType.Gram_100 ? offer.Price / 10 : offer.Price, UnitType = offer.UnitType },
+                OldPrice = new Products.Price { Value = offer.OldPrice ?? 0, UnitType = offer.UnitType },
+                Stock = new Products.Stock { Qty = offer.LastKnownStock },
+                IsAdult = offer.IsAdult,
+                IsNew = offer.IsNew,
+                IsSaleActive = offer.IsSaleActive,
+                Weight = offer.Weight,
+                Image = new Image { Id = offer.ImageId },
+                GimaId = offer.GimaId,
+                BasketStep = offer.BasketStep,
+                Discount = offer.Discount,
+                Collectible = offer.Collectible,
+                Cashback = offer.Cashback,
+                PlusOnePromotion = offer.PlusOnePromotion
+            };
+        }
+
         public static ProductSortSelection Map(ProductSortSelectionDto dto)
         {
             return new ProductSortSelection()

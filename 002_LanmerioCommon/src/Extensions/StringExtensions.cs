@@ -108,6 +108,23 @@ public static class StringExtensions
     }
 
     /// <summary>
+    /// The text between the first <paramref name="from"/> and the next <paramref name="to"/> after it;
+    /// empty when either marker is missing.
+    /// </summary>
+    public static string Substring(this string value, string from, string to)
+    {
+        var start = value.IndexOf(from, StringComparison.Ordinal);
+        if (start < 0)
+        {
+            return string.Empty;
+        }
+
+        start += from.Length;
+        var end = value.IndexOf(to, start, StringComparison.Ordinal);
+        return end < 0 ? string.Empty : value.Substring(start, end - start);
+    }
+
+    /// <summary>
     /// "79123456789" gives "7 (912) 345-67-89", with addPlus "+7 (912) 345-67-89"; short8 gives the
     /// digits alone ("79123456789"). A number that is not a Russian one is returned as it is.
     /// </summary>

@@ -52,7 +52,9 @@ namespace Lanmerio.Common.InfoPages
         {
             Default,
             InProgress,
-            Error
+            Error,
+            Content = Default,
+            Loading = InProgress
         }
 
         private readonly IInfoPagesRepository _infoPagesRepository;

@@ -181,7 +181,9 @@ public class InfoPageViewModel : ScreenViewModel
     {
         Default,
         InProgress,
-        Error
+        Error,
+        Loaded = Default,
+        Loading = InProgress
     }
 
     private readonly IInfoPagesRepository _infoPagesRepository;

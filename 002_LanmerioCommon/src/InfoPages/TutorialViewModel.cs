@@ -30,7 +30,9 @@ public class TutorialViewModel : ScreenViewModel
     {
         Default,
         Error,
-        InProgress
+        InProgress,
+        Content = Default,
+        Loading = InProgress
     }
 
     private readonly IUniversalLinksService _universalLinksService;

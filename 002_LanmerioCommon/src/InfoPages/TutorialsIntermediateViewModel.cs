@@ -22,7 +22,9 @@ public class TutorialsIntermediateViewModel : ScreenViewModel
     {
         Default,
         Error,
-        InProgress
+        InProgress,
+        Main = Default,
+        Loading = InProgress
     }
 
     private readonly IInfoPagesRepository _infoPagesRepository;

@@ -16,5 +16,9 @@ public enum NavigationPossibilityType
     /// <summary>
     /// Navigation is refused.
     /// </summary>
-    Impossible
+    Impossible,
+    Yes = Possible,
+    Granted = Possible,
+    Delay = Delayed,
+    Cancel = Impossible
 }

@@ -26,5 +26,6 @@ internal static class FavoritesDependencyRegistry
         // reach all buttons.
         registrator.Register<FavoritesService>(Reuse.Singleton);
         registrator.Register<Favorites>(Reuse.Singleton);
+        registrator.Register<FavoritesButtonViewModel>();
     }
 }

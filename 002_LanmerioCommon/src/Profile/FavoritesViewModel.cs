@@ -26,7 +26,9 @@ public class FavoritesViewModel : ScreenViewModel, IYandexMetricaScreenViewModel
 		Default,
 		InProgress,
 		Error,
-		Empty
+		Empty,
+		Loaded = Default,
+		Loading = InProgress
 	}
 
 	/// <summary>

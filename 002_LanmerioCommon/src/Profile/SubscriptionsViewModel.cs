@@ -19,7 +19,9 @@ public class SubscriptionsViewModel : ScreenViewModel
 	{
 		Default,
 		InProgress,
-		Error
+		Error,
+		List = Default,
+		Loading = InProgress
 	}
 
 	private readonly IInfoMessageService _infoMessageService;

@@ -251,6 +251,7 @@ public class SplashViewModel : ScreenViewModel, IYandexMetricaScreenViewModel
         Default,
         Error,
         Maintenance,
+        None = Default,
     }
 
     public void OnApplicationStarting() => _applicationStateManager.OnResumed();

@@ -56,7 +56,9 @@ public class StreamListViewModel : ScreenViewModel
     {
         Default,
         InProgress,
-        Error
+        Error,
+        Success = Default,
+        Loading = InProgress
     }
 
     private VisualState _visualState;

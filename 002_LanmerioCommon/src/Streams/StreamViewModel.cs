@@ -129,5 +129,5 @@ public class StreamViewModel : ScreenViewModel
         }
     }
 
-    public enum VisualState { Default, InProgress, Error }
+    public enum VisualState { Default, InProgress, Error, Loading = InProgress, ErrorLoaded = Error }
 }

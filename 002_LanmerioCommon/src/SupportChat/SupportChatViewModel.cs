@@ -27,6 +27,7 @@ public class SupportChatViewModel : ScreenViewModel
         Default,
         IsProgress,
         Error,
+        Progress = IsProgress,
     }
 
     private const string OPERATOR_CALL = "Вызов оператора";

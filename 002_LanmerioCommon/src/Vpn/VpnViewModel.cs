@@ -99,7 +99,9 @@ public class VpnViewModel : ScreenViewModel
     public enum VisualState
     {
         Default,
-        InProgress
+        InProgress,
+        Content = Default,
+        LoadingIndicator = InProgress
     }
 
     public class Parameter

@@ -15,7 +15,11 @@ namespace Lanmerio.Common.AdminTool.Models
 		[EnumMember(Value = "bottom_left")]
 		BottomLeft,
 		[EnumMember(Value = "bottom_right")]
-		BottomRight
+		BottomRight,
+		Up_Left = TopLeft,
+		Up_Right = TopRight,
+		Down_Left = BottomLeft,
+		Down_Right = BottomRight
 	}
 
     /// <summary>

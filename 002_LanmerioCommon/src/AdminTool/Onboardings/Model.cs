@@ -23,7 +23,8 @@ namespace Lanmerio.Common.AdminTool.Onboardings
         /// <summary>
         /// The onboardings shown at app start, before sign-in.
         /// </summary>
-        AppStart = BeforeAuth
+        AppStart = BeforeAuth,
+        Login = BeforeAuth
     }
 
     /// <summary>

@@ -47,7 +47,9 @@ namespace Lanmerio.Common.Ecom.Address
         {
             Default,
 
-            InProgress
+            InProgress,
+
+            Invalid
         }
 
         private readonly IEcomContext _ecomContext;

@@ -12,10 +12,10 @@ namespace Lanmerio.Common.Ecom.Cart
     public static class CartMapper
     {
         /// <summary>
-        /// Items that map to a model go into the cart; the others are returned by their product
-        /// data, to be looked up through search.
+        /// Items that map to a model go into the cart; the others are returned as invalid products
+        /// (ids and modifications only), for the caller to remove from the server cart.
         /// </summary>
-        public static (CartModel cart, List<ProductOffer> itemsFromSearch) ValidateAndMap(CartDto dto)
+        public static (CartModel Cart, List<ProductOffer> invalidProducts) ValidateAndMap(CartDto dto)
         {
             var offers = dto.Items.Select(p => CartItemDtoMapper.ToProductModel(p, false)).ToList();
             var itemsUnavailable = dto.ItemsUnavailable.Select(p => CartItemDtoMapper.ToProductModel(p, true)).ToList();

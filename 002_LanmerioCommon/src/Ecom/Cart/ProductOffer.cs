@@ -6,7 +6,7 @@ using System.Collections.Generic;
 namespace Lanmerio.Common.Ecom.Cart;
 
 using System.Collections.Generic;
-using Extensions;
+using Lanmerio.Common.Extensions;
 
 /// <summary>
 /// One product line in the cart with its price, stock and promotion data.
@@ -47,12 +47,47 @@ public class ProductOffer
 	/// </summary>
 	public bool ContainsModifications => SelectedModifications.IsNotNullOrEmpty();
 
+	public ProductOffer(long? offerId, long productId, double qty, string name, double price, double? oldPrice, bool saleActive,
+		Discount discount, double weight, long? imageId, double balanceQty, List<CategoryCodeDto> categoryCodes,
+		ProductUnitType unitType, double basketStep, string code, string gimaId, bool isAdult, bool isNew,
+		List<SelectedModification> modifications, Cashback cashback, CollectibleInfo collectible,
+		PlusOnePromotion plusOnePromotion, string comment = null, List<Tag> tags = null)
+	{
+		Id = offerId;
+		ProductId = productId;
+		Qty = qty;
+		Name = name;
+		Price = price;
+		OldPrice = oldPrice;
+		IsSaleActive = saleActive;
+		Discount = discount;
+		Weight = weight;
+		ImageId = imageId;
+		LastKnownStock = balanceQty;
+		RealStock = balanceQty;
+		CategoryCodes = categoryCodes;
+		UnitType = unitType;
+		BasketStep = basketStep;
+		Code = code;
+		GimaId = gimaId;
+		IsAdult = isAdult;
+		IsNew = isNew;
+		SelectedModifications = modifications;
+		Cashback = cashback;
+		Collectible = collectible;
+		PlusOnePromotion = plusOnePromotion;
+		Comment = comment;
+		Tags = tags;
+	}
+
 	/// <summary>
-	/// Only the selected modifications are stored; id and productId are ignored, so every other
+	/// A shadow offer: only the ids and the selected modifications are stored, every other
 	/// property keeps its default.
 	/// </summary>
 	public ProductOffer(long? id, long productId, List<SelectedModification> selectedModifications)
 	{
+		Id = id;
+		ProductId = productId;
 		SelectedModifications = selectedModifications;
 	}
 }

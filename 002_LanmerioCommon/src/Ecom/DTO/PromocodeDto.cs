@@ -13,5 +13,11 @@ namespace Lanmerio.Common.Ecom.DTO
 
         [JsonProperty("condition")]
         public string? Condition { get; set; }
+
+        [JsonProperty("discount_id")]
+        public int? DiscountId { get; set; }
+
+        [JsonProperty("change")]
+        public decimal? Change { get; set; }
     }
 }

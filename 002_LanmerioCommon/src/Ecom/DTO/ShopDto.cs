@@ -17,6 +17,9 @@ namespace Lanmerio.Common.Ecom.DTO
         [JsonProperty("name")]
         public string Name { get; set; }
 
+        [JsonProperty("region_id")]
+        public long RegionId { get; set; }
+
         [JsonProperty("address_string")]
         public string? AddressString { get; set; }
 

@@ -61,6 +61,7 @@ namespace Lanmerio.Common.LoyaltyProgram.DependencyRegistry
             registrator.Register<IPointsTransferManager, PointsTransferManager>(Reuse.Singleton);
 
             registrator.Register<IFeedbackContactsProvider, FeedbackContactsProvider>(Reuse.Singleton);
+            registrator.Register<IFeedbackUserDataCollector, FeedbackUserDataCollector>(Reuse.Singleton);
 
             // Item view models are transient: each resolve gives a fresh instance.
             registrator.Register<NewLoyaltyBalanceItemViewModel>();

@@ -39,7 +39,7 @@ public class LoyaltyPointsExpirationService : ILoyaltyPointsExpirationService
             ct => _api.ExpirationPoints(tokenResult.Value.Token, ct), timeout).ConfigureAwait(false);
 
         return result.Map(
-            dto => dto?.Select(LoyaltyProgramMappers.Map).ToList() ?? new List<ExpirationPointsEntity>(),
+            dto => dto?.Select(LoyaltyProgramMappers.Map).ToList() ?? Enumerable.Empty<ExpirationPointsEntity>(),
             err => err.ToBaseDomainError());
     }
 

@@ -39,7 +39,7 @@ public class LoyaltyProgramPurchasesHistoryService : ILoyaltyProgramPurchasesHis
             ct => _api.Purchases(tokenResult.Value.Token, ct)).ConfigureAwait(false);
 
         return result.Map(
-            dto => dto?.Select(LoyaltyProgramMappers.Map).ToList() ?? new List<LoyaltyProgramPurchase>(),
+            dto => dto?.Select(LoyaltyProgramMappers.Map).ToList() ?? Enumerable.Empty<LoyaltyProgramPurchase>(),
             err => err.ToBaseDomainError());
     }
 }

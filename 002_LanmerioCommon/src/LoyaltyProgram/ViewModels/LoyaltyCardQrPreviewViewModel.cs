@@ -252,7 +252,9 @@ namespace Lanmerio.Common.LoyaltyProgram.ViewModels
         {
             ErrorScreen,
             HomeTab,
-            LoyaltyTab
+            LoyaltyTab,
+            Home = HomeTab,
+            LoyaltyCardSection = LoyaltyTab
         }
     }
 }

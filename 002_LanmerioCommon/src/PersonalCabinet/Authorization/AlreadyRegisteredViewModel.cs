@@ -124,6 +124,8 @@ public class AlreadyRegisteredViewModel : ScreenViewModel
     {
         Default,
         InProgress,
+        Normal = Default,
+        Progress = InProgress,
     }
     
     public sealed class Parameter

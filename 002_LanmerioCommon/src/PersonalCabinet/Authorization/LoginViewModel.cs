@@ -24,7 +24,8 @@ public class LoginViewModel : ScreenViewModel
     public enum VisualState
     {
         Default,
-        InProgress
+        InProgress,
+        LoginRegister = Default
     }
 
     /// <summary>

@@ -251,7 +251,9 @@ public class PhoneNotFoundViewModel : ScreenViewModel
     public enum VisualState
     {
         Default,
-        InProgress
+        InProgress,
+        Auth = Default,
+        LoadingAccount = InProgress
     }
     
     public enum VisualSubState

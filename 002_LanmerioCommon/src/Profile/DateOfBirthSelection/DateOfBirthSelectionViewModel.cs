@@ -184,6 +184,12 @@ public partial class DateOfBirthSelectionViewModel : ScreenViewModel
         }
     }
 
+    public int YearCollectionInitialPositionIndex
+    {
+        // The year list runs newest first, so it scrolls to the initial year, or to the top if there is none.
+        get => _initialDate.HasValue ? _maxPossibleDate.Year - _initialDate.Value.Year : 0;
+    }
+
     public int MonthsCollectionInitialPositionIndex
     {
         // The month list scrolls to the initial month (0-based), or to January if there is none.

@@ -915,7 +915,10 @@ namespace Lanmerio.Common.Profile.Orders
         {
             InProgress,
             Default,
-            Error
+            Error,
+            ProgressState = InProgress,
+            DataState = Default,
+            ErrorState = Error
         }
     }
 }

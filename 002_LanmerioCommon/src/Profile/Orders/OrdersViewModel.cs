@@ -74,7 +74,9 @@ public class OrdersViewModel : ScreenViewModel
         InProgress,
         Default,
         Empty,
-        Error
+        Error,
+        Loading = InProgress,
+        Blank = Empty
     }
 
     public ObservableRangeCollection<List<OrderItemViewModel>> Orders { get; } = new();

@@ -25,7 +25,7 @@ namespace Lanmerio.Common.Profile.SalesAndNews
         private readonly IEcomContext _ecomContext;
         private readonly IAdminContext _adminContext;
         private readonly IUniversalLinksService _universalLinksService;
-        public enum VisualState { Default, InProgress, ErrorOrEmpty }
+        public enum VisualState { Default, InProgress, ErrorOrEmpty, DidLoaded = Default, Loading = InProgress, Error = ErrorOrEmpty }
         
         private VisualState _state = VisualState.InProgress;
         private string _newOffersCountText = string.Empty;

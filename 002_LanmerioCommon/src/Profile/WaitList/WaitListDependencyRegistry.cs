@@ -22,5 +22,6 @@ internal static class WaitListDependencyRegistry
         // source.
         registrator.Register<WaitListProducts>(Reuse.Singleton);
         registrator.Register<IApplicationStateObserver, WaitListApplicationStateObserver>(Reuse.Singleton);
+        registrator.Register<SubscribeProductButtonViewModel>();
     }
 }

@@ -60,7 +60,8 @@ public class WaitListViewModel : ScreenViewModel, IYandexMetricaScreenViewModel
         Default,
         InProgress,
         Error,
-        Empty
+        Empty,
+        Content = Default
     }
 
     public readonly ObservableRangeCollection<WaitListCategoryItemViewModel> CategoriesItemViewModels = new();

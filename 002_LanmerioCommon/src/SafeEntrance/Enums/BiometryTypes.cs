@@ -9,5 +9,7 @@ public enum BiometryTypes
     Face,
     Other,
     None,
-    NotGrantedFaceId
+    NotGrantedFaceId,
+    FaceId = Face,
+    TouchId = Touch
 }

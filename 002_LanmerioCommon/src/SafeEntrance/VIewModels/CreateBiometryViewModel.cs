@@ -1,3 +1,4 @@
+using Lanmerio.Common.Extensions;
 using Lanmerio.Common.SafeEntrance.Managers;
 
 namespace Lanmerio.Common.SafeEntrance.ViewModels;
@@ -40,6 +41,9 @@ public class CreateBiometryViewModel : BaseBiometryViewModel
     public override string EnteredWrongPinCode => "PIN-код не совпадает";
     public string ReEnterPinCodeText => "Введите PIN-код еще раз.";
     public string CloseString => "Закрыть";
+
+    // Reports each change of IsWrongPinCodeEntered, so the screen can show or hide the error.
+    public IObservable<bool> OnWrongPinCode => this.OnPropertyChanges(x => x.IsWrongPinCodeEntered);
 
     public override Task Start()
     {

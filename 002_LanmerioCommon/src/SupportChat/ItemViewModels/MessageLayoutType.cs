@@ -8,5 +8,7 @@ public enum MessageLayoutType
     Upper,
     Lower,
     Middle,
-    Single
+    Single,
+    First = Upper,
+    Last = Lower
 }

@@ -45,11 +45,11 @@ namespace Lanmerio.Common.Ecom.AddressStoreSelection.ViewModels
 
             public Parameter(ReceivingMethod receivingMethod = ReceivingMethod.RegionDefault,
                 NavigatedFrom navigatedFrom = NavigatedFrom.Unknown,
-                ProductOffer? productOffer = null)
+                ProductOffer? offer = null)
             {
                 NavigatedFrom = navigatedFrom;
                 ReceivingMethod = receivingMethod;
-                ProductOffer = productOffer;
+                ProductOffer = offer;
             }
         }
 

@@ -23,7 +23,6 @@ using Lanmerio.Common.Ecom.Products.ViewModels;
 using Lanmerio.Common.Ecom.ProducModels;
 using Lanmerio.Common.Ecom.Reviews.Model;
 using Lanmerio.Common.Ecom.Reviews.ViewModels;
-using Lanmerio.Common.Ecom.ViewModels;
 using Lanmerio.Common.Extensions;
 using Lanmerio.Common.Helpers;
 using Lanmerio.Common.InfoPages;

@@ -1,3 +1,4 @@
+using Lanmerio.Common.Base.Errors;
 using Lanmerio.Common.Ecom.Search.DTO;
 using Lanmerio.Common.Ecom.Search.Models;
 using Lanmerio.Common.Extensions;

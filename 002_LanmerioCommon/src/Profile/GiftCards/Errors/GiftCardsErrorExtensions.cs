@@ -35,6 +35,7 @@ public static class GiftCardsErrorExtensions
                     : new GiftCardError
                     {
                         Message = unsuccessfulStatusCode.Message,
+                        ErrorCode = unsuccessfulStatusCode.Content?.ErrorCode ?? -1,
                         StatusCode = unsuccessfulStatusCode.StatusCode
                     };
             }
