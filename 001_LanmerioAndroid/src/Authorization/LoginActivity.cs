@@ -17,13 +17,6 @@ using DryIoc;
 
 namespace Lanmerio.Android.Authorization;
 
-public enum LoginActivityLaunchState
-{
-    Auth,
-    Onboarding,
-    Unknown
-}
-
 [Activity(Theme = "@style/AppTheme", ScreenOrientation = ScreenOrientation.Portrait, LaunchMode = LaunchMode.SingleInstance, WindowSoftInputMode = SoftInput.AdjustPan)]
 class LoginActivity : BaseActivity
 {
@@ -57,8 +50,8 @@ class LoginActivity : BaseActivity
         // fragment itself.
         if (savedInstanceState == null)
         {
-            // A missing extra falls back to Auth, and any value other than Onboarding, Unknown
-            // included, takes the sign-in branch.
+            // A missing extra falls back to Auth, and any value other than Onboarding takes the
+            // sign-in branch.
             var launchState = (LoginActivityLaunchState)(Intent ?? new()).GetIntExtra(LaunchStateParameter, (int)LoginActivityLaunchState.Auth);
             
             if (launchState == LoginActivityLaunchState.Onboarding)

@@ -3,14 +3,10 @@ using Android.OS;
 using Android.Views;
 using AndroidX.AppCompat.App;
 using AndroidX.AppCompat.Widget;
-using AndroidX.Core.View;
 using AndroidX.Fragment.App;
-using Lanmerio.Android.Analytics.Analytics;
 using Lanmerio.Android.Base;
 using Lanmerio.Android.Extensions;
 using Lanmerio.Common.PersonalCabinet.Authorization;
-using Lanmerio.Common.PersonalCabinet.Authorization.Onboarding;
-using Lanmerio.Common.PersonalCabinet.Authorization.Registration;
 using FragmentTransactionExtensions = Lanmerio.Android.Base.FragmentTransactionExtensions;
 
 namespace Lanmerio.Android.Authorization;
@@ -23,5 +19,8 @@ internal enum LoginActivityLaunchState
     Auth,
     Onboarding,
     LoyaltyRolloutCardOptions,
-    LoyaltyCardBlocked
+    LoyaltyCardBlocked,
+    // LoginManager's names for the first start: with onboardings shown, or straight to sign-in.
+    FirstTime = Onboarding,
+    SkipOnboarding = Auth
 }

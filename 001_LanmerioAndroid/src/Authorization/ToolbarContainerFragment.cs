@@ -130,7 +130,7 @@ internal class ToolbarContainerFragment : BaseBottomSheetDialogFragment, IDialog
                 case LoginActivityLaunchState.Auth:
                     ChildFragmentManager.Replace<AuthOrRegisterFragment>(
                             Resource.Id.container,
-                            new AuthOrRegisterViewModel.Parameter().ToNavBundle())
+                            new AuthOrRegisterViewModel.Parameter(AuthOrRegisterViewModel.VisualState.Default).ToNavBundle())
                         .Commit();
                     break;
                 case LoginActivityLaunchState.LoyaltyRolloutCardOptions:
@@ -218,7 +218,7 @@ internal class ToolbarContainerFragment : BaseBottomSheetDialogFragment, IDialog
     private void NavigateToStart()
     {
         ChildFragmentManager.PopBackStack(null, (int)FragmentManager.PopBackStackInclusive);
-        ChildFragmentManager.Replace<AuthOrRegisterFragment>(Resource.Id.container, new AuthOrRegisterViewModel.Parameter().ToNavBundle()).Commit();
+        ChildFragmentManager.Replace<AuthOrRegisterFragment>(Resource.Id.container, new AuthOrRegisterViewModel.Parameter(AuthOrRegisterViewModel.VisualState.Default).ToNavBundle()).Commit();
     }
 
     private void CheckBackButtonVisibility()

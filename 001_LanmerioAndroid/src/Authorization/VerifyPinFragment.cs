@@ -1,3 +1,9 @@
+using Android.App;
+using Android.Widget;
+using Android.OS;
+using Android.Views;
+using System;
+using System.Threading.Tasks;
 using System.Reactive;
 using System.Reactive.Disposables;
 using System.Reactive.Linq;
@@ -135,9 +141,9 @@ internal class VerifyPinFragment : BaseFragment<VerifyPinViewModel>, IOnPinEnter
             {parent.CloseButton, nameof(parent.CloseButton.Click), ViewModel.CloseClickedAnalytics},
             () => header.Text == ViewModel.Header,
 
-            () => getPinButton.Visibility == BoolToVisible(ViewModel.CanRequestPin),
+            () => getPinButton.Visibility == Converter.BoolToVisible(ViewModel.CanRequestPin),
 
-            () => countDownText.Visibility == BoolToVisible(!ViewModel.CanRequestPin),
+            () => countDownText.Visibility == Converter.BoolToVisible(!ViewModel.CanRequestPin),
             () => countDownText.Text == ViewModel.PinRequestCountDown,
 
             () => getPinButton.Text == ViewModel.RequestCodeButtonTitle,

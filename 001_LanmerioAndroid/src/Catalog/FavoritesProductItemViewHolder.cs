@@ -13,7 +13,6 @@ using Lanmerio.Android.Base;
 using Lanmerio.Android.Catalog;
 using Lanmerio.Android.Ecom.Product;
 using Lanmerio.Android.Extensions;
-using Lanmerio.Android.Widgets;
 using Lanmerio.Common.Analytics.YandexAppMetrica;
 using Lanmerio.Common.Common.Binding;
 using Lanmerio.Common.DependencyInjection;

@@ -11,6 +11,7 @@ using Lanmerio.Android.Controls;
 using Lanmerio.Android.Extensions;
 using Lanmerio.Common.Common;
 using Lanmerio.Common.Ecom.Products.Modifications;
+using Lanmerio.Common.Ecom.Products.ViewModels;
 using Lanmerio.Common.Extensions;
 using Lanmerio.Common.Helpers;
 using EBind;
@@ -62,13 +63,13 @@ internal class PopupProductModifications : BaseBottomSheetDialogFragment<PopupMo
         // here throws while binding.
         switch (vm.Modification.ViewType)
         {
-            case ModificationValueType.Color:
+            case ProductModificationViewType.Color:
                 BindPicker(vh, vm, disposable,
                     Resource.Layout.ModificationColorCell,
                     (itemVh, itemVm, _, itemDisposables) =>
                         OnBindEnumModification(vm, itemVh, itemVm, itemDisposables));
                 break;
-            case ModificationValueType.GiftCardType:
+            case ProductModificationViewType.GiftCardType:
                 BindPicker(vh, vm, disposable,
                     Resource.Layout.ModificationImageCell,
                     (itemVh, itemVm, _, itemDisposables) =>

@@ -15,10 +15,8 @@ using AndroidX.AppCompat.Widget;
 using AndroidX.Core.Content;
 using AndroidX.RecyclerView.Widget;
 using Lanmerio.Android.Base;
-using Lanmerio.Android.Controls.Behavior;
 using Lanmerio.Android.Controls.ZoomableImageSlider;
 using Lanmerio.Android.Extensions;
-using Lanmerio.Android.Images;
 using Lanmerio.Android.Reviews;
 using Lanmerio.Common.Ecom.Products.Gluings;
 using Lanmerio.Common.Ecom.Products.ViewModels;
@@ -29,7 +27,6 @@ using Lanmerio.Common.Extensions;
 using Lanmerio.Common.Profile.WaitList;
 using EBind;
 using Google.Android.Material.Button;
-using Google.Android.Material.TextView;
 using AndroidX.Fragment.App;
 using Google.Android.Material.Tabs;
 using Lanmerio.Common.Ecom.Products.Modifications;
@@ -168,6 +165,12 @@ internal sealed partial class ProductDetailsFragment : BaseToolbarFragment<Produ
     }
     
     
+    /// <summary>
+    /// Once the product is on the wait list, the note about it shows under the subscribe button.
+    /// </summary>
+    private void SubscribeButtonClickedEvent(SubscribeProductButtonViewModel viewModel) =>
+        WaitListButtonPopup.Show(_subscribeProductButton!, showAsDropDown: true);
+
     private void OnSubscribeProductButtonClicked(SubscribeProductButtonViewModel viewModel)
     {
         // Binding happens once per view lifecycle; repeated view model emissions would otherwise
@@ -334,7 +337,7 @@ internal sealed partial class ProductDetailsFragment : BaseToolbarFragment<Produ
         // type needs its own case here.
         switch (vm.Modification.ViewType)
         {
-            case ModificationValueType.Image:
+            case ProductModificationViewType.Image:
                 BindPicker(
                     vh,
                     vm,
@@ -342,7 +345,7 @@ internal sealed partial class ProductDetailsFragment : BaseToolbarFragment<Produ
                     Resource.Layout.cell_Modification,
                     (itemVh, itemVm, _, itemDisposables) => OnBindImageModification(vm, itemVh, itemVm, itemDisposables));
                 break;
-            case ModificationValueType.Options:
+            case ProductModificationViewType.Options:
                 BindPicker(
                     vh,
                     vm,

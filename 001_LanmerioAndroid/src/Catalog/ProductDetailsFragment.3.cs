@@ -20,9 +20,7 @@ using AndroidX.ViewPager2.Widget;
 using Lanmerio.Android.Base;
 using Lanmerio.Android.Catalog;
 using Lanmerio.Android.Common.UiUtils;
-using Lanmerio.Android.Common.UiUtils.ModificationsRecyclerView;
 using Lanmerio.Android.Controls.ZoomableImageSlider;
-using Lanmerio.Android.ErrorHandling.Exceptions;
 using Lanmerio.Android.Extensions;
 using static System.Reactive.Linq.Observable;
 
@@ -37,11 +35,9 @@ using Lanmerio.Common.Ecom.Products.Modifications;
 using Lanmerio.Common.Ecom.Products.ViewModels;
 using Lanmerio.Common.Ecom.ProducModels;
 using Lanmerio.Common.Ecom.Reviews.Model;
-using Lanmerio.Common.Ecom.Reviews.ViewModel;
 using Lanmerio.Common.Extensions;
 using Lanmerio.Common.Helpers;
 using Lanmerio.Common.Profile;
-using Lanmerio.Common.UI.SelectModification;
 
 using CSharpFunctionalExtensions;
 
@@ -53,9 +49,6 @@ using AndroidX.CardView.Widget;
 
 using Me.Relex.CircleIndicatorLib;
 
-using static Lanmerio.Android.Profile.Favorites.FavoritesInstaller;
-using static Lanmerio.Common.UI.SelectModification.ModificationViewModel.KindEnum;
-using static Lanmerio.Common.Utils;
 
 using AMarginPageTransformer = AndroidX.ViewPager2.Widget.MarginPageTransformer;
 

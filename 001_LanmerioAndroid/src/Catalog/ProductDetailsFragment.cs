@@ -1,3 +1,4 @@
+using Lanmerio.Common.Extensions;
 using System;
 using System.Reactive;
 using Android.OS;
@@ -10,26 +11,16 @@ using AndroidX.Fragment.App;
 using AndroidX.Lifecycle;
 using AndroidX.RecyclerView.Widget;
 using Lanmerio.Android.Base;
-using Lanmerio.Android.Captchas;
 using Lanmerio.Android.Common;
 using Lanmerio.Android.Deeplinks;
 using Lanmerio.Android.Extensions;
 using Lanmerio.Android.InfoPages;
-using Lanmerio.Android.Menu;
-using Lanmerio.Android.Menu.Model;
-using Lanmerio.Android.QtyDialog;
 using Lanmerio.Android.Reviews;
 using Lanmerio.Common.Ecom.Products.ViewModels;
-using ZeroBranch.SwipeLayout;
+using Lanmerio.Common.InfoPages;
 using CSharpFunctionalExtensions;
 using Google.Android.Material.Tabs;
-using R = Lanmerio.Android.Common.R;
 using Android.Runtime;
-using Lanmerio.Android.Extensions.RecyclerViews;
-using Lanmerio.Android.Extensions.RecyclerViews.Layouts;
-using Lanmerio.Android.Extensions.RecyclerViews.Layouts.LayoutProviders;
-using Lanmerio.Android.Extensions.RecyclerViews.ViewDelegates;
-using Lanmerio.Android.InfoPages.ItemDelegates;
 
 namespace Lanmerio.Android.Catalog
 {

@@ -17,7 +17,6 @@ using Lanmerio.Android.Ecom.Product;
 using Lanmerio.Android.Extensions;
 using Lanmerio.Common.Analytics.YandexAppMetrica;
 using Lanmerio.Common.Common.Binding;
-using Lanmerio.Common.Common.Extensions;
 using Lanmerio.Common.DependencyInjection;
 using Lanmerio.Common.Ecom.ProducModels.ViewModels;
 using Lanmerio.Common.Extensions;

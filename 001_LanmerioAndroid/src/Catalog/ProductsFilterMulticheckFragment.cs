@@ -1,3 +1,5 @@
+using System.Threading.Tasks;
+using System;
 using Android.App;
 using Android.Content;
 using Android.OS;

@@ -1,3 +1,4 @@
+using Lanmerio.Common.Extensions;
 using Android.OS;
 using Android.Views;
 using Android.Widget;
@@ -10,7 +11,6 @@ using CSharpFunctionalExtensions;
 using EBind;
 using Google.Android.Material.BottomSheet;
 using Google.Android.Material.Card;
-using Google.Android.Material.Dialog;
 using SkiaSharp;
 using System;
 using Lanmerio.Common.Ecom.Products.ViewModels.Filters;

@@ -3,7 +3,6 @@ using System.Linq.Expressions;
 using Android.OS;
 using Android.Views;
 using Android.Widget;
-using Appmetrica;
 using Lanmerio.Android.Base;
 using Lanmerio.Android.Extensions;
 using Lanmerio.Common.Common;

@@ -1,3 +1,4 @@
+using System;
 using System.Reactive.Disposables;
 using Android.OS;
 using Android.Views;

@@ -201,9 +201,9 @@ namespace Lanmerio.Android.DynamicFeedback
         /// </summary>
         void ReloadFields()
         {
-            if (ViewModel.FieldViewModels.Where(item => item.FieldType == FieldType.HEADER_SECTION).ToList().Count == 0)
+            if (ViewModel.FieldViewModels.Where(item => item.FieldType == FieldType.Header).ToList().Count == 0)
             {
-                var field = new FieldItemViewModel(FieldType.HEADER_SECTION, new Lanmerio.Common.DynamicFeedback.Responses.FeedbackFieldDto() { Binding = false, Display = true, Position = -1  }) ;
+                var field = new FieldItemViewModel(FieldType.Header, new Lanmerio.Common.DynamicFeedback.Responses.FeedbackFieldDto() { Binding = false, Display = true, Position = -1  }) ;
                 // Inserting into the observed collection raises another collection change, which
                 // calls this method again. That second pass finds the header and skips the insert.
                 ViewModel.FieldViewModels.Insert(0, field);

@@ -24,45 +24,45 @@ namespace Lanmerio.Android.DynamicFeedback
             switch (fieldItemViewModel.FieldType)
             {
                 // A checkbox only gets its hint as text; no value binding is set up here.
-                case FieldType.BOOL:
+                case FieldType.Bool:
                     return new MaterialCheckBox(_context)
                     {
                         Text = fieldItemViewModel.Hint
                     };
 
                 // Date and time share the same control.
-                case FieldType.DATE:
-                case FieldType.TIME:
+                case FieldType.Date:
+                case FieldType.DateTime:
                     return new DateField(_context, ViewModel, fieldItemViewModel, _viewLifecycleOwner);
 
-                case FieldType.INTEGER:
+                case FieldType.Integer:
                     return new NumericField(_context, fieldItemViewModel, _viewLifecycleOwner);
 
-                case FieldType.DECIMAL:
+                case FieldType.Float:
                     return new NumericField(_context, fieldItemViewModel, _viewLifecycleOwner);
 
-                case FieldType.LIST:
+                case FieldType.ListSelection:
                     return new ListSelectionField(_context, ViewModel, fieldItemViewModel, _viewLifecycleOwner);
 
-                case FieldType.STRING:
-                case FieldType.PHONE:
-                case FieldType.EMAIL:
-                case FieldType.TEXT:
+                case FieldType.TextField50:
+                case FieldType.TextField250:
+                case FieldType.TextField500:
+                case FieldType.TextFieldUnlimited:
                     return new TextField(_context, fieldItemViewModel, _viewLifecycleOwner);
 
                 // The file, warning, header and submit controls get the whole view model but not
                 // the field item.
-                case FieldType.FILE:
+                case FieldType.File:
                     return new FileSelectionField(_context, ViewModel, _viewLifecycleOwner);
 
-                case FieldType.INFO:
+                case FieldType.Info:
                     return new InfoView(_context, fieldItemViewModel, _viewLifecycleOwner);
 
-                case FieldType.WARNING:
+                case FieldType.Warning:
                     return new WarningView(_context, ViewModel, _viewLifecycleOwner);
-                case FieldType.HEADER_SECTION:
+                case FieldType.Header:
                     return new HeaderView(_context, ViewModel, _viewLifecycleOwner);
-                case FieldType.SUBMIT:
+                case FieldType.SendButton:
                     return new SendButtonView(_context, ViewModel, _viewLifecycleOwner);
 
                 // Any field type not listed here throws, so each new server type needs its own

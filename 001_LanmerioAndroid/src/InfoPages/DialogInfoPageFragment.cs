@@ -5,8 +5,6 @@ using Lanmerio.Common.InfoPages;
 
 namespace Lanmerio.Android.InfoPages
 {
-	using global::Lanmerio.Android.Common.Extensions;
-	using global::Lanmerio.Common.System;
 	using JetBrains.Annotations;
 
 	[UsedImplicitly]

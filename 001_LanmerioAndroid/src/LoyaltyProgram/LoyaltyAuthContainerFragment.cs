@@ -1,3 +1,4 @@
+using Lanmerio.Android.Common.UiExtensions;
 using AndroidX.Fragment.App;
 using Android.OS;
 using Android.Views;

@@ -2,7 +2,6 @@ using System;
 using AndroidX.Core.Widget;
 using AndroidX.Fragment.App;
 using Lanmerio.Android.Base;
-using Lanmerio.Android.Common.Fragments;
 using Lanmerio.Android.Controls;
 using Lanmerio.Android.Extensions;
 using Lanmerio.Android.InfoPages;

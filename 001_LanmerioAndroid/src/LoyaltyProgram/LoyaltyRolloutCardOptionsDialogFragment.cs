@@ -142,7 +142,7 @@ public class LoyaltyRolloutCardOptionsDialogFragment :
         // added only on a fresh create.
         if (savedInstanceState is null)
         {
-            var p = new SignUpViewModel.Parameter()
+            var p = new SignUpViewModel.Parameter(false)
             {
                 ReattachType = LoyaltyCardReattachType.CREATE
             };

@@ -9,7 +9,6 @@ using Lanmerio.Common.PersonalCabinet.Authorization;
 using EBind;
 using AndroidX.Lifecycle;
 using LifecycleList = System.Collections.Generic.IEnumerable<(AndroidX.Lifecycle.Lifecycle.Event Event, System.Action Handler)>;
-using EList = EBind.EList;
 using Google.Android.Material.Button;
 using R = Lanmerio.Android.Resource;
 using Android.Views;

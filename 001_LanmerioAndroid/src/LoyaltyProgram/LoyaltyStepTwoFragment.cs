@@ -14,7 +14,6 @@ using Google.Android.Material.Button;
 using Me.Relex.CircleIndicatorLib;
 using AndroidX.Lifecycle;
 using LifecycleList = System.Collections.Generic.IEnumerable<(AndroidX.Lifecycle.Lifecycle.Event Event, System.Action Handler)>;
-using EList = EBind.EList;
 using R = Lanmerio.Android.Resource;
 
 namespace Lanmerio.Android.LoyaltyProgram

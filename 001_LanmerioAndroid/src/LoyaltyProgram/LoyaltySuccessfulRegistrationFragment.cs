@@ -17,7 +17,6 @@ using EBind;
 using Google.Android.Material.Button;
 using LifecycleList = System.Collections.Generic.IEnumerable<(AndroidX.Lifecycle.Lifecycle.Event Event, System.Action Handler)>;
 using Java.Lang;
-using EList = EBind.EList;
 using R = Lanmerio.Android.Resource;
 
 namespace Lanmerio.Android.LoyaltyProgram

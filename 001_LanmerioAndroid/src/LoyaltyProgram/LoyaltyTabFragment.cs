@@ -12,7 +12,6 @@ using AndroidX.Fragment.App;
 using AndroidX.RecyclerView.Widget;
 using AndroidX.SwipeRefreshLayout.Widget;
 using Lanmerio.Android.Base;
-using Lanmerio.Android.Base.Navigation;
 using Lanmerio.Android.Catalog;
 using Lanmerio.Android.Common;
 using Lanmerio.Android.Controls;
@@ -25,13 +24,11 @@ using Lanmerio.Android.NewYearGame;
 using Lanmerio.Android.Onboardings;
 using Lanmerio.Android.Profile.SocialStatus;
 using Lanmerio.Android.Promotions;
-using Lanmerio.Android.SocialStatus;
 using Lanmerio.Android.Tooltips;
 using Lanmerio.Common.AdminTool.Onboardings;
 using Lanmerio.Common.Analytics;
 using Lanmerio.Common.Common;
 using Lanmerio.Common.Deeplinks;
-using Lanmerio.Common.Deeplinks.Entities;
 using Lanmerio.Common.DynamicFeedback;
 using Lanmerio.Common.Ecom.Products.ViewModels;
 using Lanmerio.Common.Extensions;
@@ -42,9 +39,7 @@ using Lanmerio.Common.LoyaltyProgram.ViewModels;
 using Lanmerio.Common.LoyaltyProgram.ViewModels.CardRollout;
 using Lanmerio.Common.LoyaltyProgram.ViewModels.MyPurchase;
 using Lanmerio.Common.NewYearGame;
-using Lanmerio.Common.Onboardings;
 using Lanmerio.Common.Promotions;
-using Lanmerio.Common.SocialStatus.ViewModels;
 using Lanmerio.Common.Tooltips;
 using EBind;
 using Google.Android.Material.Button;
@@ -148,7 +143,7 @@ internal sealed class LoyaltyTabFragment : BaseToolbarFragment<LoyaltyTabViewMod
         ViewModel.LoyaltyCardViewModel.OpenPurchasesCommand
             .SafeSubscribe(p =>
             {
-                AppAnalytics.AppMetrica.TapLoyaltyOnScoreStatistic();
+                global::Lanmerio.Common.Analytics.AppAnalytics.AppMetrica.TapLoyaltyOnScoreStatistic();
                 NavigateTo<MyPurchasesFragment, MyPurchasesViewModel.Parameter>(p);
             }, this);
 

@@ -1,3 +1,4 @@
+using Lanmerio.Common.Extensions;
 using System;
 using System.Collections.Generic;
 using System.Reactive.Disposables;
@@ -16,10 +17,8 @@ using Lanmerio.Android.Controls.EmptyView;
 using Lanmerio.Android.Deeplinks;
 using Lanmerio.Android.Extensions;
 using Lanmerio.Android.Promotions;
-using Lanmerio.Android.StartMenu;
 using Lanmerio.Common.Home;
 using Lanmerio.Common.LoyaltyProgram;
-using Lanmerio.Common.Models;
 using Lanmerio.Common.Promotions;
 using EBind;
 using VisibilitySwitch;

@@ -1,3 +1,4 @@
+using System;
 using AndroidX.Core.Content;
 using Lanmerio.Android.Base;
 using Lanmerio.Common.LoyaltyProgram.Enums;

@@ -1,3 +1,4 @@
+using System;
 using Android.OS;
 using Android.Text.Method;
 using Android.Views;

@@ -15,7 +15,6 @@ using Lanmerio.Android.Extensions;
 using Lanmerio.Common.AdminTool.Models;
 using Lanmerio.Common.NewYearGame;
 using EBind;
-using Google.Android.Material.Dialog;
 using CardView = AndroidX.CardView.Widget.CardView;
 using View = Android.Views.View;
 
@@ -50,7 +49,7 @@ internal class SantaPopupDialogFragment
 
         // OnClose is fire-and-forget because it waits out the close animation before dismissing.
         ViewModel.CloseCommand
-            .SafeSubscribe(_ => _ = OnClose(), this);
+            .SafeSubscribe(_ => OnClose(), this);
 
         ViewModel.CloseImmediateCommand
             .SafeSubscribe(_ => Dismiss(), this);

@@ -12,7 +12,6 @@ using Lanmerio.Android.Home;
 using Lanmerio.Common.Common;
 using Lanmerio.Common.Pilot.ViewModels;
 using Google.Android.Material.Button;
-using Google.Android.Material.Chip;
 using Google.Android.Material.TextField;
 using System;
 using System.Reactive;

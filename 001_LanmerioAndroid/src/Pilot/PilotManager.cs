@@ -14,7 +14,7 @@ using Microsoft.Maui.ApplicationModel;
 namespace Lanmerio.Android.Pilot
 
 {
-    public class PilotManager : Common.Pilot.Managers.PilotManager
+    public class PilotManager : global::Lanmerio.Common.Pilot.Managers.PilotManager
     {
         public PilotManager(IEcomContext ecomContext, IStoreService storeService) : base(ecomContext, storeService)
         {

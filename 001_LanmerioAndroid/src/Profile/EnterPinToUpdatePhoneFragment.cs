@@ -16,8 +16,8 @@ using System.Reactive.Linq;
 using Lanmerio.Android.Ecom.PriceChecker;
 using Google.Android.Material.TextField;
 using AndroidX.AppCompat.Widget;
-using Lanmerio.Common.Forgot;
 using Lanmerio.Android.Base;
+using Lanmerio.Android.Base.UI.Views;
 
 namespace Lanmerio.Android.Profile
 {
@@ -45,7 +45,7 @@ namespace Lanmerio.Android.Profile
             // The result must be returned before Dismiss, while the fragment is still attached to
             // deliver it.
             ViewModel.CloseCommand
-	             .ObserveOn(Common.Helpers.MainThread.Scheduler)
+	             .ObserveOn(global::Lanmerio.Common.Helpers.MainThread.Scheduler)
 	             .Subscribe(result =>
 	             {
                      this.ReturnResult(result.WasPhoneChanged);

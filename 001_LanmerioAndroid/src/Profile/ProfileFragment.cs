@@ -269,6 +269,17 @@ namespace Lanmerio.Android.Profile
                 .Commit();
         }
 
+        /// <summary>
+        /// The delivery addresses are kept in the address choice sheet, opened on delivery.
+        /// </summary>
+        private void NavigateToUserAddresses(Unit _)
+        {
+            var fragment = ParentFragmentManager.FragmentFactory.Instantiate<Lanmerio.Android.Ecom.AddressStoreSelection.AddressFragment>();
+            fragment.Arguments = new Lanmerio.Common.Ecom.AddressStoreSelection.ViewModels.AddressViewModel.Parameter(
+                Lanmerio.Common.Ecom.AddressStoreSelection.ReceivingMethod.Delivery).ToNavBundle();
+            fragment.Show(ParentFragmentManager, null);
+        }
+
         private void NavigateToUserData(Unit unit)
         {
             ParentFragmentManager

@@ -1,3 +1,6 @@
+using Lanmerio.Android.Common.UiExtensions;
+using System;
+using System.Threading.Tasks;
 using Android.Content.Res;
 using Android.Graphics;
 using Android.OS;

@@ -5,7 +5,6 @@ using Android.Webkit;
 using Android.Widget;
 using AndroidX.ConstraintLayout.Widget;
 using AndroidX.Lifecycle;
-using AndroidX.Transition;
 using Lanmerio.Android.Base;
 using Lanmerio.Android.Extensions;
 using Lanmerio.Android.Promotions.ExtraPromotions;
@@ -198,7 +197,7 @@ namespace Lanmerio.Android.Promotions
             }
         }
 
-        private void OpenPeoductDetails(Common.Ecom.Products.ViewModels.ProductDetailsViewModel.Parameter parameter)
+        private void OpenPeoductDetails(global::Lanmerio.Common.Ecom.Products.ViewModels.ProductDetailsViewModel.Parameter parameter)
         {
             // Hides this page instead of replacing it, so going back from product details restores
             // the page with its loaded web content.

@@ -1,3 +1,5 @@
+using System.Linq;
+using System;
 using Android.Content;
 using Android.Runtime;
 using Android.Util;
@@ -19,7 +21,6 @@ using Lanmerio.Common.Extensions;
 using ProductItemViewHolder = Lanmerio.Android.Catalog.ProductItemViewHolder;
 using System.Reactive.Linq;
 using System.Reactive.Disposables;
-using Lanmerio.Android.ViewHolders;
 using EBind;
 
 namespace Lanmerio.Android.Recommendations
@@ -91,6 +92,59 @@ namespace Lanmerio.Android.Recommendations
 
             _recyclerView.AddItemDecoration(new VerticalSpaceItemDecoration(22, true));
 
+        }
+
+        /// <summary>
+        /// Rows inside a scroll view count as seen while they are on screen as it scrolls.
+        /// </summary>
+        public void SetupWithScrollView(IYandexMetricaScreenViewModel screenViewModel, RecommendationsViewModel viewModel, ILifecycleOwner owner, AndroidX.Core.Widget.NestedScrollView scrollView)
+        {
+            var scrolls = Observable.FromEventPattern<AndroidX.Core.Widget.NestedScrollView.ScrollChangeEventArgs>(
+                    h => scrollView.ScrollChange += h,
+                    h => scrollView.ScrollChange -= h)
+                .Select(_ => System.Reactive.Unit.Default);
+            Setup(screenViewModel, viewModel, owner, view => VisibleWhileScrolling(view, scrolls));
+        }
+
+        /// <summary>
+        /// Rows below a product list count as seen while they are on screen as the list scrolls.
+        /// </summary>
+        public void SetupWithRecyclerView(IYandexMetricaScreenViewModel screenViewModel, RecommendationsViewModel viewModel, ILifecycleOwner owner, RecyclerView recyclerView)
+        {
+            var scrolls = Observable.Create<System.Reactive.Unit>(observer =>
+            {
+                var listener = new ScrollListener(() => observer.OnNext(System.Reactive.Unit.Default));
+                recyclerView.AddOnScrollListener(listener);
+                return Disposable.Create(() => recyclerView.RemoveOnScrollListener(listener));
+            });
+            Setup(screenViewModel, viewModel, owner, view => VisibleWhileScrolling(view, scrolls));
+        }
+
+        /// <summary>
+        /// The block is shown only while it has sections.
+        /// </summary>
+        public void HideWhenEmpty(RecommendationsViewModel viewModel, ILifecycleOwner owner)
+        {
+            Observable.FromEventPattern<System.Collections.Specialized.NotifyCollectionChangedEventHandler, System.Collections.Specialized.NotifyCollectionChangedEventArgs>(
+                    h => viewModel.Sections.CollectionChanged += h,
+                    h => viewModel.Sections.CollectionChanged -= h)
+                .Select(_ => System.Reactive.Unit.Default)
+                .StartWith(System.Reactive.Unit.Default)
+                .SafeSubscribe(_ => Visibility = Converter.BoolToVisible(viewModel.HasItems), owner);
+        }
+
+        private static IObservable<bool> VisibleWhileScrolling(View view, IObservable<System.Reactive.Unit> scrolls) =>
+            scrolls
+                .StartWith(System.Reactive.Unit.Default)
+                .Select(_ => view.GetGlobalVisibleRect(new global::Android.Graphics.Rect()));
+
+        private sealed class ScrollListener : RecyclerView.OnScrollListener
+        {
+            private readonly Action _scrolled;
+
+            public ScrollListener(Action scrolled) => _scrolled = scrolled;
+
+            public override void OnScrolled(RecyclerView recyclerView, int dx, int dy) => _scrolled();
         }
 
         /// <summary>

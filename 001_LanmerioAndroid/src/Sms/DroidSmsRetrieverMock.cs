@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using System;
 using System.Reactive.Disposables;
 using Android.Content;

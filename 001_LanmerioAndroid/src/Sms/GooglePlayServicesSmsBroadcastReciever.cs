@@ -1,3 +1,4 @@
+using Android.App;
 using Android.Content;
 using Android.Gms.Auth.Api.Phone;
 using Lanmerio.Common.DependencyInjection;

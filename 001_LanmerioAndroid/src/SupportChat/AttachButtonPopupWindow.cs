@@ -3,7 +3,6 @@ using System.Reactive.Disposables;
 using Android.Content.Res;
 using Android.Widget;
 using Lanmerio.Android.Extensions;
-using Lanmerio.Android.Extensions.UIKit;
 using Lanmerio.Common.SupportChat;
 using Lanmerio.Common.Extensions;
 

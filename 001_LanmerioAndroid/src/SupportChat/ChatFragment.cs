@@ -11,8 +11,6 @@ using Lanmerio.Android.Base;
 using Lanmerio.Android.Common.UiExtensions;
 using Lanmerio.Android.Common.UiUtils;
 using Lanmerio.Android.Extensions;
-using Lanmerio.Android.Extensions.UIKit;
-using Lanmerio.Android.FileExchange.Upload;
 using Lanmerio.Android.SupportChat.MessagesRecycler;
 using Lanmerio.Android.SupportChat.Views;
 using Lanmerio.Common.DynamicFeedback;
@@ -31,7 +29,6 @@ using VisibilitySwitch;
 using Math = System.Math;
 using System.Linq;
 using Lanmerio.Common.Common;
-using Lanmerio.Android.Extensions.UIKit.UIKitDialogs;
 
 namespace Lanmerio.Android.SupportChat;
 

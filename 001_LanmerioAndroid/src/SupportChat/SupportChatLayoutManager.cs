@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Android.Content;
 using Android.Graphics;
 using Android.Util;

@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using Lanmerio.Android.Base;
 using Lanmerio.Android.Extensions;
 using Lanmerio.Common.Tooltips;

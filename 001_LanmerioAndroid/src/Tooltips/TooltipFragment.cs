@@ -2,7 +2,6 @@ using AndroidX.ConstraintLayout.Widget;
 using Lanmerio.Android.Base;
 using Lanmerio.Android.Extensions;
 using Lanmerio.Common.Tooltips;
-using Reactive.Bindings.Extensions;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -19,7 +18,6 @@ using AndroidX.Core.Content;
 using AndroidX.Core.Widget;
 using Google.Android.Material.Button;
 using Newtonsoft.Json;
-using Reactive.Bindings;
 
 namespace Lanmerio.Android.Tooltips
 {

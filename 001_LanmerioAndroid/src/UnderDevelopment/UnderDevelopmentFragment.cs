@@ -1,5 +1,4 @@
 using Lanmerio.Android.Base;
-using Lanmerio.Common.UnderDevelopment;
 
 namespace Lanmerio.Android.UnderDevelopment
 {

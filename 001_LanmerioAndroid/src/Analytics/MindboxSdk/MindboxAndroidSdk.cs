@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Android.App;
 using Lanmerio.Common.Analytics.MindboxSdk;
 using Cloud.Mindbox.Mobile_sdk;

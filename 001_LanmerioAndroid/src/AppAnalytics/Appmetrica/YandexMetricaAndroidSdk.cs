@@ -57,8 +57,8 @@ namespace Lanmerio.Android.AppAnalytics.Appmetrica
 
             // The profile id is set before reporting so that the profile is filed under the
             // online-store account number. An empty string is sent when there is no profile.
-            YandexMetrica.SetUserProfileID(_userContext.Profile?.MagentoAccountId.ToString() ?? "");
-            YandexMetrica.ReportUserProfile(userProfile);
+            global::Com.Yandex.Metrica.YandexMetrica.SetUserProfileID(_userContext.Profile?.MagentoAccountId.ToString() ?? "");
+            global::Com.Yandex.Metrica.YandexMetrica.ReportUserProfile(userProfile);
         }
     }
 }

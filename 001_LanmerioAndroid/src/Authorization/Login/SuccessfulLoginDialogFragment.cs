@@ -87,6 +87,6 @@ internal class SuccessfulLoginDialogFragment : BaseDialogFragment<SuccessfulLogi
     /// </summary>
     private void NavigateToAskForSafeEntrancePage()
     {
-        SafeEntranceHelper.OpenAskForSafeEntrancePageAfterLogin(Activity, Dismiss);
+        SafeEntranceHelper.OpenAskForSafeEntrancePageAfterLogin(Activity, Dismiss, null);
     }
 }

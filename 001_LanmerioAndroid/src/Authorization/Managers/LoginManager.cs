@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using Android.Content;
 using AsyncAwaitBestPractices;
 using Lanmerio.Common.Ecom.Search.Infrastructure;

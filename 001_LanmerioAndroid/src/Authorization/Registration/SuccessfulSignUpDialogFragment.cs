@@ -1,3 +1,4 @@
+using System;
 using System.Reactive;
 using Android.OS;
 using Android.Widget;
@@ -66,7 +67,7 @@ internal class SuccessfulSignUpDialogFragment : BaseDialogFragment<SuccessfulSig
         // Captured before the callback runs, since by then the dialog is detached and its Activity
         // may be null.
         var loginActivity = Activity as LoginActivity;
-        SafeEntranceHelper.OpenAskForSafeEntrancePageAfterLogin(Activity, onNeverAskMoreChanged: null, onAfterClose: ()=>
+        SafeEntranceHelper.OpenAskForSafeEntrancePageAfterLogin(Activity, onResumedCallback: null, onDestroyedCallback: ()=>
         {
             // Login completes only after the safe-entrance page closes; a non-login host makes
             // this a no-op and the awaiting task is not resolved here.

@@ -1,7 +1,7 @@
 using Android.Content;
 using Android.Views;
 using Lanmerio.Android.Common;
-using Lanmerio.Android.Catalog.Search.FilterItemViews;
+using Lanmerio.Android.Catalog.FilterItemViews;
 using Lanmerio.Android.Extensions;
 using Lanmerio.Common.Ecom.Search;
 using Lanmerio.Common.Ecom.Search.FilterViewModels;

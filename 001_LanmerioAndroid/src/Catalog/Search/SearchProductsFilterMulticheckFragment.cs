@@ -126,6 +126,7 @@ namespace Lanmerio.Android.Catalog.Search
                     checkbox.SetBoldSpan(Context, vm.Title, ViewModel.SearchQuery);
                     return Task.CompletedTask;
                 })
+                .Subscribe()
                 .AddTo(disposable);
 
             // A tap anywhere on the row toggles this option through the view model; the checkbox

@@ -124,6 +124,7 @@ namespace Lanmerio.Android.Catalog.Search
                     checkbox.SetBoldSpan(Context, vm.Title, ViewModel.SearchQuery);
                     return Task.CompletedTask;
                 })
+                .Subscribe()
                 .AddTo(disposable);
             // Tapping the whole row triggers the toggle command for this option.
             new EBinding

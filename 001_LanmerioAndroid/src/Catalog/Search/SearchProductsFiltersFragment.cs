@@ -1,4 +1,5 @@
 using System;
+using DryIoc;
 using System.Linq;
 using System.Reactive.Disposables;
 using Android.Content;
@@ -7,8 +8,7 @@ using Android.Views;
 using Android.Widget;
 using AndroidX.RecyclerView.Widget;
 using Lanmerio.Android.Base;
-using Lanmerio.Android.Catalog.Multiadd;
-using Lanmerio.Android.Catalog.Search.FilterItemViews;
+using Lanmerio.Android.Catalog.FilterItemViews;
 using Lanmerio.Android.Common;
 using Lanmerio.Android.Common.UiUtils;
 using Lanmerio.Android.Extensions;

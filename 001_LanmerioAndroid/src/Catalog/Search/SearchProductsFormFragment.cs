@@ -1,3 +1,4 @@
+using Lanmerio.Android.Common.UiExtensions;
 using System;
 using System.Collections.ObjectModel;
 using System.Reactive;

@@ -28,8 +28,6 @@ using EBind;
 using Google.Android.Material.Button;
 using Google.Android.Material.RadioButton;
 using Google.Android.Material.TextField;
-using Google.Android.Material.TextView;
-using Lanmerio.Android.Extensions.EBind;
 using Lanmerio.Common.Extensions;
 
 namespace Lanmerio.Android.Ecom.AddressStoreSelection
@@ -248,7 +246,7 @@ namespace Lanmerio.Android.Ecom.AddressStoreSelection
         {
             // manualChange marks this as a user pick, as opposed to an initial or restored
             // position.
-            ViewModel.SetSelectedCityPosition(value.SelectedPosition, manualChange: true);
+            ViewModel.SetSelectedCityPosition(value.SelectedPosition, manual: true);
         }
 
         public void OnResult(int requestCode, AddressSuggestionViewModel.Result value)

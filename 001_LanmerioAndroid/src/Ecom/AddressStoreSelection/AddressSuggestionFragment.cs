@@ -6,7 +6,6 @@ using AndroidX.RecyclerView.Widget;
 using Lanmerio.Android.Base;
 using Lanmerio.Android.Common;
 using Lanmerio.Android.Extensions;
-using Lanmerio.Android.Extensions.EBind;
 using Lanmerio.Common.Common;
 using Lanmerio.Common.Ecom.AddressStoreSelection.ViewModels;
 using Lanmerio.Common.Extensions;

@@ -13,10 +13,7 @@ using Android.Views;
 using Android.Widget;
 using Lanmerio.Android.Base;
 using Lanmerio.Android.Common;
-using Lanmerio.Android.Ecom.Catalog.ProductList;
 using Lanmerio.Common.Base;
-using Lanmerio.Common.Catalog.Search;
-using Lanmerio.Common.Ecom.Base.Services.Cart;
 using Lanmerio.Common.Ecom.Cart.ViewModels;
 using AndroidX.AppCompat.App;
 using AndroidX.Core.Content;
@@ -29,7 +26,6 @@ using Google.Android.Material.Button;
 using Google.Android.Material.TextField;
 using Plugin.Media;
 using Color = Android.Graphics.Color;
-using Group = Lanmerio.Android.Base.Group;
 using Object = Java.Lang.Object;
 
 namespace Lanmerio.Android.Ecom.Cart;
@@ -136,7 +132,7 @@ internal sealed partial class CartFragment : BaseFragment<CartScreenViewModel> {
 
         // The same listener handles both dismiss and cancel, so IsInputViewVisible is cleared
         // however the dialog closes.
-        var dismissListener = new UiUtils.DialogInterfaceOnDismissListener(() => ViewModel.IsInputViewVisible = false);
+        var dismissListener = new Common.UiUtils.DialogInterfaceOnDismissListener(() => ViewModel.IsInputViewVisible = false);
 
         var dialog =
             new AlertDialog.Builder(Context!)

@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using AndroidX.AppCompat.App;
 using AndroidX.ConstraintLayout.Widget;
 using AndroidX.Fragment.App;
-using AndroidX.Transition;
 using Android.Graphics;
 using Android.OS;
 using Android.Views;
@@ -17,30 +16,23 @@ using Lanmerio.Android.Ecom.AddressStoreSelection;
 using Lanmerio.Android.Extensions;
 using Lanmerio.Android.InfoPages;
 using Lanmerio.Android.LoyaltyProgram;
-using Lanmerio.Android.LoyaltyProgram.Comarch;
-using Lanmerio.Android.LoyaltyProgram.Withdrawals;
 using Lanmerio.Android.Profile.Favorites;
 using Lanmerio.Android.Profile.Orders;
 using Lanmerio.Common.Ecom.AddressStoreSelection;
-using Lanmerio.Common.Ecom.AddressStoreSelection.LoyaltyCardSelectionPopup;
 using Lanmerio.Common.Ecom.AddressStoreSelection.ViewModels;
 using Lanmerio.Common.Ecom.Cart;
 using Lanmerio.Common.Ecom.Cart.ViewModels;
 using Lanmerio.Common.Ecom.Extensions;
-using Lanmerio.Common.Ecom.LoyaltyProgram.ViewModels;
 using Lanmerio.Common.Ecom.Products.ViewModels;
 using Lanmerio.Common.Ecom.ProducModels.ViewModels;
 using Lanmerio.Common.Extensions;
 using Lanmerio.Common.InfoPages;
 using Lanmerio.Common.Profile.Orders;
-using Lanmerio.Common.Profile.Profile;
 using Lanmerio.Common.Profile;
 using Lanmerio.Common.Common;
-using Lanmerio.Android.Common.Views.SnackbarViews;
 using Google.Android.Material.BottomNavigation;
 using Google.Android.Material.Navigation;
 using Lanmerio.Android.Controls;
-using Lanmerio.Android.Ecom.Search;
 using Google.Android.Material.TextField;
 using AndroidX.Core.Widget;
 using AndroidX.Core.Content;
@@ -333,5 +325,124 @@ internal sealed partial class CartFragment : BaseFragment<CartScreenViewModel>
     private void ShowQtyRecommendationsInputDialog(ProductItemViewModel vm)
     {
         ProductItemViewHolder.ShowQtyInputDialog(vm, LayoutInflater, Context);
+    }
+
+    /// <summary>
+    /// The two stamps screens of the cart: the stamps service out of reach, or the products stamps
+    /// can be spent on.
+    /// </summary>
+    private enum LoyaltyCashbackType
+    {
+        Spent,
+        Scan
+    }
+
+    private void OpenLoyaltyCashback(BrokerToken token, LoyaltyCashbackType type)
+    {
+        DialogFragment dialog = type == LoyaltyCashbackType.Spent
+            ? ParentFragmentManager.FragmentFactory.Instantiate<StampsComarchNoConnectFragment>()
+            : ParentFragmentManager.FragmentFactory.Instantiate<WithdrawStampsFragment>();
+        dialog.Arguments = token.ToNavBundle();
+        dialog.Show(ChildFragmentManager, null);
+    }
+
+    /// <summary>
+    /// Points at the receive methods with the highlight screen the view model describes.
+    /// </summary>
+    private void HighlightReceiveMethods(BrokerToken token)
+    {
+        var fragment = ParentFragmentManager.FragmentFactory.Instantiate<HighlightScreenFragment>();
+        fragment.Arguments = token.ToNavBundle();
+        fragment.Show(ParentFragmentManager, null);
+    }
+
+    /// <summary>
+    /// Binds the cart's texts, states and buttons to the view model for the life of the view.
+    /// </summary>
+    private void SetupBinding()
+    {
+        var stateSwitch = new VisibilitySwitch.VisibilitySwitch<VisualState>(ViewModel.State)
+        {
+            { VisualState.Default, _defaultLayout },
+            { VisualState.Error, _errorLayout },
+            { VisualState.InProgress, _progressLayout },
+            { VisualState.Empty, _emptyScrollView }
+        };
+
+        _receiveMethodView.Bind(ViewModel.ReceiveMethodViewModel, ViewLifecycleOwner);
+
+        new EBinding
+        {
+            () => stateSwitch.SwitchState(ViewModel.State),
+            () => UpdateTabBarVisibility(ViewModel.TabBarVisible),
+            () => SetCheckoutButtonColor(ViewModel.IsWeightValid, ViewModel.OrderEnabled),
+
+            () => _toolbarItemCount.Text == ViewModel.TotalItemsCountText,
+            () => _toolbarClearButton.Text == ViewModel.ClearButtonText,
+            () => _toolbarClearButton.Visibility == Converter.BoolToVisible(ViewModel.IsClearButtonVisible),
+
+            () => _emptyToolbarTitle.Text == ViewModel.EmptyCartTitle,
+            () => _emptyTitle.Text == ViewModel.EmptyTitle,
+            () => _goToCatalogButton.Text == ViewModel.GoToCatalogButtonText,
+            () => _goToFavoritesButton.Text == ViewModel.GoToFavoritesButtonText,
+            () => _goToFavoritesButton.Visibility == Converter.BoolToVisible(ViewModel.IsFavoritesAvailable),
+            () => _retryLastOrderButton.Visibility == Converter.BoolToVisible(ViewModel.IsLastCompletedOrderAvailable),
+            () => _cartRetryTitle.Text == ViewModel.ErrorTitle,
+            () => _minPriceOrderText.Text == ViewModel.MinOrderSumText,
+
+            () => _warningSnack.Text == ViewModel.WarningMessage,
+            () => _warningSnack.Visibility == Converter.BoolToVisible(ViewModel.IsWarningVisible),
+            () => _adultWarningSnackView.Text == ViewModel.AdultInCartText,
+            () => _adultWarningSnackView.Visibility == Converter.BoolToVisible(ViewModel.IsAdultInCart),
+            () => _overweightSnack.Text == ViewModel.OverweightWarningMessage,
+            () => _overweightSnack.Visibility == Converter.BoolToVisible(ViewModel.IsOverweightWarningVisible),
+
+            () => _itemsUnavailableHeader.Visibility == Converter.BoolToVisible(ViewModel.HasUnavailableItems),
+            () => _itemsUnavailableHeaderText.Text == ViewModel.ItemsUnavailableHeader,
+            () => _showReplacementButton.Text == ViewModel.FindReplacementText,
+            () => _showReplacementButton.Visibility == Converter.BoolToVisible(ViewModel.HasReplacements),
+
+            () => _totalHeader.Text == ViewModel.TotalHeaderText,
+            () => _totalItemsPriceText.Text == ViewModel.TotalItemsPriceText,
+            () => _totalItemsPrice.Text == ViewModel.TotalItemsPrice,
+            () => _totalCartItemsPriceText.Text == ViewModel.TotalInCartTitle,
+            () => _totalCartItemsPrice.Text == ViewModel.TotalInCartOrderPrice,
+            () => _totalReservedItemsPriceText.Text == ViewModel.TotalReservedTitle,
+            () => _totalReservedItemsPrice.Text == ViewModel.TotalReservedOrderPrice,
+            () => _expandedPriceTopDividerView.Visibility == Converter.BoolToVisible(ViewModel.IsExpanded),
+            () => _expandedPriceBottomDividerView.Visibility == Converter.BoolToVisible(ViewModel.IsExpanded),
+            () => _totalCartItemsPriceText.Visibility == Converter.BoolToVisible(ViewModel.IsExpanded),
+            () => _totalCartItemsPrice.Visibility == Converter.BoolToVisible(ViewModel.IsExpanded),
+            () => _totalReservedItemsPriceText.Visibility == Converter.BoolToVisible(ViewModel.IsExpanded),
+            () => _totalReservedItemsPrice.Visibility == Converter.BoolToVisible(ViewModel.IsExpanded),
+            () => _totalDiscountTitle.Text == ViewModel.TotalDiscountTitle,
+            () => _totalDiscount.Text == ViewModel.TotalDiscount,
+            () => _totalDiscountTitle.Visibility == Converter.BoolToVisible(ViewModel.HasDiscount),
+            () => _totalDiscount.Visibility == Converter.BoolToVisible(ViewModel.HasDiscount),
+            () => _discountItems.Visibility == Converter.BoolToVisible(ViewModel.HasDiscountItems),
+
+            () => _totalOrderPriceText.Text == ViewModel.TotalOrderPriceText,
+            () => _totalOrderPrice.Text == ViewModel.TotalOrderPrice,
+            () => _totalItemCountText.Text == ViewModel.TotalItemsCountText,
+            () => _totalOrderWeightText.Text == ViewModel.TotalItemsWeightText,
+            () => _totalOrderWeight.Text == ViewModel.TotalItemsWeight,
+            () => _deliveryPriceText.Text == ViewModel.ReceivingMethodPriceText,
+            () => _deliveryPrice.Text == ViewModel.DeliveryPrice,
+            () => _deliveryInfo.Visibility == Converter.BoolToVisible(ViewModel.IsDeliveryInfoVisible),
+            () => _totalPriceText.Text == ViewModel.TotalPriceText,
+            () => _totalPrice.Text == ViewModel.TotalPrice,
+            () => _totalPriceOnButton.Text == ViewModel.TotalPrice,
+            () => _countAndWeight.Text == ViewModel.CountAndWeightTitle,
+            () => _goToCheckoutText.Text == ViewModel.GoToCheckoutTitle,
+
+            { _toolbarClearButton, nameof(View.Click), ViewModel.OnClearCartClick },
+            { _goToCatalogButton, nameof(View.Click), ViewModel.OnGoToCatalogClick },
+            { _goToFavoritesButton, nameof(View.Click), ViewModel.OnGoToFavoritesClick },
+            { _retryLastOrderButton, nameof(View.Click), ViewModel.OnGoToOrderClick },
+            { _showReplacementButton, nameof(View.Click), ViewModel.GoToReplacements },
+            { _totalHeader, nameof(View.Click), ViewModel.OnSwitchIsExpanded },
+            { _deliveryInfo, nameof(View.Click), ViewModel.OnDeliveryInfoClicked },
+            { _buttonContentView, nameof(View.Click), ViewModel.OnGoToCheckoutClick }
+        }.AutoDisposeOnDestroy(ViewLifecycleOwner);
     }
 }

@@ -15,8 +15,20 @@ internal sealed partial class CartFragment : BaseFragment<CartScreenViewModel>
 {
     private sealed partial class jc
     {
+        public CartFragment bgm;
+
+        public CartItemViewModel vm;
+
         internal partial struct yr : global::System.Runtime.CompilerServices.IAsyncStateMachine
         {
+            public int ctj;
+
+            public global::System.Runtime.CompilerServices.AsyncTaskMethodBuilder ctk;
+
+            public jc ctl;
+
+            private global::System.Runtime.CompilerServices.TaskAwaiter ctm;
+
             void global::System.Runtime.CompilerServices.IAsyncStateMachine.MoveNext()
             {
                 // State 0 means an await is pending and this call is a resumption; any other value

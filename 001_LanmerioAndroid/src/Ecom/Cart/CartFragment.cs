@@ -1,3 +1,5 @@
+using System;
+using AsyncAwaitBestPractices;
 using AndroidX.ConstraintLayout.Widget;
 using AndroidX.Core.Widget;
 using AndroidX.Fragment.App;
@@ -10,15 +12,10 @@ using Lanmerio.Android.Base;
 using Lanmerio.Android.Catalog;
 using Lanmerio.Android.Controls;
 using Lanmerio.Android.Ecom.Cart;
-using Lanmerio.Android.Ecom.Checkout;
-using Lanmerio.Android.Ecom.Search;
 using Lanmerio.Android.Extensions;
-using Lanmerio.Android.Main;
 using Lanmerio.Android.Profile;
 using Lanmerio.Android.Recommendations;
 using Lanmerio.Android.Reviews;
-using Lanmerio.Android.Stamps.Loyalty;
-using Lanmerio.Android.Views;
 using Lanmerio.Common.Common;
 using Lanmerio.Common.Ecom.AddressStoreSelection.ViewModels;
 using Lanmerio.Common.Ecom.Cart.ViewModels;
@@ -167,17 +164,17 @@ internal sealed partial class CartFragment : BaseFragment<CartScreenViewModel>
         ViewModel.GoToCatalogCommand.SafeSubscribe(GoToCatalog, this);
         ViewModel.GoToFavoritesCommand.SafeSubscribe(GoToFavorites, this);
         ViewModel.GoToOrderCommand.SafeSubscribe(GoToOrder, this);
-        ViewModel.GoToCheckoutCommand.SafeSubscribe(p => GoToCheckout(p), this);
+        ViewModel.GoToCheckoutCommand.SafeSubscribe(p => GoToCheckoutAsync(p).SafeFireAndForget(), this);
         ViewModel.NavigateToProductDetailsCommand.SafeSubscribe(GoToItemCard, this);
         ViewModel.OpenAddressCheckCommand.SafeSubscribe(OpenAddressCheck, this);
-        ViewModel.OpenClearCartDialogCommand.SafeSubscribe(() => OpenClearCartDialog(), this);
+        ViewModel.OpenClearCartDialogCommand.SafeSubscribe(_ => OpenClearCartDialog(), this);
         ViewModel.OpenDeleteItemDialogCommand.SafeSubscribe(OpenDeleteItemDialog, this);
         ViewModel.ShowQtyDialogCommand.SafeSubscribe(ShowQtyInputDialog, this);
         ViewModel.NavigateReplacementCommand.SafeSubscribe(NavigateToReplacements, this);
         ViewModel.OnLoyaltyPolicyCommand.SafeSubscribe(OpenLoyaltyPolicy, this);
         ViewModel.OpenDeliveryInfoCommand.SafeSubscribe(OpenDeliveryInfo, this);
-        // Both loyalty commands open the same cashback screen. Only the LoyaltyCashbackType passed
-        // along tells the two cases apart.
+        // The two stamps commands open their screens through OpenLoyaltyCashback; the
+        // LoyaltyCashbackType passed along tells the two cases apart.
         ViewModel.OpenStampsNoConnectCommand.SafeSubscribe(p =>
             OpenLoyaltyCashback(p, LoyaltyCashbackType.Spent), this);
         ViewModel.OpenStampsProductsCommand.SafeSubscribe(p =>

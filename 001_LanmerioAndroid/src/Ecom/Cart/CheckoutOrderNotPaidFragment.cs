@@ -1,3 +1,6 @@
+using System.Linq;
+using Android.App;
+using System;
 using System.Reactive;
 using System.Reactive.Linq;
 
@@ -10,11 +13,8 @@ using AndroidX.RecyclerView.Widget;
 using Google.Android.Material.BottomNavigation;
 
 using Lanmerio.Android.Base;
-using Lanmerio.Android.Comparison;
 using Lanmerio.Android.Controls;
 using Lanmerio.Android.Ecom.Product;
-using Lanmerio.Android.Ecom.Profile.ProductList;
-using Lanmerio.Android.Ecom.Utils.Cache;
 using Lanmerio.Android.Extensions;
 using Lanmerio.Android.Profile.Orders;
 using Lanmerio.Common.Ecom.Cart.ViewModels;

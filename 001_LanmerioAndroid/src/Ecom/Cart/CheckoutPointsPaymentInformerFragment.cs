@@ -1,3 +1,4 @@
+using System;
 using Android.OS;
 using Android.Views;
 using Android.Widget;
@@ -6,7 +7,6 @@ using AndroidX.RecyclerView.Widget;
 using Lanmerio.Android.Base;
 using Lanmerio.Android.Controls;
 using Lanmerio.Android.Extensions;
-using Lanmerio.Android.Profile.Payment;
 using Lanmerio.Common.Ecom.Cart.ViewModels;
 using DryIoc;
 using EBind;

@@ -1,3 +1,4 @@
+using System;
 using System.Reactive;
 using Android.OS;
 using Android.Runtime;

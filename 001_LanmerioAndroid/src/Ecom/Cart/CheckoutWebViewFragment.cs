@@ -1,3 +1,6 @@
+using System.Linq;
+using System;
+using System.Threading.Tasks;
 using System.Collections.Generic;
 using System.Reactive;
 using Android.OS;

@@ -7,8 +7,6 @@ using Lanmerio.Android.Extensions;
 using Lanmerio.Common.Ecom.Cart.ViewModels;
 using Lanmerio.Common.Extensions;
 using EBind;
-using EBind.Android;
-using Google.Android.Material.TextView;
 using System;
 using Converter = Lanmerio.Android.Base.Converter;
 

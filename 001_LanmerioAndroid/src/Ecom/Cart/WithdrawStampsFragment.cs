@@ -92,7 +92,7 @@ namespace Lanmerio.Android.Ecom.Cart
             // and 420 / 120 = 3.5, which truncates to 3 rows. The result is then capped by MaxRows
             // and by the number of products.
             var oneItemHeightDp = 120;
-            var displayHeightDp = Converter.PxToDp(DeviceDisplay.MainDisplayInfo.Height) * 0.95;
+            var displayHeightDp = Converter.PxToDp((float)DeviceDisplay.MainDisplayInfo.Height) * 0.95;
             var headerHeightDp = displayHeightDp - 340;
             var maxRowsBySpace = (int)Math.Truncate(headerHeightDp / oneItemHeightDp);
             // With zero products the height becomes 0, so the list takes no space. With a single

@@ -111,7 +111,7 @@ internal class PriceCheckerProductPopupFragment : BaseBottomSheetDialogFragment<
     /// <summary>
     /// Closes the sheet before asking the host to push full product details.
     /// </summary>
-    private void SetProduct(Product product)
+    private void SetProduct(global::Lanmerio.Common.Ecom.ProducModels.Product product)
     {
         OnClose?.Invoke();
         Dismiss();

@@ -54,9 +54,9 @@ namespace Lanmerio.Android.Ecom.Product {
             // Bound to the view lifecycle, so a view that is recreated does not pile up click
             // handlers.
             new EBinding {
-                { close, "Click", () => ViewModel.Reply(Closed) },
-                { yesButton, "Click", () => ViewModel.Reply(Agreed) },
-                { noButton, "Click", () => ViewModel.Reply(Declined) }
+                { close, "Click", () => ViewModel.Reply(Cancel) },
+                { yesButton, "Click", () => ViewModel.Reply(Yes) },
+                { noButton, "Click", () => ViewModel.Reply(No) }
             }
                 .AutoDispose(ViewLifecycleOwner, Lifecycle.Event.OnDestroy)
                 ;
@@ -70,13 +70,13 @@ namespace Lanmerio.Android.Ecom.Product {
         public override void OnDestroy() {
             base.OnDestroy();
             // Destroying without an answer, such as by swipe or back press, resolves the task as
-            // Closed so awaiting callers do not hang.
-            _tcs.TrySetResult(Closed);
+            // Cancel so awaiting callers do not hang.
+            _tcs.TrySetResult(Cancel);
         }
 
         private void OnAnswer(AgreeState result) {
             _tcs.TrySetResult(result);
-            // The result is set before Dismiss so the answer wins over the Closed set in
+            // The result is set before Dismiss so the answer wins over the Cancel set in
             // OnDestroy.
             Dismiss();
         }

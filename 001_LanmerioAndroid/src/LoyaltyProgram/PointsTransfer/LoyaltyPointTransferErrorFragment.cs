@@ -1,8 +1,8 @@
+using System;
 using System.Reactive.Disposables;
 using Android.Widget;
 using Lanmerio.Android.Base;
 using Lanmerio.Android.Extensions;
-using Lanmerio.Android.Resources;
 using Lanmerio.Common.LoyaltyProgram.ViewModels.PointsTransfer.AccomplishedTransfer;
 
 namespace Lanmerio.Android.LoyaltyProgram.PointsTransfer

@@ -1,9 +1,9 @@
+using System;
 using Android.Views;
 using Android.Widget;
 using AndroidX.Fragment.App;
 using Lanmerio.Android.Base;
 using Lanmerio.Android.Extensions;
-using Lanmerio.Android.Resources;
 using Lanmerio.Common.LoyaltyProgram.ViewModels.PointsTransfer;
 using Lanmerio.Common.LoyaltyProgram.ViewModels.PointsTransfer.AccomplishedTransfer;
 using Lanmerio.Common.LoyaltyProgram.ViewModels.PointsTransfer.Points;

@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using Android.Graphics;
 using Android.Text;
 using Android.Text.Style;

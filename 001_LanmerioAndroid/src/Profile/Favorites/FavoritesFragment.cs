@@ -8,30 +8,24 @@ using AndroidX.RecyclerView.Widget;
 using Lanmerio.Android.Base;
 using Lanmerio.Android.Catalog;
 using Lanmerio.Android.Common;
-using Lanmerio.Android.Common.BottomSheet;
 using Lanmerio.Android.Controls;
 using Lanmerio.Android.Extensions;
 using Lanmerio.Common.Ecom.Reviews.ViewModels;
 using Google.Android.Material.BottomNavigation;
 using Lanmerio.Common.Ecom.ProducModels.ViewModels;
-using Lanmerio.Common.Shared.Indicator;
 using Lanmerio.Android.Reviews;
 using Lanmerio.Common;
 using Lanmerio.Common.Common;
 using Lanmerio.Common.Extensions;
-using DryIoc.Messages;
 using Lanmerio.Common.Profile;
 using Lanmerio.Common.Ecom.Products.ViewModels;
 using System.Collections.Generic;
 using System.Linq;
-using Lanmerio.Android.Payment;
-using Lanmerio.Android.Controls.LocationSelector;
 using AndroidX.Core.Content;
 using Lanmerio.Android.InfoPages;
 using Lanmerio.Common.InfoPages;
 using System.Reactive.Disposables;
 using Android.Graphics;
-using Lanmerio.Android.Stories;
 using VisibilitySwitch;
 
 namespace Lanmerio.Android.Profile.Favorites;
@@ -185,7 +179,7 @@ internal class FavoritesFragment : BaseFragment<FavoritesViewModel>
         }.AutoDisposeOnDestroy(ViewLifecycleOwner);
     }
 
-    private void UpdateTitles(List<CategoryTitleItemViewModel> categoryTitleItemViewModels)
+    private void UpdateTitles(List<global::Lanmerio.Common.Profile.CategoryTitleItemViewModel> categoryTitleItemViewModels)
     {
         _sectionedAdapter.SetSections(categoryTitleItemViewModels.Select(categoryTitle => new GridSection
         {

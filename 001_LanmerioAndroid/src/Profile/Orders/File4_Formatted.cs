@@ -5,6 +5,7 @@ using AndroidX.Fragment.App;
 using AndroidX.Lifecycle;
 using AndroidX.RecyclerView.Widget;
 using Lanmerio.Android.Base;
+using Lanmerio.Android.Common.UiUtils;
 using Lanmerio.Android.Common.UiExtensions;
 using Lanmerio.Android.Controls;
 using Lanmerio.Android.Ecom.Cart;
@@ -127,7 +128,7 @@ internal class OrdersFragment : BaseToolbarFragment<OrdersViewModel>
 			{ retryButton, "Click", delegate
 			{
 				// Retry reloads from the first page rather than the page that failed.
-				ViewModel.LoadFirstPageOrdersQueued(inBackground: true);
+				ViewModel.LoadFirstPageOrdersQueued(fullscreenThrobber: false);
 			} },
 			{ linkToCard, "Click", () => Show<LoyaltyCardPdf417PortraitFragment>() }
 		}.AutoDispose(base.ViewLifecycleOwner, Lifecycle.Event.OnDestroy);
@@ -229,7 +230,7 @@ internal class OrdersFragment : BaseToolbarFragment<OrdersViewModel>
 			// zone shows in the orders.
 			issuingAreaPopupFragment.NavigateToOrders = delegate
 			{
-				ViewModel!.LoadFirstPageOrdersQueued(inBackground: true);
+				ViewModel!.LoadFirstPageOrdersQueued(fullscreenThrobber: false);
 			};
 		}
 	}

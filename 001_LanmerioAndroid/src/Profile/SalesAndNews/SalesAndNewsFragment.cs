@@ -50,7 +50,7 @@ namespace Lanmerio.Android.Profile.SalesAndNews
             // fragment's life rather than one per view recreation.
             ViewModel.OpenPromotionCommand.SafeSubscribe(p =>
             {
-                NavigateTo<Promotions.PromotionFragment, Common.Promotions.PromotionViewModel.Parameter>(p);
+                NavigateTo<Promotions.PromotionFragment, global::Lanmerio.Common.Promotions.PromotionViewModel.Parameter>(p);
             }, this);
 
             ViewModel.OpenDeeplinkCommand.SafeSubscribe((link) =>

@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using Lanmerio.Android.Profile.SocialStatus;
 using AndroidX.Fragment.App;
 using INavigationOverride = Lanmerio.Android.Navigation.INavigationOverride;

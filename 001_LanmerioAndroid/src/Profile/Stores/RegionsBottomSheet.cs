@@ -1,3 +1,4 @@
+using System;
 using Android.Views;
 using Android.Widget;
 using AndroidX.Core.Widget;

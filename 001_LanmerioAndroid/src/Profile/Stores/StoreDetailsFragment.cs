@@ -1,3 +1,4 @@
+using AndroidX.Fragment.App;
 using System;
 using Android.Content;
 using Android.OS;

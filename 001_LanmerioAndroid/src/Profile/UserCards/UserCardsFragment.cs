@@ -11,6 +11,7 @@ using AsyncAwaitBestPractices;
 using Lanmerio.Android.Base;
 using Lanmerio.Android.Extensions;
 using Lanmerio.Android.LoyaltyProgram;
+using Lanmerio.Common.Common;
 using Lanmerio.Common.Extensions;
 using Lanmerio.Common.Helpers;
 using Lanmerio.Common.Profile.UserCards;

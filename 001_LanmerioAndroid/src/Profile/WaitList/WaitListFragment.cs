@@ -138,11 +138,11 @@ class WaitListFragment : BaseFragment<WaitListViewModel>
         _sectionedAdapter = new SectionedGridRecyclerViewAdapter(Activity, Resource.Layout.ListSection, Resource.Id.errorTitleView, _waitListRecyclerView, _productsAdapter);
 
         // Placeholder single section until the view model reports the real category titles.
-        _sectionedAdapter.SetSections(new GridSection
+        _sectionedAdapter.SetSections(new[] { new GridSection
         {
             FirstPosition = 0,
             Title = "Заголовок"
-        });
+        } });
 
         _waitListRecyclerView.AddItemDecoration(new SectionedGridDecoration
         {
@@ -186,7 +186,7 @@ class WaitListFragment : BaseFragment<WaitListViewModel>
             .AutoDisposeOnDestroy(ViewLifecycleOwner);
     }
 
-    void UpdateTitles(List<CategoryTitleItemViewModel> categoryTitleItemViewModels)
+    void UpdateTitles(List<global::Lanmerio.Common.Profile.CategoryTitleItemViewModel> categoryTitleItemViewModels)
     {
         _sectionedAdapter.SetSections(categoryTitleItemViewModels.Select(categoryTitle => new GridSection { FirstPosition = categoryTitle.TitlePosition, Title = categoryTitle.Title }).ToArray());
     }

@@ -15,7 +15,6 @@ using Lanmerio.Common.Analytics.YandexAppMetrica;
 using Lanmerio.Common.Common.Binding;
 using Lanmerio.Common.DependencyInjection;
 using Lanmerio.Common.Ecom.Extensions;
-using Lanmerio.Common.Ecom.Extensions.Analytics;
 using Lanmerio.Common.Ecom.ProducModels.ViewModels;
 using Lanmerio.Common.Ecom.Products.ViewModels;
 using Lanmerio.Common.Extensions;

@@ -3,7 +3,6 @@ using Android.Views;
 using Android.Widget;
 using AndroidX.ConstraintLayout.Widget;
 using Lanmerio.Android.Extensions;
-using Lanmerio.Android.Views.Delegates;
 
 using View = Android.Views.View;
 

@@ -1,3 +1,4 @@
+using System;
 using Android.Content;
 using Android.Graphics;
 using Android.Util;
@@ -10,15 +11,11 @@ using Lanmerio.Android.Controls;
 using Lanmerio.Android.Extensions;
 using Lanmerio.Common.Extensions;
 using DryIoc.ImTools;
-using Orders.GraphQL;
 using Lanmerio.Common.Ecom.Cart.ViewModels;
 using System.Reactive.Linq;
 using System.Reactive.Threading.Tasks;
 using EBind;
 using AndroidX.Core.Text;
-using Lanmerio.Common.Utils.Analytics;
-using Lanmerio.GraphQL.Analytics;
-using Orders.Common.Contracts;
 using Lanmerio.Android.Common.UiExtensions;
 
 namespace Lanmerio.Android.Ecom.Cart.CheckoutAccordionViews

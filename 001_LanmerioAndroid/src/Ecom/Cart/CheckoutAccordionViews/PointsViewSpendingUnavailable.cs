@@ -1,3 +1,5 @@
+using Lanmerio.Android.Extensions;
+using System;
 using Android.Content;
 using Android.Graphics;
 using Android.Util;

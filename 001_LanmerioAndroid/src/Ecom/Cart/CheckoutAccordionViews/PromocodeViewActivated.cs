@@ -1,3 +1,5 @@
+using System;
+using System.Threading.Tasks;
 using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using System.Reactive.Threading.Tasks;

@@ -1,10 +1,10 @@
+using System;
 using System.Reactive.Disposables;
 using Android.Views;
 using Android.Widget;
 using AndroidX.Fragment.App;
 using Lanmerio.Android.Base;
 using Lanmerio.Android.Extensions;
-using Lanmerio.Android.Resources;
 using Lanmerio.Common.LoyaltyProgram.ViewModels.PointsTransfer.Points;
 
 namespace Lanmerio.Android.LoyaltyProgram.PointsTransfer.Contacts

@@ -1,3 +1,4 @@
+using System;
 using System.Reactive.Disposables;
 using Android.Views;
 using Android.Widget;

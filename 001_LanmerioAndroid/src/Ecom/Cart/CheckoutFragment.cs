@@ -1,0 +1,135 @@
+using System;
+using System.Reactive;
+using Android.OS;
+using Android.Views;
+using Android.Widget;
+using Lanmerio.Android.Base;
+using Lanmerio.Android.Ecom.Cart.CheckoutAccordionViews;
+using Lanmerio.Android.Extensions;
+using Lanmerio.Common.Ecom.Cart;
+using Lanmerio.Common.Ecom.Cart.ViewModels;
+using Lanmerio.Common.InfoPages;
+using EBind;
+
+namespace Lanmerio.Android.Ecom.Cart;
+
+/// <summary>
+/// The order form before payment: how and when the order is received, the promo code, the total,
+/// and the payment button; payment, success and the delivery dialogs open from its commands.
+/// </summary>
+internal class CheckoutFragment : BaseFragment<CheckoutViewModel>, IFragmentResultReceiver<SelectedDateTime>
+{
+    private const int DeliveryDateTimeRequestCode = 1;
+
+    protected override int LayoutId => Resource.Layout.fragment_checkout;
+
+    public CheckoutFragment(Func<CheckoutViewModel.Parameter, CheckoutViewModel> newViewModel)
+        : base(fragment => newViewModel(fragment.RequireNavParam<CheckoutViewModel.Parameter>())) { }
+
+    public override void OnCreate(Bundle savedInstanceState)
+    {
+        base.OnCreate(savedInstanceState);
+        ViewModel.GoToPaymentCommand.SafeSubscribe(OpenPayment, this);
+        ViewModel.SuccessfulPaymentCommand.SafeSubscribe(OpenSuccess, this);
+        ViewModel.SelectDeliveryCommand.SafeSubscribe(OpenDeliveryDateTime, this);
+        ViewModel.OpenDeliveryInfoCommand.SafeSubscribe(OpenDeliveryInfo, this);
+        ViewModel.OpenPointsInformerCommand.SafeSubscribe(OpenPointsInformer, this);
+        ViewModel.OpenInfoPageCommand.SafeSubscribe(OpenInfoPage, this);
+        ViewModel.PopBackCommand.SafeSubscribe(PopBack, this);
+        ViewModel.PopToRootCommand.SafeSubscribe(PopBack, this);
+    }
+
+    public override void OnViewCreated(View view, Bundle savedInstanceState)
+    {
+        base.OnViewCreated(view, savedInstanceState);
+
+        var backButton = view.FindViewById<ImageView>(Resource.Id.checkout_back_button);
+        var title = view.FindViewById<TextView>(Resource.Id.checkout_title);
+        var deliveryHeader = view.FindViewById<TextView>(Resource.Id.checkout_delivery_header);
+        var deliveryInfo = view.FindViewById<TextView>(Resource.Id.checkout_delivery_info);
+        var dateHeader = view.FindViewById<TextView>(Resource.Id.checkout_date_header);
+        var selectDeliveryButton = view.FindViewById<Button>(Resource.Id.checkout_select_delivery_button);
+        var promocode = view.FindViewById<PromocodeViewActivated>(Resource.Id.checkout_promocode);
+        var totalHeader = view.FindViewById<TextView>(Resource.Id.checkout_total_header);
+        var totalItemsCount = view.FindViewById<TextView>(Resource.Id.checkout_total_items_count);
+        var progress = view.FindViewById<ProgressBar>(Resource.Id.checkout_progress);
+        var errorTitle = view.FindViewById<TextView>(Resource.Id.checkout_error_title);
+        var errorButton = view.FindViewById<Button>(Resource.Id.checkout_error_button);
+        var paymentButton = view.FindViewById<Button>(Resource.Id.checkout_payment_button);
+
+        promocode.Setup(ViewModel, ViewLifecycleOwner);
+
+        new EBinding
+        {
+            () => title.Text == ViewModel.Title,
+            () => deliveryHeader.Text == ViewModel.DeliveryHeaderText,
+            () => deliveryInfo.Text == ViewModel.DeliveryInfoText,
+            () => dateHeader.Text == ViewModel.DateHeaderText,
+            () => selectDeliveryButton.Text == ViewModel.DateHeaderText,
+            () => totalHeader.Text == ViewModel.TotalHeaderText,
+            () => totalItemsCount.Text == ViewModel.TotalItemsCountText,
+            () => paymentButton.Text == ViewModel.PaymentButtonText,
+            () => paymentButton.Enabled == (ViewModel.State == CheckoutViewModel.VisualState.Default),
+            () => progress.Visibility == Converter.BoolToVisible(ViewModel.State == CheckoutViewModel.VisualState.InProgress),
+            () => errorTitle.Text == ViewModel.ErrorTitle,
+            () => errorTitle.Visibility == Converter.BoolToVisible(ViewModel.State == CheckoutViewModel.VisualState.Error),
+            () => errorButton.Text == ViewModel.ErrorButtonTitle,
+            () => errorButton.Visibility == Converter.BoolToVisible(ViewModel.State == CheckoutViewModel.VisualState.Error),
+            { backButton, nameof(View.Click), ViewModel.OnBackPressed },
+            { deliveryInfo, nameof(View.Click), ViewModel.OnDeliveryInfoClicked },
+            { selectDeliveryButton, nameof(View.Click), ViewModel.OnSelectDeliveryClicked },
+            { errorButton, nameof(View.Click), ViewModel.Retry },
+            { paymentButton, nameof(View.Click), ViewModel.OnPaymentClicked }
+        }.AutoDisposeOnDestroy(ViewLifecycleOwner);
+    }
+
+    public void OnResult(int requestCode, SelectedDateTime value)
+    {
+        if (requestCode == DeliveryDateTimeRequestCode && value != null)
+            ViewModel.OnDateTimeSelected(value);
+    }
+
+    private void OpenPayment(CheckoutWebViewModel.Parameter parameter) =>
+        ParentFragmentManager.BeginTransaction()
+            .AddToBackStack(null)
+            .Hide(this)
+            .Add<CheckoutWebViewFragment>(this, parameter.ToNavBundle())
+            .Commit();
+
+    private void OpenSuccess(CheckoutSuccessViewModel.Parameter parameter) =>
+        ParentFragmentManager.BeginTransaction()
+            .Replace<CheckoutSuccessFragment>(this, parameter.ToNavBundle())
+            .Commit();
+
+    private void OpenDeliveryDateTime(DeliveryDateTimeViewModel.Parameter parameter)
+    {
+        var dialog = ParentFragmentManager.FragmentFactory.Instantiate<DeliveryDateTimeDialog>();
+        dialog.Arguments = parameter.ToNavBundle();
+        dialog.SetTargetFragment(this, DeliveryDateTimeRequestCode);
+        dialog.Show(ParentFragmentManager, null);
+    }
+
+    private void OpenDeliveryInfo(DeliveryWeightViewModel.Parameter parameter)
+    {
+        var dialog = ParentFragmentManager.FragmentFactory.Instantiate<DeliveryWeightFragment>();
+        dialog.Arguments = parameter.ToNavBundle();
+        dialog.Show(ChildFragmentManager, null);
+    }
+
+    private void OpenPointsInformer(CheckoutPointsPaymentInformerViewModel.Parameter parameter)
+    {
+        var dialog = ParentFragmentManager.FragmentFactory.Instantiate<CheckoutPointsPaymentInformerFragment>();
+        dialog.Arguments = parameter.ToNavBundle();
+        dialog.Show(ChildFragmentManager, null);
+    }
+
+    private void OpenInfoPage(InfoPageViewModel.Parameter parameter)
+    {
+        var fragmentManager = RequireActivity().SupportFragmentManager;
+        var bottomSheet = fragmentManager.FragmentFactory.Instantiate<BottomSheetInfoPageFragmentContainer>();
+        bottomSheet.Arguments = parameter.ToNavBundle();
+        bottomSheet.Show(fragmentManager, null);
+    }
+
+    private void PopBack(Unit unit) => ParentFragmentManager.PopBackStack();
+}
