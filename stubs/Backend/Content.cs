@@ -1,0 +1,146 @@
+// Stand-in for the app's admin-tool content endpoints (info pages, FAQ, tutorials, the full store
+// list, loyalty greetings, feedback, support-chat message count) and its live-streams server.
+using Lanmerio.Common.Feedback.DTO;
+using Lanmerio.Common.InfoPages;
+using Lanmerio.Common.InfoPages.DTO;
+using Lanmerio.Common.LoyaltyProgram.Dtos;
+using Lanmerio.Common.Profile.Stores.Dto;
+using Lanmerio.Common.Streams;
+using Lanmerio.Common.SupportChat.DTO;
+using Microsoft.AspNetCore.Http;
+using Newtonsoft.Json.Linq;
+
+namespace Lanmerio.Backend;
+
+public static class Content
+{
+    private static FullRegionDto Region(State s, long id)
+    {
+        var r = s.Seed.Regions.FirstOrDefault(x => x.Id == id) ?? s.Seed.Regions.First();
+        return new FullRegionDto { Id = (int)r.Id, CityId = r.Id, Name = r.Name, ExternalId = r.Id, FiasId = r.FiasId.ToString() };
+    }
+
+    private static FullStoreDto Store(State s, JObject shop)
+    {
+        var dto = shop.ToObject<Lanmerio.Common.Ecom.DTO.ShopDto>();
+        return new FullStoreDto
+        {
+            Id = dto.MerchantId,
+            ExternalId = dto.MerchantId,
+            Name = dto.Name,
+            Address = dto.AddressString,
+            Phone = "8 800 000-00-00",
+            CashlessPayment = true,
+            StoreFormat = "hypermarket",
+            Latitude = (double?)shop["lat"],
+            Longitude = (double?)shop["lon"],
+            Description = "",
+            Region = Region(s, (long?)shop["region_id"] ?? 0),
+            Services = new() { new FullStoreServiceDto { Id = 1, Name = "Пункт выдачи заказов" } },
+            Schedules = new()
+            {
+                new FullStoreScheduleDto { Weekdays = "Пн-Пт", OpenTime = dto.TimeWork?.Workdays?.Open, CloseTime = dto.TimeWork?.Workdays?.Close },
+                new FullStoreScheduleDto { Weekdays = "Сб-Вс", OpenTime = dto.TimeWork?.Weekends?.Open, CloseTime = dto.TimeWork?.Weekends?.Close }
+            }
+        };
+    }
+
+    public static void Map(RouteGroupBuilder api, WebApplication app, State s)
+    {
+        api.MapGet("/info-pages", (HttpRequest r) => !Admin.KnownKey(s, r) ? Admin.Unauthorized() : Wire.Json(new List<InfoResponseDto>
+        {
+            new(InfoContentType.Native, null, "Оплата и доставка", "Оплатить заказ можно онлайн или при получении.", null, null, "payment-delivery") { Position = InfoPagePosition.PaymentDelivery },
+            new(InfoContentType.Native, null, "Обмен и возврат", "Вернуть товар можно в течение 14 дней.", null, null, "refund-exchange") { Position = InfoPagePosition.RefundExchange },
+            new(InfoContentType.Native, null, "Правила программы лояльности", "1 балл = 1 рубль.", null, null, "loyalty-rules") { Position = InfoPagePosition.Documents }
+        }));
+
+        api.MapGet("/faq", (HttpRequest r) => !Admin.KnownKey(s, r) ? Admin.Unauthorized() : Wire.Json(new List<FAQResponseDto>
+        {
+            new(1, "Заказы", new() { new FAQEntryDto(1, "Как отменить заказ?", "Откройте заказ и нажмите «Отменить»."), new FAQEntryDto(2, "Когда привезут заказ?", "В выбранный интервал доставки.") }),
+            new(2, "Баллы", new() { new FAQEntryDto(3, "Как списать баллы?", "При оформлении заказа укажите, сколько баллов списать.") })
+        }));
+
+        api.MapGet("/tutorials", (HttpRequest r) => !Admin.KnownKey(s, r) ? Admin.Unauthorized() : Wire.Json(new List<TutorialDto>
+        {
+            new() { ContentType = TutorialContentType.Native, Title = "Как сделать заказ", Description = "Выберите товары, положите их в корзину и оформите заказ." }
+        }));
+
+        api.MapGet("/stores", (HttpRequest r) =>
+        {
+            lock (s.Gate)
+            {
+                // Self-scan stores: none of these stores has self-scanning.
+                if (Wire.Query(r, "scanning") == "true") return Wire.Json(new List<FullStoreDto>());
+                return Wire.Json(s.SeedShops.Select(x => Store(s, x)).ToList());
+            }
+        });
+
+        api.MapGet("/stores/{storeId}", (int storeId) =>
+        {
+            lock (s.Gate)
+            {
+                var shop = s.SeedShops.FirstOrDefault(x => (int?)x["merchant_id"] == storeId);
+                return shop == null ? Wire.Json(new { error = 404, message = "store not found" }, 404) : Wire.Json(Store(s, shop));
+            }
+        });
+
+        api.MapGet("/services", () => Wire.Json(new List<FullStoreServiceDto> { new() { Id = 1, Name = "Пункт выдачи заказов" } }));
+
+        api.MapGet("/regions", () => { lock (s.Gate) return Wire.Json(s.Seed.Regions.Select(x => Region(s, x.Id)).ToList()); });
+
+        api.MapGet("/register_greetings", (HttpRequest r) => !Admin.KnownKey(s, r) ? Admin.Unauthorized() : Wire.Json(new List<LoyaltyProgramGreetingDto>
+        {
+            new() { Priority = 1, Title = "Добро пожаловать!", Description = "Копите баллы за каждую покупку.", Slug = "welcome" }
+        }));
+
+        api.MapGet("/feedback/config", (HttpRequest r) => !Admin.KnownKey(s, r) ? Admin.Unauthorized() : Wire.Json(new FeedbackConfigResponseDto(
+            new[] { new FeedbackCategory(1, "Работа приложения"), new FeedbackCategory(2, "Заказы") },
+            s.Seed.Regions.Select(x => new FeedbackCity((int)x.Id, x.Name, x.FiasId.ToString())).ToArray())));
+
+        api.MapPost("/feedback", async (HttpRequest r) =>
+        {
+            if (!Admin.KnownKey(s, r)) return Admin.Unauthorized();
+            var form = r.HasFormContentType ? await r.ReadFormAsync() : null;
+            Console.WriteLine($"Feedback received ({form?.Count ?? 0} fields, {form?.Files.Count ?? 0} files)");
+            return Wire.Json(new FeedbackResponseDto { Errors = Array.Empty<FeedbackErrorDto>() });
+        });
+
+        api.MapPost("/feedback/attachment", async (HttpRequest r) =>
+        {
+            if (!Admin.KnownKey(s, r)) return Admin.Unauthorized();
+            var file = r.HasFormContentType ? (await r.ReadFormAsync()).Files.FirstOrDefault() : null;
+            if (file == null) return Wire.Json(new FeedbackAttachmentResponseDto(0, null, null) { Errors = new[] { new FeedbackErrorDto { Message = "no file" } } }, 400);
+            return Wire.Json(new FeedbackAttachmentResponseDto(Random.Shared.Next(1, 1000000), file.ContentType, "https://files.example.org/feedback/" + file.FileName) { Errors = Array.Empty<FeedbackErrorDto>() });
+        });
+
+        // Support chat: a message posted to the chat is kept; the count is the user's messages.
+        api.MapPost("/beesender/mob-app-chat-test", async (HttpRequest r) =>
+        {
+            var message = await Wire.Read(r) as JObject ?? new JObject();
+            message["received_at"] = DateTime.Now;
+            lock (s.Gate) s.ChatMessages.Add(message);
+            return Wire.Json(new { success = true });
+        });
+
+        api.MapGet("/chat/mssgcount", (HttpRequest r) =>
+        {
+            var user = Stores.User(s, r);
+            if (user == null) return Stores.Unauthorized();
+            lock (s.Gate) return Wire.Json(new MessageCountResponseDTO { Count = s.ChatMessages.Count });
+        });
+
+        // Chat attachments (the file server's base URL, path "/"): the file is kept by name only.
+        app.MapPost("/", async (HttpRequest r) =>
+        {
+            var form = r.HasFormContentType ? await r.ReadFormAsync() : null;
+            var file = form?.Files.FirstOrDefault();
+            if (file == null) return Wire.Json(new UploadFileResponseDTO { Error = "no file" }, 400);
+            return Wire.Json(new UploadFileResponseDTO { Url = "https://files.example.org/chat/" + Guid.NewGuid().ToString("N") + "/" + file.FileName, ContentType = file.ContentType });
+        });
+
+        app.MapGet("/_test/chat", () => { lock (s.Gate) return Wire.Json(s.ChatMessages); });
+
+        // Live streams: none planned, none on air.
+        app.MapGet("/v3/streams", () => Wire.Json(new StreamsDtos.StreamBlockDto { Status = 200, Body = new StreamsDtos.StreamsDto { PlannedStreams = new(), AvailableStreams = new() } }));
+    }
+}
