@@ -5,11 +5,13 @@
 //                                (INotifyPropertyChanged, or an event named XChanged / XChange on the
 //                                owner); two-way bindings also write a changed target back to an
 //                                assignable right side;
+//   () => target.X, () => source.Y  the same binding written as two expressions (target, source);
 //   () => Action(source.Y)       an action: run at start and again whenever a property it reads changes;
 //   { obj, "Event", handler }    an event binding: handler subscribed to obj's event of that name;
 //   EqualityFlag / ActionFlag    the flags for the bindings / actions added after it.
 // Assignments run through AssignmentDispatchDelegate and actions through ActionDispatchDelegate (the app
-// sets both to its main-thread dispatcher). Dispose unsubscribes everything.
+// sets both to its main-thread dispatcher). AddTriggerRule names the event that tells a change of a
+// property on a type without INotifyPropertyChanged. Dispose unsubscribes everything.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -60,7 +62,18 @@ public sealed class EBinding : IEnumerable<object>, IDisposable
 
     public EBinding Add<T>(Expression<Func<T>> binding) => AddLambda(binding);
 
+    public EBinding Add<T>(Expression<Func<T>> target, Expression<Func<T>> source)
+    {
+        if (!(ExpressionTools.StripConvert(target.Body) is MemberExpression member) || !ExpressionTools.IsWritable(member))
+            throw new ArgumentException($"{target.Body} is not an assignable member.", nameof(target));
+        return AddItem(new EqualityItem(this, member, ExpressionTools.StripConvert(source.Body), _equalityFlag));
+    }
+
     public EBinding Add(Expression<Action> action) => AddItem(new ActionItem(this, action, _actionFlag));
+
+    /// <summary>On objects of type T, a change of the member is told by the named event.</summary>
+    public static void AddTriggerRule<T>(string memberName, string eventName) =>
+        Observation.AddTriggerRule(typeof(T), memberName, eventName);
 
     public EBinding Add(EqualityFlag flag)
     {

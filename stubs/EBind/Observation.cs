@@ -1,7 +1,8 @@
 // Stand-in for the EBind package (not served by the registry): watches the properties an expression
 // reads. For every member access `owner.Member` in the expression (outside nested lambdas) it subscribes
 // to the owner's PropertyChanged for that member, or, for an owner without INotifyPropertyChanged, to its
-// event named MemberChanged / MemberChange when it has one. Subscribe again after a change to follow
+// event named by a trigger rule for its type and that member, or else its event named MemberChanged /
+// MemberChange when it has one. Subscribe again after a change to follow
 // objects replaced along a path.
 using System;
 using System.Collections.Generic;
@@ -12,6 +13,8 @@ namespace EBind;
 
 internal sealed class Observation : IDisposable
 {
+    private static readonly List<(Type Type, string Member, string Event)> TriggerRules = new List<(Type, string, string)>();
+
     private readonly List<MemberExpression> _members = new List<MemberExpression>();
     private readonly Action _onChanged;
     private readonly object _sync = new object();
@@ -30,6 +33,12 @@ internal sealed class Observation : IDisposable
         {
             new MemberCollector(_members).Visit(expression);
         }
+    }
+
+    public static void AddTriggerRule(Type type, string memberName, string eventName)
+    {
+        lock (TriggerRules)
+            TriggerRules.Add((type, memberName, eventName));
     }
 
     public void Subscribe()
@@ -85,6 +94,11 @@ internal sealed class Observation : IDisposable
             notifier.PropertyChanged += handler;
             return new Unsubscriber(() => notifier.PropertyChanged -= handler);
         }
+        string ruleEvent;
+        lock (TriggerRules)
+            ruleEvent = TriggerRules.Find(r => r.Member == name && r.Type.IsInstanceOfType(owner)).Event;
+        if (ruleEvent != null)
+            return ExpressionTools.SubscribeEvent(owner, ruleEvent, Changed);
         return ExpressionTools.SubscribeEvent(owner, name + "Changed", Changed)
             ?? ExpressionTools.SubscribeEvent(owner, name + "Change", Changed);
     }

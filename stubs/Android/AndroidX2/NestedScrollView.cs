@@ -46,9 +46,9 @@ namespace AndroidX.Core.Widget
             ScrollTo(ScrollX, velocityY > 0 ? MaxScrollY : 0);
         }
 
-        public bool FullScroll(FocusSearchDirection direction)
+        public bool FullScroll(int direction)
         {
-            var y = direction == FocusSearchDirection.Down ? MaxScrollY : 0;
+            var y = direction == (int)FocusSearchDirection.Down ? MaxScrollY : 0;
             var moved = y != ScrollY;
             ScrollTo(ScrollX, y);
             return moved;

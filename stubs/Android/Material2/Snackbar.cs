@@ -58,6 +58,7 @@ namespace Google.Android.Material.Snackbar
             _shown = true;
             _parent.AddView(View);
             _contentViewCallback?.AnimateContentIn(0, AnimationDuration);
+            global::Android.App.HostDisplay.RaiseShown(this);
             var duration = Duration == LengthIndefinite ? -1 : Duration == LengthShort ? 1500 : Duration == LengthLong ? 2750 : Duration;
             if (duration >= 0)
                 View.PostDelayed(Dismiss, duration);

@@ -84,6 +84,12 @@ namespace Google.Android.Material.TextField
 
         public void SetEndIconOnClickListener(View.IOnClickListener listener) => _endIcon?.SetOnClickListener(listener);
 
+        public void SetEndIconActivated(bool endIconActivated)
+        {
+            if (_endIcon != null)
+                _endIcon.Activated = endIconActivated;
+        }
+
         public override void AddView(View child, int index, ViewGroup.LayoutParams @params)
         {
             if (child is EditText editText)

@@ -567,7 +567,13 @@ namespace AndroidX.RecyclerView.Widget
 
             public int PaddingBottom => RecyclerView?.PaddingBottom ?? 0;
 
-            public virtual bool AutoMeasureEnabled => true;
+            private bool _autoMeasureEnabled = true;
+
+            public virtual bool AutoMeasureEnabled
+            {
+                get => _autoMeasureEnabled;
+                set => _autoMeasureEnabled = value;
+            }
 
             public abstract LayoutParams GenerateDefaultLayoutParams();
 

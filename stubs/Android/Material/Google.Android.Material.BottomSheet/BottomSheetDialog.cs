@@ -29,6 +29,8 @@ namespace Google.Android.Material.BottomSheet
             _bottomSheet = new FrameLayout(context) { Id = ResourceTable.GetId("id", "design_bottom_sheet") };
             coordinator.AddView(_bottomSheet, new CoordinatorLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent));
             base.SetContentView(coordinator);
+            // A cancelable dialog's sheet can be swiped away, as Android sets it.
+            Behavior.Hideable = true;
         }
 
         protected BottomSheetDialog(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)

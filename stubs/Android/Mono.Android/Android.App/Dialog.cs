@@ -113,6 +113,7 @@ namespace Android.App
             IsShowing = true;
             Showing.Add(this);
             Window.Attach();
+            HostDisplay.RaiseShown(this);
             _showListener?.OnShow(this);
             ShowEvent?.Invoke(this, EventArgs.Empty);
         }

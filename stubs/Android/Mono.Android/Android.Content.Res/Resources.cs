@@ -200,7 +200,9 @@ namespace Android.Content.Res
                 : raw;
         }
 
-        public Java.Lang.ICharSequence GetText(int index) => GetString(index) is string text ? new Java.Lang.String(text) : null;
+        public string GetText(int index) => GetString(index);
+
+        public Java.Lang.ICharSequence GetTextFormatted(int index) => GetString(index) is string text ? new Java.Lang.String(text) : null;
 
         public bool GetBoolean(int index, bool defValue) => bool.TryParse(Raw(index), out var value) ? value : defValue;
 

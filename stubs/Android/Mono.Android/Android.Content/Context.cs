@@ -60,7 +60,9 @@ namespace Android.Content
 
         public string GetString(int resId, params Java.Lang.Object[] formatArgs) => Resources.GetString(resId, formatArgs);
 
-        public Java.Lang.ICharSequence GetText(int resId) => Resources.GetTextFormatted(resId);
+        public string GetText(int resId) => Resources.GetText(resId);
+
+        public Java.Lang.ICharSequence GetTextFormatted(int resId) => Resources.GetTextFormatted(resId);
 
         public Android.Graphics.Color GetColor(int id) => Resources.GetColor(id, Theme);
 

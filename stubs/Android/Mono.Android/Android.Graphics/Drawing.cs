@@ -109,6 +109,8 @@ namespace Android.Graphics
 
             public static Style Fill { get; } = new Style("FILL");
 
+            public static Style Stroke { get; } = new Style("STROKE");
+
             public override string ToString() => _name;
         }
     }

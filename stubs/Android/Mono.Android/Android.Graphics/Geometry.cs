@@ -33,6 +33,10 @@ namespace Android.Graphics
 
         public bool Contains(int x, int y) => x >= Left && x < Right && y >= Top && y < Bottom;
 
+        /// <summary>Whether the rectangle (left, top, right, bottom) lies inside this one; an empty one never does.</summary>
+        public bool Contains(int left, int top, int right, int bottom) =>
+            Left < Right && Top < Bottom && Left <= left && Top <= top && Right >= right && Bottom >= bottom;
+
         public void Offset(int dx, int dy)
         {
             Left += dx;

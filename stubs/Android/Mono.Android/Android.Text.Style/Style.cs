@@ -27,6 +27,18 @@ namespace Android.Text.Style
         public override void UpdateDrawState(TextPaint ds) => ds.UnderlineText = true;
     }
 
+    [Register("android/text/style/URLSpan")]
+    public class URLSpan : ClickableSpan
+    {
+        public URLSpan(string url) => URL = url;
+
+        public virtual string URL { get; }
+
+        /// <summary>Opens the address, as Android does with an ACTION_VIEW intent.</summary>
+        public override void OnClick(View widget) =>
+            widget.Context.StartActivity(new Android.Content.Intent(Android.Content.Intent.ActionView, Android.Net.Uri.Parse(URL)));
+    }
+
     [Register("android/text/style/ForegroundColorSpan")]
     public class ForegroundColorSpan : CharacterStyle
     {

@@ -72,6 +72,8 @@ namespace Android.Text
         public Java.Lang.Object[] GetSpans(int start, int end, Class type) =>
             _spans.Where(s => s.start <= end && s.end >= start && (type == null || type.Type.IsInstanceOfType(s.what))).Select(s => s.what).ToArray();
 
+        protected void CopySpansFrom(SpannableBase source) => _spans.AddRange(source._spans);
+
         protected void ShiftSpans(int at, int delta)
         {
             for (var i = 0; i < _spans.Count; i++)
@@ -89,8 +91,11 @@ namespace Android.Text
         {
         }
 
+        /// <summary>Keeps the text and the spans of the source.</summary>
         public SpannableString(ICharSequence source) : base(source?.ToString())
         {
+            if (source is SpannableBase spanned)
+                CopySpansFrom(spanned);
         }
 
         public static SpannableString ValueOf(ICharSequence source) => source as SpannableString ?? new SpannableString(source);
@@ -318,21 +323,47 @@ namespace Android.Text
     {
         public const int FromHtmlModeLegacy = 0;
 
-        /// <summary>The text with its tags dropped and its entities decoded, line breaks kept.</summary>
-        public static ISpanned FromHtml(string source, int flags) => new SpannableString(HtmlText.ToPlain(source));
+        /// <summary>The text with its tags dropped and its entities decoded, line breaks kept; each link
+        /// (a href) becomes a URLSpan over its text.</summary>
+        public static ISpanned FromHtml(string source, int flags)
+        {
+            var text = new System.Text.StringBuilder();
+            var links = new List<(string url, int start, int end)>();
+            var at = 0;
+            source ??= string.Empty;
+            foreach (System.Text.RegularExpressions.Match link in HtmlText.Links.Matches(source))
+            {
+                text.Append(HtmlText.ToPlainPart(source.Substring(at, link.Index - at)));
+                var start = text.Length;
+                text.Append(HtmlText.ToPlainPart(link.Groups[2].Value));
+                links.Add((System.Net.WebUtility.HtmlDecode(link.Groups[1].Value), start, text.Length));
+                at = link.Index + link.Length;
+            }
+            text.Append(HtmlText.ToPlainPart(source.Substring(at)));
+            var plain = text.ToString().TrimEnd('\n');
+            var result = new SpannableString(plain);
+            foreach (var (url, start, end) in links)
+                if (start < plain.Length)
+                    result.SetSpan(new Android.Text.Style.URLSpan(url), start, System.Math.Min(end, plain.Length), SpanTypes.ExclusiveExclusive);
+            return result;
+        }
 
         public static ISpanned FromHtml(string source) => FromHtml(source, FromHtmlModeLegacy);
     }
 
     internal static class HtmlText
     {
-        public static string ToPlain(string source)
+        public static readonly System.Text.RegularExpressions.Regex Links = new System.Text.RegularExpressions.Regex(
+            @"<a\s[^>]*href\s*=\s*[""']([^""']*)[""'][^>]*>(.*?)</a\s*>",
+            System.Text.RegularExpressions.RegexOptions.IgnoreCase | System.Text.RegularExpressions.RegexOptions.Singleline);
+
+        public static string ToPlainPart(string source)
         {
             if (string.IsNullOrEmpty(source))
                 return string.Empty;
             var text = System.Text.RegularExpressions.Regex.Replace(source, @"<br\s*/?>|</p>", "\n", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
             text = System.Text.RegularExpressions.Regex.Replace(text, "<[^>]+>", string.Empty);
-            return System.Net.WebUtility.HtmlDecode(text).TrimEnd('\n');
+            return System.Net.WebUtility.HtmlDecode(text);
         }
     }
 }

@@ -280,6 +280,10 @@ namespace Android.Views
 
         IMenuItem SetChecked(bool @checked);
 
+        IMenuItem SetEnabled(bool enabled);
+
+        IMenuItem SetTitle(Java.Lang.ICharSequence title);
+
         IMenuItem SetTitle(string title);
     }
 

@@ -99,6 +99,8 @@ namespace Android.Widget
 
         public bool AllCaps { get; private set; }
 
+        public ActionMode.ICallback CustomSelectionActionModeCallback { get; set; }
+
         public int SelectionStart { get; private set; }
 
         public int SelectionEnd { get; private set; }

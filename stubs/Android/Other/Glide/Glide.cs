@@ -1,13 +1,16 @@
 // Stand-in for the Glide image loader (com.bumptech.glide), the library's surface the app calls: set-up
 // with a disk cache, a request manager per context that clears a view's pending load, memory trimming,
-// and the types of its request listener.
+// and the types of its request listener, and the request chain (Load, options, listener, Into). No
+// image is fetched here: a request shows its placeholder, as Glide does until a load completes.
 using System;
 using Android.Content;
 using Android.Runtime;
 using Android.Views;
+using Android.Widget;
 using Bumptech.Glide.Load;
 using Bumptech.Glide.Load.Engine;
 using Bumptech.Glide.Load.Engine.Cache;
+using Bumptech.Glide.Request;
 using Bumptech.Glide.Request.Target;
 
 namespace Bumptech.Glide
@@ -54,6 +57,48 @@ namespace Bumptech.Glide
         /// <summary>Cancels a pending load into the view (none is ever pending here).</summary>
         public void Clear(View view)
         {
+        }
+
+        public RequestBuilder Load(string @string) => new RequestBuilder(@string);
+    }
+
+    [Register("com/bumptech/glide/TransitionOptions")]
+    public abstract class TransitionOptions : Java.Lang.Object
+    {
+    }
+
+    [Register("com/bumptech/glide/RequestBuilder")]
+    public class RequestBuilder : BaseRequestOptions
+    {
+        private readonly string _model;
+        private IRequestListener _listener;
+
+        internal RequestBuilder(string model) => _model = model;
+
+        public RequestBuilder Transition(TransitionOptions transitionOptions) => this;
+
+        public RequestBuilder Apply(BaseRequestOptions requestOptions)
+        {
+            PlaceholderId = requestOptions.PlaceholderId ?? PlaceholderId;
+            ErrorId = requestOptions.ErrorId ?? ErrorId;
+            return this;
+        }
+
+        public RequestBuilder Listener(IRequestListener requestListener)
+        {
+            _listener = requestListener;
+            return this;
+        }
+
+        /// <summary>Starts the load into the view: the placeholder shows until an image arrives.</summary>
+        public ViewTarget Into(ImageView view)
+        {
+            if (PlaceholderId.HasValue)
+            {
+                view.SetImageResource(PlaceholderId.Value);
+            }
+
+            return new ViewTarget(view);
         }
     }
 }
@@ -106,6 +151,36 @@ namespace Bumptech.Glide.Request.Target
     public interface ITarget : IJavaObject
     {
     }
+
+    [Register("com/bumptech/glide/request/target/ViewTarget")]
+    public class ViewTarget : Java.Lang.Object, ITarget
+    {
+        public ViewTarget(View view) => View = view;
+
+        public View View { get; }
+    }
+}
+
+namespace Bumptech.Glide.Load.Resource.Bitmap
+{
+    [Register("com/bumptech/glide/load/resource/bitmap/DownsampleStrategy")]
+    public abstract class DownsampleStrategy : Java.Lang.Object
+    {
+        public static readonly DownsampleStrategy AtMost = new AtMostStrategy();
+
+        private sealed class AtMostStrategy : DownsampleStrategy
+        {
+        }
+    }
+}
+
+namespace Bumptech.Glide.Load.Resource.Drawable
+{
+    [Register("com/bumptech/glide/load/resource/drawable/DrawableTransitionOptions")]
+    public sealed class DrawableTransitionOptions : TransitionOptions
+    {
+        public static DrawableTransitionOptions WithCrossFade() => new DrawableTransitionOptions();
+    }
 }
 
 namespace Bumptech.Glide.Request
@@ -116,5 +191,27 @@ namespace Bumptech.Glide.Request
         bool OnLoadFailed(GlideException e, Java.Lang.Object model, ITarget target, bool isFirstResource);
 
         bool OnResourceReady(Java.Lang.Object resource, Java.Lang.Object model, ITarget target, DataSource dataSource, bool isFirstResource);
+    }
+
+    [Register("com/bumptech/glide/request/BaseRequestOptions")]
+    public abstract class BaseRequestOptions : Java.Lang.Object
+    {
+        internal int? PlaceholderId { get; set; }
+
+        internal int? ErrorId { get; set; }
+
+        public BaseRequestOptions Error(int resourceId)
+        {
+            ErrorId = resourceId;
+            return this;
+        }
+    }
+
+    [Register("com/bumptech/glide/request/RequestOptions")]
+    public class RequestOptions : BaseRequestOptions
+    {
+        public static RequestOptions DownsampleOf(Bumptech.Glide.Load.Resource.Bitmap.DownsampleStrategy strategy) => new RequestOptions();
+
+        public static RequestOptions PlaceholderOf(int resourceId) => new RequestOptions { PlaceholderId = resourceId };
     }
 }

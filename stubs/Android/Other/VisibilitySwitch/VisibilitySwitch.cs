@@ -1,5 +1,5 @@
 // Small working replacement for the VisibilitySwitch library (not served here): it maps each state to its
-// views (filled with Add or a collection initializer, any number of views per entry); switching the state
+// views (filled with Add, chained or in a collection initializer, any number of views per entry); switching the state
 // shows that state's views and hides (Gone) the views of every other state. Views are set as they are
 // added, for the initial state.
 using System.Collections;
@@ -25,12 +25,13 @@ namespace VisibilitySwitch
         }
 
         /// <summary>Maps the state to its views (none: in that state every mapped view is hidden).</summary>
-        public void Add(T state, params View[] views)
+        public VisibilitySwitch<T> Add(T state, params View[] views)
         {
             foreach (var view in views)
                 _views.Add(new KeyValuePair<T, View>(state, view));
             foreach (var view in views)
                 Apply(view);
+            return this;
         }
 
         public void SwitchState(T state)

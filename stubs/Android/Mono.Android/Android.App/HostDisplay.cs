@@ -1,0 +1,18 @@
+// Stand-in for the Android host: what the screen shows over the activities and fragments. Stand-in-only
+// API, for the host program (stubs/AndroidHost) and tests:
+//   HostDisplay.Shown      raised on the main loop with each dialog and snackbar that comes up;
+//   HostDisplay.Dialogs    the dialogs up, the last shown last.
+using System;
+using System.Collections.Generic;
+
+namespace Android.App
+{
+    public static class HostDisplay
+    {
+        public static event Action<Java.Lang.Object> Shown;
+
+        public static IReadOnlyList<Dialog> Dialogs => Dialog.Showing;
+
+        internal static void RaiseShown(Java.Lang.Object shown) => Shown?.Invoke(shown);
+    }
+}
