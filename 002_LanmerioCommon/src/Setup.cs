@@ -134,9 +134,6 @@ public static class Setup
 		// one singleton instance.
 		container.RegisterMany<MaintenanceManager>(Reuse.Singleton);
 
-		// A second registration of IApplicationSettings, this time transient, after the singleton
-		// one.
-		container.Register<IApplicationSettings, ApplicationSettings>();
 		container.Register<ILogoutService, LogoutService>(Reuse.Singleton);
 		
 		container.Register<IContactsLoader, ContactsLoader>(Reuse.Singleton);

@@ -7,6 +7,7 @@ namespace Lanmerio.Common.Ecom.Cart;
 
 using System.Collections.Generic;
 using Lanmerio.Common.Extensions;
+using Newtonsoft.Json;
 
 /// <summary>
 /// One product line in the cart with its price, stock and promotion data.
@@ -47,10 +48,15 @@ public class ProductOffer
 	/// </summary>
 	public bool ContainsModifications => SelectedModifications.IsNotNullOrEmpty();
 
-	public ProductOffer(long? offerId, long productId, double qty, string name, double price, double? oldPrice, bool saleActive,
-		Discount discount, double weight, long? imageId, double balanceQty, List<CategoryCodeDto> categoryCodes,
+	/// <summary>
+	/// Also the constructor a stored cart is read back through; the renamed parameters carry the
+	/// names of the properties they fill.
+	/// </summary>
+	[JsonConstructor]
+	public ProductOffer([JsonProperty("Id")] long? offerId, long productId, double qty, string name, double price, double? oldPrice, [JsonProperty("IsSaleActive")] bool saleActive,
+		Discount discount, double weight, long? imageId, [JsonProperty("LastKnownStock")] double balanceQty, List<CategoryCodeDto> categoryCodes,
 		ProductUnitType unitType, double basketStep, string code, string gimaId, bool isAdult, bool isNew,
-		List<SelectedModification> modifications, Cashback cashback, CollectibleInfo collectible,
+		[JsonProperty("SelectedModifications")] List<SelectedModification> modifications, Cashback cashback, CollectibleInfo collectible,
 		PlusOnePromotion plusOnePromotion, string comment = null, List<Tag> tags = null)
 	{
 		Id = offerId;

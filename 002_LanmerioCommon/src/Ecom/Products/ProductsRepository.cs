@@ -194,8 +194,8 @@ public class ProductsRepository : IProductsRepository
             .Map(dto => Mapper.Map(dto), err => err.ToBaseDomainError())
             .Ensure(x => x is not null, new NoDataError())
             .Ensure(x  => x.Items.IsNotNullOrEmpty(), new NoDataError())
-            .Tap(async x => await _cache.Save(_sortTypeCache, x, _sortCacheLifeTime).ConfigureAwait(false))
             .Tap(x => x.Items = x.Items?.OrderBy(item => item.SerialNumber).ToList())
+            .Tap(async x => await _cache.Save(_sortTypeCache, x, _sortCacheLifeTime).ConfigureAwait(false))
             .ConfigureAwait(false);
     }
 

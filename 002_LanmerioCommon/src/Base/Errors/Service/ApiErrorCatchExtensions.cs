@@ -48,6 +48,13 @@ namespace Lanmerio.Common.Base.Errors.Service
         /// </summary>
         private static async Task<ServiceError> IdentifyServiceError<T>(Exception ex) where T : class
         {
+            // Refit wraps what the send itself threw (no network, refused connection, ...) in an
+            // ApiRequestException; the cases below classify that inner exception.
+            if (ex is ApiRequestException { InnerException: { } transportException })
+            {
+                ex = transportException;
+            }
+
             switch (ex)
             {
                 case var _ when IsCertificateProblem(ex):

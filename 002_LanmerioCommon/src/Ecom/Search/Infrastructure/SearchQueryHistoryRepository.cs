@@ -20,13 +20,6 @@ public class SearchQueryHistoryRepository
     {
         var history = _queryHistory ?? await GetSearchQueryHistory();
 
-        // Trimming before the insert leaves at most nineteen entries, so adding a new query keeps
-        // the list at twenty.
-        while (history.Count >= SEARCH_HISTORY_ENTRIES_MAX)
-        {
-            history.RemoveAt(history.Count - 1);
-        }
-
         // Matching ignores case, so "Milk" after "milk" moves the old entry to the front and keeps
         // its original casing.
         int ix = history.IndexOfIgnoreCase(entry);
@@ -37,6 +30,13 @@ public class SearchQueryHistoryRepository
         }
         else 
         {
+            // Trimming before the insert leaves at most nineteen entries, so adding a new query
+            // keeps the list at twenty.
+            while (history.Count >= SEARCH_HISTORY_ENTRIES_MAX)
+            {
+                history.RemoveAt(history.Count - 1);
+            }
+
             history.Insert(0, entry);
         }
 

@@ -1,0 +1,87 @@
+using System.Linq;
+using System.Threading.Tasks;
+using Lanmerio.Common.Ecom;
+using Lanmerio.Common.Ecom.Address;
+using Lanmerio.Common.Ecom.AddressStoreSelection;
+using Lanmerio.Common.Ecom.Cart.ViewModels;
+using Lanmerio.Tests.Core;
+using Xunit;
+
+namespace Lanmerio.Tests.Cart
+{
+    [Collection(AppCollection.Name)]
+    public class CartRulesTests
+    {
+        [Fact]
+        public async Task A_guest_cart_adds_by_basket_step_up_to_the_stock_and_drops_to_zero_below_one_step()
+        {
+            var app = new TestApp();
+            var cart = app.Resolve<Lanmerio.Common.Ecom.Cart.Cart>();
+            await cart.Clear();
+
+            Assert.True(await cart.AddItem(TestData.Offer(1, price: 100, qty: 1, stock: 2)));
+            Assert.True(await cart.AddItem(TestData.Offer(1, price: 100, qty: 1, stock: 2)));
+            Assert.True(await cart.AddItem(TestData.Offer(2, price: 45.5, qty: 0.5, stock: 3, step: 0.5)));
+            var line = Assert.Single(cart.Items, i => i.Id == 1);
+            Assert.Equal(2, line.Qty);
+            Assert.True((await cart.IncrementItemQty(line, 1)).IsFailure);
+            Assert.Equal(222.75, cart.Total);
+
+            var halves = cart.Items.Single(i => i.Id == 2);
+            Assert.True((await cart.DecrementItemQty(halves, 0.5)).IsSuccess);
+            Assert.Equal(0, halves.Qty);
+            Assert.Equal(200, cart.Total);
+        }
+
+        [Fact]
+        public async Task The_default_store_is_the_default_stores_of_the_default_city_and_unknown_regions_are_left_out()
+        {
+            var app = await new TestApp().WithStore();
+            var stores = (await app.Resolve<IStoreService>().AllCityShops()).Value.ToList();
+
+            Assert.Equal(new[] { "Москва", "Санкт-Петербург" }, stores.Select(g => g.Key.Name));
+            Assert.Equal(new[] { 11, 12 }, stores[0].Select(s => s.Id));
+            Assert.DoesNotContain(stores.SelectMany(g => g), s => s.Id == 99);
+            Assert.Equal(12, (await app.Resolve<IStoreService>().DefaultStore()).Value.Id);
+        }
+
+        [Fact]
+        public async Task The_minimum_order_follows_the_receiving_method_and_adult_items()
+        {
+            var app = await new TestApp().WithStore();
+            var minCosts = (await app.Resolve<IStoreService>().DefaultStore()).Value.MinCosts;
+
+            Assert.Equal(1000, minCosts.GetMinCost(ReceivingMethod.Delivery, false));
+            Assert.Equal(500, minCosts.GetMinCost(ReceivingMethod.Pickup, false));
+            Assert.Equal(700, minCosts.GetMinCost(ReceivingMethod.Pickup, true));
+            Assert.Equal(1000, minCosts.GetMinCost(ReceivingMethod.RegionDefault, false));
+        }
+    
+        [Fact]
+        public async Task Checkout_needs_a_slot_except_for_express_delivery_and_a_well_formed_e_mail()
+        {
+            var app = await (await new TestApp().WithAppConfig()).WithStore();
+            var context = app.Resolve<IEcomContext>();
+            context.ReceivingMethod = ReceivingMethod.Delivery;
+            var checkout = app.Resolve<System.Func<CheckoutViewModel.Parameter, CheckoutViewModel>>()(new CheckoutViewModel.Parameter(false, false, null));
+
+            Assert.False(checkout.IsDeliveryValid);
+            Assert.Equal("Обязательное поле", checkout.DeliveryError);
+            checkout.SelectedDeliveryDate = "2026-12-14";
+            Assert.True(checkout.IsDeliveryValid);
+            Assert.Equal(string.Empty, checkout.DeliveryError);
+
+            checkout.Email = "ivan@";
+            Assert.Equal("Проверьте формат почты", checkout.EmailError);
+            checkout.Email = "";
+            Assert.Equal("Обязательное поле", checkout.EmailError);
+            checkout.Email = "ivan@mail.example";
+            Assert.Equal(string.Empty, checkout.EmailError);
+            Assert.False(checkout.PaymentButtonEnabled);
+
+            checkout.SelectedDeliveryDate = null;
+            context.ReceivingMethod = ReceivingMethod.ExpressDelivery;
+            Assert.True(checkout.IsDeliveryValid);
+        }
+    }
+}
