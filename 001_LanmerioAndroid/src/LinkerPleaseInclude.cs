@@ -8,15 +8,11 @@ using Android.Graphics.Drawables;
 using AndroidX.AppCompat.Widget;
 using AndroidX.ConstraintLayout.Widget;
 using AndroidX.CoordinatorLayout.Widget;
-using AndroidX.DrawerLayout.Widget;
 using AndroidX.RecyclerView.Widget;
 using AndroidX.SwipeRefreshLayout.Widget;
 using AndroidX.ViewPager2.Widget;
 using Google.Android.Material.Button;
 using Google.Android.Material.Card;
-using Google.Android.Material.FloatingActionButton;
-using Google.Android.Material.Slider;
-using Google.Android.Material.Switch;
 using Google.Android.Material.Tabs;
 using Google.Android.Material.TextField;
 

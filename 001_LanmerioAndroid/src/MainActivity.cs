@@ -1,6 +1,8 @@
 #define LOCATION_TRACK_TEST
 
 
+using System;
+using Android.App;
 using Android.Content;
 using Android.OS;
 using Android.Views;
@@ -10,29 +12,16 @@ using AndroidX.Fragment.App;
 using AndroidX.Lifecycle;
 using Lanmerio.Android.Base;
 using Lanmerio.Android.Common;
-using Lanmerio.Android.Common.Firstboot;
-using Lanmerio.Android.Ecom.Cart.FragCart;
-using Lanmerio.Android.Ecom.Login.FragLogin;
-using Lanmerio.Android.Ecom.Main.FragMain;
-using Lanmerio.Android.Ecom.Payment.FragPayment;
 using Lanmerio.Android.Ecom.PriceChecker;
-using Lanmerio.Android.Ecom.Profile.FragProfile;
-using Lanmerio.Android.Ecom.Profile.Geotargeting;
-using Lanmerio.Android.Ecom.Profile.History;
-using Lanmerio.Android.Ecom.Profile.History.Details;
-using Lanmerio.Android.Ecom.Profile.History.History;
-using Lanmerio.Android.Ecom.Profile.Profile;
 using Lanmerio.Common;
 using Lanmerio.Common.Common;
 using Lanmerio.Common.DependencyInjection;
-using Lanmerio.Common.Models.Registration;
 using static Android.Transitions.Visibility;
 using Android.Content.PM;
 using Android.Locations;
 using Android.Accounts;
 using Android.Graphics;
 using DryIoc;
-using Com.Yandex.Mapkit.Location;
  
 namespace Lanmerio.Android;
 
@@ -49,7 +38,7 @@ internal class MainActivity : BaseActivity
 	protected override void OnCreate(Bundle? savedInstanceState)
 	{
 		MapKitInitialized = false;
-		if (!StartActivity.WasLaunched)
+		if (!global::Lanmerio.Android.StartActivity.WasLaunched)
 		{
 			DI.ResolverBecauseConstructorInjectionIsNotPossible.Resolve<IRestartService>().Restart();
 			return;

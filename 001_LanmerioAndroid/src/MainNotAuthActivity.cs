@@ -1,3 +1,4 @@
+using Android.App;
 using Android.Content;
 using Android.Content.PM;
 using Android.Graphics;
@@ -9,20 +10,9 @@ using AndroidX.Fragment.App;
 using AndroidX.Lifecycle;
 using Lanmerio.Android.Base;
 using Lanmerio.Android.Common;
-using Lanmerio.Android.Ecom.Cart.FragCart;
-using Lanmerio.Android.Ecom.Login.FragLogin;
-using Lanmerio.Android.Ecom.Main.FragMain;
-using Lanmerio.Android.Ecom.Payment.FragPayment;
-using Lanmerio.Android.Ecom.Profile.FragProfile;
-using Lanmerio.Android.Ecom.Profile.History;
-using Lanmerio.Android.Ecom.Profile.History.Details;
-using Lanmerio.Android.Ecom.Profile.History.History;
-using Lanmerio.Android.Ecom.Profile.Profile;
 using Lanmerio.Common;
 using Lanmerio.Common.DependencyInjection;
-using Lanmerio.Common.Models.Registration;
 using DryIoc;
-using Lanmerio.Common.Common.MainNotAuthNavigation;
 using Android.Locations;
 
 namespace Lanmerio.Android;

@@ -81,6 +81,6 @@ internal abstract class BaseBottomSheetDialogFragment<T> : BaseBottomSheetDialog
     public NavigationPossibilityType OnNavigateFrom()
     {
         // Navigation away is allowed while no view model exists yet.
-        return ViewModel?.OnNavigateFrom() ?? NavigationPossibilityType.Yes;
+        return ViewModel?.OnNavigateFrom() ?? NavigationPossibilityType.Possible;
     }
 }

@@ -17,6 +17,11 @@ namespace Lanmerio.Android.Base
     {
         protected abstract int LayoutId { get; }
 
+        /// <summary>
+        /// A new binding for the caller to fill and dispose.
+        /// </summary>
+        protected EBind.EBinding Bind => new EBind.EBinding();
+
         public override int Theme => Resource.Style.FullscreenDialog;
         public override bool Cancelable => false;
 

@@ -87,7 +87,7 @@ internal abstract class BaseFragment<T> : BaseFragment, INavigator, IOnNavigateF
 
 	public virtual NavigationPossibilityType OnNavigateFrom()
 	{
-		return ViewModel?.OnNavigateFrom() ?? NavigationPossibilityType.Yes;
+		return ViewModel?.OnNavigateFrom() ?? NavigationPossibilityType.Possible;
 	}
 
 	public override void OnResume()

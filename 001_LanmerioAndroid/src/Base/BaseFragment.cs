@@ -12,6 +12,18 @@ internal abstract class BaseFragment : Fragment
 {
 	protected abstract int LayoutId { get; }
 
+	/// <summary>
+	/// A new binding for the caller to fill and dispose.
+	/// </summary>
+	protected EBind.EBinding Bind => new EBind.EBinding();
+
+	/// <summary>
+	/// The parent fragment manager, once this fragment is attached and created.
+	/// </summary>
+	public Task<FragmentManager> GetParentFragmentManagerAsync() => LifecycleAwaitExtensions.GetParentFragmentManagerAsync(this);
+
+	public Task PopBackStackAsync() => LifecycleAwaitExtensions.PopBackStackAsync(this);
+
 	public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
 	{
 		return inflater.Inflate(LayoutId, container, false);

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Android.Runtime;
 using Android.Views;
 using AndroidX.RecyclerView.Widget;

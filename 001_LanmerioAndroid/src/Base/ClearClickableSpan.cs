@@ -1,3 +1,4 @@
+using System;
 using Android.Graphics;
 using Android.Text;
 using Android.Text.Style;

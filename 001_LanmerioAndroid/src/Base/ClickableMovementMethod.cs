@@ -1,3 +1,4 @@
+using System;
 using Android.Text;
 using Android.Text.Method;
 using Android.Text.Style;

@@ -5,7 +5,6 @@ using Android.Views;
 using AndroidX.Activity;
 using AndroidX.Fragment.App;
 using AndroidX.Lifecycle;
-using Lanmerio.Android.ArgsAttribute;
 using Lanmerio.Android.Extensions;
 using Lanmerio.Android.Home;
 using Lanmerio.Common.Navigation;

@@ -10,7 +10,7 @@ namespace Lanmerio.Android.Base
 	/// </summary>
 	internal static class Converter
 	{
-		public static ViewStates BoolToVisible(bool value)
+		public static ViewStates BoolToVisible(this bool value)
 		{
 			return value ? ViewStates.Visible : ViewStates.Gone;
 		}
@@ -26,13 +26,13 @@ namespace Lanmerio.Android.Base
 			};
 		}
 
-		public static ViewStates BoolToVisible(bool? value)
+		public static ViewStates BoolToVisible(this bool? value)
 		{
 			// Null counts as false and gives Gone.
 			return value.HasValue && value.Value ? ViewStates.Visible : ViewStates.Gone;
 		}
 
-		public static ViewStates BoolToInvisibleVisibility(bool value)
+		public static ViewStates BoolToInvisibleVisibility(this bool value)
 		{
 			return value ? ViewStates.Visible : ViewStates.Invisible;
 		}
@@ -60,16 +60,20 @@ namespace Lanmerio.Android.Base
 			return (int) (spValue * scale + 0.5f);
 		}
 
-		public static int DpToPx(float dpValue)
+		public static int DpToPx(this float dpValue)
 		{
 			var scale = Application.Context.Resources.DisplayMetrics.Density;
 			return (int) (dpValue * scale + 0.5f);
 		}
 
-		public static int PxToDp(float pxValue)
+		public static int PxToDp(this float pxValue)
 		{
 			// Truncates with no rounding; 27px at density 2.75 gives 9, not 10.
 			return (int) (pxValue / Application.Context.Resources.DisplayMetrics.Density);
 		}
+
+		public static int DpToPx(this int dpValue) => DpToPx((float) dpValue);
+
+		public static int PxToDp(this int pxValue) => PxToDp((float) pxValue);
 	}
 }

@@ -15,8 +15,14 @@ namespace Lanmerio.Android.Base
         /// <summary>
         /// Эквивалентно <see cref="FragmentTransaction.Add(int, Fragment)"/> но позволяет указать тип фрагмента и не требует самостоятельно его создавать 
         /// </summary>
-        public static FragmentTransaction Add<T>(this FragmentTransaction transaction, Fragment parentFragment, Bundle args = null, int? requestCode = null, int? containerViewId = null) where T : Fragment
+        public static FragmentTransaction Add<T>(this FragmentTransaction transaction, Fragment parentFragment, Bundle args = null, int? requestCode = null, int? containerViewId = null, int? popEnterResId = null) where T : Fragment
         {
+            // The animation plays when this fragment comes back into view on a back press.
+            if (popEnterResId.HasValue)
+            {
+                transaction.SetCustomAnimations(0, 0, popEnterResId.Value, 0);
+            }
+
             // When no containerViewId is given, the parent fragment's own Id is used as the
             // container.
             return transaction.Add(containerViewId ?? parentFragment.Id, CreateFragment<T>(parentFragment, args, requestCode));

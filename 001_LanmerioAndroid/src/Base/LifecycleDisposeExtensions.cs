@@ -31,6 +31,14 @@ namespace Lanmerio.Android.Base
         }
         
         /// <summary>
+        /// Without an event the resource is released on <see cref="Lifecycle.Event.OnDestroy"/>.
+        /// </summary>
+        public static T AutoDispose<T>(this T self, ILifecycleOwner lifecycleOwner) where T : IDisposable
+        {
+            return self.AutoDispose(lifecycleOwner, Lifecycle.Event.OnDestroy);
+        }
+
+        /// <summary>
         /// Автоматически освобождает ресурс при событии <see cref="Lifecycle.Event.OnDestroy"/>
         /// </summary>
         public static T AutoDisposeOnDestroy<T>(this T self, ILifecycleOwner lifecycleOwner) where T : IDisposable

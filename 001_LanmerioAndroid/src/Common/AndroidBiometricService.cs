@@ -1,3 +1,7 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
 using Android.Content;
 using AndroidX.Biometric;
 using AndroidX.Fragment.App;
@@ -18,14 +22,14 @@ public class AndroidBiometricService : BiometricPrompt.AuthenticationCallback, I
     {
         var manager = BiometricManager.From(Microsoft.Maui.ApplicationModel.Platform.CurrentActivity!);
 
-        // Any biometric success is reported as FaceId and every other result, including no
-        // hardware or none enrolled, as TouchId.
+        // Any biometric success is reported as Face and every other result, including no
+        // hardware or none enrolled, as Touch.
         if (manager.CanAuthenticate() == BiometricManager.BiometricSuccess)
         {
-            return BiometryTypes.FaceId;
+            return BiometryTypes.Face;
         }
 
-        return BiometryTypes.TouchId;
+        return BiometryTypes.Touch;
     }
 
     public Task<bool> AuthenticateAsync()

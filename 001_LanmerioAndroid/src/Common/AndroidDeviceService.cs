@@ -1,3 +1,6 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
 using System.Net;
 using System.Net.Sockets;
 using Android.App;

@@ -1,3 +1,4 @@
+using System;
 using Android.Text.Style;
 using Android.Views;
 

@@ -1,3 +1,5 @@
+using System;
+using System.Threading.Tasks;
 using Android.OS;
 using Lanmerio.Common.Common;
 using Lanmerio.Common.Extensions;

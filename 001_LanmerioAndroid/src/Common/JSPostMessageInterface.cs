@@ -1,3 +1,4 @@
+using System;
 namespace Lanmerio.Android.Common;
 
 public class JSPostMessageInterface : Java.Lang.Object

@@ -1,3 +1,4 @@
+using System;
 using Android.App;
 using Lanmerio.Android.Common;
 using AndroidX.Lifecycle;

@@ -1,3 +1,4 @@
+using System;
 using Android.Content;
 using Android.Graphics;
 using Android.Graphics.Drawables;
@@ -21,6 +22,10 @@ public class PinArea : LinearLayout
 
     private CodeStates[] _pins = null!;
     private LinearLayout _container = null!;
+    private FrameLayout _wrapper = null!;
+    private LinearLayout? _keypad;
+    private EventHandler<int>? _numberClicked;
+    private EventHandler? _deleteNumberClicked;
 
     static PinArea()
     {
@@ -39,7 +44,7 @@ public class PinArea : LinearLayout
     {
         // The wrapper fills this view, and the wrap-content container centered in it keeps the row
         // centered as it grows or shrinks.
-        var wrapper = new FrameLayout(Context!) { LayoutParameters = new LayoutParams(-1, -1) };
+        var wrapper = _wrapper = new FrameLayout(Context!) { LayoutParameters = new LayoutParams(-1, -1) };
 
         _container = new LinearLayout(Context!)
         {
@@ -49,6 +54,75 @@ public class PinArea : LinearLayout
         wrapper.AddView(_container);
 
         this.AddView(wrapper);
+    }
+
+    /// <summary>
+    /// A digit pressed on the keypad. The keypad shows below the pins once something listens to
+    /// it or to OnDeleteNumberClicked.
+    /// </summary>
+    public event EventHandler<int> OnNumberClicked
+    {
+        add
+        {
+            EnsureKeypad();
+            _numberClicked += value;
+        }
+        remove => _numberClicked -= value;
+    }
+
+    /// <summary>
+    /// The keypad's delete key, which removes the last digit.
+    /// </summary>
+    public event EventHandler OnDeleteNumberClicked
+    {
+        add
+        {
+            EnsureKeypad();
+            _deleteNumberClicked += value;
+        }
+        remove => _deleteNumberClicked -= value;
+    }
+
+    /// <summary>
+    /// Digits 1 to 9 in three rows, then 0 and the delete key.
+    /// </summary>
+    private void EnsureKeypad()
+    {
+        if (_keypad != null)
+            return;
+
+        Orientation = Orientation.Vertical;
+        _wrapper.LayoutParameters = new LayoutParams(-1, -2);
+        _keypad = new LinearLayout(Context!) { Orientation = Orientation.Vertical };
+        for (var row = 0; row < 3; row++)
+        {
+            var rowLayout = AddKeypadRow();
+            for (var column = 1; column <= 3; column++)
+                AddDigitKey(rowLayout, row * 3 + column);
+        }
+
+        var lastRow = AddKeypadRow();
+        lastRow.AddView(new Space(Context!), new LayoutParams(0, -2, 1f));
+        AddDigitKey(lastRow, 0);
+        var deleteKey = new Button(Context!) { Text = "\u232B" };
+        deleteKey.Click += (_, _) => _deleteNumberClicked?.Invoke(this, EventArgs.Empty);
+        lastRow.AddView(deleteKey, new LayoutParams(0, -2, 1f));
+
+        this.AddView(_keypad, new LayoutParams(-1, -2));
+    }
+
+    private LinearLayout AddKeypadRow()
+    {
+        var rowLayout = new LinearLayout(Context!) { Orientation = Orientation.Horizontal };
+        _keypad!.AddView(rowLayout, new LayoutParams(-1, -2));
+        return rowLayout;
+    }
+
+    private void AddDigitKey(LinearLayout rowLayout, int digit)
+    {
+        var key = new Button(Context!) { Text = digit.ToString() };
+        key.Click += (_, _) => _numberClicked?.Invoke(this, digit);
+        rowLayout.AddView(key, new LayoutParams(0, -2, 1f));
     }
 
     public CodeStates[] Pins

@@ -4,9 +4,6 @@ using Android.Runtime;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
-using Lanmerio.Common.Net.Default.Models;
-using Lanmerio.Utils.Net.Extensions;
-using Res = Lanmerio.Android.Resources;
 using Java.Lang;
 using AndroidX.ConstraintLayout.Widget;
 

@@ -10,7 +10,6 @@ using AndroidX.Core.Text;
 using Lanmerio.Android.Extensions;
 using Lanmerio.Common.Extensions;
 using Lanmerio.Common.Home;
-using Binding.Extensions;
 
 namespace Lanmerio.Android.Controls
 {

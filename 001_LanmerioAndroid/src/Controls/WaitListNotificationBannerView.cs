@@ -4,14 +4,12 @@ using AndroidX.Lifecycle;
 using Lanmerio.Android.Base;
 using Lanmerio.Android.Extensions;
 using Lanmerio.Common.Home;
-using Binding.Extensions;
 using Android.Content;
 using Android.Content.Res;
 using Android.Views;
 using Android.Util;
 using Android.Widget;
 using Lanmerio.Common.Extensions;
-using Binding;
 
 namespace Lanmerio.Android.Controls
 {

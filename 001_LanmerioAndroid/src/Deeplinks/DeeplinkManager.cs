@@ -1,3 +1,5 @@
+using System;
+using System.Threading.Tasks;
 using CSharpFunctionalExtensions;
 using Google.Android.Material.BottomNavigation;
 using AndroidX.Fragment.App;
@@ -12,7 +14,6 @@ using Lanmerio.Android.InfoPages;
 using Lanmerio.Android.Profile;
 using Lanmerio.Android.Profile.GiftCards;
 using Lanmerio.Android.Streams;
-using Lanmerio.Android.View;
 using Lanmerio.Common.Base.Errors.Domain;
 using Lanmerio.Common.Common;
 using Lanmerio.Common.Deeplinks;

@@ -93,7 +93,7 @@ namespace Lanmerio.Android.DependencyInjection
             // Registered with default reuse, unlike the neighbouring managers.
             registrator.Register<IBiometryManager, AndroidBiometricService>();
             registrator.Register<ILoginManager, LoginManager>(Reuse.Singleton);
-            registrator.Register<IPilotManager, PilotManager>(Reuse.Singleton);
+            registrator.Register<IPilotManager, global::Lanmerio.Android.Pilot.PilotManager>(Reuse.Singleton);
             // Transient: every resolve yields a new instance.
             registrator.Register<ILanmerioPayDialogManager, LanmerioPayDialogManager>(Reuse.Transient);
             registrator.Register<ICancelOrderManager, CancelOrderManager>(Reuse.Transient);

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Reactive.Linq;
 using Lanmerio.Android.Base;
+using Lanmerio.Common.Base;
 using Lanmerio.Common.Extensions;
 using Lanmerio.Common.Helpers;
 using AndroidX.Lifecycle;

@@ -2,10 +2,7 @@ using Android.Graphics;
 using Android.Util;
 using Android.Views;
 using Lanmerio.Android.Base;
-using Lanmerio.Android.Base.Extensions;
 using Lanmerio.Android.Extensions;
-using Lanmerio.Android.Resources;
-using Lanmerio.Common.Debug;
 using Color = Android.Graphics.Color;
 
 namespace Lanmerio.Android.Logs

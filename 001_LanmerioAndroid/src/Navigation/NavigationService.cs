@@ -237,18 +237,18 @@ public class NavigationService : BaseNavigationService
     {
         // Fragments that do not implement IOnNavigateFrom always allow navigation, as do unknown
         // result values.
-        var navigationType = (currentFragment as IOnNavigateFrom)?.OnNavigateFrom() ?? NavigationPossibilityType.Granted;
+        var navigationType = (currentFragment as IOnNavigateFrom)?.OnNavigateFrom() ?? NavigationPossibilityType.Possible;
 
-        if (navigationType == NavigationPossibilityType.Granted)
+        if (navigationType == NavigationPossibilityType.Possible)
             return true;
         
-        if (navigationType == NavigationPossibilityType.Cancel)
+        if (navigationType == NavigationPossibilityType.Impossible)
         {
             ResetDelayedNavigation();
             return false;
         }
 
-        if (navigationType == NavigationPossibilityType.Delay)
+        if (navigationType == NavigationPossibilityType.Delayed)
         {
             DelayNavigation();
             return false;

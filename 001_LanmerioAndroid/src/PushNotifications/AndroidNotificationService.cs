@@ -1,3 +1,4 @@
+using System;
 using Android.Content;
 using AsyncAwaitBestPractices;
 using Lanmerio.Common.Analytics.Loymax;

@@ -8,24 +8,15 @@ using Lanmerio.Android.Base;
 using Lanmerio.Android.Catalog;
 using Lanmerio.Android.Extensions;
 using Lanmerio.Android.LoyaltyProgram;
-using Lanmerio.Android.Tracking;
-using Lanmerio.Common.Ecom.Carts;
-using Lanmerio.Common.Ecom.Carts.ViewModels;
 using Lanmerio.Common.Ecom.Products;
-using Lanmerio.Common.Ecom.Products.Responses;
 using Lanmerio.Common.Ecom.Products.ViewModels;
-using Lanmerio.Common.Stories;
-using Lanmerio.Common.Stories.Dtos;
 using Lanmerio.Common.Streams;
-using Lanmerio.Common.Streams.StreamsDtos;
-using Lanmerio.Common.Tracking;
+using static Lanmerio.Common.Streams.StreamsDtos;
 using DryIoc;
 using Java.Interop;
 using Newtonsoft.Json;
 using System;
 using System.Reactive.Linq;
-using Lanmerio.Common.Categories;
-using Lanmerio.Common.Ecom.Vendors.Vendors;
 
 namespace Lanmerio.Android.Streams;
 

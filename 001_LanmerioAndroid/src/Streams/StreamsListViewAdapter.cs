@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using Android.Content;
 using Android.Views;
 using Android.Widget;

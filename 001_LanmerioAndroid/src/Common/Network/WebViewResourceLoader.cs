@@ -55,9 +55,9 @@ public class WebViewResourceLoader
                 LogType.Common);
             
             Lanmerio.Common.Analytics.AppCenter.DevAnalytics.Report(
-                msg: "Failed to load resource for webview",
+                message: "Failed to load resource for webview",
                 ex: e,
-                properties: new Dictionary<string, string> {{ "url", url! }});
+                parameters: new Dictionary<string, string> {{ "url", url! }});
         }
 
         return null;

@@ -8,7 +8,6 @@ using Lanmerio.Common.Controls.ListPicker;
 using AndroidX.RecyclerView.Widget;
 using System;
 using Lanmerio.Common.Extensions;
-using Binding.Extensions;
 using Google.Android.Material.Button;
 using Google.Android.Material.RadioButton;
 
@@ -70,7 +69,7 @@ namespace Lanmerio.Android.Controls.ListSelector
             okButton.Visibility = ViewStates.Gone;
 
             EBind.EBinding binding = new();
-            binding.Add(closeButton, nameof(Click), ViewModel.Close);
+            binding.Add(closeButton, nameof(View.Click), ViewModel.Close);
             binding.AutoDisposeOnDestroy(ViewLifecycleOwner);
         }
 
