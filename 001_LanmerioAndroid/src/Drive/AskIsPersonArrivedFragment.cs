@@ -23,7 +23,6 @@ using Android.Text;
 using Android.Text.Style;
 using Lanmerio.Common.Drive;
 using Google.Android.Material.TextField;
-using PopupExtensions = Lanmerio.Android.Extensions.PopupExtensions;
 using MainThread = Lanmerio.Common.Helpers.MainThread;
 using AndroidX.AppCompat.App;
 

@@ -15,7 +15,6 @@ using Lanmerio.Common.Helpers;
 using EBind;
 using Google.Android.Material.Button;
 using Google.Android.Material.TextField;
-using PopupExtensions = Lanmerio.Android.Extensions.PopupExtensions;
 using System.Reactive;
 using System.Threading.Tasks;
 
