@@ -93,14 +93,14 @@ internal class PhoneNotFoundFragment : BaseFragment<PhoneNotFoundViewModel>
         var binding = new EBinding();
         binding.Add(() => switcher.SwitchState(ViewModel.State));
         
-        binding.Add(() => authGroup.Visibility == Converter.BoolToVisible(ViewModel.SubState == SubState.Auth));
-        binding.Add(() => smsGroup.Visibility == Converter.BoolToVisible(ViewModel.SubState == SubState.Sms));
+        binding.Add(() => authGroup.Visibility == Converter.BoolToVisible(ViewModel.SubState == VisualSubState.NotFound));
+        binding.Add(() => smsGroup.Visibility == Converter.BoolToVisible(ViewModel.SubState == VisualSubState.Ready));
         // Sending is enabled only in the Sms sub-state; in Auth the number is shown as not found
         // and the error text stays visible.
-        binding.Add(() => receiveSmsButton.Enabled == (ViewModel.SubState == SubState.Sms));
+        binding.Add(() => receiveSmsButton.Enabled == (ViewModel.SubState == VisualSubState.Ready));
         
-        binding.Add(() => phoneInputLayout.SetError(ViewModel.PhoneNotFoundError, ViewModel.SubState == SubState.Auth));
-        binding.Add(() => phoneInput.SetHintTextColor(ViewModel.SubState == SubState.Auth
+        binding.Add(() => phoneInputLayout.SetError(ViewModel.PhoneNotFoundError, ViewModel.SubState == VisualSubState.NotFound));
+        binding.Add(() => phoneInput.SetHintTextColor(ViewModel.SubState == VisualSubState.NotFound
             ? global::Android.Graphics.Color.Rgb(255,59,47)
             : global::Android.Graphics.Color.Rgb(150,161,174)));
         

@@ -54,10 +54,10 @@ class ReattachAccountFragment : BaseFragment<ReattachAccountViewModel>
         var content = view.FindViewById<ConstraintLayout>(Resource.Id.content);
         var loader = view.FindViewById<FrameLayout>(Resource.Id.loader);
         
-        var switcher = new VisibilitySwitch.VisibilitySwitch<ReattachAccountViewModel.VisualState>(ReattachAccountViewModel.VisualState.Loading)
+        var switcher = new VisibilitySwitch.VisibilitySwitch<ReattachAccountViewModel.VisualState>(ReattachAccountViewModel.VisualState.Default)
         {
-            {ReattachAccountViewModel.VisualState.Loading, toolbarContainer.Toolbar, content},
-            {ReattachAccountViewModel.VisualState.Error, loader},
+            {ReattachAccountViewModel.VisualState.Default, toolbarContainer.Toolbar, content},
+            {ReattachAccountViewModel.VisualState.InProgress, loader},
         };
 
         // These texts are set once. The enter button title and the attach button visibility are

@@ -18,11 +18,17 @@ internal abstract class BaseFragment : Fragment
 	protected EBind.EBinding Bind => new EBind.EBinding();
 
 	/// <summary>
+	/// The parent fragment as the type this fragment expects its host to be.
+	/// </summary>
+	protected TParent RequireParentFragment<TParent>() => (TParent)(object)RequireParentFragment();
+
+	/// <summary>
 	/// The parent fragment manager, once this fragment is attached and created.
 	/// </summary>
 	public Task<FragmentManager> GetParentFragmentManagerAsync() => LifecycleAwaitExtensions.GetParentFragmentManagerAsync(this);
 
 	public Task PopBackStackAsync() => LifecycleAwaitExtensions.PopBackStackAsync(this);
+	public Task PopBackStackAsync(int popTo) => LifecycleAwaitExtensions.PopBackStackAsync(this, popTo);
 
 	public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
 	{

@@ -202,7 +202,7 @@ namespace Lanmerio.Android.Catalog
             // back on back navigation through the back stack entry.
             ParentFragmentManager.BeginTransaction()
                   .Hide(this) // hide current fragment
-                  .Add<CategoryFragment>(ParentFragment, parameter.ToNavBundle(), fragmentContainerViewId: Resource.Id.catalog_container)
+                  .Add<CategoryFragment>(ParentFragment, parameter.ToNavBundle(), containerViewId: Resource.Id.catalog_container)
                   .AddToBackStack(null)
                   .Commit();
         }
@@ -211,7 +211,7 @@ namespace Lanmerio.Android.Catalog
         {
             ParentFragmentManager.BeginTransaction()
                 .Hide(this) // hide current fragment
-                .Add<ProductsFragment>(ParentFragment, parameter.ToNavBundle(), fragmentContainerViewId: Resource.Id.catalog_container)
+                .Add<ProductsFragment>(ParentFragment, parameter.ToNavBundle(), containerViewId: Resource.Id.catalog_container)
                 .AddToBackStack(null)
                 .Commit();
         }
@@ -221,7 +221,7 @@ namespace Lanmerio.Android.Catalog
             // Unlike category and product navigation, search is added on top without hiding this
             // fragment.
             ParentFragmentManager.BeginTransaction()
-                .Add<Search.SearchProductsResultFragment>(this, fragmentContainerViewId: Resource.Id.catalog_container)
+                .Add<Search.SearchProductsResultFragment>(this, containerViewId: Resource.Id.catalog_container)
                 .AddToBackStack(null)
                 .Commit();
         }

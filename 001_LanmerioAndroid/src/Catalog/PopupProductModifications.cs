@@ -99,7 +99,7 @@ internal class PopupProductModifications : BaseBottomSheetDialogFragment<PopupMo
         {
             CellLayoutId = cellLayoutId,
             BindViewHolderDelegate = bindViewHolderDelegate,
-            DataSource = vm.Values
+            DataSource = (System.Collections.Generic.IReadOnlyList<ModificationValueViewModel>)vm.Values
         };
 
         recyclerView.SetAdapter(adapter);

@@ -73,7 +73,7 @@ internal sealed partial class ProductDetailsFragment : BaseToolbarFragment<Produ
         {
             CellLayoutId = cellLayoutId,
             BindViewHolderDelegate = bindViewHolderDelegate,
-            DataSource = vm.Values,
+            DataSource = (IReadOnlyList<ModificationValueViewModel>)vm.Values,
         };
 
         valuesList.SetAdapter(adapter);
@@ -210,7 +210,7 @@ internal sealed partial class ProductDetailsFragment : BaseToolbarFragment<Produ
         pagerTouchIntercepter.AddTouchListener(autoScroller);
         pager.RegisterOnPageChangeCallback(
             new ViewPager2OnPageChangeCallback(
-                onPageSelected: position =>
+                pageSelected: position =>
                 {
                     // The adapter position is mapped back to the real banner index so the
                     // indicator dots stay within the banner count.

@@ -56,13 +56,15 @@ public static class LifecycleAwaitExtensions
     }
 
     /// <summary>
-    /// Pops the fragment's back stack once the fragment's host is resumed.
+    /// Pops the fragment's back stack once the fragment's host is resumed; popTo further entries
+    /// below the top one are popped with it.
     /// </summary>
-    public static async Task PopBackStackAsync(this Fragment fragment)
+    public static async Task PopBackStackAsync(this Fragment fragment, int popTo = 0)
     {
         var manager = await fragment.GetParentFragmentManagerAsync();
         await fragment.RequireActivity().WaitForStateAsync(Lifecycle.State.Resumed);
-        manager.PopBackStack();
+        for (var i = 0; i <= popTo; i++)
+            manager.PopBackStack();
     }
 
     /// <summary>

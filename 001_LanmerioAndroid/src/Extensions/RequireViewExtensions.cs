@@ -29,6 +29,9 @@ namespace Lanmerio.Android.Extensions {
         }
 
         [return: NotNull]
+        public static View RequireView(this View parent, int id) => parent.RequireView<View>(id);
+
+        [return: NotNull]
         public static T RequireView<T>(this Activity parent, int id) where T : View {
             var view = parent.FindViewById(id);
             if (view == null)

@@ -783,15 +783,15 @@ namespace Lanmerio.Android.Home
         private void ShowTooltip(TooltipViewModel.Parameter parameter)
         {
             // Each tooltip target is listed with its vertical offset. The price checker entry also
-            // takes an extra offset of 12. All targets share the same screen border padding.
+            // takes an extra offset of 12. All targets share the same scroll target.
             new TooltipBuilder()
-                .AddView(2131297292, TooltipTargetType.OrderCard, 0, screenBorderPadding: 2131296732)
-                .AddView(2131296699, TooltipTargetType.Search, -8, screenBorderPadding: 2131296732)
-                .AddView(2131297691, TooltipTargetType.ReceiveMethod, -8, screenBorderPadding: 2131296732)
-                .AddView(2131296975, TooltipTargetType.LoyaltyCard, -8, screenBorderPadding: 2131296732)
-                .AddView(2131297324, TooltipTargetType.SeasonOffers, -8, screenBorderPadding: 2131296732)
-                .AddView(2131296592, TooltipTargetType.RepeatOrder, -8, screenBorderPadding: 2131296732)
-                .AddView(Resource.Id.priceCheckerButton, TooltipTargetType.PriceChecker, -8, 12, screenBorderPadding: 2131296732)
+                .AddView(2131297292, TooltipTargetType.OrderCard, 0, scrollTargetId: 2131296732)
+                .AddView(2131296699, TooltipTargetType.Search, -8, scrollTargetId: 2131296732)
+                .AddView(2131297691, TooltipTargetType.ReceiveMethod, -8, scrollTargetId: 2131296732)
+                .AddView(2131296975, TooltipTargetType.LoyaltyCard, -8, scrollTargetId: 2131296732)
+                .AddView(2131297324, TooltipTargetType.SeasonOffers, -8, scrollTargetId: 2131296732)
+                .AddView(2131296592, TooltipTargetType.RepeatOrder, -8, scrollTargetId: 2131296732)
+                .AddView(Resource.Id.priceCheckerButton, TooltipTargetType.PriceChecker, -8, 12, scrollTargetId: 2131296732)
                 .SetScrollView(2131298015)
                 .SetTargetView(2131297134)
                 .ShowInQueue(_queueManager, parameter);

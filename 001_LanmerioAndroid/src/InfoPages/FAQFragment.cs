@@ -31,14 +31,14 @@ namespace Lanmerio.Android.InfoPages
         {
             base.OnViewCreated(view, savedInstanceState);
 
-            var managingView = RequireView<global::Android.Views.View>(view, Resource.Id.managing_view);
-            var bottomView = RequireView<global::Android.Views.View>(view, Resource.Id.bottom_view);
-            var errorView = RequireView<global::Android.Views.View>(view, Resource.Id.error_state);
+            var managingView = view.RequireView<global::Android.Views.View>(Resource.Id.managing_view);
+            var bottomView = view.RequireView<global::Android.Views.View>(Resource.Id.bottom_view);
+            var errorView = view.RequireView<global::Android.Views.View>(Resource.Id.error_state);
 
             var errorMessage = errorView.FindViewById<global::Android.Widget.TextView>(Resource.Id.error_message);
             var errorHint = errorView.FindViewById<global::Android.Widget.TextView>(Resource.Id.error_hint);
-            var retryButton = RequireView<global::Android.Widget.Button>(errorView, Resource.Id.error_button);
-            var callCenterButton = RequireView<global::Android.Widget.Button>(errorView, Resource.Id.error_button_callcenter);
+            var retryButton = errorView.RequireView<global::Android.Widget.Button>(Resource.Id.error_button);
+            var callCenterButton = errorView.RequireView<global::Android.Widget.Button>(Resource.Id.error_button_callcenter);
 
             // Each visual state shows its own view. The starting state comes from ViewModel.State.
             var visibilitySwitch = new VisibilitySwitch<FAQViewModel.VisualState>(ViewModel.State)

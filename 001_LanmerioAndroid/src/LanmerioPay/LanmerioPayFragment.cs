@@ -84,7 +84,7 @@ internal class LanmerioPayFragment : BaseToolbarFragment<LanmerioPayViewModel>
             .BeginTransaction()
             .Hide(this)
             .Add<InfoPages.InfoPageFragment>(this, parameter.ToNavBundle())
-            .AddToBackStack()
+            .AddToBackStack(null)
             .Commit();
     }
 }

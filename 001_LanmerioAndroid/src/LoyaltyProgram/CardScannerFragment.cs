@@ -100,13 +100,13 @@ namespace Lanmerio.Android.LoyaltyProgram
 
         private void SetFocusColor(MessageState snack)
         {
-            // Success, error and warning map to green, red and yellow; Empty and any other state
+            // Green, Red and Yellow map to their colours; Default and any other state
             // fall back to white.
             var color = snack switch
             {
-                MessageState.Success => Color.Green,
-                MessageState.Error => Color.Red,
-                MessageState.Warning => Color.Yellow,
+                MessageState.Green => Color.Green,
+                MessageState.Red => Color.Red,
+                MessageState.Yellow => Color.Yellow,
                 _ => Color.White
             };
 
@@ -140,11 +140,11 @@ namespace Lanmerio.Android.LoyaltyProgram
             TransitionManager.EndTransitions(_actionLayout);
             TransitionManager.BeginDelayedTransition(
                 _actionLayout,
-                message.MessageState == MessageState.Empty ? _snackTransitionOut : _snackTransitionIn);
+                message.MessageState == MessageState.Default ? _snackTransitionOut : _snackTransitionIn);
 
-            // An Empty message hides the snack and brings back the manual entry button; any other
+            // A Default message hides the snack and brings back the manual entry button; any other
             // state does the reverse.
-            if (message.MessageState == MessageState.Empty)
+            if (message.MessageState == MessageState.Default)
             {
                 _snackLayout.Visibility = ViewStates.Gone;
                 _enterButton.Visibility = ViewStates.Visible;
@@ -153,9 +153,9 @@ namespace Lanmerio.Android.LoyaltyProgram
 
             var icon = message.MessageState switch
             {
-                MessageState.Success => Resource.Drawable.ic_snack_done,
-                MessageState.Error => Resource.Drawable.ic_snack_warning,
-                MessageState.Warning => Resource.Drawable.ic_snack_problem,
+                MessageState.Green => Resource.Drawable.ic_snack_done,
+                MessageState.Red => Resource.Drawable.ic_snack_warning,
+                MessageState.Yellow => Resource.Drawable.ic_snack_problem,
                 _ => Resource.Drawable.ic_snack_done
             };
 

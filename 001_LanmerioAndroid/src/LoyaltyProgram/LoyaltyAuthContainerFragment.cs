@@ -53,7 +53,7 @@ namespace Lanmerio.Android.LoyaltyProgram
                     .Add<SignUpFragment>(
                         this,
                         Arguments,
-                        containerId: Resource.Id.frameLayout)
+                        containerViewId: Resource.Id.frameLayout)
                     .Commit();
             }
         }      
@@ -68,7 +68,7 @@ namespace Lanmerio.Android.LoyaltyProgram
             Activity
                .SupportFragmentManager
                .BeginTransaction()
-               .Replace<LoyaltyRegisterWarningFragment>(this, containerId: Resource.Id.mainContainer)
+               .Replace<LoyaltyRegisterWarningFragment>(this, containerViewId: Resource.Id.mainContainer)
                .AddToBackStack(null)
                .Commit();
         }       

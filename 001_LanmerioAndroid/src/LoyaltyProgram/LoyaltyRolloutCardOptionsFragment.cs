@@ -74,8 +74,8 @@ namespace Lanmerio.Android.LoyaltyProgram
                 .Add(() => messageText.Text, () => ViewModel.DoYouHaveACardMessage)
                 .Add(() => activatePlasticCardButton.Text, () => ViewModel.ActivatePlasticCardButtonText)
                 .Add(() => createVirtualCardButton.Text, () => ViewModel.CreateVirtualCardButtonText)
-                .Add(() => activatePlasticCardButton.Click += delegate { ViewModel.OnActivatePlastic(); })
-                .Add(() => createVirtualCardButton.Click += delegate { ViewModel.OnCreateVirtual(); })
+                .Add(activatePlasticCardButton, nameof(activatePlasticCardButton.Click), () => ViewModel.OnActivatePlastic())
+                .Add(createVirtualCardButton, nameof(createVirtualCardButton.Click), () => ViewModel.OnCreateVirtual())
                 .AutoDispose(ViewLifecycleOwner);
 
             // Subscriptions follow the view lifecycle, so commands fired while no view exists are

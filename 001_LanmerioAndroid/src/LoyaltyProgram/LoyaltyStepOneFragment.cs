@@ -67,8 +67,8 @@ namespace Lanmerio.Android.LoyaltyProgram
             new EBinding()
                 .Add(EqualityFlag.OneWay)
                 .Add(() => _adapter.Items, () => ViewModel.ItemsCollection)
-                .Add(() => continueButton.Click += delegate { ViewModel.ContinueClick(); })
-                .Add(() => privacyLanmerioPay.Click += delegate { ViewModel.GoToPrivacyLanmerioPay(); })
+                .Add(continueButton, nameof(continueButton.Click), () => ViewModel.ContinueClick())
+                .Add(privacyLanmerioPay, nameof(privacyLanmerioPay.Click), () => ViewModel.GoToPrivacyLanmerioPay())
                 .AutoDisposeOnDestroy(ViewLifecycleOwner);
         }
 

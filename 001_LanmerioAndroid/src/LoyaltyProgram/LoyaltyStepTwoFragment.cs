@@ -82,9 +82,9 @@ namespace Lanmerio.Android.LoyaltyProgram
             new EBinding()
                 .Add(EqualityFlag.OneWay)
                 .Add(() => _adapter.Items, () => ViewModel.ItemsCollection)
-                .Add(() => continueButton.Click += delegate { ViewModel.ContinueClick(); })
-                .Add(() => skipButton.Click += delegate { LoyaltyHelper.GoToHome(Activity); })
-                .Add(() => privacyLanmerioPay.Click += (o, e) => ViewModel.GoToPrivacyLanmerioPay())
+                .Add(continueButton, nameof(continueButton.Click), () => ViewModel.ContinueClick())
+                .Add(skipButton, nameof(skipButton.Click), () => LoyaltyHelper.GoToHome(Activity))
+                .Add(privacyLanmerioPay, nameof(privacyLanmerioPay.Click), () => ViewModel.GoToPrivacyLanmerioPay())
                 .AutoDisposeOnDestroy(ViewLifecycleOwner);
         }
 

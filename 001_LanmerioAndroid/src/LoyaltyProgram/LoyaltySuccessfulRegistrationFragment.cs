@@ -61,8 +61,8 @@ namespace Lanmerio.Android.LoyaltyProgram
 
             // No OneWay flag here; only click handlers are bound, and texts are set once above.
             new EBinding()
-                .Add(() => startShopingButton.Click += delegate { ViewModel.StartShoping(); })
-                .Add(() => goToProfileButton.Click += delegate { ViewModel.GoToProfile(); })
+                .Add(startShopingButton, nameof(startShopingButton.Click), () => ViewModel.StartShoping())
+                .Add(goToProfileButton, nameof(goToProfileButton.Click), () => ViewModel.GoToProfile())
                 .AutoDisposeOnDestroy(ViewLifecycleOwner);
         }
     }

@@ -471,21 +471,21 @@ internal sealed class LoyaltyTabFragment : BaseToolbarFragment<LoyaltyTabViewMod
 
     private void OpenTooltips(TooltipViewModel.Parameter parameter)
     {
-        // All targets are looked up inside the loyalty card view. The tooltip is queued, not shown
+        // Every target scrolls the loyalty card view into place. The tooltip is queued, not shown
         // at once, so it waits its turn behind any other popups.
         new TooltipBuilder()
-            .AddView(Resource.Id.loyaltyCardInfoLayout, TooltipTargetType.Top, parentViewId: Resource.Id.loyaltyCardInfo)
-            .AddView(Resource.Id.cashbackButton, TooltipTargetType.BottomLeft, arrowCrossAxisOffset: -8f,
-                parentViewId: Resource.Id.loyaltyCardInfo)
-            .AddView(Resource.Id.profilePointsButton, TooltipTargetType.BottomRight, arrowCrossAxisOffset: -8f,
-                parentViewId: Resource.Id.loyaltyCardInfo)
-            .AddView(Resource.Id.navigationCashback, TooltipTargetType.TopLeft, arrowCrossAxisOffset: -8f,
-                parentViewId: Resource.Id.loyaltyCardInfo)
+            .AddView(Resource.Id.loyaltyCardInfoLayout, TooltipTargetType.Top, scrollTargetId: Resource.Id.loyaltyCardInfo)
+            .AddView(Resource.Id.cashbackButton, TooltipTargetType.BottomLeft, -8f,
+                scrollTargetId: Resource.Id.loyaltyCardInfo)
+            .AddView(Resource.Id.profilePointsButton, TooltipTargetType.BottomRight, -8f,
+                scrollTargetId: Resource.Id.loyaltyCardInfo)
+            .AddView(Resource.Id.navigationCashback, TooltipTargetType.TopLeft, -8f,
+                scrollTargetId: Resource.Id.loyaltyCardInfo)
             .AddView(Resource.Id.myCashbackGiftsPoints, TooltipTargetType.TopRight,
-                arrowCrossAxisOffset: -8f,
-                parentViewId: Resource.Id.loyaltyCardInfo)
-            .AddView(Resource.Id.myCashbackGiftsTitle, TooltipTargetType.Bottom, arrowCrossAxisOffset: -8f,
-                parentViewId: Resource.Id.loyaltyCardInfo)
+                -8f,
+                scrollTargetId: Resource.Id.loyaltyCardInfo)
+            .AddView(Resource.Id.myCashbackGiftsTitle, TooltipTargetType.Bottom, -8f,
+                scrollTargetId: Resource.Id.loyaltyCardInfo)
             .SetScrollView(Resource.Id.myCashbackGiftsBaseLayout)
             .SetTargetView(Resource.Id.myCashbackGiftsBaseLayout)
             .ShowInQueue(_queueManager, parameter);

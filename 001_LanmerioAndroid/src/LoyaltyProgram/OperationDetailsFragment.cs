@@ -1,6 +1,8 @@
 using System;
 using AndroidX.Core.Content;
 using Lanmerio.Android.Base;
+using Lanmerio.Android.Extensions;
+using Lanmerio.Common.Common;
 using Lanmerio.Common.LoyaltyProgram.Enums;
 using Lanmerio.Common.LoyaltyProgram.ViewModels.MyPurchase;
 using EBind;
@@ -67,6 +69,28 @@ internal sealed partial class OperationDetailsFragment(Func<OperationDetailsView
         SetStyle();
         SetValues();
         DoBind();
+    }
+
+    /// <summary>
+    /// The default view and the connection error view follow the state; the store block shows
+    /// once the lookup in Start has filled it in. Both close buttons dismiss the sheet.
+    /// </summary>
+    private void DoBind()
+    {
+        SetPurchasePointsValues();
+        _errorTitle!.Text = ViewModel.Title;
+        _errorText!
+            .SetLinkedHtml(ViewModel.ConnectionErrorText, ViewModel.HandleLink)
+            .AutoDisposeAllOnDestroy(ViewLifecycleOwner);
+
+        new EBinding()
+            .Add(() => _errorImage!.FromUrlWithPlaceholder(ViewModel.ConnectionErrorImage, Resource.Drawable.image_placeholder))
+            .Add(() => SetStoreInfo(ViewModel.HasStoreInfo))
+            .Add(() => _defaultView!.Visibility == (ViewModel.State != VisualState.Error).ToVisibility())
+            .Add(() => _errorView!.Visibility == (ViewModel.State == VisualState.Error).ToVisibility())
+            .Add(_closeButton!, nameof(_closeButton.Click), Dismiss)
+            .Add(_errorCloseButton!, nameof(_errorCloseButton.Click), Dismiss)
+            .AutoDisposeOnDestroy(ViewLifecycleOwner);
     }
 
     private void InitializeViews()

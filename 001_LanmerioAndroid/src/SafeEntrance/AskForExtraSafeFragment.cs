@@ -77,7 +77,7 @@ internal class AskForExtraSafeFragment : BaseFragment<AskForExtraSafeViewModel>,
         // on it when it is closed.
         Activity.SupportFragmentManager
             .BeginTransaction()
-            .Replace<CreatePinCodeFragment>(this, null, 42, containerId: Resource.Id.fragment_container)
+            .Replace<CreatePinCodeFragment>(this, null, 42, containerViewId: Resource.Id.fragment_container)
             .AddToBackStack(null)
             .Commit();
     }

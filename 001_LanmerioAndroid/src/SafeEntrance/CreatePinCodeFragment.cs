@@ -8,6 +8,7 @@ using AndroidX.AppCompat.Widget;
 using Lanmerio.Android.Base;
 using Lanmerio.Android.Controls;
 using Lanmerio.Android.Extensions;
+using Lanmerio.Common.Extensions;
 using Lanmerio.Common.SafeEntrance.Enums;
 using Lanmerio.Common.SafeEntrance.ViewModels;
 using System.Linq;
@@ -60,9 +61,8 @@ namespace Lanmerio.Android.SafeEntrance
 
             ViewModel.OnWrongPinCode.SafeSubscribe(OnWrongPinCode, ViewLifecycleOwner);
 
-            // This handler is not removed when the view is destroyed, so the view model keeps a
-            // reference to the current pin area.
-            ViewModel.CodeStates.CollectionChanged += (_, _) => SetPins();
+            // The view model changes the list in place and raises CodeStates for it.
+            ViewModel.OnPropertyChanges(x => x.CodeStates).SafeSubscribe(_ => SetPins(), ViewLifecycleOwner);
         }
 
         private void TryCloseAndPassControlToCaller()

@@ -52,5 +52,6 @@ namespace Lanmerio.Common.AdminTool
         Warning = 2,
         DelayedBlocking = 3,
         InstantBlocking = 4,
+        ErrorService = 5,
     }
 }

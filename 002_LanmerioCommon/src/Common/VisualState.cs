@@ -27,6 +27,11 @@ namespace Lanmerio.Common.Common
 		FatalError = Error,
 		ConnectionError = Error,
 		NoData = Empty,
-		StateEmpty = Empty
+		StateEmpty = Empty,
+		ActiveContent = Default,
+		Placeholder = InProgress,
+		NetworkError = Empty,
+		NotAuthorized = Error,
+		BrowserMask = InProgress
 	}
 }

@@ -6,5 +6,7 @@ namespace Lanmerio.Common.DynamicFeedback;
 public enum FeedbackState
 {
     WithTopicAndCategory,
-    WithoutTopicAndCategory
+    WithoutTopicAndCategory,
+    MAINPAGE = WithTopicAndCategory,
+    FEEDBACKPAGE = WithoutTopicAndCategory
 }

@@ -32,7 +32,9 @@ namespace Lanmerio.Common.InfoPages
         {
             Default,
             InProgress,
-            Error
+            Error,
+            Managing = InProgress,
+            Bottom = Default
         }
 
         public ObservableRangeCollection<FAQEntry> FAQEntries

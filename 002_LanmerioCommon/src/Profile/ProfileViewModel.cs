@@ -884,6 +884,8 @@ public sealed class ProfileViewModel : ScreenViewModel
     public enum VisualState
     {
         Default,
-        InProgress
+        InProgress,
+        Unauthorized,
+        Authorized = Default
     }
 }

@@ -251,6 +251,7 @@ public class SplashViewModel : ScreenViewModel, IYandexMetricaScreenViewModel
         Default,
         Error,
         Maintenance,
+        NoInternetConnection,
         None = Default,
     }
 

@@ -32,5 +32,18 @@ public enum TooltipTargetType
     /// The server sends "Pricechecker" in one word, while the member is PriceChecker.
     /// </summary>
     [EnumMember(Value = "Pricechecker")]
-    PriceChecker
+    PriceChecker,
+    Card,
+    MappingButton,
+    OrderCard,
+    Search,
+    ReceiveMethod,
+    SeasonOffers,
+    RepeatOrder,
+    Top,
+    Bottom,
+    TopLeft,
+    TopRight,
+    BottomLeft,
+    BottomRight
 }

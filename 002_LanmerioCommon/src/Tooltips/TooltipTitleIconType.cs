@@ -20,5 +20,9 @@ public enum TooltipTitleIconType
     Marks,
 
     [EnumMember(Value = "Staff bird")]
-    StaffBird
+    StaffBird,
+    Rocket,
+    Noamron,
+    Superhero,
+    Map
 }

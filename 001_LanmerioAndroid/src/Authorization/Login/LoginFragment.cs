@@ -70,11 +70,11 @@ namespace Lanmerio.Android.Authorization.Login
             var loginByEmailButton = view.FindViewById<MaterialButton>(Resource.Id.loginByEmailButton);
 
             // LoginRegister is the starting state: the parent's toolbar and the card barcode entry
-            // show there, and safeArea shows only while resetting the password.
+            // show there, and safeArea shows while a login or password reset is in progress.
             var switcher = new VisibilitySwitch<LoginViewModel.VisualState>(LoginViewModel.VisualState.LoginRegister)
             {
                 {LoginViewModel.VisualState.LoginRegister, toolbarContainer.Toolbar, loginByCardBarcode},
-                {LoginViewModel.VisualState.ResetPassword, safeArea}
+                {LoginViewModel.VisualState.InProgress, safeArea}
             };
 
             toolbarContainer.Title = ViewModel.Title;

@@ -117,7 +117,7 @@ internal sealed class SearchProductsResultFragment : BaseToolbarFragment<SearchP
             .Add(() => filtersButtonBadge.Visibility == ViewModel.FiltersSelected.ToVisibility())
             .Add(() => autohintsRecyclerView.Visibility == ViewModel.AutofillsAvailable.ToVisibility())
             .Add(clearButton, nameof(View.Click), () => ViewModel.OpenSearchFormWithClearCommand.Trigger())
-            .Add(searchView, nameof(View.Click), () => ViewModel.OpenSearchFormCommand.Trigger())
+            .Add(searchView, nameof(View.Click), () => ViewModel.OpenSearchFormCommand.Trigger(ViewModel.SearchQuery))
             .Add(emptyStateButton, nameof(View.Click), () => ViewModel.OpenSearchFormWithClearCommand.Trigger())
             .Add(cancelButton, nameof(View.Click), () => ViewModel.CloseCommand.Trigger())
             .Add(filtersButton, nameof(View.Click), () => ViewModel.OpenSearchFiltersCommand.Trigger())
@@ -145,7 +145,7 @@ internal sealed class SearchProductsResultFragment : BaseToolbarFragment<SearchP
         ViewModel.EmptyRecommendations.NavigateToProductCommand.SafeSubscribe(NavigateToProduct, ViewLifecycleOwner);
         ViewModel.CloseCommand.SafeSubscribe(_ => ParentFragmentManager.PopBackStack(), ViewLifecycleOwner);
         ViewModel.FullCloseCommand.SafeSubscribe(_ => OnFullCloseCommand().SafeFireAndForget(), ViewLifecycleOwner);
-        ViewModel.OpenSearchFormCommand.SafeSubscribe(p => NavigateTo<SearchProductsFormFragment, SearchProductsFormViewModel.Parameter>(p, shouldCommit: true), ViewLifecycleOwner);
+        ViewModel.OpenSearchFormCommand.SafeSubscribe(p => NavigateTo<SearchProductsFormFragment, SearchProductsFormViewModel.Parameter>(p, add: true), ViewLifecycleOwner);
         ViewModel.OpenSearchFiltersCommand.SafeSubscribe(_ => Show<SearchProductsFiltersFragment>(), ViewLifecycleOwner);
         ViewModel.OpenSearchSortsCommand.SafeSubscribe(_ => Show<SearchProductsSortsFragment>(), ViewLifecycleOwner);
         ViewModel.ShowQtyDialogCommand.SafeSubscribe(ShowQtyInputDialog, ViewLifecycleOwner);
@@ -166,7 +166,7 @@ internal sealed class SearchProductsResultFragment : BaseToolbarFragment<SearchP
         // 100 ms delay so it runs after the view is laid out instead of inside OnViewCreated.
         if (!ViewModel.SearchProductResults.Any())
         {
-            View.PostDelayed(() => ViewModel.OpenSearchFormCommand.Trigger(), 100);
+            View.PostDelayed(() => ViewModel.OpenSearchFormCommand.Trigger(ViewModel.SearchQuery), 100);
         }
     }
 
@@ -271,7 +271,7 @@ internal sealed class SearchProductsResultFragment : BaseToolbarFragment<SearchP
 
     private void NavigateToProduct(ProductDetailsViewModel.Parameter parameter)
     {
-        NavigateTo<ProductDetailsFragment, ProductDetailsViewModel.Parameter>(parameter, shouldCommit: true);
+        NavigateTo<ProductDetailsFragment, ProductDetailsViewModel.Parameter>(parameter, add: true);
     }
 
     private void GoToStaticList(StaticProductListViewModel.Parameter arg)

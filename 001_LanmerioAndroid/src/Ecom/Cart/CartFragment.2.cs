@@ -3,6 +3,7 @@ using System.Reactive;
 using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
+using AsyncAwaitBestPractices;
 using Android.Content;
 using Android.Content.Res;
 using Android.Graphics;
@@ -141,7 +142,7 @@ internal sealed partial class CartFragment : BaseFragment<CartScreenViewModel> {
                 .SetPositiveButton(ViewModel.QtyDialogDone, (_, _) => {
                     // The quantity change runs without being awaited, so the dialog closes at
                     // once.
-                    ViewModel.ChangeQty(vm).FireAndForget();
+                    ViewModel.OnChangeQtyDoneButtonClick(vm).SafeFireAndForget();
 
                     ViewModel.IsInputViewVisible = false;
                 })

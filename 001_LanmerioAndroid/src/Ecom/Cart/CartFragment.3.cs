@@ -162,7 +162,7 @@ namespace Lanmerio.Android.Ecom.Cart
             // The end icon sends the comment as if Done were pressed, so both paths go through the
             // same item method.
             commentLayout.SetEndIconOnClickListener(
-                new ViewOnClickListener(_ => item.OnCommentSendClicked(ImeAction.Done)));
+                new ViewOnClickListener(_ => item.SaveComment()));
 
             // Two-way binding pushes typed text into CommentInput. The one-way bindings below are
             // driven by the view model only.
@@ -182,12 +182,12 @@ namespace Lanmerio.Android.Ecom.Cart
                 () => increaseButton.Enabled == item.IncreaseEnabled,
                 () => decreaseButton.Enabled == item.DecreaseEnabled,
                 () => commentInput.SetText(item.Comment, TextView.BufferType.Editable),
-                { root, nameof(View.Click), () => item.SelectCartItemCommand.Execute() },
-                { itemCount, nameof(View.Click), () => item.SelectCartItemCommand.Execute() },
-                { increaseButton, nameof(View.Click), () => item.IncreaseCommand.Execute() },
-                { decreaseButton, nameof(View.Click), () => item.DecreaseCommand.Execute() },
-                { titleLayout, nameof(View.Click), () => item.SelectCartItemCommand.Execute() },
-                { actionView, nameof(View.Click), () => item.OnActionClicked() },
+                { root, nameof(View.Click), () => ViewModel.OnItemClick(item) },
+                { itemCount, nameof(View.Click), () => ViewModel.OnQtyLabelTap(item) },
+                { increaseButton, nameof(View.Click), () => ViewModel.OnItemIncreaseCommand.Trigger(item) },
+                { decreaseButton, nameof(View.Click), () => ViewModel.OnItemDecreaseCommand.Trigger(item) },
+                { titleLayout, nameof(View.Click), () => ViewModel.OnItemClick(item) },
+                { actionView, nameof(View.Click), () => ViewModel.OpenDeleteItemDialogCommand.Trigger(item) },
                 { checkboxImage, nameof(View.Click), () => item.OnCheckboxClicked() },
             }.AddTo(disposable);
 
@@ -195,13 +195,20 @@ namespace Lanmerio.Android.Ecom.Cart
             // handler and removes it when the row's disposable is disposed, so only currently
             // bound items receive background clicks.
             _mainLayout.ClickIntercepted += new DisposableDelegate<Action<MotionEvent>>(
-                _ => item.OnRootBackgroundClicked(),
+                ev =>
+                {
+                    if (commentInput.HasFocus && !root.ScreenVisibleRect().Contains((int)ev.RawX, (int)ev.RawY))
+                    {
+                        item.ResetCommentChanges();
+                        commentInput.ForceUnfocusKeyboard();
+                    }
+                },
                 handler => _mainLayout.ClickIntercepted -= handler).AddTo(disposable);
 
             // The handler is removed on dispose. Otherwise a recycled input would keep forwarding
             // editor actions to the item it showed before.
             commentInput.EditorAction += new DisposableDelegate<EventHandler<TextView.EditorActionEventArgs>>(
-                (_, args) => item.OnCommentSendClicked(args.ActionId),
+                (_, _) => item.SaveComment(),
                 handler => commentInput.EditorAction -= handler).AddTo(disposable);
 
             // Tooltip commands are tied to this binding's disposable, so a row stops reacting once

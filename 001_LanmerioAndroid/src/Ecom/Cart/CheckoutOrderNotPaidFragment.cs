@@ -85,7 +85,7 @@ internal class CheckoutOrderNotPaidFragment : BaseFragment<CheckoutOrderNotPaidV
             var topFragment = manager.Fragments.Last();
             manager
                 .BeginTransaction()
-                .AddToBackStack()
+                .AddToBackStack(null)
                 .Hide(topFragment)
                 .Add<CheckoutWebViewFragment>(topFragment, parameter.ToNavBundle())
                 .Commit();
@@ -111,7 +111,7 @@ internal class CheckoutOrderNotPaidFragment : BaseFragment<CheckoutOrderNotPaidV
             var topFragment = manager.Fragments.Last();
             manager
                 .BeginTransaction()
-                .AddToBackStack()
+                .AddToBackStack(null)
                 .Hide(topFragment)
                 .Add<OrdersFragment>(topFragment)
                 .Commit();

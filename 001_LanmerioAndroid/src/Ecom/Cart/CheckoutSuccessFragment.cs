@@ -103,7 +103,7 @@ class CheckoutSuccessFragment : BaseFragment<CheckoutSuccessViewModel>
         statusTextView.SetTextColor(global::Android.Content.Res.ColorStateList.ValueOf(new global::Android.Graphics.Color(color)));
         
         // Corners are set on every bind because recycled holders reuse the same root view.
-        rootLayout.SetRoundedCorners(itemRadiusDp: 10f);
+        rootLayout.SetRoundedCorners(radiusDp: 10f);
     }
     
     private void NavigateToHome()

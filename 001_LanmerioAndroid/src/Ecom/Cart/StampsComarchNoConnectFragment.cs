@@ -68,5 +68,13 @@ namespace Lanmerio.Android.Ecom.Cart
             _descripion.Text = ViewModel.DescriptionText;
             _continueButton.Text = ViewModel.ContinueText;
         }
+
+        private void DoBind()
+        {
+            new EBind.EBinding()
+                .Add(_continueButton, nameof(_continueButton.Click), ViewModel.ContinueWithoutWithdrawalTapped)
+                .Add(_closeButton, nameof(_closeButton.Click), ViewModel.OnClose)
+                .AutoDisposeOnDestroy(ViewLifecycleOwner);
+        }
     }
 }

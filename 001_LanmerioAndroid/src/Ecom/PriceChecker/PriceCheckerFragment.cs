@@ -143,7 +143,7 @@ internal class PriceCheckerFragment : BaseScannerFragment<PriceCheckerViewModel>
             .AutoDispose(ViewLifecycleOwner);
         ViewModel
             .OpenAddressCommand
-            .SafeSubscribe(a => { OpenAddress(new PriceCheckerAddressViewModel.Parameter(fromDeeplink: false)); }, ViewLifecycleOwner);
+            .SafeSubscribe(a => { OpenAddress(new PriceCheckerAddressViewModel.Parameter(false)); }, ViewLifecycleOwner);
 
         ViewModel.ShowErrorCommand.SafeSubscribe(a => { warningView.Visibility = ViewStates.Visible; }, ViewLifecycleOwner);
         ViewModel.HideErrorCommand.SafeSubscribe(a => { warningView.Visibility = ViewStates.Gone; }, ViewLifecycleOwner);

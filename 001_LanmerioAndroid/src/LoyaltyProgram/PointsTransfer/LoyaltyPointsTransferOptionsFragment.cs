@@ -51,7 +51,7 @@ namespace Lanmerio.Android.LoyaltyProgram.PointsTransfer
             ParentFragmentManager
                 .BeginTransaction()
                 .Hide(this)
-                .Add<LoyaltyPointsTransferToCharityFragment>(this, arguments: parameter.ToNavBundle())
+                .Add<LoyaltyPointsTransferToCharityFragment>(this, args: parameter.ToNavBundle())
                 .AddToBackStack(NavTag)
                 .Commit();
         }
@@ -61,7 +61,7 @@ namespace Lanmerio.Android.LoyaltyProgram.PointsTransfer
             ParentFragmentManager
                 .BeginTransaction()
                 .Hide(this)
-                .Add<LoyaltyPointsTransferToNumberFragment>(this, arguments: parameter.ToNavBundle())
+                .Add<LoyaltyPointsTransferToNumberFragment>(this, args: parameter.ToNavBundle())
                 .AddToBackStack(NavTag)
                 .Commit();
         }

@@ -37,7 +37,7 @@ namespace Lanmerio.Android.Profile.Stores
             var parentFragment = RequireParentFragment();
             parentFragment.ParentFragmentManager.BeginTransaction()
                 .Hide(parentFragment)
-                .Add<StoreDetailsFragment>(fragmentManager: parentFragment, bundle: parameter.ToNavBundle())
+                .Add<StoreDetailsFragment>(parentFragment, args: parameter.ToNavBundle())
                 .AddToBackStack(null)
                 .Commit();
             Dismiss();

@@ -117,12 +117,12 @@ namespace Lanmerio.Android.Profile.Stores
             var scheduleCell = view.FindViewById<NavigationCellView>(Resource.Id.store_details_schedule);
             _mapView = view.FindViewById<CustomMapView>(Resource.Id.store_details_map);
 
-            // Loader is the starting state, so only the loader is visible until the view model
-            // reports Content or Error.
-            var visibilitySwitch = new VisibilitySwitch<StoreDetailsViewModel.VisualState>(StoreDetailsViewModel.VisualState.Loader)
+            // InProgress is the starting state, so only the loader is visible until the view model
+            // reports Default or Error.
+            var visibilitySwitch = new VisibilitySwitch<StoreDetailsViewModel.VisualState>(StoreDetailsViewModel.VisualState.InProgress)
             {
-                { StoreDetailsViewModel.VisualState.Content, contentView },
-                { StoreDetailsViewModel.VisualState.Loader, loaderView },
+                { StoreDetailsViewModel.VisualState.Default, contentView },
+                { StoreDetailsViewModel.VisualState.InProgress, loaderView },
                 { StoreDetailsViewModel.VisualState.Error, errorView },
             };
 

@@ -21,6 +21,7 @@ using Lanmerio.Android.LoyaltyProgram;
 using Lanmerio.Common.Extensions;
 using Lanmerio.Common.Helpers;
 using Lanmerio.Common.Profile.Stores;
+using Lanmerio.Common.Profile.Stores.Enums;
 using EBind;
 using Google.Android.Material.Button;
 using Google.Android.Material.TextField;
@@ -87,11 +88,11 @@ internal sealed class StoresFragment : BaseToolbarFragment<StoresViewModel>, IMa
         headerSearchView.QueryHint = ViewModel.SearchQueryHint;
         _filterImage = view.FindViewById<ImageView>(Resource.Id.store_fragment_filter);
 
-        // The screen starts in the Loading state until the view model's State binding switches it.
-        var visibilitySwitch = new VisibilitySwitch<StoresViewModel.VisualState>(StoresViewModel.VisualState.Loading)
+        // The screen starts in the InProgress state until the view model's State binding switches it.
+        var visibilitySwitch = new VisibilitySwitch<StoresViewModel.VisualState>(StoresViewModel.VisualState.InProgress)
         {
-            {StoresViewModel.VisualState.Normal, storeContent},
-            {StoresViewModel.VisualState.Loading, storeLoading},
+            {StoresViewModel.VisualState.Default, storeContent},
+            {StoresViewModel.VisualState.InProgress, storeLoading},
             {StoresViewModel.VisualState.Error, storeError},
             {StoresViewModel.VisualState.Empty, storeEmpty}
         };
@@ -188,8 +189,8 @@ internal sealed class StoresFragment : BaseToolbarFragment<StoresViewModel>, IMa
         _mapView = view.FindViewById<MapView>(Resource.Id.store_fragment_mapview);
 
         new EBinding()
-           .Add(() => storesRecyclerView.Visibility == Converter.BoolToVisible(ViewModel.ContentState == StoresViewModel.ContentStates.List))
-           .Add(() => _mapView.Visibility == Converter.BoolToVisible(ViewModel.ContentState == StoresViewModel.ContentStates.Map))
+           .Add(() => storesRecyclerView.Visibility == Converter.BoolToVisible(ViewModel.ContentState == StoresContentState.List))
+           .Add(() => _mapView.Visibility == Converter.BoolToVisible(ViewModel.ContentState == StoresContentState.Map))
            .AutoDisposeOnDestroy(ViewLifecycleOwner);
 
         ViewModel.OnMapUpdate.SafeSubscribe(UpdateMap, ViewLifecycleOwner);
@@ -290,8 +291,8 @@ internal sealed class StoresFragment : BaseToolbarFragment<StoresViewModel>, IMa
         // ForceChecked keeps each tab's checked state tied to the content state, so a tap on a tab
         // cannot leave it checked while the content state says otherwise.
         new EBinding()
-           .Add(() => listButton.ForceChecked(ViewModel.ContentState == StoresViewModel.ContentStates.List))
-           .Add(() => mapButton.ForceChecked(ViewModel.ContentState == StoresViewModel.ContentStates.Map))
+           .Add(() => listButton.ForceChecked(ViewModel.ContentState == StoresContentState.List))
+           .Add(() => mapButton.ForceChecked(ViewModel.ContentState == StoresContentState.Map))
            .Add(listButton, nameof(listButton.Click), ViewModel.TabListClick)
            .Add(mapButton, nameof(mapButton.Click), ViewModel.TabMapClick)
            .AutoDisposeOnDestroy(ViewLifecycleOwner);

@@ -88,9 +88,9 @@ namespace Lanmerio.Android.Profile.Stores
 
             var viewSwitch = new VisibilitySwitch<StoresSearchViewModel.SearchVisualState>(ViewModel.SearchState)
             {
-                { StoresSearchViewModel.SearchVisualState.Search, searchListView },
-                { StoresSearchViewModel.SearchVisualState.Loading, stubLoading },
-                { StoresSearchViewModel.SearchVisualState.Empty, stubEmpty },
+                { StoresSearchViewModel.SearchVisualState.Content, searchListView },
+                { StoresSearchViewModel.SearchVisualState.InProgress, stubLoading },
+                { StoresSearchViewModel.SearchVisualState.NotFound, stubEmpty },
             };
 
             var searchViewModelBinding = new EBinding();

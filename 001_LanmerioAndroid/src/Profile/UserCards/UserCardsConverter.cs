@@ -11,18 +11,18 @@ namespace Lanmerio.Android.Profile.UserCards
         {
             switch (scheme)
             {
-                case CardSchemeType.MastecrCard:
+                case CardSchemeType.MCRD:
                 case CardSchemeType.MastercardElectron:
                     return Resource.Drawable.ic_bank_card_mastercard;
 
                 case CardSchemeType.MirPay:
-                case CardSchemeType.Mir:
+                case CardSchemeType.MIRC:
                 case CardSchemeType.Mir2:
                 case CardSchemeType.Mir3:
                 case CardSchemeType.Mir4:
                     return Resource.Drawable.ic_bank_card_mir;
 
-                case CardSchemeType.Visa:
+                case CardSchemeType.VISA:
                     return Resource.Drawable.ic_bank_card_visa;
 
                 // Zero means no image, so unknown schemes show an empty icon instead of failing.

@@ -60,7 +60,7 @@ class WaitListFragment : BaseFragment<WaitListViewModel>
 
         ViewModel.NavigateToProductDetailsCommand.SafeSubscribe(a =>
         {
-            NavigateTo<ProductDetailsFragment, ProductDetailsViewModel.Parameter>(a, needAddToBackStack: true);
+            NavigateTo<ProductDetailsFragment, ProductDetailsViewModel.Parameter>(a);
         }, this);
 
         ViewModel.GoBackCommand.SafeSubscribe(_ => ParentFragmentManager.PopBackStack(), this);

@@ -245,7 +245,7 @@ internal sealed class WaitListProductItemViewHolder : CachingViewHolder
     _cashbackLayout.Visibility = productItemViewModel.VisibleBadges.Contains(ProductBadge.Cashback).ToVisibility();
     _delayedCashbackLayout.Visibility = productItemViewModel.VisibleBadges.Contains(ProductBadge.DelayedCashback).ToVisibility();
     _stampsLayout.Visibility = productItemViewModel.VisibleBadges.Contains(ProductBadge.Stamps).ToVisibility();
-    _newProductLayout.Visibility = productItemViewModel.VisibleBadges.Contains(ProductBadge.New).ToVisibility();
+    _newProductLayout.Visibility = productItemViewModel.VisibleBadges.Contains(ProductBadge.NewProduct).ToVisibility();
     _nPlusOneLayout.Visibility = productItemViewModel.VisibleBadges.Contains(ProductBadge.NPlusOne).ToVisibility();
     // Exactly one of the small and big n+1 badges is visible at any time, but both sit inside the
     // n+1 layout, so neither shows unless that badge is in VisibleBadges.

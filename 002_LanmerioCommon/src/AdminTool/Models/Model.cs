@@ -32,6 +32,8 @@ namespace Lanmerio.Common.AdminTool.Models
         [EnumMember(Value = "left_center")]
         LeftCenter,
         [EnumMember(Value = "right_center")]
-        RightCenter
+        RightCenter,
+        Top = LeftCenter,
+        Center = RightCenter
     }
 }

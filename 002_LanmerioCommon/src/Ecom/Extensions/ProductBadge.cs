@@ -10,6 +10,8 @@ namespace Lanmerio.Common.Ecom.Extensions
         NPlusOne,
         Discount,
         Stamps,
-        NewProduct
+        NewProduct,
+        NpoPart,
+        Promo = Discount
     }
 }

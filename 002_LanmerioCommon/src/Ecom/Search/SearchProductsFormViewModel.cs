@@ -27,7 +27,8 @@ namespace Lanmerio.Common.Ecom.Search
         public enum VisualState
         {
             Default,
-            InProgress
+            InProgress,
+            NoResult
         }
 
         /// <summary>

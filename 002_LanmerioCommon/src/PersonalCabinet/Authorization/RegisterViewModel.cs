@@ -161,6 +161,7 @@ public class RegisterViewModel : ScreenViewModel
     public enum VisualState
     {
         Default,
-        InProgress
+        InProgress,
+        SMSReceived
     }
 }

@@ -14,4 +14,5 @@ public enum Gender
     Male,
     [Description("Женский")]                              
     Female,
+    Other = Unknown,
 }

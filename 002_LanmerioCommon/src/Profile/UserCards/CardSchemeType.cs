@@ -39,5 +39,15 @@ public enum CardSchemeType
     ACAP,
 
     [EnumMember(Value = "ACGC")]
-    ACGC
+    ACGC,
+
+    MastercardElectron,
+
+    MirPay,
+
+    Mir2,
+
+    Mir3,
+
+    Mir4
 }

@@ -61,6 +61,7 @@ public class WaitListViewModel : ScreenViewModel, IYandexMetricaScreenViewModel
         InProgress,
         Error,
         Empty,
+        Connection,
         Content = Default
     }
 

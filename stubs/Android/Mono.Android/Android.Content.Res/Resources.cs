@@ -229,7 +229,7 @@ namespace Android.Content.Res
             }
         }
 
-        public int GetColor(int index, int defValue) => GetColor(index, new Color(defValue)).ToArgb();
+        public Color GetColor(int index, int defValue) => GetColor(index, new Color(defValue));
 
         public float GetDimension(int index, float defValue)
         {

@@ -90,7 +90,7 @@ namespace Lanmerio.Android.Ecom.Cart.CheckoutAccordionViews
             _titleText.Text = viewModel.PointsPaymentTitle;
             // The end icon clears both the view model value and the text, so the field does not
             // keep showing the old amount.
-            _inputLayout!.SetEndIconOnClickListener(new ViewOnClickListener(callback: _ =>
+            _inputLayout!.SetEndIconOnClickListener(new ViewOnClickListener(action: _ =>
             {
                 viewModel.ResetPointsPaymentValue();
                 _editText!.Text = string.Empty;

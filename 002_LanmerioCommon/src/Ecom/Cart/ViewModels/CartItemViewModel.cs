@@ -195,6 +195,14 @@ public sealed class CartItemViewModel : BaseItemViewModel
 
     public string CheckboxTitle => "Указать в штуках";
 
+    public bool IsCheckboxChecked { get; private set; }
+
+    public void OnCheckboxClicked()
+    {
+        IsCheckboxChecked = !IsCheckboxChecked;
+        RaisePropertyChanged(nameof(IsCheckboxChecked));
+    }
+
     public string NewProductText => "новинка";
 
     public string ByLoyaltyProgramText => "по карте магазина";
@@ -432,6 +440,7 @@ public sealed class CartItemViewModel : BaseItemViewModel
         Default = 0,
         Input = 1,
         InProgress = 2,
+        Filled = InProgress,
     }
     
     private async Task SaveCommentAsync()

@@ -108,6 +108,7 @@ namespace Lanmerio.Common.Ecom.Cart.ViewModels
         public string QtyDialogTitle = "Количество товара";
         public string QtyDialogClose = "Закрыть";
         public string QtyDialogDone = "Готово";
+        public bool IsInputViewVisible { get; set; }
         private decimal _totalItemsPriceValue;
         private decimal _totalItemsPriceValueIgnoreDiscount;
         private decimal _totalDiscountValue;
@@ -1594,6 +1595,7 @@ namespace Lanmerio.Common.Ecom.Cart.ViewModels
 
         public void OnQtyLabelTap(CartItemViewModel item)
         {
+            IsInputViewVisible = true;
             ShowQtyDialogCommand.Trigger(item);
         }
 

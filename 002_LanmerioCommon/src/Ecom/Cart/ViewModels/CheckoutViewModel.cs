@@ -1366,6 +1366,8 @@ public sealed class CheckoutViewModel : ScreenViewModel, IYandexMetricaScreenVie
 
     public UICommand PromocodeFocusCommand { get; } = new();
 
+    public UICommand PauseCommand { get; } = new();
+
     private AccordionElementState _pointsPaymentState = AccordionElementState.Gone;
 
     public AccordionElementState PointsPaymentState
@@ -1836,6 +1838,12 @@ public sealed class CheckoutViewModel : ScreenViewModel, IYandexMetricaScreenVie
         _logService.LogInfo("CheckoutViewModel", "Открыт экран checkout", LogType.UserAction, SystemType.MobileApp);
         
         _firstStart = false;
+    }
+
+    public override Task OnPaused()
+    {
+        PauseCommand.Trigger();
+        return base.OnPaused();
     }
 
     /// <summary>

@@ -14,4 +14,14 @@ public enum CustomerStatus
     Completed       = 6, // Обработан
     Canceled        = 7, // Отменен
     Takeout         = 8, // Выдан
+    // The head colours two statuses that the server sends no code for.
+    CustomerCanceled,
+    Paid,
+    // The statuses under the names the head uses.
+    NewOrder         = InForm,
+    InProcess        = InProcessBuild,
+    CourierDelivered = Delivered,
+    CustomerConfirm  = ReadyToIssue,
+    OrderCompleted   = Completed,
+    OrderCanceled    = Canceled,
 }
