@@ -67,6 +67,7 @@ public static class EcomDependencyRegistry
 
         registrator.Register<Ecom.ProducModels.ViewModels.ProductItemViewModel>();
         registrator.Register<Cart.ViewModels.CartItemViewModel>();
+        registrator.Register<Cart.ViewModels.CartItemUnavailableViewModel>();
         // Factory for replacement items: the caller supplies the offer and its recommendations,
         // and the image link is built here from the offer's ImageId.
         registrator.RegisterDelegate<Func<Cart.ProductOffer,

@@ -16,9 +16,5 @@ public enum NavigationPossibilityType
     /// <summary>
     /// Navigation is refused.
     /// </summary>
-    Impossible,
-    Yes = Possible,
-    Granted = Possible,
-    Delay = Delayed,
-    Cancel = Impossible
+    Impossible
 }

@@ -1,3 +1,4 @@
+using System.Net;
 using DryIoc;
 
 namespace Lanmerio.Common.Networking;
@@ -11,5 +12,7 @@ internal static class NetworkDependencyRegistry
     public static void Register(IRegistrator registrator)
     {
         registrator.Register<RequestLoggingProcessor>(Reuse.Singleton);
+        // One cookie jar for the platform message handlers, so a cookie one client receives goes out with the others.
+        registrator.RegisterDelegate(_ => new CookieContainer(), Reuse.Singleton);
     }
 }

@@ -46,6 +46,9 @@ namespace Lanmerio.Common.Ecom.AddressStoreSelection
         [EnumMember(Value = "car_pickup")]
         CarPickup,
         [EnumMember(Value = "express_delivery")]
-        ExpressDelivery
+        ExpressDelivery,
+        PickUp = Pickup,
+        ShopPickup = Pickup,
+        CarPickUp = CarPickup
     }
 }

@@ -12,6 +12,10 @@ namespace Lanmerio.Common.Ecom.Extensions
         Stamps,
         NewProduct,
         NpoPart,
-        Promo = Discount
+        Promo = Discount,
+        New = NewProduct,
+        Discounted = Discount,
+        Sale = Discount,
+        Npo = NPlusOne
     }
 }

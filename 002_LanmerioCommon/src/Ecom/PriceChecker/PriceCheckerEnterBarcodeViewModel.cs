@@ -17,7 +17,9 @@ public class PriceCheckerEnterBarcodeViewModel : ScreenViewModel
     public enum VisualState
     {
         Default,
-        Checking
+        Checking,
+        Input = Default,
+        Loading = Checking
     }
 
     private readonly PriceChecker _priceChecker;

@@ -28,7 +28,8 @@ namespace Lanmerio.Common.Ecom.Search
         {
             Default,
             InProgress,
-            NoResult
+            NoResult,
+            Searching = InProgress
         }
 
         /// <summary>

@@ -9,7 +9,5 @@ public enum BiometryTypes
     Face,
     Other,
     None,
-    NotGrantedFaceId,
-    FaceId = Face,
-    TouchId = Touch
+    NotGrantedFaceId
 }

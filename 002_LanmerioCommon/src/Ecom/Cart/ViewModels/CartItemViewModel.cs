@@ -441,6 +441,7 @@ public sealed class CartItemViewModel : BaseItemViewModel
         Input = 1,
         InProgress = 2,
         Filled = InProgress,
+        None = Default,
     }
     
     private async Task SaveCommentAsync()

@@ -59,7 +59,11 @@ namespace Lanmerio.Common.Ecom.Cart.ViewModels
             RedLessThanStoreMinPrice,
             OrangeIncreasePriceForFreeDelivery,
             OrangeOverweight,
-            GreenFreeDelivery
+            GreenFreeDelivery,
+            Free = GreenFreeDelivery,
+            SpendMore = RedLessThanStoreMinPrice,
+            Overweight = OrangeOverweight,
+            NoFreeService = OrangeIncreasePriceForFreeDelivery
         }
 
         private readonly Cart _cart;

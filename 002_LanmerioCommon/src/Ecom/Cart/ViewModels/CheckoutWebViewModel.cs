@@ -350,6 +350,8 @@ namespace Lanmerio.Common.Ecom.Cart.ViewModels
             Default,
             InProgress,
             Error,
+            Content = Default,
+            Progress = InProgress,
         }
 
         public class Parameter
