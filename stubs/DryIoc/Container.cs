@@ -302,7 +302,7 @@ namespace DryIoc
             type == typeof(IResolver) || type == typeof(IResolverContext) || type == typeof(IRegistrator)
             || type == typeof(IContainer) || type == typeof(Container);
 
-        private static readonly Type[] FuncDefinitions = { typeof(Func<>), typeof(Func<,>), typeof(Func<,,>), typeof(Func<,,,>) };
+        private static readonly Type[] FuncDefinitions = { typeof(Func<>), typeof(Func<,>), typeof(Func<,,>), typeof(Func<,,,>), typeof(Func<,,,,>) };
 
         private static Type GetFuncOrLazyResult(Type type)
         {
@@ -384,6 +384,9 @@ namespace DryIoc
 
         private static Func<A1, A2, A3, T> MakeFunc3<A1, A2, A3, T>(Container container) =>
             (a1, a2, a3) => (T)container.ResolveWithArgs(typeof(T), new object[] { a1, a2, a3 }, new[] { typeof(A1), typeof(A2), typeof(A3) });
+
+        private static Func<A1, A2, A3, A4, T> MakeFunc4<A1, A2, A3, A4, T>(Container container) =>
+            (a1, a2, a3, a4) => (T)container.ResolveWithArgs(typeof(T), new object[] { a1, a2, a3, a4 }, new[] { typeof(A1), typeof(A2), typeof(A3), typeof(A4) });
 
         #endregion
 
