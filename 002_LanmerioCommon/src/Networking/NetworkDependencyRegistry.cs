@@ -14,5 +14,6 @@ internal static class NetworkDependencyRegistry
         registrator.Register<RequestLoggingProcessor>(Reuse.Singleton);
         // One cookie jar for the platform message handlers, so a cookie one client receives goes out with the others.
         registrator.RegisterDelegate(_ => new CookieContainer(), Reuse.Singleton);
+        registrator.Register<IHeaderInjector, CookieHeaderInjector>(Reuse.Singleton);
     }
 }
