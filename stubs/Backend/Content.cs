@@ -140,7 +140,12 @@ public static class Content
 
         app.MapGet("/_test/chat", () => { lock (s.Gate) return Wire.Json(s.ChatMessages); });
 
-        // Live streams: none planned, none on air.
-        app.MapGet("/v3/streams", () => Wire.Json(new StreamsDtos.StreamBlockDto { Status = 200, Body = new StreamsDtos.StreamsDto { PlannedStreams = new(), AvailableStreams = new() } }));
+        // Live streams of the application asked for: one on air, one planned.
+        app.MapGet("/v3/streams", (HttpRequest r) =>
+        {
+            var application = Wire.Query(r, "applicationId");
+            StreamsDtos.StreamDto Stream(string id, string name) => new() { Id = id, Application = application, Name = name, Description = "", PreviewImages = new() { new() { Src = "/previews/" + id + ".jpg" } } };
+            return Wire.Json(new StreamsDtos.StreamBlockDto { Status = 200, Body = new StreamsDtos.StreamsDto { AvailableStreams = new() { Stream("s-1", "Готовим ужин") }, PlannedStreams = new() { Stream("s-2", "Сыры к празднику") } } });
+        });
     }
 }

@@ -27,13 +27,13 @@ public static class Tracking
         app.MapPost("/api/1.0/event/{**rest}", Drop);
         app.MapPost("/api/1.0/partner/{**rest}", Drop);
 
-        // Recommendations: the catalogue's products, the one asked about left out.
+        // Recommendations: the catalogue's products, those asked about (productIds) left out.
         app.MapGet("/api/2.0/recommendation/{**rest}", (HttpRequest r) =>
         {
-            var itemId = Wire.Query(r, "itemId");
+            var asked = (Wire.Query(r, "productIds") ?? "").Split(',');
             lock (s.Gate)
             {
-                return Wire.Json(s.Seed.Products.Where(p => p.GimaId != null && p.GimaId != itemId).Take(10)
+                return Wire.Json(s.Seed.Products.Where(p => p.GimaId != null && !asked.Contains(p.GimaId)).Take(10)
                     .Select(p => new RecommendationResponse.Item { GimaId = p.GimaId }).ToArray());
             }
         });
