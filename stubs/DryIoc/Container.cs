@@ -487,8 +487,15 @@ namespace DryIoc
             var resultType = GetFuncOrLazyResult(serviceType);
             if (resultType == null)
                 throw new ContainerException($"Unable to resolve {serviceType}: it is not registered.");
-            var wrapped = FindRegistration(resultType, null)
-                ?? throw new ContainerException($"Unable to resolve {serviceType}: {resultType} is not registered.");
+            var wrapped = FindRegistration(resultType, null);
+            if (wrapped == null && (IsContainerType(resultType) || GetCollectionItemType(resultType) != null))
+            {
+                // A Func or Lazy of a collection (or of the container) resolves as that wrapper does.
+                CheckService(resultType, new List<Factory>(), valid);
+                return;
+            }
+            if (wrapped == null)
+                throw new ContainerException($"Unable to resolve {serviceType}: {resultType} is not registered.");
             // Func and Lazy create on call: their result is checked as a dependency is, with the Func's
             // argument types available to its constructor, but a cycle through them is allowed.
             var argTypes = serviceType.GetGenericArguments();

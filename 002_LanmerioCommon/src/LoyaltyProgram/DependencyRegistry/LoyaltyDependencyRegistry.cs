@@ -66,6 +66,7 @@ namespace Lanmerio.Common.LoyaltyProgram.DependencyRegistry
             // Item view models are transient: each resolve gives a fresh instance.
             registrator.Register<NewLoyaltyBalanceItemViewModel>();
             registrator.Register<HintItemViewModel>();
+            registrator.Register<SumDetailsSectionViewModel>();
         }
     }
 }

@@ -1,0 +1,177 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using Android.App;
+using Android.OS;
+using Lanmerio.Backend;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.Maui.ApplicationModel;
+
+namespace Lanmerio.Tests.Start
+{
+    /// <summary>
+    /// The app started once as stubs/AndroidHost starts it: the backend stand-in on a free loopback port,
+    /// LANMERIO_BACKEND_URL and a fresh LANMERIO_DATA_DIR set first, HOME under the app data folder, then
+    /// App.OnCreate (StartApplication) and StartActivity (LaunchMain) on a main thread that runs the main loop.
+    /// </summary>
+    public sealed class StartedApp : IDisposable
+    {
+        public static readonly TimeSpan Timeout = TimeSpan.FromSeconds(30);
+
+        private static readonly string[] Variables = { "LANMERIO_BACKEND_URL", "LANMERIO_DATA_DIR", "HOME" };
+
+        private readonly Dictionary<string, string> _savedVariables = Variables.ToDictionary(v => v, Environment.GetEnvironmentVariable);
+        private readonly List<Java.Lang.Object> _navigated = new();
+        private readonly Thread _main;
+        private Exception _crash;
+
+        public WebApplication Backend { get; }
+        public string DataDir { get; }
+
+        public StartedApp()
+        {
+            Backend = BackendHost.Start("http://127.0.0.1:0");
+            DataDir = Path.Combine(Path.GetTempPath(), "lanmerio-start-" + Guid.NewGuid().ToString("N"));
+            Environment.SetEnvironmentVariable("LANMERIO_BACKEND_URL", BackendHost.Addresses(Backend).First().TrimEnd('/'));
+            Environment.SetEnvironmentVariable("LANMERIO_DATA_DIR", DataDir);
+            var home = Path.Combine(Microsoft.Maui.Storage.FileSystem.AppDataDirectory, "home");
+            Directory.CreateDirectory(Path.Combine(home, "Documents"));
+            Environment.SetEnvironmentVariable("HOME", home);
+            ForgetLoadedStorage();
+
+            Assembly.Load("Lanmerio.Android");
+            AndroidHost.Navigated += OnNavigated;
+            using var launched = new ManualResetEventSlim();
+            _main = new Thread(() =>
+            {
+                try
+                {
+                    AndroidHost.StartApplication();
+                    AndroidHost.LaunchMain();
+                    launched.Set();
+                    Looper.Loop();
+                }
+                catch (Exception e)
+                {
+                    _crash = e;
+                }
+                finally
+                {
+                    launched.Set();
+                    Signal();
+                }
+            }) { IsBackground = true, Name = "main" };
+            _main.Start();
+            launched.Wait(Timeout);
+            ThrowIfStopped();
+        }
+
+        /// <summary>The activities and fragments resumed so far, in order.</summary>
+        public IReadOnlyList<Java.Lang.Object> Navigated
+        {
+            get
+            {
+                lock (_navigated)
+                    return _navigated.ToList();
+            }
+        }
+
+        /// <summary>Waits (up to <see cref="Timeout"/>) for a screen of that type name to be resumed.</summary>
+        public T WaitForScreen<T>(string typeName) where T : Java.Lang.Object
+        {
+            var end = DateTime.UtcNow + Timeout;
+            lock (_navigated)
+            {
+                while (true)
+                {
+                    ThrowIfStopped();
+                    var screen = _navigated.OfType<T>().FirstOrDefault(s => s.GetType().FullName == typeName);
+                    var left = end - DateTime.UtcNow;
+                    if (screen != null || left <= TimeSpan.Zero)
+                        return screen;
+                    Monitor.Wait(_navigated, left);
+                }
+            }
+        }
+
+        /// <summary>Runs the function on the main loop and returns its result.</summary>
+        public T OnMain<T>(Func<T> function)
+        {
+            T result = default;
+            Exception error = null;
+            using var done = new ManualResetEventSlim();
+            new Handler(Looper.MainLooper).Post(() =>
+            {
+                try
+                {
+                    result = function();
+                }
+                catch (Exception e)
+                {
+                    error = e;
+                }
+                done.Set();
+            });
+            if (!done.Wait(Timeout))
+                ThrowIfStopped();
+            if (error != null)
+                throw new InvalidOperationException("failed on the main loop", error);
+            return result;
+        }
+
+        private void OnNavigated(Java.Lang.Object screen)
+        {
+            lock (_navigated)
+                _navigated.Add(screen);
+            Signal();
+        }
+
+        private void Signal()
+        {
+            lock (_navigated)
+                Monitor.PulseAll(_navigated);
+        }
+
+        private void ThrowIfStopped()
+        {
+            if (_crash != null)
+                throw new InvalidOperationException("the app has stopped", _crash);
+            if (!_main.IsAlive)
+                throw new InvalidOperationException("the main loop has ended");
+        }
+
+        /// <summary>
+        /// Preferences and the Akavache caches of the stand-ins read their files once per process; other
+        /// tests may have loaded them from their own folder. Forgetting them makes the app read (and the
+        /// tests after it read again) the folder LANMERIO_DATA_DIR names now.
+        /// </summary>
+        private static void ForgetLoadedStorage()
+        {
+            const BindingFlags flags = BindingFlags.Static | BindingFlags.NonPublic;
+            typeof(Microsoft.Maui.Storage.Preferences).GetField("_store", flags).SetValue(null, null);
+            typeof(Akavache.BlobCache).GetField("_localMachine", flags).SetValue(null, null);
+            typeof(Akavache.BlobCache).GetField("_secure", flags).SetValue(null, null);
+        }
+
+        public void Dispose()
+        {
+            AndroidHost.Navigated -= OnNavigated;
+            if (_main.IsAlive)
+            {
+                Looper.MainLooper.Quit();
+                _main.Join(Timeout);
+            }
+            // Back to the plain unit-test state: MainThread runs work inline, storage comes from the
+            // folders the other tests set.
+            MainThread.MainContext = null;
+            foreach (var variable in _savedVariables)
+                Environment.SetEnvironmentVariable(variable.Key, variable.Value);
+            ForgetLoadedStorage();
+            Backend.StopAsync().GetAwaiter().GetResult();
+            ((IAsyncDisposable)Backend).DisposeAsync().AsTask().GetAwaiter().GetResult();
+        }
+    }
+}
