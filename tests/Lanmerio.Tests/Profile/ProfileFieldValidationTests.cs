@@ -1,0 +1,52 @@
+using System.Collections.Generic;
+using Lanmerio.Common.PersonalCabinet;
+using Lanmerio.Common.PersonalCabinet.DomainModels;
+using Lanmerio.Common.Profile;
+using Lanmerio.Tests.Core;
+using Xunit;
+
+namespace Lanmerio.Tests.Profile;
+
+/// <summary>
+/// The profile can be saved only when something changed and the fields pass the checks: the
+/// first name is required, the last name and e-mail may be empty but must be well formed.
+/// </summary>
+[Collection(AppCollection.Name)]
+public class ProfileFieldValidationTests
+{
+    [Fact]
+    public void Saving_needs_a_change_a_valid_first_name_and_a_well_formed_last_name_and_e_mail_when_given()
+    {
+        var app = new TestApp();
+        var user = app.Resolve<IUserContext>();
+        user.Profile = new ProfileModel { FirstName = "Иван", LastName = "Петров", Email = "ivan@mail.example", Phone = "79990000001", Subscribes = new List<SubscriptionModel>() };
+        try
+        {
+            var screen = app.Resolve<UserDataViewModel>();
+            Assert.False(screen.IsSaveButtonEnabled);
+
+            screen.FirstName = "";
+            Assert.False(screen.IsSaveButtonEnabled);
+            screen.FirstName = "Анна-Мария ";
+            Assert.True(screen.IsSaveButtonEnabled);
+            screen.FirstName = "Анна--Мария";
+            Assert.False(screen.IsSaveButtonEnabled);
+            screen.FirstName = "Анна";
+
+            screen.LastName = "";
+            Assert.True(screen.IsSaveButtonEnabled);
+            screen.LastName = "Петров2";
+            Assert.False(screen.IsSaveButtonEnabled);
+            screen.LastName = "Петрова";
+
+            screen.NewEmail = "anna@Mail.example";
+            Assert.False(screen.IsSaveButtonEnabled);
+            screen.NewEmail = "anna@mail.example ";
+            Assert.True(screen.IsSaveButtonEnabled);
+        }
+        finally
+        {
+            user.Profile = null;
+        }
+    }
+}
