@@ -3,7 +3,8 @@
 // Android stand-in (stubs/Android) and runs the main loop. It prints each activity and fragment the app
 // shows and each dialog and snackbar it raises (toasts the stand-in prints itself), and reads a person's
 // touches from standard input, one a line, run on the main loop:
-//   tap <view id name>            a tap on the view (PerformClick)
+//   tap <view id name> [n]        a tap on the view, the n-th of that id on the screen (a list's rows): its
+//                                 click, else its nearest parent's that takes clicks, as a touch goes
 //   type <view id name> <text>    typing the text into the view
 //   back                          the back button
 //   screen                        the views on the screen: id name, type, text, visibility
@@ -130,7 +131,7 @@ namespace Lanmerio.Host
                     return true;
                 case "tap" when parts.Length >= 2:
                 case "type" when parts.Length >= 2:
-                    var view = Find(parts[1]);
+                    var view = Find(parts[1], parts[0] == "tap" && parts.Length > 2 && int.TryParse(parts[2], out var n) ? n - 1 : 0);
                     if (view == null)
                     {
                         if (late)
@@ -138,14 +139,17 @@ namespace Lanmerio.Host
                         return late;
                     }
                     if (parts[0] == "tap")
-                        view.PerformClick();
+                    {
+                        while (view != null && !view.PerformClick())
+                            view = view.Parent as View;
+                    }
                     else if (view is TextView text)
                         text.Type(parts.Length > 2 ? parts[2] : string.Empty);
                     else
                         Console.WriteLine($"[Android] '{parts[1]}' is a {view.GetType().Name}, not a text field");
                     return true;
                 default:
-                    Console.WriteLine("[Android] touches: tap <view id name> | type <view id name> <text> | back | screen | quit");
+                    Console.WriteLine("[Android] touches: tap <view id name> [n] | type <view id name> <text> | back | screen | quit");
                     return true;
             }
         }
@@ -159,29 +163,27 @@ namespace Lanmerio.Host
                 yield return AndroidHost.CurrentActivity.Window.DecorView;
         }
 
-        /// <summary>The view of that id name shown on the top window that shows one.</summary>
-        private static View Find(string name)
+        /// <summary>The index-th view of that id name shown, the top window's first.</summary>
+        private static View Find(string name, int index)
         {
             var id = ResourceTable.ResolveReference(name.Contains(':') ? "@" + name.Replace(":", ":id/") : "@id/" + name);
-            return id == 0 ? null : Windows().Select(window => Find(window, id)).FirstOrDefault(view => view != null);
+            return id == 0 ? null : Windows().SelectMany(window => Find(window, id)).ElementAtOrDefault(index);
         }
 
-        private static View Find(View view, int id)
+        private static System.Collections.Generic.IEnumerable<View> Find(View view, int id)
         {
             if (view.Visibility != ViewStates.Visible)
-                return null;
+                yield break;
             if (view.Id == id)
-                return view;
+                yield return view;
             if (view is ViewGroup group)
             {
                 for (var i = 0; i < group.ChildCount; i++)
                 {
-                    var found = Find(group.GetChildAt(i), id);
-                    if (found != null)
-                        return found;
+                    foreach (var found in Find(group.GetChildAt(i), id))
+                        yield return found;
                 }
             }
-            return null;
         }
 
         private static void PrintScreen()

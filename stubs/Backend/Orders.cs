@@ -59,7 +59,7 @@ public static class Orders
                     DeliveryDate = o.DeliveryDate,
                     DeliveryTime = o.DeliveryTime,
                     DeliveryMethod = (DeliveryMethod)(o.ReceiveMethod is >= 1 and <= 4 ? o.ReceiveMethod : 2),
-                    AddressInfo = o.ReceiveMethod is 1 or 4 && user.Address != null ? new DeliveryAddressDto { Address = user.Address.AddressString, City = user.Address.City } : null,
+                    AddressInfo = o.ReceiveMethod is 1 or 4 && user.Address != null ? new DeliveryAddressDto { Address = user.Address.AddressString, City = user.Address.City } : new DeliveryAddressDto(),
                     Reciever = new RecieverDto { Name = user.Profile?.GivenName, Phone = user.Phone, Email = user.Profile?.Mail },
                     Products = o.Items.Select(l => (l, p: s.Product(l.OfferId))).Where(x => x.p != null).Select(x => new OrderProductDto
                     {

@@ -319,7 +319,7 @@ public sealed class EBinding : IEnumerable<object>, IDisposable
                 a = a is null && _target.Type == typeof(string) ? string.Empty : a;
                 b = b is null && _source.Type == typeof(string) ? string.Empty : b;
             }
-            if ((_flag & EqualityFlag.AsString) != 0)
+            if ((_flag & EqualityFlag.AsString) != 0 && (a is string || b is string))
                 return string.Equals(a?.ToString(), b?.ToString(), StringComparison.Ordinal);
             if ((_flag & EqualityFlag.Reference) != 0 && !(a is ValueType) && !(b is ValueType))
                 return ReferenceEquals(a, b);

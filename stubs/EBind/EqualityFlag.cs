@@ -57,7 +57,7 @@ public enum EqualityFlag
     /// <summary>The equality check is off: every trigger assigns, as with <see cref="Force"/>.</summary>
     Off = Force,
 
-    /// <summary>Values are compared by their ToString().</summary>
+    /// <summary>Text values (a string on either side) are compared by their ToString().</summary>
     AsString = 32,
 
     /// <summary>Sequences are compared item by item.</summary>

@@ -29,6 +29,24 @@ namespace Lanmerio.Android.Base
         /// </summary>
         private bool CapturesBackPress => ChildFragmentManager.BackStackEntryCount > 0 && !IsHidden;
 
+        public override void OnCreate(Bundle savedInstanceState)
+        {
+            base.OnCreate(savedInstanceState);
+
+            _backPressCallback = RequireActivity().OnBackPressedDispatcher.AddCallback(this, () => ChildFragmentManager.PopBackStack());
+            ChildFragmentManager.BackStackChanged += OnBackStackChanged;
+            // The root fragment is added only on first creation; after recreation the child manager restores it.
+            if (savedInstanceState == null)
+                ChildFragmentManager.Replace<T>(Resource.Id.fragcontainer).Commit();
+            UpdateBackPressCapture();
+        }
+
+        public override void OnDestroy()
+        {
+            UnsubscribeBackStackChanged(OnBackStackChanged);
+            base.OnDestroy();
+        }
+
         private void UpdateBackPressCapture()
         {
             _backPressCallback.Enabled = CapturesBackPress;

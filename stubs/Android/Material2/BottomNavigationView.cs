@@ -1,6 +1,6 @@
 // Stand-in for the Android host (Material Components: com.google.android.material.navigation and
 // .bottomnavigation): the tab bar. Its menu comes from the layout's app:menu (res/menu/NAME.xml); selecting
-// an item (setting SelectedItemId, as a tap does) asks the ItemSelected handlers first, and the item
+// an item (a tap on its view, or setting SelectedItemId) asks the ItemSelected handlers first, and the item
 // becomes the selected one unless a handler leaves Handled false. Badges are kept per item.
 using System;
 using System.Collections.Generic;
@@ -76,6 +76,10 @@ namespace Google.Android.Material.Navigation
                 var id = ResourceTable.ResolveReference((string)element.Attribute(XName.Get("id", LayoutInflater.AndroidNamespace)));
                 var title = (string)element.Attribute(XName.Get("title", LayoutInflater.AndroidNamespace));
                 _menu.Add(new NavigationMenuItem(id, title));
+                // Each item is a view of the item's id on the bar; a tap on it selects the item.
+                var itemView = new TextView(Context) { Id = id, Text = title == null ? null : LayoutInflater.ResolveText(title) };
+                itemView.Click += (_, _) => SelectedItemId = id;
+                AddView(itemView);
             }
             if (_selectedItemId == View.NoId && _menu.Size() > 0)
                 Select(_menu.GetItem(0).ItemId);

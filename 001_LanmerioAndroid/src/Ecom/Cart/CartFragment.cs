@@ -199,7 +199,7 @@ internal sealed partial class CartFragment : BaseFragment<CartScreenViewModel>
 
         // The bottom navigation belongs to the hosting activity, not this layout. It is null when
         // the fragment has no activity at this point.
-        _bottomNavigation = Activity?.FindViewById<BottomNavigationView>(Resource.Id.activity_main_view_navigation);
+        _bottomNavigation = Activity?.FindViewById<BottomNavigationView>(Resource.Id.tabbar_view);
         _toolbarItemCount = view.FindViewById<TextView>(Resource.Id.toolbar_item_count);
         _toolbarClearButton = view.FindViewById<TextView>(Resource.Id.toolbar_clear);
         _emptyScrollView = view.FindViewById<NestedScrollView>(Resource.Id.cart_empty_scroll);

@@ -43,6 +43,9 @@ namespace AndroidX.RecyclerView.Widget
         {
             _observer = new DataObserver(this);
             Recycled = new Recycler(this);
+            // The layout's app:layoutManager names the layout manager (here the linear one the layouts name).
+            if (attrs?.GetAttributeValue("http://schemas.android.com/apk/res-auto", "layoutManager")?.EndsWith(nameof(LinearLayoutManager)) == true)
+                SetLayoutManager(new LinearLayoutManager(context));
         }
 
         public RecyclerView(Context context, IAttributeSet attrs, int defStyleAttr) : this(context, attrs)

@@ -20,6 +20,8 @@ namespace Android.App
     {
         private static readonly List<Activity> Stack = new List<Activity>();
 
+        private const long LauncherUpMillis = 1000;
+
         public static IReadOnlyList<Activity> Activities => Stack;
 
         public static Activity Top => Stack.Count > 0 ? Stack[Stack.Count - 1] : null;
@@ -106,6 +108,8 @@ namespace Android.App
             if (activity.IsFinishing && !Stack.Contains(activity))
                 return;
             activity.IsFinishing = true;
+            // The last activity of the task is stopped and destroyed only once the launcher is up, a moment later.
+            var delay = Stack.Any(a => !a.IsFinishing) ? 0 : LauncherUpMillis;
             Looper.MainLooper.Post(() =>
             {
                 if (!Stack.Contains(activity))
@@ -121,7 +125,7 @@ namespace Android.App
                     BringUp(Top);
                 }
                 Destroy(activity);
-            });
+            }, delay);
         }
 
         public static void FinishAll()

@@ -46,7 +46,9 @@ namespace Android.Content.Res
             return "lanmerio.android:" + type + "/" + name;
         }
 
-        public int GetIdentifier(string name, string defType, string defPackage) => ResourceTable.GetId(defType, name);
+        // The name may be "type/entry" (then its own type is taken), as on Android.
+        public int GetIdentifier(string name, string defType, string defPackage) =>
+            name.Contains('/') ? ResourceTable.ResolveReference("@" + name) : ResourceTable.GetId(defType, name);
 
         public string GetString(int id) => Value(id, "string") ?? string.Empty;
 
