@@ -21,6 +21,7 @@ using Lanmerio.Common.InfoPages;
 using CSharpFunctionalExtensions;
 using Google.Android.Material.Tabs;
 using Android.Runtime;
+using EBind;
 
 namespace Lanmerio.Android.Catalog
 {
@@ -120,6 +121,80 @@ namespace Lanmerio.Android.Catalog
             ViewModel.OpenPageInBrowserCommand.SafeSubscribe(url => LaunchSystemBrowser(url), this);
 
             ViewModel.ShowQtyDialogCommand.SafeSubscribe(ShowQtyInputDialog, this);
+        }
+
+        public override void OnViewCreated(View view, Bundle? savedInstanceState)
+        {
+            base.OnViewCreated(view, savedInstanceState);
+
+            ToolbarTitle = ViewModel.Title;
+
+            var titleLabel = view.FindViewById<TextView>(Resource.Id.productTitleLabel)!;
+            var priceLabel = view.FindViewById<TextView>(Resource.Id.productPriceLabel)!;
+            var oldPriceLabel = view.FindViewById<TextView>(Resource.Id.productOldPriceLabel)!;
+            var stockLabel = view.FindViewById<TextView>(Resource.Id.productStockLabel)!;
+            var addToCartButton = view.FindViewById<Button>(Resource.Id.productAddToCartButton)!;
+            var changeQtyLayout = view.FindViewById<View>(Resource.Id.productChangeQtyLayout)!;
+            var decreaseButton = view.FindViewById<View>(Resource.Id.productDecreaseButton)!;
+            var qtyLabel = view.FindViewById<TextView>(Resource.Id.productQtyLabel)!;
+            var increaseButton = view.FindViewById<View>(Resource.Id.productIncreaseButton)!;
+            var infoTabs = view.FindViewById<TabLayout>(Resource.Id.productInfoTabs)!;
+            var availableShopsButton = view.FindViewById<View>(Resource.Id.availableShopsButton)!;
+
+            _descriptionLabel = view.FindViewById<TextView>(Resource.Id.descriptionLabel);
+            _characteristicList = view.FindViewById<RecyclerView>(Resource.Id.characteristicList);
+            _allCharacteristicsButton = view.FindViewById<TextView>(Resource.Id.allCharacteristicsButton);
+            availableInShopLabel = view.FindViewById<TextView>(Resource.Id.availableInShopLabel);
+            _chevronImageDown = view.FindViewById<ImageView>(Resource.Id.chevronImageDown);
+            _availableShopsList = view.FindViewById<RecyclerView>(Resource.Id.availableShopsList);
+            _favoriteButton = view.FindViewById<ImageView>(Resource.Id.favoriteButton);
+            _smallRateLayout = view.FindViewById<View>(Resource.Id.smallRateLayout);
+            _smallRateStarView = view.FindViewById<ImageView>(Resource.Id.smallRateStarView);
+            _smallRateRatingTextView = view.FindViewById<TextView>(Resource.Id.smallRateRatingTextView);
+            _smallRateReviewCountTextView = view.FindViewById<TextView>(Resource.Id.smallRateReviewCountTextView);
+            _productRateView = view.FindViewById<ProductRateView>(Resource.Id.productRateView);
+            _reviewsList = view.FindViewById<RecyclerView>(Resource.Id.reviewsList);
+            _recommendationsExtraSpacer = view.FindViewById<View>(Resource.Id.recommendationsExtraSpacer);
+            _notifyWhenGoodsArriveLabel = view.FindViewById<TextView>(Resource.Id.notifyWhenGoodsArriveLabel);
+            _subscribeProductButton = view.FindViewById<AppCompatButton>(Resource.Id.subscribeProductButton);
+            _favoritesBound = false;
+            _waitListBound = false;
+
+            ConfigureGluings(view);
+            ConfigureModifications(view);
+            ConfigureInfoTabsLayout(infoTabs);
+
+            _availableShopsList!.SetLayoutManager(new LinearLayoutManager(Context));
+            _availableShopsList.SetVisibility(false);
+
+            ViewModel.OpenReviewsCommand.SafeSubscribe(NavigateToReviews, ViewLifecycleOwner);
+            ViewModel.NavigateToProductCommand.SafeSubscribe(OpenProductDetails, ViewLifecycleOwner);
+
+            new EBinding
+            {
+                () => titleLabel.Text == ViewModel.Title,
+                () => priceLabel.Text == ViewModel.Price,
+                () => oldPriceLabel.Text == ViewModel.OldPrice,
+                () => oldPriceLabel.SetVisibility(!string.IsNullOrEmpty(ViewModel.OldPrice)),
+                () => stockLabel.Text == ViewModel.StockInfo,
+                () => UpdateStockAndPriceColors(ViewModel.ProductInStock, priceLabel, stockLabel),
+                () => addToCartButton.Text == ViewModel.AddToCartButtonTitle,
+                () => addToCartButton.Enabled == ViewModel.CanAddToCart,
+                () => changeQtyLayout.SetVisibility(ViewModel.IsChangeQtyVisible),
+                () => qtyLabel.Text == ViewModel.ItemsInCartCountPresentation,
+                () => _descriptionLabel.Text == ViewModel.Description,
+                () => _allCharacteristicsButton.Text == ViewModel.AllCharacteristicsString,
+                () => ConfigureReviewViews(ViewModel.Rate, ViewModel.Reviews),
+                () => BindFavoriteButton(ViewModel.FavoritesButtonViewModel),
+                () => OnSubscribeProductButtonClicked(ViewModel.WaitListButtonViewModel),
+                () => ChangeAvailableShopsColor(ViewModel.AvailableShopsForPickup),
+                () => ReceiveAvailableShopsList(ViewModel.AvailableShops),
+                { addToCartButton, nameof(View.Click), ViewModel.AddToCart },
+                { increaseButton, nameof(View.Click), ViewModel.AddOneItemToCart },
+                { decreaseButton, nameof(View.Click), ViewModel.RemoveOneItemFromCart },
+                { availableShopsButton, nameof(View.Click), AvailableShopsButtonClicked },
+                { _productRateView!.ShowAllReviewsButton, nameof(View.Click), () => ViewModel.NavigateToReviews() },
+            }.AutoDisposeOnDestroy(ViewLifecycleOwner);
         }
     }
 }
