@@ -506,13 +506,13 @@ public class DroidInfoMessageService : Java.Lang.Object, IInfoMessageService, ID
         
         appCompatActivity.RunOnUiThread(() =>
         {
-            var navigationBar = appCompatActivity.FindViewById<BottomNavigationView>(Resource.Id.bottomNavigationView);
+            var navigationBar = appCompatActivity.FindViewById<BottomNavigationView>(Resource.Id.tabbar_view);
             if (navigationBar is null)
                 return;
             
             // The same assignment is made twice in a row.
-            navigationBar.SelectedItemId = Resource.Id.home;
-            navigationBar.SelectedItemId = Resource.Id.home;
+            navigationBar.SelectedItemId = Resource.Id.home_tabbar_item;
+            navigationBar.SelectedItemId = Resource.Id.home_tabbar_item;
         });
     }
 }

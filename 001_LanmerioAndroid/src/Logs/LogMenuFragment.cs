@@ -66,7 +66,7 @@ namespace Lanmerio.Android.Logs
 			                       {
 				                       { VisualState.Loading },
 				                       { VisualState.Empty, emptyLogs },
-				                       { VisualState.ActiveContent, progressBar }
+				                       { VisualState.InProgress, progressBar }
 			                       };
 
 			// Bindings are tied to the view lifecycle, not the fragment, so a recreated view gets

@@ -54,9 +54,9 @@ namespace Lanmerio.Android.LoyaltyProgram
             {
                 () => _code.Text == viewModel.Code,
                 () => _code.Visibility == Converter.BoolToVisible(viewModel.CodeAvailable),
-                () => _points.Text == viewModel.Points + viewModel.PointDecimals,
+                () => _points.Text == viewModel.Points + "," + viewModel.PointDecimals,
                 () => _points.Visibility == Converter.BoolToVisible(viewModel.PointsAvailable),
-                () => _ePoints.Text == viewModel.EPoints + viewModel.EPointDecimals,
+                () => _ePoints.Text == viewModel.EPoints + "," + viewModel.EPointDecimals,
                 () => _ePoints.Visibility == Converter.BoolToVisible(viewModel.EPointsAvailable),
                 () => _marks.Text == viewModel.Marks + viewModel.MarkDecimals,
                 () => _marks.Visibility == Converter.BoolToVisible(viewModel.MarksAvailable),

@@ -33,8 +33,8 @@ namespace Lanmerio.Android.LoyaltyProgram
         {
             new EBinding
             {
-                () => _points.Text == viewModel.PointsName + ": " + viewModel.Points + viewModel.Kopecks,
-                () => _expressPoints.Text == viewModel.ExpressPointsName + ": " + viewModel.ExpressPoints + viewModel.ExpressKopecks,
+                () => _points.Text == viewModel.PointsName + ": " + viewModel.Points + "," + viewModel.Kopecks,
+                () => _expressPoints.Text == viewModel.ExpressPointsName + ": " + viewModel.ExpressPoints + "," + viewModel.ExpressKopecks,
                 () => _marks.Text == viewModel.MarksName + ": " + viewModel.Marks,
                 () => _marks.Visibility == Converter.BoolToVisible(viewModel.IsMarksViewAvailable),
                 () => _message.Text == viewModel.MessageText,

@@ -119,7 +119,7 @@ internal sealed partial class CartFragment : BaseFragment<CartScreenViewModel>
 
     private void GoToCatalog(Unit _)
     {
-        _bottomNavigation.SelectedItemId = Resource.Id.bottom_navigation_catalog;
+        _bottomNavigation.SelectedItemId = Resource.Id.catalog_tabbar_item;
     }
 
     private void GoToFavorites(Unit unit)

@@ -46,7 +46,7 @@ class CheckoutSuccessFragment : BaseFragment<CheckoutSuccessViewModel>
     {
         base.OnViewCreated(view, savedInstanceState);
 
-        _bottomNavigation = Activity?.FindViewById<BottomNavigationView>(Resource.Id.bottom_navigation);
+        _bottomNavigation = Activity?.FindViewById<BottomNavigationView>(Resource.Id.tabbar_view);
 
         var messageTextView = view.FindViewById<TextView>(Resource.Id.tvMessage);
         var hintTextView = view.FindViewById<TextView>(Resource.Id.tvHint);

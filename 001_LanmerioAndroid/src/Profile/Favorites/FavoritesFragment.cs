@@ -91,7 +91,7 @@ internal class FavoritesFragment : BaseFragment<FavoritesViewModel>
     {
         base.OnViewCreated(view, savedInstanceState);
 
-        _bottomNavigation = Activity?.FindViewById<BottomNavigationView>(Resource.Id.bottom_navigation);
+        _bottomNavigation = Activity?.FindViewById<BottomNavigationView>(Resource.Id.tabbar_view);
 
         var title = view.FindViewById<TextView>(Resource.Id.toolbar_title);
         var productsContainer = view.FindViewById<ViewGroup>(Resource.Id.products_container);
@@ -228,7 +228,7 @@ internal class FavoritesFragment : BaseFragment<FavoritesViewModel>
     {
         // This switches tabs by selecting the catalog item; it does nothing if no bottom
         // navigation was found in the activity.
-        _bottomNavigation.SelectedItemId = Resource.Id.bottom_navigation_catalog;
+        _bottomNavigation.SelectedItemId = Resource.Id.catalog_tabbar_item;
     }
 
     private void OnOpenSort(BrokerToken parameter)

@@ -70,14 +70,14 @@ namespace Lanmerio.Android.Profile.UserCards
             };
             cardRecyclerView.SetAdapter(adapter);
 
-            // Idle shows the empty-list layout with its own add button; Data shows the list
+            // Empty shows the empty-list layout with its own add button; Data shows the list
             // layout.
             var visibilitySwitch = new VisibilitySwitch<VisualState>(VisualState.Idle)
             {
                 { VisualState.Data, loadedLayout },
                 { VisualState.Loading, loadingLayout },
                 { VisualState.Error, errorContentView },
-                { VisualState.Idle, loadedWithLayout },
+                { VisualState.Empty, loadedWithLayout },
             };
 
             // These texts are static for the screen, so they are set once rather than bound.
