@@ -25,6 +25,7 @@ namespace Lanmerio.Tests.Start
 
         private readonly Dictionary<string, string> _savedVariables = Variables.ToDictionary(v => v, Environment.GetEnvironmentVariable);
         private readonly List<Java.Lang.Object> _navigated = new();
+        private readonly List<string> _shown = new();
         private readonly Thread _main;
         private Exception _crash;
 
@@ -44,6 +45,7 @@ namespace Lanmerio.Tests.Start
 
             Assembly.Load("Lanmerio.Android");
             AndroidHost.Navigated += OnNavigated;
+            HostDisplay.Shown += OnShown;
             using var launched = new ManualResetEventSlim();
             _main = new Thread(() =>
             {
@@ -76,6 +78,65 @@ namespace Lanmerio.Tests.Start
             {
                 lock (_navigated)
                     return _navigated.ToList();
+            }
+        }
+
+        /// <summary>The dialogs and snackbars shown so far, a line each as the host program prints them.</summary>
+        public IReadOnlyList<string> Shown
+        {
+            get
+            {
+                lock (_shown)
+                    return _shown.ToList();
+            }
+        }
+
+        /// <summary>
+        /// Runs touches as the host program reads them (tap, type, back, screen: HostTouches), each once the
+        /// screen has been still a moment; "{pin}" is the last PIN the backend sent to the known account. Returns what they printed.
+        /// </summary>
+        public string Touch(params string[] lines)
+        {
+            var output = new StringWriter();
+            foreach (var line in lines)
+            {
+                ThrowIfStopped();
+                HostTouches.Run(line.Contains("{pin}") ? line.Replace("{pin}", Pin("79990000001")) : line, output, TimeSpan.FromMilliseconds(500));
+            }
+            ThrowIfStopped();
+            return output.ToString();
+        }
+
+        /// <summary>Signs in as the backend's known account and reaches the main tabs, as ../shared/tools/signin.txt does.</summary>
+        public void SignIn() => Touch("tap auth_or_register_sign_button", "type inputEditText 9990000001", "tap getPinButton",
+            "type et_pin_entry {pin}", "tap close_button", "tap cancelButton");
+
+        /// <summary>The screen ("screen" touch) once it shows the text, or after <see cref="Timeout"/>.</summary>
+        public string WaitForText(string text)
+        {
+            var end = DateTime.UtcNow + Timeout;
+            while (true)
+            {
+                var screen = Touch("screen");
+                if (screen.Contains(text) || DateTime.UtcNow > end)
+                    return screen;
+                Thread.Sleep(200);
+            }
+        }
+
+        /// <summary>The last PIN the backend sent to the phone by SMS, once it has sent one (else "0000").</summary>
+        public string Pin(string phone)
+        {
+            using var client = new System.Net.Http.HttpClient();
+            var end = DateTime.UtcNow + Timeout;
+            while (true)
+            {
+                var answer = client.GetAsync(BackendHost.Addresses(Backend).First().TrimEnd('/') + "/_test/pin/" + phone).GetAwaiter().GetResult();
+                if (answer.IsSuccessStatusCode)
+                    return (string)Newtonsoft.Json.Linq.JObject.Parse(answer.Content.ReadAsStringAsync().GetAwaiter().GetResult())["pin"];
+                if (DateTime.UtcNow > end)
+                    return "0000";
+                Thread.Sleep(200);
             }
         }
 
@@ -129,6 +190,12 @@ namespace Lanmerio.Tests.Start
             Signal();
         }
 
+        private void OnShown(Java.Lang.Object shown)
+        {
+            lock (_shown)
+                _shown.Add(HostTouches.Describe(shown));
+        }
+
         private void Signal()
         {
             lock (_navigated)
@@ -159,6 +226,7 @@ namespace Lanmerio.Tests.Start
         public void Dispose()
         {
             AndroidHost.Navigated -= OnNavigated;
+            HostDisplay.Shown -= OnShown;
             if (_main.IsAlive)
             {
                 Looper.MainLooper.Quit();

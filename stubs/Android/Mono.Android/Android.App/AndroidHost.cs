@@ -95,6 +95,10 @@ namespace Android.App
                 CurrentActivity?.OnBackPressed();
         });
 
-        internal static void RaiseNavigated(Java.Lang.Object screen) => Navigated?.Invoke(screen);
+        internal static void RaiseNavigated(Java.Lang.Object screen)
+        {
+            HostTouches.Changed();
+            Navigated?.Invoke(screen);
+        }
     }
 }

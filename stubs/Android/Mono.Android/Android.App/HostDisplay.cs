@@ -13,6 +13,10 @@ namespace Android.App
 
         public static IReadOnlyList<Dialog> Dialogs => Dialog.Showing;
 
-        internal static void RaiseShown(Java.Lang.Object shown) => Shown?.Invoke(shown);
+        internal static void RaiseShown(Java.Lang.Object shown)
+        {
+            HostTouches.Changed();
+            Shown?.Invoke(shown);
+        }
     }
 }
