@@ -5,7 +5,8 @@ using System.Reactive.Disposables;
 namespace Lanmerio.Common.Helpers
 {
     /// <summary>
-    /// The app's main (UI) thread as an Rx scheduler, for ObserveOn.
+    /// The app's main (UI) thread as an Rx scheduler, for ObserveOn: work comes on a later turn of the main
+    /// loop, also when scheduled from the main thread, as on an Android Handler.
     /// </summary>
     public static class MainThread
     {
@@ -23,12 +24,6 @@ namespace Lanmerio.Common.Helpers
                     {
                         work.Disposable = action(this, state);
                     }
-                }
-
-                if (dueTime <= TimeSpan.Zero)
-                {
-                    Microsoft.Maui.ApplicationModel.MainThread.BeginInvokeOnMainThread(Run);
-                    return work;
                 }
 
                 var timer = DefaultScheduler.Instance.Schedule(dueTime, () => Microsoft.Maui.ApplicationModel.MainThread.BeginInvokeOnMainThread(Run));
