@@ -1,6 +1,7 @@
 using Lanmerio.Common.Extensions;
 using System;
 using System.Reactive;
+using System.Reactive.Disposables;
 using Android.OS;
 using Android.Text;
 using Android.Util;
@@ -10,14 +11,18 @@ using AndroidX.AppCompat.Widget;
 using AndroidX.Fragment.App;
 using AndroidX.Lifecycle;
 using AndroidX.RecyclerView.Widget;
+using AndroidX.ViewPager2.Widget;
 using Lanmerio.Android.Base;
 using Lanmerio.Android.Common;
+using Lanmerio.Android.Common.UiUtils;
 using Lanmerio.Android.Deeplinks;
 using Lanmerio.Android.Extensions;
 using Lanmerio.Android.InfoPages;
 using Lanmerio.Android.Reviews;
 using Lanmerio.Common.Ecom.Products.ViewModels;
 using Lanmerio.Common.InfoPages;
+using Lanmerio.Common.Reviews;
+using Me.Relex.CircleIndicatorLib;
 using CSharpFunctionalExtensions;
 using Google.Android.Material.Tabs;
 using Android.Runtime;
@@ -127,8 +132,6 @@ namespace Lanmerio.Android.Catalog
         {
             base.OnViewCreated(view, savedInstanceState);
 
-            ToolbarTitle = ViewModel.Title;
-
             var titleLabel = view.FindViewById<TextView>(Resource.Id.productTitleLabel)!;
             var priceLabel = view.FindViewById<TextView>(Resource.Id.productPriceLabel)!;
             var oldPriceLabel = view.FindViewById<TextView>(Resource.Id.productOldPriceLabel)!;
@@ -140,6 +143,8 @@ namespace Lanmerio.Android.Catalog
             var increaseButton = view.FindViewById<View>(Resource.Id.productIncreaseButton)!;
             var infoTabs = view.FindViewById<TabLayout>(Resource.Id.productInfoTabs)!;
             var availableShopsButton = view.FindViewById<View>(Resource.Id.availableShopsButton)!;
+            var imagesPager = view.FindViewById<ViewPager2>(Resource.Id.productImagesPager)!;
+            var imagesIndicator = view.FindViewById<CircleIndicator>(Resource.Id.productImagesIndicator)!;
 
             _descriptionLabel = view.FindViewById<TextView>(Resource.Id.descriptionLabel);
             _characteristicList = view.FindViewById<RecyclerView>(Resource.Id.characteristicList);
@@ -167,11 +172,24 @@ namespace Lanmerio.Android.Catalog
             _availableShopsList!.SetLayoutManager(new LinearLayoutManager(Context));
             _availableShopsList.SetVisibility(false);
 
+            _characteristicList!.SetLayoutManager(new LinearLayoutManager(Context));
+            _characteristicList.SetAdapter(new ObservableRecyclerAdapter<CharacteristicItemViewModel, CachingViewHolder>
+            {
+                CellLayoutId = Resource.Layout.cell_Characteristic,
+                DataSource = ViewModel.Characteristics,
+                BindViewHolderDelegate = OnBindCharacteristic
+            });
+
+            var (imagesAdapter, imagesScroller) = SetupBannerPager(imagesPager, view.FindViewById<TouchListenerViewGroup>(Resource.Id.productImagesTouchListener)!, imagesIndicator);
+            Disposable.Create(imagesScroller.Stop).AutoDisposeOnDestroy(ViewLifecycleOwner);
+
             ViewModel.OpenReviewsCommand.SafeSubscribe(NavigateToReviews, ViewLifecycleOwner);
             ViewModel.NavigateToProductCommand.SafeSubscribe(OpenProductDetails, ViewLifecycleOwner);
+            ViewModel.NavigateToAddReviewCommand.SafeSubscribe(p => NavigateTo<AddReviewFragment, AddReviewViewModel.Parameter>(p, true), ViewLifecycleOwner);
 
             new EBinding
             {
+                () => ToolbarTitle == ViewModel.Title,
                 () => titleLabel.Text == ViewModel.Title,
                 () => priceLabel.Text == ViewModel.Price,
                 () => oldPriceLabel.Text == ViewModel.OldPrice,
@@ -189,11 +207,16 @@ namespace Lanmerio.Android.Catalog
                 () => OnSubscribeProductButtonClicked(ViewModel.WaitListButtonViewModel),
                 () => ChangeAvailableShopsColor(ViewModel.AvailableShopsForPickup),
                 () => ReceiveAvailableShopsList(ViewModel.AvailableShops),
+                () => SyncBanners(ViewModel.ImageUrls, imagesPager, imagesAdapter, imagesIndicator),
+                () => _subscribeProductButton!.SetVisibility(!ViewModel.ProductInStock),
+                () => _productRateView!.ShowAllReviewsButton.Text == ViewModel.ShowAllReviewsButtonTitle,
+                () => _productRateView!.AddReviewButton.Text == ViewModel.AddReviewButtonTitle,
                 { addToCartButton, nameof(View.Click), ViewModel.AddToCart },
                 { increaseButton, nameof(View.Click), ViewModel.AddOneItemToCart },
                 { decreaseButton, nameof(View.Click), ViewModel.RemoveOneItemFromCart },
                 { availableShopsButton, nameof(View.Click), AvailableShopsButtonClicked },
                 { _productRateView!.ShowAllReviewsButton, nameof(View.Click), () => ViewModel.NavigateToReviews() },
+                { _productRateView!.AddReviewButton, nameof(View.Click), ViewModel.AddReviewCommand.Trigger },
             }.AutoDisposeOnDestroy(ViewLifecycleOwner);
         }
     }

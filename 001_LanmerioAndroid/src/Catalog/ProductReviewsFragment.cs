@@ -9,6 +9,7 @@ using Lanmerio.Android.Extensions;
 using Lanmerio.Android.Reviews;
 using Lanmerio.Common.Ecom.Reviews.Model;
 using Lanmerio.Common.Ecom.Reviews.ViewModels;
+using Lanmerio.Common.Reviews;
 using EBind;
 
 namespace Lanmerio.Android.Catalog
@@ -35,6 +36,9 @@ namespace Lanmerio.Android.Catalog
             var list = view.FindViewById<RecyclerView>(Resource.Id.product_reviews_list);
             var progress = view.FindViewById<ProgressBar>(Resource.Id.product_reviews_progress);
             var retry = view.FindViewById<Button>(Resource.Id.product_reviews_retry);
+            var addReview = view.FindViewById<Button>(Resource.Id.product_reviews_add);
+
+            ViewModel.NavigateToAddReviewCommand.SafeSubscribe(p => NavigateTo<AddReviewFragment, AddReviewViewModel.Parameter>(p, true), ViewLifecycleOwner);
 
             list.SetLayoutManager(new LinearLayoutManager(Context));
             var adapter = new ObservableRecyclerAdapter<Review, CachingViewHolder>
@@ -50,7 +54,10 @@ namespace Lanmerio.Android.Catalog
                 () => rating.Text == $"{(ViewModel.Rate == null ? 0 : ViewModel.Rate.Rating):0.#} · {ViewModel.ReviewCountString}",
                 () => progress.Visibility == Converter.BoolToVisible(ViewModel.State == ProductReviewsViewModel.VisualState.InProgress),
                 () => retry.Visibility == Converter.BoolToVisible(ViewModel.State == ProductReviewsViewModel.VisualState.Error),
-                { retry, nameof(View.Click), ViewModel.Retry }
+                () => addReview.Text == ViewModel.AddReviewButtonTitle,
+                () => addReview.Visibility == Converter.BoolToVisible(ViewModel.ReviewingIsAllowed),
+                { retry, nameof(View.Click), ViewModel.Retry },
+                { addReview, nameof(View.Click), () => ViewModel.AddReviewCommand.Trigger(ViewModel.AddReviewNavigationParameter) }
             }.AutoDisposeOnDestroy(ViewLifecycleOwner);
         }
 

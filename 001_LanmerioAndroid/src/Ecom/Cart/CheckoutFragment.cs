@@ -1,13 +1,17 @@
 using System;
 using System.Reactive;
+using System.Reactive.Disposables;
 using Android.OS;
 using Android.Views;
 using Android.Widget;
+using AndroidX.RecyclerView.Widget;
 using Lanmerio.Android.Base;
 using Lanmerio.Android.Ecom.Cart.CheckoutAccordionViews;
 using Lanmerio.Android.Extensions;
+using Lanmerio.Common.Controls.Accordion;
 using Lanmerio.Common.Ecom.Cart;
 using Lanmerio.Common.Ecom.Cart.ViewModels;
+using Lanmerio.Common.Extensions;
 using Lanmerio.Common.InfoPages;
 using EBind;
 
@@ -56,8 +60,22 @@ internal class CheckoutFragment : BaseFragment<CheckoutViewModel>, IFragmentResu
         var errorTitle = view.FindViewById<TextView>(Resource.Id.checkout_error_title);
         var errorButton = view.FindViewById<Button>(Resource.Id.checkout_error_button);
         var paymentButton = view.FindViewById<Button>(Resource.Id.checkout_payment_button);
+        var pointsDisabled = view.FindViewById<PointsViewDisabled>(Resource.Id.checkout_points_disabled);
+        var pointsActivated = view.FindViewById<PointsViewActivated>(Resource.Id.checkout_points_activated);
+        var paymentHeader = view.FindViewById<TextView>(Resource.Id.checkout_payment_header);
+        var paymentMethods = view.FindViewById<RecyclerView>(Resource.Id.checkout_payment_methods);
+        var paymentError = view.FindViewById<TextView>(Resource.Id.checkout_payment_error);
 
         promocode.Setup(ViewModel, ViewLifecycleOwner);
+        pointsDisabled.Setup(ViewModel, ViewLifecycleOwner);
+        pointsActivated.Setup(ViewModel, ViewLifecycleOwner);
+        paymentMethods.SetLayoutManager(new LinearLayoutManager(Context));
+        paymentMethods.SetAdapter(new ObservableRecyclerAdapter<PaymentMethodItemViewModel, CachingViewHolder>
+        {
+            CellLayoutId = Resource.Layout.item_payment_method,
+            DataSource = ViewModel.PaymentMethodItemViewModels,
+            BindViewHolderDelegate = OnBindPaymentMethod
+        });
 
         new EBinding
         {
@@ -68,6 +86,10 @@ internal class CheckoutFragment : BaseFragment<CheckoutViewModel>, IFragmentResu
             () => selectDeliveryButton.Text == ViewModel.DateHeaderText,
             () => totalHeader.Text == ViewModel.TotalHeaderText,
             () => totalItemsCount.Text == ViewModel.TotalItemsCountText,
+            () => pointsDisabled.Visibility == Converter.BoolToVisible(ViewModel.PointsPaymentState == AccordionElementState.Inactive),
+            () => pointsActivated.Visibility == Converter.BoolToVisible(ViewModel.PointsPaymentState == AccordionElementState.Active),
+            () => paymentHeader.Text == ViewModel.PaymentHeaderText,
+            () => paymentError.Text == ViewModel.PaymentMethodError,
             () => paymentButton.Text == ViewModel.PaymentButtonText,
             () => paymentButton.Enabled == (ViewModel.State == CheckoutViewModel.VisualState.Default),
             () => progress.Visibility == Converter.BoolToVisible(ViewModel.State == CheckoutViewModel.VisualState.InProgress),
@@ -81,6 +103,18 @@ internal class CheckoutFragment : BaseFragment<CheckoutViewModel>, IFragmentResu
             { errorButton, nameof(View.Click), ViewModel.Retry },
             { paymentButton, nameof(View.Click), ViewModel.OnPaymentClicked }
         }.AutoDisposeOnDestroy(ViewLifecycleOwner);
+    }
+
+    private void OnBindPaymentMethod(CachingViewHolder holder, PaymentMethodItemViewModel item, int position, CompositeDisposable disposable)
+    {
+        var button = holder.FindCachedView<RadioButton>(Resource.Id.payment_method_button);
+        new EBinding
+        {
+            () => button.Text == item.Name,
+            () => button.Checked == item.IsSelected,
+            () => button.Enabled == item.IsActive,
+            { button, nameof(View.Click), () => ViewModel.OnPaymentMethodSelected(item) }
+        }.AddTo(disposable);
     }
 
     public void OnResult(int requestCode, SelectedDateTime value)

@@ -212,7 +212,7 @@ internal class OrdersFragment : BaseToolbarFragment<OrdersViewModel>
 	{
 		// This screen is hidden, not replaced, so its list and scroll position survive; the back
 		// stack entry restores it on back.
-		base.ParentFragmentManager.BeginTransaction().Hide(this).Add<OrderDetailsFragment>(base.ParentFragment, parameter.ToNavBundle(), null, 2131297060)
+		base.ParentFragmentManager.BeginTransaction().Hide(this).Add<OrderDetailsFragment>(base.ParentFragment, parameter.ToNavBundle(), null, base.Id)
 			.AddToBackStack(null)
 			.Commit();
 	}

@@ -158,7 +158,7 @@ internal class OrderDetailsFragment(
         }, ViewLifecycleOwner);
 
         ViewModel.NavigateToProductCommand.SafeSubscribe(NavigateToProduct, ViewLifecycleOwner);
-        ViewModel.OnOpenCart.SafeSubscribe(_ => NavigateToTab(Resource.Id.cartFragment), ViewLifecycleOwner);
+        ViewModel.OnOpenCart.SafeSubscribe(_ => NavigateToTab(Resource.Id.basket_tabbar_item), ViewLifecycleOwner);
         // Debounced so that repeated arrival taps open only one dialog sequence at a time. The
         // subscription is tied to the view lifecycle like the others.
         ViewModel.OpenIsArrivedDialogCommand.PerformDebouncingTask(OpenIsArrivedDialog).Subscribe().AutoDisposeOnDestroy(ViewLifecycleOwner);
@@ -461,7 +461,7 @@ internal class OrderDetailsFragment(
 
     private void NavigateToTab(int resourceId)
     {
-        var bottomNavigationView = Activity.FindViewById<Google.Android.Material.BottomNavigation.BottomNavigationView>(Resource.Id.navigationBottom);
+        var bottomNavigationView = Activity.FindViewById<Google.Android.Material.BottomNavigation.BottomNavigationView>(Resource.Id.tabbar_view);
         if (bottomNavigationView == null)
         {
             return;

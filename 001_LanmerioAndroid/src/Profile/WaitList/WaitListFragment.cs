@@ -85,7 +85,7 @@ class WaitListFragment : BaseFragment<WaitListViewModel>
 
         // Looked up on the activity because the bottom navigation lives outside this fragment;
         // OpenCatalog depends on it being found here.
-        _bottomNavigation = Activity?.RequireView<BottomNavigationView>(Resource.Id.bottomNavigation);
+        _bottomNavigation = Activity?.RequireView<BottomNavigationView>(Resource.Id.tabbar_view);
 
         var titleView = view.RequireView<TextView>(Resource.Id.titleView);
 
@@ -225,7 +225,7 @@ class WaitListFragment : BaseFragment<WaitListViewModel>
 
     private void OpenCatalog(Unit _)
     {
-        _bottomNavigation!.SelectedItemId = Resource.Id.menu_catalog;
+        _bottomNavigation!.SelectedItemId = Resource.Id.catalog_tabbar_item;
     }
 
     private int GetSideMargin()

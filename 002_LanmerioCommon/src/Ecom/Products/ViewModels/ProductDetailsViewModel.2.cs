@@ -97,7 +97,7 @@ public sealed partial class ProductDetailsViewModel
         SetupRecommendations(product);
 
         var reviews = await _productsRepository.GetProductReviewsAsync(product.Code, product.GimaId);
-        Reviews.ReplaceRange(reviews.IsSuccess ? reviews.Value : new List<Review>());
+        Reviews = new ObservableRangeCollection<Review>(reviews.IsSuccess ? reviews.Value : new List<Review>());
     }
 
     /// <summary>
