@@ -150,7 +150,14 @@ public static class Orders
         });
 
         ecom.MapGet("/checkout/segment", (HttpRequest r) =>
-            Stores.User(s, r) == null ? Stores.Unauthorized() : Wire.Json(new CheckoutSegmentResponseDto { Content = new CheckoutSegmentResponseContentDto { ActiveMechanicId = 1 } }));
+            Stores.User(s, r) == null ? Stores.Unauthorized() : Wire.Json(new CheckoutSegmentResponseDto { Content = new CheckoutSegmentResponseContentDto
+            {
+                ActiveMechanicId = 3,
+                InformerActiveTwoMechanicRawText = "<p>Можно применить промокод или списать баллы</p>",
+                InformerNoPointsRawText = "<p>На карте пока нет баллов</p>",
+                InformerIsAlcoholRawText = "<p>Баллы не списываются за алкоголь и табак</p>",
+                InformerComarchNoConnectRawText = "<p>Списание баллов временно недоступно</p>"
+            } }));
 
         ecom.MapPost("/checkout/commit", async (HttpRequest r) =>
         {
