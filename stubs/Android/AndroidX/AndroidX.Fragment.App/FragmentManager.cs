@@ -373,8 +373,13 @@ namespace AndroidX.Fragment.App
                         f.PerformDetach();
                         Dispatch(f, (c, fm, fr) => c.OnFragmentDetached(fm, fr));
                         _active.Remove(f);
+                        // A removed fragment starts over, as Android's Fragment.initState does: it
+                        // may be added again, shown.
                         if (!f.Added)
+                        {
                             f.Manager = null;
+                            f.Hidden = false;
+                        }
                         break;
                 }
             }
