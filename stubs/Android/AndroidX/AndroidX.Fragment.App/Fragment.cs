@@ -99,7 +99,14 @@ namespace AndroidX.Fragment.App
             {
                 if (Manager == null && State == FragmentState.Initializing)
                     throw new Java.Lang.IllegalStateException($"Fragment {this} has not been attached yet.");
-                return _childFragmentManager ??= new FragmentManager(null, this);
+                if (_childFragmentManager == null)
+                {
+                    // A new child manager takes its fragment's current state (Created while its view is made).
+                    _childFragmentManager = new FragmentManager(null, this);
+                    if (State > FragmentState.Initializing)
+                        _childFragmentManager.MoveHostTo(State == FragmentState.ViewCreated && View == null ? FragmentState.Created : State);
+                }
+                return _childFragmentManager;
             }
         }
 
