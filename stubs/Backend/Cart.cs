@@ -42,7 +42,8 @@ public static class Cart
         lines.Select(l => (l, p: s.Product(l.OfferId))).Where(x => x.p != null && Stock(x.p, merchant) > 0)
             .Sum(x => (decimal)(State.Price(x.p) * x.l.Count));
 
-    public static CartDto Build(State s, IEnumerable<CartLine> lines, int merchant)
+    /// <summary>The cart in the shop of merchant for a receive method (1 delivery ... 4 express; delivery is charged for 1 and 4).</summary>
+    public static CartDto Build(State s, IEnumerable<CartLine> lines, int merchant, int method)
     {
         var items = new List<CartItemDto>();
         var unavailable = new List<CartItemDto>();
@@ -53,11 +54,13 @@ public static class Cart
             if (p == null) continue;
             var item = new CartItemDto { Count = line.Count, Product = ToCartProduct(p, merchant, line.Count), SelectedModifications = line.Modifications, Comment = line.Comment };
             if (Stock(p, merchant) > 0) items.Add(item); else unavailable.Add(item);
+            // A line sold by weight weighs its count in kilograms; a piece weighs the cart product's weight.
+            if (Stock(p, merchant) > 0) weight += p.Price?.UnitType == ProductUnitType.Kilogram_1 ? line.Count : line.Count * (item.Product.Weight ?? 0);
         }
         var sum = Total(s, lines, merchant);
         var adult = items.Where(i => i.Product.IsAdult == true).ToList();
         var shop = s.Shop(merchant);
-        var delivery = sum >= (shop.Delivery?.CostFree ?? int.MaxValue) ? 0 : shop.Delivery?.CostMin ?? 0;
+        var delivery = Orders.DeliveryPrice(shop, method, sum);
         return new CartDto
         {
             Summary = new Summary
@@ -112,7 +115,7 @@ public static class Cart
         {
             var user = Stores.User(s, r);
             if (user == null) return Stores.Unauthorized();
-            lock (s.Gate) return Wire.Json(Build(s, user.Cart, s.Shop(user.ShopId).MerchantId));
+            lock (s.Gate) return Wire.Json(Build(s, user.Cart, s.Shop(user.ShopId).MerchantId, user.DeliveryMethod));
         });
 
         ecom.MapPost("/cart/data-guest-change-merchant", async (HttpRequest r) =>
@@ -123,7 +126,7 @@ public static class Cart
                 var merchant = int.TryParse(request?.Merchant, out var m) ? m : s.Shop(null).MerchantId;
                 var cart = new List<CartLine>();
                 var changed = Apply(s, cart, request?.Items, merchant);
-                return Wire.Json(new CartResponse { Cart = Build(s, cart, merchant), WasBasketChanged = changed.Any(c => !c.Add) });
+                return Wire.Json(new CartResponse { Cart = Build(s, cart, merchant, 1), WasBasketChanged = changed.Any(c => !c.Add) });
             }
         });
 

@@ -53,6 +53,13 @@ public static class Catalog
             copy.Stock.NotAvailable = !(here.Qty > 0);
         }
         copy.InWaitList = user?.WaitList.Contains(p.GimaId);
+        // The rating and its counts come from the product's stored reviews.
+        var rates = s.Reviews.Where(x => (string)x["gima_id"] == p.GimaId).Select(x => (int)x["rate"]).ToList();
+        copy.Rate = new Lanmerio.Common.Ecom.Reviews.DTO.RateDto
+        {
+            Rating = rates.Count == 0 ? 0 : Math.Round(rates.Average(), 1), ReviewsCount = rates.Count,
+            Rate5 = rates.Count(x => x == 5), Rate4 = rates.Count(x => x == 4), Rate3 = rates.Count(x => x == 3), Rate2 = rates.Count(x => x == 2), Rate1 = rates.Count(x => x == 1)
+        };
         return copy;
     }
 
@@ -200,10 +207,18 @@ public static class Catalog
             var category = Wire.Query(r, "categoryCode");
             lock (s.Gate)
             {
-                var count = Filter(s, s.Seed.Products.Where(p => InCategory(s, p, category)), body?.Filters).Count();
+                var inCategory = s.Seed.Products.Where(p => InCategory(s, p, category)).ToList();
+                var count = Filter(s, inCategory, body?.Filters).Count();
+                // The brand filter: the brands of the category's products, each with its product count.
+                var brands = new ProductFilterDto
+                {
+                    Name = "Бренд", Code = "brand", Type = Lanmerio.Common.Ecom.ProducModels.Filters.ProductFilterType.MultiCheck, IsForActive = true, Disabled = false, Sort = 1,
+                    Items = inCategory.Where(p => p.Brand != null).GroupBy(p => p.Brand.Code)
+                        .Select(g => new ProductResultFilterMultiItemDTO { Name = g.First().Brand.Name, Code = g.Key, IsForActive = true, Disabled = false, Counter = g.Count() }).ToList()
+                };
                 return Wire.Json(new ProductFilterResponseDto
                 {
-                    Filters = new(),
+                    Filters = brands.Items.Count == 0 ? new() : new() { brands },
                     RequiredRedirectFor = new(),
                     ProductCounter = count,
                     SelectedFilters = body?.Filters?.ToDictionary(x => x.Key, x => x.Value) ?? new()

@@ -1,5 +1,6 @@
 // Stand-in for the app's admin-tool content endpoints (info pages, FAQ, tutorials, the full store
 // list, loyalty greetings, feedback, support-chat message count) and its live-streams server.
+using Lanmerio.Common.Common;
 using Lanmerio.Common.Feedback.DTO;
 using Lanmerio.Common.InfoPages;
 using Lanmerio.Common.InfoPages.DTO;
@@ -39,19 +40,33 @@ public static class Content
             Services = new() { new FullStoreServiceDto { Id = 1, Name = "Пункт выдачи заказов" } },
             Schedules = new()
             {
-                new FullStoreScheduleDto { Weekdays = "Пн-Пт", OpenTime = dto.TimeWork?.Workdays?.Open, CloseTime = dto.TimeWork?.Workdays?.Close },
-                new FullStoreScheduleDto { Weekdays = "Сб-Вс", OpenTime = dto.TimeWork?.Weekends?.Open, CloseTime = dto.TimeWork?.Weekends?.Close }
+                new FullStoreScheduleDto { Weekdays = "workdays", OpenTime = dto.TimeWork?.Workdays?.Open, CloseTime = dto.TimeWork?.Workdays?.Close },
+                new FullStoreScheduleDto { Weekdays = "weekends", OpenTime = dto.TimeWork?.Weekends?.Open, CloseTime = dto.TimeWork?.Weekends?.Close }
             }
         };
     }
 
     public static void Map(RouteGroupBuilder api, WebApplication app, State s)
     {
+        // The info pages under the slugs the app asks for (InfoPagesConverter); the profile lists
+        // them by position.
+        InfoResponseDto Page(InfoPagePosition position, string slug, string title, string content) =>
+            new(InfoContentType.Native, null, title, content, null, null, slug) { Position = position, Audience = AudienceType.All };
         api.MapGet("/info-pages", (HttpRequest r) => !Admin.KnownKey(s, r) ? Admin.Unauthorized() : Wire.Json(new List<InfoResponseDto>
         {
-            new(InfoContentType.Native, null, "Оплата и доставка", "Оплатить заказ можно онлайн или при получении.", null, null, "payment-delivery") { Position = InfoPagePosition.PaymentDelivery },
-            new(InfoContentType.Native, null, "Обмен и возврат", "Вернуть товар можно в течение 14 дней.", null, null, "refund-exchange") { Position = InfoPagePosition.RefundExchange },
-            new(InfoContentType.Native, null, "Правила программы лояльности", "1 балл = 1 рубль.", null, null, "loyalty-rules") { Position = InfoPagePosition.Documents }
+            Page(InfoPagePosition.PaymentDelivery, "payment", "Оплата", "Оплатить заказ можно онлайн или при получении."),
+            Page(InfoPagePosition.PaymentDelivery, "delivery", "Доставка", "Доставляем с 10:00 до 22:00; от 3000 ₽ бесплатно."),
+            Page(InfoPagePosition.RefundExchange, "info", "Обмен", "Обменять товар можно в течение 14 дней."),
+            Page(InfoPagePosition.RefundExchange, "refund", "Возврат", "Вернуть товар можно в течение 14 дней."),
+            Page(InfoPagePosition.Documents, "loyalty_rules", "Правила программы лояльности", "1 балл = 1 рубль."),
+            Page(InfoPagePosition.Documents, "privacy_policy", "Политика конфиденциальности", "Мы бережём ваши данные."),
+            Page(InfoPagePosition.Documents, "personal_data_policy", "Обработка персональных данных", "Данные обрабатываются для исполнения заказов."),
+            Page(InfoPagePosition.Documents, "offerta", "Публичная оферта", "Условия продажи товаров."),
+            Page(InfoPagePosition.Documents, "lanmerio_pay_agreement", "Соглашение Lanmerio Pay", "Условия кошелька Lanmerio Pay."),
+            Page(InfoPagePosition.Documents, "lanmerio_pay_memo", "Памятка Lanmerio Pay", "Кошелёк работает как прежде."),
+            Page(InfoPagePosition.Documents, "lanmerio_job", "Вакансии", "Приглашаем на работу в магазины Ланмерио."),
+            Page(InfoPagePosition.Documents, "gift_card_rules", "Правила подарочных карт", "Подарочная карта действует год с момента покупки."),
+            Page(InfoPagePosition.Documents, "giftcardfaq", "Вопросы о подарочных картах", "Баланс карты можно проверить в приложении.")
         }));
 
         api.MapGet("/faq", (HttpRequest r) => !Admin.KnownKey(s, r) ? Admin.Unauthorized() : Wire.Json(new List<FAQResponseDto>

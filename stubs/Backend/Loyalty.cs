@@ -19,7 +19,7 @@ public static class Loyalty
 
     private static string NewCardNumber() => "2775" + Rng.NextInt64(100000000000, 999999999999);
 
-    /// <summary>A points operation in its wire form ("type": ER purchase, PF points income).</summary>
+    /// <summary>A points operation in its wire form ("type": ER purchase, PF points income; "products" for its details).</summary>
     private static void AddOperation(Account user, string type, decimal points, decimal total, string comment)
     {
         var operation = new JObject
@@ -31,8 +31,10 @@ public static class Loyalty
             ["date"] = DateTime.Now,
             ["totalValue"] = total,
             ["points"] = points,
+            ["pointsBalances"] = new JArray(new JObject { ["pointType"] = "Points", ["pointTypeName"] = "Баллы", ["points"] = points }),
             ["channel"] = "M",
-            ["comments"] = comment
+            ["comments"] = comment,
+            ["products"] = new JArray()
         };
         operation.ToObject<LoyaltyProgramPurchaseDto>();
         user.Purchases.Insert(0, operation);
@@ -159,18 +161,15 @@ public static class Loyalty
             if (user == null) return Auth.SessionExpired();
             lock (s.Gate)
             {
-                var p = user.Purchases.Select(x => x.ToObject<LoyaltyProgramPurchaseDto>())
-                    .FirstOrDefault(x => x.TransactionId.ToString() == transactionId || x.TransactionNumber == transactionId);
-                if (p == null) return Error(404, "Операция не найдена", 404);
-                return Wire.Json(new LoyaltyTransactionDetailsDto
-                {
-                    TransactionNumber = p.TransactionNumber,
-                    Channel = p.Source,
-                    CurrencyCode = "RUB",
-                    Date = p.DateOperation ?? DateTime.Now,
-                    IdentifierNo = user.CardNumber,
-                    Location = p.StoreExternalId
-                });
+                var operation = user.Purchases.FirstOrDefault(x => (string)x["transactionId"] == transactionId || (string)x["trnNo"] == transactionId);
+                if (operation == null) return Error(404, "Операция не найдена", 404);
+                // The operation's own fields (total, points balances, products) with the card, currency and names.
+                var details = operation.ToObject<LoyaltyTransactionDetailsDto>();
+                details.CurrencyCode = "RUB";
+                details.IdentifierNo = user.CardNumber;
+                details.TypeName = (string)operation["type"] == "ER" ? "Покупка" : "Начисление баллов";
+                details.LocationName = int.TryParse(details.Location, out var shop) ? s.Shop(shop).Name : null;
+                return Wire.Json(details);
             }
         });
 

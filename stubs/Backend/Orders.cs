@@ -20,7 +20,7 @@ public static class Orders
     /// <summary>Where the app opens the payment page; the Android stand-in sends this host here.</summary>
     public const string PaymentPage = "https://mobile.retail.example/ecom/payment/";
 
-    private static decimal DeliveryPrice(EcomShopDto shop, int method, decimal sum) =>
+    public static decimal DeliveryPrice(EcomShopDto shop, int method, decimal sum) =>
         method is 1 or 4 && sum < (shop.Delivery?.CostFree ?? int.MaxValue) ? shop.Delivery?.CostMin ?? 0 : 0;
 
     private static CheckoutPrice Price(decimal value, int count = 0) => new() { Value = value, Currency = "RUB", Quantity = count };
@@ -66,12 +66,16 @@ public static class Orders
                         Name = x.p.Title,
                         Image = x.p.Media?.FirstOrDefault(),
                         Code = x.p.Code,
+                        // A line's price is its total (the app shows price / qty per piece or kilogram); a piece weighs 1 kg.
                         Qty = x.l.Count,
-                        Price = (decimal)State.Price(x.p),
+                        Price = (decimal)(State.Price(x.p) * x.l.Count),
                         QtyInit = x.l.Count,
-                        PriceInit = (decimal)State.Price(x.p),
+                        PriceInit = (decimal)(State.Price(x.p) * x.l.Count),
+                        ProductTypeIsPerKilo = x.p.Price?.UnitType == Lanmerio.Common.Ecom.Products.ProductUnitType.Kilogram_1,
+                        Weight = 1,
                         Adult = x.p.IsAdult == true,
                         SelectedModifications = x.l.Modifications,
+                        Modifications = x.p.Modifications,
                         ItemId = (int)(x.p.Id ?? 0)
                     }).ToList()
                 }

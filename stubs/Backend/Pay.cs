@@ -13,12 +13,12 @@ public static class Pay
 {
     public static void Map(WebApplication app, State s)
     {
-        // Gift cards: a card number of 16 digits with PIN 1234 holds 1000 RUB; anything else is unknown.
+        // Gift cards: a card number of 19 digits with PIN 1234 holds 1000 RUB; anything else is unknown.
         app.MapGet("/loyalty-gift-card-service/balance", (HttpRequest r) =>
         {
             if (Auth.User(s, r) == null) return Auth.SessionExpired();
             var number = State.Digits(Wire.Header(r, "code"));
-            if (number.Length != 16 || Wire.Header(r, "pin") != "1234")
+            if (number.Length != 19 || Wire.Header(r, "pin") != "1234")
                 return Wire.Json(new GiftCardDataDTO { ErrorCode = 1, ErrorText = "Карта не найдена или неверный PIN" }, 400);
             return Wire.Json(new GiftCardDataDTO { Amount = 1000, ExpiryDate = DateTime.Today.AddYears(1) });
         });
@@ -36,15 +36,16 @@ public static class Pay
             return Wire.Json(new DeleteTokenResponseDto { Code = 0, Message = "OK", Cards = new(), RefNumber = request?.RefNumber });
         });
 
-        // Cashback wallet: the balance of the session's account is 0 RUB.
+        // Cashback wallet: the balance of the session's account.
         app.MapPost("/balance", async (HttpRequest r) =>
         {
             var body = await Wire.Read(r) as JObject;
             lock (s.Gate)
             {
-                if (s.AccountOf((string)body?["session_token_id"]) == null) return Wire.Json(new CashbackBalanceDto { TxnRspCode = "401", Code = "unauthorized" }, 401);
+                var user = s.AccountOf((string)body?["session_token_id"]);
+                if (user == null) return Wire.Json(new CashbackBalanceDto { TxnRspCode = "401", Code = "unauthorized" }, 401);
+                return Wire.Json(new CashbackBalanceDto { TxnRspCode = "00", AvlBalCurrency = "RUB", AvlBalAmount = user.Cashback.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture), PanDisplay = "2200 **** **** 0017", Code = "OK" });
             }
-            return Wire.Json(new CashbackBalanceDto { TxnRspCode = "00", AvlBalCurrency = "RUB", AvlBalAmount = "0.00", PanDisplay = "2200 **** **** 0017", Code = "OK" });
         });
 
         app.MapGet("/ts/transactions", (HttpRequest r) =>

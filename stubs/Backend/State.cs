@@ -26,6 +26,8 @@ public class Seed
     public List<ShopDto> Shops { get; set; } = new();
     public List<CategoryDto> Categories { get; set; } = new();
     public List<ProductDto> Products { get; set; } = new();
+    /// <summary>Product reviews in their wire form, each with the product's "gima_id".</summary>
+    public List<JObject> Reviews { get; set; } = new();
     public List<JObject> CancellationReasons { get; set; } = new();
     public List<Lanmerio.Common.DynamicFeedback.Responses.FeedbackCategoryDto> FeedbackCategories { get; set; } = new();
 }
@@ -37,6 +39,8 @@ public class AccountSeed
     public ProfileDto Profile { get; set; }
     public string CardNumber { get; set; }
     public decimal Points { get; set; }
+    /// <summary>The Lanmerio Pay (cashback wallet) balance in roubles.</summary>
+    public decimal Cashback { get; set; }
     public int ShopId { get; set; }
     /// <summary>Kept in their wire form: the DTO's own "type" converter only reads.</summary>
     public List<JObject> Purchases { get; set; } = new();
@@ -49,6 +53,12 @@ public class OrderSeed
     public DateTime Date { get; set; }
     /// <summary>Status for the customer: 1 new ... 6 completed, 7 cancelled (CustomerStatus).</summary>
     public int Status { get; set; }
+    /// <summary>Paid online (the default), or paid at the store (online false); an online order may be left unpaid.</summary>
+    public bool Online { get; set; } = true;
+    public bool Paid { get; set; } = true;
+    /// <summary>The shop (default: the account's) and receive method (1 delivery, 2 pickup, the default, 3 car pickup).</summary>
+    public int? ShopId { get; set; }
+    public int ReceiveMethod { get; set; } = 2;
     public List<CartLine> Items { get; set; } = new();
 }
 
@@ -91,6 +101,7 @@ public class Account
     public string CardNumber { get; set; }
     public bool CardBlocked { get; set; }
     public decimal Points { get; set; }
+    public decimal Cashback { get; set; }
     public int? ShopId { get; set; }
     public int DeliveryMethod { get; set; }
     public Lanmerio.Common.Ecom.DTO.UserAddress Address { get; set; }
@@ -139,6 +150,7 @@ public class State
             Profile = a.Profile,
             CardNumber = a.CardNumber,
             Points = a.Points,
+            Cashback = a.Cashback,
             ShopId = a.ShopId,
             DeliveryMethod = 2,
             Purchases = a.Purchases
@@ -146,9 +158,11 @@ public class State
         foreach (var o in a.Orders)
         {
             var sum = o.Items.Sum(l => (decimal)(Price(Seed.Products.FirstOrDefault(p => p.Id == l.OfferId)) * l.Count));
-            account.Orders.Add(new Order { Id = o.Id, Date = o.Date, Status = o.Status, Paid = true, Online = true, ShopId = a.ShopId, ReceiveMethod = 2, Items = o.Items, Sum = sum, DeliveryDate = o.Date.Date.AddDays(1), DeliveryTime = "10:00-12:00" });
+            var shop = Shop(o.ShopId ?? a.ShopId);
+            account.Orders.Add(new Order { Id = o.Id, Date = o.Date, Status = o.Status, Paid = o.Paid && o.Online, Online = o.Online, ShopId = shop.MerchantId, ReceiveMethod = o.ReceiveMethod, Items = o.Items, Sum = sum, DeliveryPrice = Orders.DeliveryPrice(shop, o.ReceiveMethod, sum), DeliveryDate = o.Date.Date.AddDays(1), DeliveryTime = "10:00-12:00" });
         }
         Accounts[account.Phone] = account;
+        Reviews.AddRange(Seed.Reviews);
         NextOrderId = Math.Max(NextOrderId, account.Orders.Select(o => o.Id + 1).DefaultIfEmpty(0).Max());
     }
 

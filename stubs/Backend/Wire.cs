@@ -14,8 +14,9 @@ public static class Wire
     public static readonly JsonSerializerSettings Settings = new() { ContractResolver = new WireResolver() };
 
     /// <summary>
-    /// The app's EnumMemberJsonConverter reads only the enum's wire strings but writes numbers; the
-    /// server sends the strings, so its writing side is swapped for one that writes them.
+    /// The app's EnumMemberJsonConverter reads only the enum's wire strings but writes numbers, and its
+    /// PositionSingleJsonConverter (promotion positions) writes nothing; the server sends the strings,
+    /// so their writing side is swapped for one that writes them.
     /// </summary>
     private sealed class WireResolver : DefaultContractResolver
     {
@@ -31,7 +32,7 @@ public static class Wire
     private sealed class EnumAsWireString(JsonConverter reader) : JsonConverter
     {
         public static JsonConverter Over(JsonConverter c) =>
-            c != null && c.GetType().IsGenericType && c.GetType().GetGenericTypeDefinition() == typeof(Lanmerio.Common.Common.EnumMemberJsonConverter<>) ? new EnumAsWireString(c) : c;
+            c is Lanmerio.Common.Promotions.PositionSingleJsonConverter || c != null && c.GetType().IsGenericType && c.GetType().GetGenericTypeDefinition() == typeof(Lanmerio.Common.Common.EnumMemberJsonConverter<>) ? new EnumAsWireString(c) : c;
 
         public override bool CanConvert(Type objectType) => reader.CanConvert(objectType);
 
