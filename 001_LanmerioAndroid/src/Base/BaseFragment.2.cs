@@ -185,7 +185,7 @@ internal abstract class BaseFragment<T> : BaseFragment, INavigator, IOnNavigateF
 			return;
 
 		// ищем BottomNavigationView в Activity
-		if (Activity?.FindViewById<BottomNavigationView>(Resource.Id.TabBarView) is { } bottomNav)
+		if (Activity?.FindViewById<BottomNavigationView>(Resource.Id.tabbar_view) is { } bottomNav)
 			bottomNav.Visibility = Converter.BoolToVisible(ViewModel.TabBarVisible);
 	}
 }

@@ -462,7 +462,7 @@ public class DroidInfoMessageService : Java.Lang.Object, IInfoMessageService, ID
     
     private static ViewGroup? GetCurrentTabView(AppCompatActivity appCompatActivity)
     {
-        var currentTabView = appCompatActivity.FindViewById<AndroidX.Fragment.App.FragmentContainerView>(Resource.Id.navigation_fragment_container);
+        var currentTabView = appCompatActivity.FindViewById<AndroidX.Fragment.App.FragmentContainerView>(Resource.Id.fragment_container);
         if (currentTabView is null)
             return null;
         

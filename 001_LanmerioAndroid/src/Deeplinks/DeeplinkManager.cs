@@ -66,17 +66,17 @@ namespace Lanmerio.Android.Deeplinks
 
         protected override Task<Result<Unit, DomainError>> NavigateToCart()
         {
-            return Task.FromResult(NavigateToTab(Resource.Id.basketPage));
+            return Task.FromResult(NavigateToTab(Resource.Id.basket_tabbar_item));
         }
 
         protected override Task<Result<Unit, DomainError>> NavigateToCashback()
         {
-            return Task.FromResult(NavigateToTab(Resource.Id.navLanmerioClub));
+            return Task.FromResult(NavigateToTab(Resource.Id.cashback_tabbar_item));
         }
 
         protected override Task<Result<Unit, DomainError>> NavigateToCatalog()
         {
-            return Task.FromResult(NavigateToTab(Resource.Id.catalogPage));
+            return Task.FromResult(NavigateToTab(Resource.Id.catalog_tabbar_item));
         }
 
         protected override Task<Result<Unit, DomainError>> NavigateToCategory(CategoryViewModel.Parameter parameter)
@@ -170,7 +170,7 @@ namespace Lanmerio.Android.Deeplinks
 
         protected override Task<Result<Unit, DomainError>> NavigateToProfile()
         {
-            return Task.FromResult(NavigateToTab(Resource.Id.navAccount));
+            return Task.FromResult(NavigateToTab(Resource.Id.profile_tabbar_item));
         }
 
         protected override Task<Result<Unit, DomainError>> NavigateToPriceChecker()
@@ -274,7 +274,7 @@ namespace Lanmerio.Android.Deeplinks
             // FindViewById returns null when the activity layout has no bottomNavigation view, for
             // example on a screen without tabs. That case is reported as failure.
             var bottomNavigation = this.Fragment.Activity
-                .FindViewById<BottomNavigationView>(Resource.Id.bottomNavigation);
+                .FindViewById<BottomNavigationView>(Resource.Id.tabbar_view);
 
 
             if (bottomNavigation is null)

@@ -22,12 +22,12 @@ namespace Lanmerio.Android.LoyaltyProgram
 
         public static void GoToProfile(Activity activity)
         {
-            GoToTab(activity, Resource.Id.navigation_profile);
+            GoToTab(activity, Resource.Id.profile_tabbar_item);
         }
 
         public static void GoToHome(Activity activity)
         {
-            GoToTab(activity, Resource.Id.navigation_home);
+            GoToTab(activity, Resource.Id.home_tabbar_item);
         }
 
         /// <summary>
@@ -53,7 +53,7 @@ namespace Lanmerio.Android.LoyaltyProgram
 
         private static void GoToProfile(MainActivity activity, int tab)
         {
-            var bottomNavigationView = activity.FindViewById<BottomNavigationView>(Resource.Id.navigationBottom);
+            var bottomNavigationView = activity.FindViewById<BottomNavigationView>(Resource.Id.tabbar_view);
             // No bottom navigation in the layout means there is no tab to select, so return
             // quietly.
             if (bottomNavigationView is null)

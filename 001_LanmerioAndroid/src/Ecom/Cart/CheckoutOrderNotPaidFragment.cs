@@ -50,7 +50,7 @@ internal class CheckoutOrderNotPaidFragment : BaseFragment<CheckoutOrderNotPaidV
         _backPressCallback = RequireActivity().OnBackPressedDispatcher.AddCallback(this, ViewModel.CloseCommand.Trigger);
         // Looked up once in OnCreate. The handlers below use the null-forgiving operator, so they
         // assume the hosting activity has a bottomNavigation view.
-        var _bottomNavigation = Activity?.FindViewById<BottomNavigationView>(Resource.Id.bottomNavigation);
+        var _bottomNavigation = Activity?.FindViewById<BottomNavigationView>(Resource.Id.tabbar_view);
         ViewModel.ReturnToCheckoutCommand.SafeSubscribe(_ =>
         {
             ParentFragmentManager.PopBackStack();
@@ -61,7 +61,7 @@ internal class CheckoutOrderNotPaidFragment : BaseFragment<CheckoutOrderNotPaidV
             // From the profile tab, passing a null name with Inclusive pops every entry on the
             // back stack. From other tabs only this screen is popped, so the user lands back on
             // the screen below.
-            if (_bottomNavigation!.SelectedItemId == Resource.Id.tabProfile)
+            if (_bottomNavigation!.SelectedItemId == Resource.Id.profile_tabbar_item)
             {
                 ParentFragmentManager.PopBackStack(null, (int)PopBackStackFlags.Inclusive);
                 
@@ -96,8 +96,8 @@ internal class CheckoutOrderNotPaidFragment : BaseFragment<CheckoutOrderNotPaidV
             var manager = ParentFragmentManager;
             // From the profile or cart tab the whole back stack is cleared before the orders list
             // is opened. From any other tab only this screen is removed.
-            if (_bottomNavigation!.SelectedItemId == Resource.Id.tabProfile ||
-                _bottomNavigation!.SelectedItemId == Resource.Id.tabCart)
+            if (_bottomNavigation!.SelectedItemId == Resource.Id.profile_tabbar_item ||
+                _bottomNavigation!.SelectedItemId == Resource.Id.basket_tabbar_item)
             {
                 // This must run immediately for the same reason as the payment branch: the new top
                 // fragment has to be read after the pop has taken effect.
