@@ -259,7 +259,7 @@ namespace Lanmerio.Android.Catalog
             // category with its scroll position intact.
             ParentFragmentManager
                 .BeginTransaction()
-                .Add<SearchProductsResultFragment>(this, containerViewId: Resource.Id.searchFragmentContainer)
+                .Add<SearchProductsResultFragment>(this, containerViewId: Resource.Id.container_fragment)
                 .AddToBackStack(null)
                 .Commit();
 

@@ -142,7 +142,7 @@ namespace Lanmerio.Android.Common
         private void OpenProductDetails(Lanmerio.Common.Ecom.Products.ViewModels.ProductDetailsViewModel.Parameter parameter) =>
             ParentFragmentManager.BeginTransaction()
                 .Hide(this)
-                .Add<ProductDetailsFragment>(this, parameter.ToNavBundle(), null, Resource.Id.fragment_container)
+                .Add<ProductDetailsFragment>(this, parameter.ToNavBundle())
                 .AddToBackStack(null)
                 .Commit();
     }

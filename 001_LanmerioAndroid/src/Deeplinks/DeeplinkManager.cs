@@ -181,8 +181,8 @@ namespace Lanmerio.Android.Deeplinks
             }
 
             // Unlike the other screens, this one goes through the Activity's manager and replaces
-            // whatever fills contentContainer, so the host fragment is not kept hidden underneath.
-            this.Fragment.Activity.SupportFragmentManager.Replace<PriceCheckerFragment>(Resource.Id.contentContainer)
+            // whatever fills its main container, so the host fragment is not kept hidden underneath.
+            this.Fragment.Activity.SupportFragmentManager.Replace<PriceCheckerFragment>(Resource.Id.fragment)
                .AddToBackStack(null)
                .Commit();
 

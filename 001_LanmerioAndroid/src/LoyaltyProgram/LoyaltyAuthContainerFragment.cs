@@ -68,7 +68,7 @@ namespace Lanmerio.Android.LoyaltyProgram
             Activity
                .SupportFragmentManager
                .BeginTransaction()
-               .Replace<LoyaltyRegisterWarningFragment>(this, containerViewId: Resource.Id.mainContainer)
+               .Replace<LoyaltyRegisterWarningFragment>(this, containerViewId: Resource.Id.loyaltyProgramContainerLayout)
                .AddToBackStack(null)
                .Commit();
         }       
