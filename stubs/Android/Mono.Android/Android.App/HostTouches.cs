@@ -4,19 +4,25 @@
 //                                          touch on the main loop (waiting up to ViewWait for its view)
 //                                          and returns once it has run; false for "quit";
 //   HostTouches.Describe(shown)            one line for an activity, fragment, dialog or snackbar.
-// The touches:
-//   tap <view id name> [n]        a tap on the view, the n-th of that id on the screen (a list's rows): its
-//                                 click, else its nearest parent's that takes clicks, as a touch goes
-//   type <view id name> <text>    typing the text into the view
+// The touches reach the top window only (a dialog covers what is under it); a view is named by its id
+// name, else by the text it shows ("in quotes" when it has spaces: a whole text first, then one holding it):
+//   tap <view> [n]                a tap on the n-th such view (a list's rows): the touch's down and up go to
+//                                 it through its window and parents (a link in its text takes them); when
+//                                 nothing takes them, its click, else its nearest parent's that takes clicks
+//   type <view> [n] <text>        typing the text into the n-th such view
+//   submit <view>                 the keyboard's action key on that field
 //   back                          the back button
-//   screen                        the views on the screen: id name, type, text, visibility
+//   screen                        the views on the screen: id name, type, text (a field's error, what a web
+//                                 view loaded), visibility
 //   quit                          ends
+// The next line waits until the screen has been still after a touch.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
 using Android.Content.Res;
+using Android.Views.InputMethods;
 using Android.OS;
 using Android.Views;
 using Android.Widget;
@@ -37,8 +43,8 @@ namespace Android.App
         /// <summary>Runs one touch line from a thread other than the main one; false when it is "quit".</summary>
         public static bool Run(string line, TextWriter output, TimeSpan still)
         {
-            var parts = line?.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries) ?? new[] { "quit" };
-            if (parts.Length == 0)
+            var parts = Parse(line?.Trim() ?? "quit");
+            if (parts[0].Length == 0)
                 return true;
             while (Clock.ElapsedMilliseconds - Interlocked.Read(ref _lastChange) < still.TotalMilliseconds)
                 Thread.Sleep(50);
@@ -49,15 +55,35 @@ namespace Android.App
             var until = Clock.Elapsed + ViewWait;
             void Touch()
             {
-                if (Run(parts, Clock.Elapsed >= until, output))
-                    done.Set();
-                else
+                if (!Run(parts, Clock.Elapsed >= until, output))
                     handler.PostDelayed(Touch, 100);
+                else
+                {
+                    // A touch is a change the next line waits out; it is shown as it runs, as a device's "show taps".
+                    if (parts[0] != "screen")
+                    {
+                        output.WriteLine($"[Android] touch: {line.Trim()}");
+                        Changed();
+                    }
+                    done.Set();
+                }
             }
             handler.Post(Touch);
             if (!done.Wait(ViewWait + TimeSpan.FromSeconds(30)))
                 throw new TimeoutException($"the main loop did not run '{line}'");
             return true;
+        }
+
+        /// <summary>The touch, the view (its id name, or a text in quotes) and the rest of the line.</summary>
+        private static string[] Parse(string line)
+        {
+            var words = line.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+            var after = words.Length > 1 ? words[1].TrimStart() : string.Empty;
+            var end = after.StartsWith('"') ? after.IndexOf('"', 1) : -1;
+            if (end > 0)
+                return new[] { words.ElementAtOrDefault(0) ?? string.Empty, after.Substring(1, end - 1), after.Substring(end + 1).Trim() };
+            var rest = after.Split(' ', 2);
+            return new[] { words.ElementAtOrDefault(0) ?? string.Empty, rest[0], rest.Length > 1 ? rest[1] : string.Empty };
         }
 
         public static string Describe(Java.Lang.Object shown) => shown switch
@@ -96,9 +122,14 @@ namespace Android.App
                 case "screen":
                     PrintScreen(output);
                     return true;
-                case "tap" when parts.Length >= 2:
-                case "type" when parts.Length >= 2:
-                    var view = Find(parts[1], parts[0] == "tap" && parts.Length > 2 && int.TryParse(parts[2], out var n) ? n - 1 : 0);
+                case "tap" when parts[1].Length > 0:
+                case "type" when parts[1].Length > 0:
+                case "submit" when parts[1].Length > 0:
+                    // type's n comes before its text: "type name 2 text"; a lone number is the text.
+                    var nth = parts[2].Split(' ', 2);
+                    var typedNth = parts[0] == "type" && nth.Length > 1 && int.TryParse(nth[0], out _);
+                    var n = parts[0] == "tap" && int.TryParse(parts[2], out var number) ? number : typedNth ? int.Parse(nth[0]) : 1;
+                    var (view, at) = Find(parts[1], n - 1);
                     if (view == null)
                     {
                         if (late)
@@ -106,17 +137,16 @@ namespace Android.App
                         return late;
                     }
                     if (parts[0] == "tap")
-                    {
-                        while (view != null && !view.PerformClick())
-                            view = view.Parent as View;
-                    }
-                    else if (view is TextView text)
-                        text.Type(parts.Length > 2 ? parts[2] : string.Empty);
-                    else
+                        Tap(view, at < 0 ? 0 : at + parts[1].Length / 2);
+                    else if (view is not TextView text)
                         output.WriteLine($"[Android] '{parts[1]}' is a {view.GetType().Name}, not a text field");
+                    else if (parts[0] == "type")
+                        text.Type(typedNth ? nth[1] : parts[2]);
+                    else
+                        text.OnEditorAction(text.ImeOptions != ImeAction.Unspecified ? text.ImeOptions : ImeAction.Done);
                     return true;
                 default:
-                    output.WriteLine("[Android] touches: tap <view id name> [n] | type <view id name> <text> | back | screen | quit");
+                    output.WriteLine("[Android] touches: tap <view> [n] | type <view> [n] <text> | submit <view> | back | screen | quit");
                     return true;
             }
         }
@@ -130,26 +160,67 @@ namespace Android.App
                 yield return AndroidHost.CurrentActivity.Window.DecorView;
         }
 
-        /// <summary>The index-th view of that id name shown, the top window's first.</summary>
-        private static View Find(string name, int index)
+        /// <summary>
+        /// The index-th view shown in the top window with that id name, else showing that text (a whole text
+        /// first, then one holding it) with where the text starts in it (-1 for an id).
+        /// </summary>
+        private static (View view, int at) Find(string name, int index)
         {
-            var id = ResourceTable.ResolveReference(name.Contains(':') ? "@" + name.Replace(":", ":id/") : "@id/" + name);
-            return id == 0 ? null : Windows().SelectMany(window => Find(window, id)).ElementAtOrDefault(index);
+            var id = name.Contains(' ') ? 0 : ResourceTable.ResolveReference(name.Contains(':') ? "@" + name.Replace(":", ":id/") : "@id/" + name);
+            var views = Windows().Take(1).SelectMany(Shown).ToList();
+            if (id != 0)
+                return (views.Where(v => v.Id == id).ElementAtOrDefault(index), -1);
+            var texts = views.OfType<TextView>().Select(v => (view: (View)v, text: !string.IsNullOrEmpty(v.Text) ? v.Text : v.Hint ?? string.Empty)).ToList();
+            return texts.Where(t => t.text == name).Concat(texts.Where(t => t.text != name && t.text.Contains(name, StringComparison.Ordinal)))
+                .Select(t => (t.view, t.text.IndexOf(name, StringComparison.Ordinal))).ElementAtOrDefault(index);
         }
 
-        private static IEnumerable<View> Find(View view, int id)
+        /// <summary>The visible views of a window, in order.</summary>
+        private static IEnumerable<View> Shown(View view)
         {
             if (view.Visibility != ViewStates.Visible)
                 yield break;
-            if (view.Id == id)
-                yield return view;
+            yield return view;
             if (view is ViewGroup group)
             {
                 for (var i = 0; i < group.ChildCount; i++)
                 {
-                    foreach (var found in Find(group.GetChildAt(i), id))
-                        yield return found;
+                    foreach (var shown in Shown(group.GetChildAt(i)))
+                        yield return shown;
                 }
+            }
+        }
+
+        /// <summary>
+        /// A finger's down and up on the view (at that character of its text) through the top window, as a
+        /// touch goes; when nothing takes them, the view's click, else its nearest parent's that takes clicks.
+        /// </summary>
+        private static void Tap(View view, int offset)
+        {
+            var (x, y) = (0f, 0f);
+            if (view is TextView text && offset > 0)
+            {
+                var layout = text.Layout;
+                x = text.TotalPaddingLeft - text.ScrollX + layout.GetPrimaryHorizontal(offset) + 1;
+                y = text.TotalPaddingTop - text.ScrollY + layout.GetLineTop(layout.GetLineForOffset(offset)) + 1;
+            }
+            var location = new int[2];
+            view.GetLocationOnScreen(location);
+            var down = Environment.TickCount64;
+            var handled = false;
+            foreach (var action in new[] { MotionEventActions.Down, MotionEventActions.Up })
+            {
+                var touch = MotionEvent.Obtain(down, Environment.TickCount64, action, x, y, MetaKeyStates.None);
+                touch.Target = view;
+                (touch.RawX, touch.RawY) = (location[0] + x, location[1] + y);
+                handled = HostDisplay.Dialogs.Count > 0
+                    ? HostDisplay.Dialogs[HostDisplay.Dialogs.Count - 1].Window.Callback.DispatchTouchEvent(touch)
+                    : AndroidHost.CurrentActivity?.DispatchTouchEvent(touch) ?? false;
+            }
+            while (!handled && view != null)
+            {
+                handled = view.PerformClick();
+                view = view.Parent as View;
             }
         }
 
@@ -173,7 +244,14 @@ namespace Android.App
         private static void Print(View view, int depth, TextWriter output)
         {
             var name = view.Id == View.NoId ? "-" : IdName(view.Id);
-            var text = view is TextView textView ? (!string.IsNullOrEmpty(textView.Text) ? $" \"{textView.Text}\"" : !string.IsNullOrEmpty(textView.Hint) ? $" (hint \"{textView.Hint}\")" : string.Empty) : string.Empty;
+            var text = view switch
+            {
+                TextView textView => !string.IsNullOrEmpty(textView.Text) ? $" \"{textView.Text}\"" : !string.IsNullOrEmpty(textView.Hint) ? $" (hint \"{textView.Hint}\")" : string.Empty,
+                global::Google.Android.Material.TextField.TextInputLayout layout when !string.IsNullOrEmpty(layout.Error) => $" (error \"{layout.Error}\")",
+                global::Android.Webkit.WebView web when web.LoadedData != null => $" (html \"{(global::Android.Text.Html.FromHtml(web.LoadedData, 0).ToString().Trim())}\")",
+                global::Android.Webkit.WebView web when web.Url != null => $" (url \"{web.Url}\")",
+                _ => string.Empty,
+            };
             output.WriteLine($"{new string(' ', depth * 2)}{name} {view.GetType().Name}{text} {view.Visibility}");
             if (view.Visibility == ViewStates.Visible && view is ViewGroup group)
             {

@@ -36,6 +36,22 @@ namespace Android.Text.Method
     public class LinkMovementMethod : ScrollingMovementMethod
     {
         public static IMovementMethod Instance { get; } = new LinkMovementMethod();
+
+        /// <summary>A touch's up on a link (a ClickableSpan) clicks it; its down is taken too.</summary>
+        public override bool OnTouchEvent(TextView widget, ISpannable buffer, MotionEvent e)
+        {
+            if (e.ActionMasked != MotionEventActions.Up && e.ActionMasked != MotionEventActions.Down)
+                return false;
+            var layout = widget.Layout;
+            var line = layout.GetLineForVertical((int)e.GetY() - widget.TotalPaddingTop + widget.ScrollY);
+            var offset = layout.GetOffsetForHorizontal(line, e.GetX() - widget.TotalPaddingLeft + widget.ScrollX);
+            var links = buffer.GetSpans(offset, offset, Java.Lang.Class.FromType(typeof(Style.ClickableSpan)));
+            if (links.Length == 0)
+                return false;
+            if (e.ActionMasked == MotionEventActions.Up)
+                ((Style.ClickableSpan)links[0]).OnClick(widget);
+            return true;
+        }
     }
 
     [Register("android/text/method/DigitsKeyListener")]

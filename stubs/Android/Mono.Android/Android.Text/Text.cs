@@ -114,8 +114,11 @@ namespace Android.Text
         {
         }
 
+        /// <summary>Keeps the text and the spans of the source.</summary>
         public SpannableStringBuilder(ICharSequence text) : base(text?.ToString())
         {
+            if (text is SpannableBase spanned)
+                CopySpansFrom(spanned);
         }
 
         public SpannableStringBuilder Append(string text)
@@ -312,6 +315,18 @@ namespace Android.Text
         public float GetLineMax(int line) => _lines[line].Length * _charWidth;
 
         public int GetLineStart(int line) => _lines.Take(line).Sum(l => l.Length + 1);
+
+        public int GetLineForOffset(int offset)
+        {
+            var line = 0;
+            while (line < _lines.Length - 1 && GetLineStart(line + 1) <= offset)
+                line++;
+            return line;
+        }
+
+        public float GetPrimaryHorizontal(int offset) => (offset - GetLineStart(GetLineForOffset(offset))) * _charWidth;
+
+        public int GetLineTop(int line) => (int)(line * _charWidth * 2.4f);
 
         public int GetLineForVertical(int vertical) => System.Math.Max(0, System.Math.Min(_lines.Length - 1, (int)(vertical / (_charWidth * 2.4f))));
 

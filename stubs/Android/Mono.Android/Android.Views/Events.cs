@@ -24,15 +24,19 @@ namespace Android.Views
             new MotionEvent { Action = action, _x = x, _y = y, RawX = x, RawY = y, DownTime = downTime, EventTime = eventTime };
 
         public static MotionEvent Obtain(MotionEvent other) =>
-            new MotionEvent { Action = other.Action, _x = other._x, _y = other._y, RawX = other.RawX, RawY = other.RawY, DownTime = other.DownTime, EventTime = other.EventTime };
+            new MotionEvent { Action = other.Action, _x = other._x, _y = other._y, RawX = other.RawX, RawY = other.RawY, DownTime = other.DownTime, EventTime = other.EventTime, Target = other.Target };
+
+        /// <summary>Stand-in-only: the view the touch falls on (there are no coordinates to hit-test: the touch
+        /// screen names it); the x and y are within it.</summary>
+        internal View Target { get; set; }
 
         public MotionEventActions Action { get; set; }
 
         public MotionEventActions ActionMasked => Action & MotionEventActions.Mask;
 
-        public float RawX { get; private set; }
+        public float RawX { get; internal set; }
 
-        public float RawY { get; private set; }
+        public float RawY { get; internal set; }
 
         public long DownTime { get; private set; }
 

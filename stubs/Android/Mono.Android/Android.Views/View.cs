@@ -329,6 +329,17 @@ namespace Android.Views
             return OnTouchEvent(e);
         }
 
+        /// <summary>Whether the view is this one or one of its descendants.</summary>
+        internal bool Holds(View view)
+        {
+            for (; view != null; view = view.Parent as View)
+            {
+                if (view == this)
+                    return true;
+            }
+            return false;
+        }
+
         public virtual bool OnTouchEvent(MotionEvent e)
         {
             if (e.Action == MotionEventActions.Up && (Clickable || HasOnClickListeners))

@@ -133,7 +133,15 @@ namespace Android.Views
         {
         }
 
-        public override bool DispatchTouchEvent(MotionEvent e) => base.DispatchTouchEvent(e);
+        /// <summary>A touch goes to the child it falls on (the one holding MotionEvent.Target) unless this group
+        /// intercepts it; what the child leaves unhandled, the group's own touch handling gets.</summary>
+        public override bool DispatchTouchEvent(MotionEvent e)
+        {
+            var child = _children.Find(c => c.Visibility == ViewStates.Visible && c.Holds(e.Target));
+            if (child != null && !OnInterceptTouchEvent(e) && child.DispatchTouchEvent(e))
+                return true;
+            return base.DispatchTouchEvent(e);
+        }
 
         public virtual IViewParent InvalidateChildInParent(int[] location, Android.Graphics.Rect dirty) => Parent;
 

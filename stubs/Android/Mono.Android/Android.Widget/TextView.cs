@@ -238,6 +238,13 @@ namespace Android.Widget
             SelectionEnd = stop;
         }
 
+        /// <summary>A touch goes to the view's own handling, then to the movement method (the links of its text).</summary>
+        public override bool OnTouchEvent(MotionEvent e)
+        {
+            var handled = base.OnTouchEvent(e);
+            return MovementMethod != null && _text is ISpannable spannable && Enabled && MovementMethod.OnTouchEvent(this, spannable, e) || handled;
+        }
+
         /// <summary>Runs the editor action (the keyboard's action key): the listener, then EditorAction.</summary>
         public virtual void OnEditorAction(ImeAction actionCode) => PerformEditorAction(actionCode);
 
