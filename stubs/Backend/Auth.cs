@@ -35,6 +35,23 @@ public static class Auth
         return pin;
     }
 
+    private static IResult Blocked() => Error(305, "Аккаунт заблокирован");
+
+    /// <summary>The phone of a phone account's session moves to the e-mail account, which counts it as confirmed.</summary>
+    private static void Bind(State s, Account phoneAccount, Account account)
+    {
+        if (phoneAccount == null) return;
+        if (phoneAccount != account)
+        {
+            s.Accounts.Remove(phoneAccount.Phone);
+            s.Accounts.Remove(account.Phone ?? "");
+            account.Phone = phoneAccount.Phone;
+            account.Profile.TelNumForReg = phoneAccount.Phone;
+            s.Accounts[account.Phone] = account;
+        }
+        account.Profile.PhoneConfirmation = true;
+    }
+
     private static Account ByMail(State s, string mail, string password) =>
         string.IsNullOrEmpty(mail) || string.IsNullOrEmpty(password) ? null
             : s.Accounts.Values.FirstOrDefault(a => string.Equals(a.Profile?.Mail, mail, StringComparison.OrdinalIgnoreCase) && a.Password == password);
@@ -62,14 +79,7 @@ public static class Auth
                     if (!s.Pins.TryGetValue(phone, out var pin)) return Error(304, "Срок действия кода истёк");
                     if (pin != password) return Error(303, "Неверный код");
                     s.Pins.Remove(phone);
-                    if (!s.Accounts.ContainsKey(phone))
-                    {
-                        s.Accounts[phone] = new Account
-                        {
-                            Phone = phone,
-                            Profile = new ProfileDto { TelNumForReg = phone, PhoneConfirmation = true, ClientAccountId = Rng.Next(1000000, 9999999).ToString() }
-                        };
-                    }
+                    if (s.AccountFor(phone).Blocked) return Blocked();
                     return Wire.Json(new TokenDto { AccessToken = s.Issue(80, phone) });
                 }
             }
@@ -80,15 +90,8 @@ public static class Auth
             {
                 var account = ByMail(s, mail, password);
                 if (account == null) return Error(302, "Неверный логин или пароль");
-                var phoneAccount = s.AccountOf(Wire.Header(r, "access_token"));
-                if (phoneAccount != null && phoneAccount != account)
-                {
-                    s.Accounts.Remove(phoneAccount.Phone);
-                    s.Accounts.Remove(account.Phone ?? "");
-                    account.Phone = phoneAccount.Phone;
-                    account.Profile.TelNumForReg = phoneAccount.Phone;
-                    s.Accounts[account.Phone] = account;
-                }
+                if (account.Blocked) return Blocked();
+                Bind(s, s.AccountOf(Wire.Header(r, "access_token")), account);
                 return Wire.Json(new TokenDto { AccessToken = s.Issue(80, account.Phone) });
             }
         });
@@ -204,7 +207,13 @@ public static class Auth
             if (Level(s, r) < 20) return SessionExpired();
             var request = await Wire.Read<CheckAccountRequestDto>(r);
             lock (s.Gate)
-                return ByMail(s, request?.Email, request?.Password) == null ? Error(402, "Неверный логин или пароль") : Wire.Json(new BasePersonalCabinetResponseDto());
+            {
+                // With a phone's token (an account that needs an e-mail), the phone joins the e-mail account.
+                var account = ByMail(s, request?.Email, request?.Password);
+                if (account == null) return Error(402, "Неверный логин или пароль");
+                Bind(s, s.AccountOf(Wire.Header(r, "access_token")), account);
+                return Wire.Json(new BasePersonalCabinetResponseDto());
+            }
         });
 
         lk.MapGet("/clientauth/logout", (HttpRequest r) =>
@@ -214,8 +223,9 @@ public static class Auth
             lock (s.Gate)
             {
                 if (token == null || !s.Tokens.TryGetValue(token, out var session)) return SessionExpired();
+                // Logging out of all devices ends the account's other sessions; the caller's goes on.
                 var gone = forAll && session.Phone != null
-                    ? s.Tokens.Where(t => t.Value.Phone == session.Phone).Select(t => t.Key).ToList()
+                    ? s.Tokens.Where(t => t.Value.Phone == session.Phone && t.Key != token).Select(t => t.Key).ToList()
                     : new List<string> { token };
                 foreach (var t in gone) s.Tokens.Remove(t);
             }

@@ -1,5 +1,5 @@
 // Stand-in for the app's admin-tool content endpoints (info pages, FAQ, tutorials, the full store
-// list, loyalty greetings, feedback, support-chat message count) and its live-streams server.
+// list, loyalty greetings, feedback, the support chat's messages, count and socket) and its live-streams server.
 using Lanmerio.Common.Common;
 using Lanmerio.Common.Feedback.DTO;
 using Lanmerio.Common.InfoPages;
@@ -151,6 +151,54 @@ public static class Content
             var file = form?.Files.FirstOrDefault();
             if (file == null) return Wire.Json(new UploadFileResponseDTO { Error = "no file" }, 400);
             return Wire.Json(new UploadFileResponseDTO { Url = "https://files.example.org/chat/" + Guid.NewGuid().ToString("N") + "/" + file.FileName, ContentType = file.ContentType });
+        });
+
+        // The chat's socket (Pusher frames): a subscription is confirmed; a message the user sends is
+        // kept, confirmed as received and answered by the operator.
+        app.Map("/v2/api/chat/socket", async (HttpContext context) =>
+        {
+            if (!context.WebSockets.IsWebSocketRequest)
+            {
+                context.Response.StatusCode = 400;
+                return;
+            }
+            using var socket = await context.WebSockets.AcceptWebSocketAsync();
+            Task Send(string name, string channel, JObject data) => socket.SendAsync(
+                System.Text.Encoding.UTF8.GetBytes(new JObject { ["event"] = name, ["channel"] = channel, ["data"] = data }.ToString(Newtonsoft.Json.Formatting.None)),
+                System.Net.WebSockets.WebSocketMessageType.Text, true, CancellationToken.None);
+            var buffer = new byte[64 * 1024];
+            while (socket.State == System.Net.WebSockets.WebSocketState.Open)
+            {
+                using var frame = new MemoryStream();
+                System.Net.WebSockets.WebSocketReceiveResult result;
+                do
+                {
+                    result = await socket.ReceiveAsync(buffer, CancellationToken.None);
+                    frame.Write(buffer, 0, result.Count);
+                }
+                while (!result.EndOfMessage);
+                if (result.MessageType == System.Net.WebSockets.WebSocketMessageType.Close) break;
+                var message = JObject.Parse(System.Text.Encoding.UTF8.GetString(frame.ToArray()));
+                var channel = (string)message["channel"] ?? (string)message["data"]?["channel"];
+                switch ((string)message["event"])
+                {
+                    case "pusher:subscribe":
+                        await Send("pusher_internal:subscription_succeeded", channel, new JObject());
+                        break;
+                    case "new_message":
+                        var data = message["data"] as JObject ?? new JObject();
+                        data["channel"] = channel;
+                        data["received_at"] = DateTime.Now;
+                        lock (s.Gate) s.ChatMessages.Add(data);
+                        await Send("response.from_beesender", channel, new JObject { ["id"] = data["id"] });
+                        await Send("new_message", channel, new JObject
+                        {
+                            ["id"] = Guid.NewGuid().ToString(), ["type"] = "text", ["text"] = "Здравствуйте! Оператор ответит в ближайшее время.",
+                            ["operator_name"] = "Оператор Ланмерио", ["time"] = DateTime.Now
+                        });
+                        break;
+                }
+            }
         });
 
         app.MapGet("/_test/chat", () => { lock (s.Gate) return Wire.Json(s.ChatMessages); });

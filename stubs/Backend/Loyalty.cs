@@ -74,9 +74,9 @@ public static class Loyalty
                 return Wire.Json(new LoyaltyProgramBalanceResponseDto
                 {
                     IdentifierNumber = user.CardNumber,
-                    Status = user.CardBlocked ? "BLOCKED" : "ACTIVE",
-                    RedemptionEnabled = !user.CardBlocked,
-                    SalesEnabled = !user.CardBlocked,
+                    Status = user.CardFraud ? "CLOSED_BY_FRAUD" : user.CardBlocked ? "BLOCKED" : "ACTIVE",
+                    RedemptionEnabled = !user.CardBlocked && !user.CardFraud,
+                    SalesEnabled = !user.CardBlocked && !user.CardFraud,
                     Balance = new LoyaltyProgramBalanceDetailsDto
                     {
                         Balances = new[]

@@ -33,6 +33,7 @@ namespace Lanmerio.Backend
             builder.Logging.ClearProviders();
 
             var app = builder.Build();
+            app.UseWebSockets();
             var state = new State(Path.Combine(AppContext.BaseDirectory, "seed.json"));
 
             app.Use(async (context, next) =>

@@ -100,6 +100,9 @@ public class Account
     public ProfileDto Profile { get; set; }
     public string CardNumber { get; set; }
     public bool CardBlocked { get; set; }
+    /// <summary>Set by a test: the card is closed by fraud; sign-in is refused (blocked account).</summary>
+    public bool CardFraud { get; set; }
+    public bool Blocked { get; set; }
     public decimal Points { get; set; }
     public decimal Cashback { get; set; }
     public int? ShopId { get; set; }
@@ -164,6 +167,20 @@ public class State
         Accounts[account.Phone] = account;
         Reviews.AddRange(Seed.Reviews);
         NextOrderId = Math.Max(NextOrderId, account.Orders.Select(o => o.Id + 1).DefaultIfEmpty(0).Max());
+    }
+
+    /// <summary>The account of a phone; a phone not known yet gets a new, empty account.</summary>
+    public Account AccountFor(string phone)
+    {
+        if (!Accounts.TryGetValue(phone, out var account))
+        {
+            account = Accounts[phone] = new Account
+            {
+                Phone = phone,
+                Profile = new ProfileDto { TelNumForReg = phone, PhoneConfirmation = true, ClientAccountId = Random.Shared.Next(1000000, 9999999).ToString() }
+            };
+        }
+        return account;
     }
 
     public static string Digits(string phone) => new string((phone ?? "").Where(char.IsDigit).ToArray());

@@ -1,6 +1,8 @@
 // Stand-in for the app's servers: controls that only a test calls (the billing service's "paid",
-// maintenance, VPN and update-required states, a look at the last PIN sent by SMS). The app never calls these.
+// maintenance, VPN, update-required, soft-update and game states, account states, a look at the last PIN
+// sent by SMS). The app never calls these.
 using Lanmerio.Common.AdminTool;
+using Lanmerio.Common.AdminTool.Models;
 using Lanmerio.Common.Profile.Orders.Enums;
 using Microsoft.AspNetCore.Http;
 
@@ -41,6 +43,46 @@ public static class Test
         {
             lock (s.Gate) s.UpdateRequired = on;
             return Wire.Json(new { update_required = on });
+        });
+
+        // A newer app version in the app config: the soft update banner and its popup.
+        test.MapPost("/app-version/{version}", (string version) =>
+        {
+            lock (s.Gate) s.Seed.AppConfig.AppVersion = new AppVersion { New = version, IsPopupAutoFirstShown = true };
+            return Wire.Json(new { app_version = version });
+        });
+
+        // The New Year game on (running from yesterday for a month, with its banner) or off.
+        test.MapPost("/game/{on}", (bool on) =>
+        {
+            lock (s.Gate)
+            {
+                var config = s.Seed.AppConfig;
+                config.GameEnabled = config.GameBannerEnabled = on;
+                config.GameBeginsOn = DateTime.UtcNow.Date.AddDays(-1);
+                config.GameEndsOn = DateTime.UtcNow.Date.AddDays(30);
+            }
+            return Wire.Json(new { game_enabled = on });
+        });
+
+        // States of the account of a phone (a phone not known yet gets a new, empty account):
+        // blocked (sign-in answers 305), mail-required (user_status "mail_req"), phone-confirmed
+        // (phone_confirmation) and card-fraud (the loyalty card is closed by fraud).
+        test.MapPost("/accounts/{phone}/{state}/{on}", (string phone, string state, bool on) =>
+        {
+            lock (s.Gate)
+            {
+                var account = s.AccountFor(State.Digits(phone));
+                switch (state)
+                {
+                    case "blocked": account.Blocked = on; break;
+                    case "mail-required": account.Profile.UserStatus = on ? "mail_req" : "active"; break;
+                    case "phone-confirmed": account.Profile.PhoneConfirmation = on; break;
+                    case "card-fraud": account.CardFraud = on; break;
+                    default: return Wire.Json(new { error = 404, message = "unknown state " + state }, 404);
+                }
+                return Wire.Json(new { phone = account.Phone, state, on });
+            }
         });
 
         test.MapGet("/pin/{phone}", (string phone) =>

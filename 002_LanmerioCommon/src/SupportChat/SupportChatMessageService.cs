@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Net.Http;
 using System.Net.WebSockets;
 using System.Text;
 using System.Threading;
@@ -28,6 +29,7 @@ internal sealed class SupportChatMessageService : ISupportChatMessageService
     private readonly AdminToolBaseUrlProvider _baseUrlProvider;
     private readonly IEnvironmentManager _environmentManager;
     private readonly IUserContext _userContext;
+    private readonly IHttpMessageHandler _platformHandler;
     private readonly SemaphoreSlim _sendLock = new(1);
 
     private ClientWebSocket _socket;
@@ -37,11 +39,13 @@ internal sealed class SupportChatMessageService : ISupportChatMessageService
     public SupportChatMessageService(
         AdminToolBaseUrlProvider baseUrlProvider,
         IEnvironmentManager environmentManager,
-        IUserContext userContext)
+        IUserContext userContext,
+        IHttpMessageHandler platformHandler)
     {
         _baseUrlProvider = baseUrlProvider;
         _environmentManager = environmentManager;
         _userContext = userContext;
+        _platformHandler = platformHandler;
     }
 
     public event EventHandler<BaseWSMessageDTO> OnMessageReceived;
@@ -65,7 +69,8 @@ internal sealed class SupportChatMessageService : ISupportChatMessageService
         var socket = new ClientWebSocket();
         try
         {
-            await socket.ConnectAsync(uri, CancellationToken.None).ConfigureAwait(false);
+            // The handshake goes out through the platform's HTTP handler, as every API request does.
+            await socket.ConnectAsync(uri, new HttpMessageInvoker((HttpMessageHandler)_platformHandler, false), CancellationToken.None).ConfigureAwait(false);
         }
         catch (Exception)
         {
