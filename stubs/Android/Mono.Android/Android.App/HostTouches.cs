@@ -6,7 +6,7 @@
 //   HostTouches.Describe(shown)            one line for an activity, fragment, dialog or snackbar.
 // The touches:
 //   tap <view id name> [n]        a tap on the view, the n-th of that id on the screen (a list's rows): its
-//                                 click, else its nearest parent's that takes clicks, as a touch goes
+//                                 click if it takes clicks, else its nearest parent's that does, as a touch goes
 //   type <view id name> <text>    typing the text into the view
 //   back                          the back button
 //   screen                        the views on the screen: id name, type, text, visibility
@@ -107,7 +107,7 @@ namespace Android.App
                     }
                     if (parts[0] == "tap")
                     {
-                        while (view != null && !view.PerformClick())
+                        while (view != null && !((view.Clickable || view.HasOnClickListeners) && view.PerformClick()))
                             view = view.Parent as View;
                     }
                     else if (view is TextView text)

@@ -22,7 +22,7 @@ namespace Android.Widget
 
         public Button(Context context, IAttributeSet attrs) : base(context, attrs)
         {
-            Clickable = true;
+            Clickable = attrs?.GetAttributeValue(LayoutInflater.AndroidNamespace, "clickable") != "false";
         }
 
         public Button(Context context, IAttributeSet attrs, int defStyleAttr) : this(context, attrs)
