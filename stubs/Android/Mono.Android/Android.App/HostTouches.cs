@@ -219,7 +219,7 @@ namespace Android.App
             }
             while (!handled && view != null)
             {
-                handled = view.PerformClick();
+                handled = (view.Clickable || view.HasOnClickListeners) && view.PerformClick();
                 view = view.Parent as View;
             }
         }
