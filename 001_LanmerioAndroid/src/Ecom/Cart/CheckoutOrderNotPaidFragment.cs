@@ -49,7 +49,7 @@ internal class CheckoutOrderNotPaidFragment : BaseFragment<CheckoutOrderNotPaidV
         // directly.
         _backPressCallback = RequireActivity().OnBackPressedDispatcher.AddCallback(this, ViewModel.CloseCommand.Trigger);
         // Looked up once in OnCreate. The handlers below use the null-forgiving operator, so they
-        // assume the hosting activity has a tab bar view.
+        // assume the hosting activity has a bottomNavigation view.
         var _bottomNavigation = Activity?.FindViewById<BottomNavigationView>(Resource.Id.tabbar_view);
         ViewModel.ReturnToCheckoutCommand.SafeSubscribe(_ =>
         {
