@@ -14,6 +14,7 @@ using AndroidX.RecyclerView.Widget;
 using AsyncAwaitBestPractices;
 using Lanmerio.Android.Base;
 using Lanmerio.Android.Common;
+using Lanmerio.Android.Common.UiUtils;
 using Lanmerio.Android.Common.UiExtensions;
 using Lanmerio.Android.Controls;
 using Lanmerio.Android.Extensions;
@@ -136,6 +137,65 @@ namespace Lanmerio.Android.Ecom.AddressStoreSelection
         /// </summary>
         private int _originalSnackbarTopMargin;
         private ViewGroup _originalTopFragmentView;
+
+        public override void OnViewCreated(View view, Bundle savedInstanceState)
+        {
+            base.OnViewCreated(view, savedInstanceState);
+
+            _deliveryButton = view.FindViewById<MaterialButton>(Resource.Id.address_delivery_button);
+            _pickupButton = view.FindViewById<MaterialButton>(Resource.Id.address_pickup_button);
+            _carPickupButton = view.FindViewById<MaterialButton>(Resource.Id.address_car_pickup_button);
+            _deliveryLayout = view.FindViewById(Resource.Id.address_delivery_layout);
+            var pickupStoreList = view.FindViewById<RecyclerView>(Resource.Id.address_pickup_store_list);
+            var carPickupStoreList = view.FindViewById<RecyclerView>(Resource.Id.address_car_pickup_store_list);
+            _pickupLayout = pickupStoreList;
+            _carPickupLayout = carPickupStoreList;
+            _addressInputLayout = view.FindViewById<TextInputLayout>(Resource.Id.address_input_layout);
+            _scrollView = view.FindViewById<NestedScrollView>(Resource.Id.address_scroll_view);
+            var cityText = view.FindViewById<TextView>(Resource.Id.address_city_text);
+            var saveButton = view.FindViewById<Button>(Resource.Id.address_save_button);
+
+            _pickupStoreListAdapter = new ObservableRecyclerAdapter<StoreItemViewModel, CachingViewHolder>
+            {
+                CellLayoutId = Resource.Layout.cell_address_store,
+                DataSource = ViewModel.PickUpStores,
+                BindViewHolderDelegate = OnBindPickupStore
+            };
+            _carPickupStoreListAdapter = new ObservableRecyclerAdapter<StoreItemViewModel, CachingViewHolder>
+            {
+                CellLayoutId = Resource.Layout.cell_address_store,
+                DataSource = ViewModel.CarPickUpStores,
+                BindViewHolderDelegate = OnBindPickupStore
+            };
+            pickupStoreList.SetLayoutManager(new LinearLayoutManager(Context));
+            pickupStoreList.SetAdapter(_pickupStoreListAdapter);
+            carPickupStoreList.SetLayoutManager(new LinearLayoutManager(Context));
+            carPickupStoreList.SetAdapter(_carPickupStoreListAdapter);
+
+            _addressInputLayout.SetEndIconOnClickListener(new ViewOnClickListener(_ => ViewModel.OnLocateRegionAndDeliveryAddressClicked()));
+            _addressInputLayout.Hint = ViewModel.StreetHouseText;
+            _deliveryButton.Text = ViewModel.DeliveryText;
+            _pickupButton.Text = ViewModel.PickupText;
+            _carPickupButton.Text = ViewModel.CarPickupText;
+            saveButton.Text = ViewModel.SaveButtonText;
+
+            new EBinding
+            {
+                () => OnChangeReceivingMethod(ViewModel.ChosenReceivingMethod),
+                () => _deliveryButton.Enabled == ViewModel.DeliveryAvailable,
+                () => _pickupButton.Enabled == ViewModel.PickupAvailable,
+                () => _carPickupButton.Enabled == ViewModel.CarPickupAvailable,
+                () => cityText.Text == ViewModel.SelectedCityName,
+                () => _addressInputLayout.EditText.Text == ViewModel.Address,
+                () => saveButton.Enabled == ViewModel.SaveEnabled,
+                { _deliveryButton, nameof(View.Click), () => ViewModel.ChosenReceivingMethod = ViewModel.ChosenDeliveryMethod },
+                { _pickupButton, nameof(View.Click), () => ViewModel.ChosenReceivingMethod = ReceivingMethod.PickUp },
+                { _carPickupButton, nameof(View.Click), () => ViewModel.ChosenReceivingMethod = ReceivingMethod.CarPickUp },
+                { cityText, nameof(View.Click), ViewModel.OpenCityOrRegionSelector },
+                { _addressInputLayout.EditText, nameof(View.Click), ViewModel.OpenAddressSuggester },
+                { saveButton, nameof(View.Click), ViewModel.OnSaveClick }
+            }.AutoDisposeOnDestroy(ViewLifecycleOwner);
+        }
 
         /// <summary>
         /// Binds one store row. The disposable belongs to this bind, so the click and Checked
