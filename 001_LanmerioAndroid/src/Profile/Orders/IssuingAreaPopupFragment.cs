@@ -45,6 +45,31 @@ internal class IssuingAreaPopupFragment : BaseBottomSheetDialogFragment<IssuingA
 
     public override int Theme => 2131951630;
 
+    public override void OnViewCreated(View view, global::Android.OS.Bundle? savedInstanceState)
+    {
+        base.OnViewCreated(view, savedInstanceState);
+
+        var okButton = view.FindViewById<Button>(Resource.Id.issuing_area_ok_button);
+        var cancelButton = view.FindViewById<Button>(Resource.Id.issuing_area_cancel_button);
+        view.FindViewById<TextView>(Resource.Id.issuing_area_title).Text = ViewModel.Title;
+        view.FindViewById<TextView>(Resource.Id.issuing_area_store_name).Text = ViewModel.StoreName;
+        view.FindViewById<TextView>(Resource.Id.issuing_area_store_address).Text = ViewModel.StoreAddress;
+        view.FindViewById<TextView>(Resource.Id.issuing_area_store_description).Text = ViewModel.StoreDesc;
+        okButton.Text = ViewModel.YesButtonText;
+        cancelButton.Text = ViewModel.CancelButtonText;
+
+        _oneTwoImages.FindAllViewsById(view);
+        _oneTwoImages.Setup(ViewModel.Images, ViewLifecycleOwner, OpenImageViewerFragment);
+
+        ViewModel.OnAnswerYes.SafeSubscribe(RepositoryHandler, ViewLifecycleOwner);
+        ViewModel.OnAnswerError.SafeSubscribe(CancelHandler, ViewLifecycleOwner);
+        new EBind.EBinding
+        {
+            { okButton, nameof(View.Click), OkButtonClick },
+            { cancelButton, nameof(View.Click), Dismiss }
+        }.AutoDisposeOnDestroy(ViewLifecycleOwner);
+    }
+
     /// <summary>
     /// Opens the zoomable slider over all view model images, starting at the tapped index i. It is
     /// hosted by ChildFragmentManager, so it belongs to this popup.
