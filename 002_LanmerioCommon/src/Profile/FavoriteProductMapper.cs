@@ -9,7 +9,7 @@ namespace Lanmerio.Common.Profile;
 
 /// <summary>
 /// Maps a product of the favorites list to the catalogue product the product cards show; like
-/// Products.Mapper, Price, OldPrice and Stock are never null.
+/// Products.Mapper, Price, OldPrice, Stock and Modifications are never null.
 /// </summary>
 public static class FavoriteProductMapper
 {
@@ -37,10 +37,11 @@ public static class FavoriteProductMapper
             BasketStep = dto.BasketStep ?? 0,
             Discount = dto.Discount.Map(),
             Collectible = Ecom.Products.Mapper.Map(dto.Collectible),
-            Cashback = Ecom.Products.Mapper.Map(dto.Cashback),
-            PlusOnePromotion = Ecom.Products.Mapper.Map(dto.PlusOnePromotion),
+            Cashback = dto.Cashback == null ? null : Ecom.Products.Mapper.Map(dto.Cashback),
+            PlusOnePromotion = dto.PlusOnePromotion == null ? null : Ecom.Products.Mapper.Map(dto.PlusOnePromotion),
             Rate = dto.Rate == null ? null : ReviewMapper.Map(dto.Rate),
-            InWaitList = dto.InWaitList ?? false
+            InWaitList = dto.InWaitList ?? false,
+            Modifications = new List<ProductModification>()
         };
     }
 
