@@ -37,6 +37,7 @@ namespace Lanmerio.Common.Profile
             registrator.Register<OrderItemProductItemViewModel>();
             registrator.Register<OrderItemViewModel>();
             registrator.Register<HomeOrderItemViewModel>();
+            registrator.Register<LastOrderViewModel>();
             registrator.Register<OrdersHomeViewModel>();
             registrator.Register<OrderDetailProductItemViewModel>();
             registrator.Register<PickupPointOrdersChecker>();

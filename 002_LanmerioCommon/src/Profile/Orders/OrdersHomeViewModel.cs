@@ -37,6 +37,8 @@ namespace Lanmerio.Common.Profile.Orders
         private readonly Func<OrderListModel, bool, ICollection<IDisposable>, bool, HomeOrderItemViewModel>
             _orderItemVm;
 
+        private readonly Func<OrderListModel, bool, LastOrderViewModel> _lastOrderVm;
+
         private LastOrderViewModel _lastOrder;
         private OrderListModel _lastCompletedOrder;
         private bool _isOrdersListLoaded;
@@ -55,7 +57,8 @@ namespace Lanmerio.Common.Profile.Orders
             PickupPointOrdersChecker pickupPointOrdersChecker,
             Func<List<OrderItemViewModel>, Task> openPayment,
             Func<OrderListModel, bool, ICollection<IDisposable>, bool, HomeOrderItemViewModel> orderItemVm,
-            IEnvironmentManager environmentManager)
+            IEnvironmentManager environmentManager,
+            Func<OrderListModel, bool, LastOrderViewModel> lastOrderVm)
         {
             // The clone is needed because InvariantCulture's NumberFormat is read-only, and
             // setting a property on it throws. With a space as group separator and "." as decimal
@@ -67,6 +70,7 @@ namespace Lanmerio.Common.Profile.Orders
             _cart = cart;
             _infoMessageService = infoMessageService;
             _orderItemVm = orderItemVm;
+            _lastOrderVm = lastOrderVm;
             _environmentManager = environmentManager;
             _pickupPointOrdersChecker = pickupPointOrdersChecker;
             // Sign-in goes through ReloadCommand, so it runs through the same pipeline as a manual
@@ -195,6 +199,8 @@ namespace Lanmerio.Common.Profile.Orders
             }
 
             Orders.Clear();
+            // The last order's header shows delivery and car pickup orders only.
+            LastOrder = completed.Value.First() is { DeliveryMethod: not DeliveryMethod.BySelf } lastOrder ? _lastOrderVm(lastOrder, false) : null;
             // This query is deferred and runs again for every Contains call below. At most two
             // orders that are being formed and awaiting payment are shown, taken in list order.
             var formingOrdersToDisplay = completed.Value
