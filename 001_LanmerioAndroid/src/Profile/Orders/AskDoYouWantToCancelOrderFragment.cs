@@ -46,8 +46,8 @@ internal sealed class AskDoYouWantToCancelOrderFragment : BaseBottomSheetDialogF
         var binding = new EBinding();
         // The back area counts as no decision, just like closing the sheet.
         binding.Add(backFromDialogView, nameof(backFromDialogView.Click), () => OnAnswer(AgreeState.NotDecided));
-        binding.Add(proceedButton, nameof(proceedButton.Click), () => OnAnswer(AgreeState.Agree));
-        binding.Add(cancelButton, nameof(cancelButton.Click), () => OnAnswer(AgreeState.Disagree));
+        binding.Add(proceedButton, nameof(proceedButton.Click), () => OnAnswer(AgreeState.Yes));
+        binding.Add(cancelButton, nameof(cancelButton.Click), () => OnAnswer(AgreeState.No));
         
         binding.AutoDisposeOnDestroy(ViewLifecycleOwner);
     }
