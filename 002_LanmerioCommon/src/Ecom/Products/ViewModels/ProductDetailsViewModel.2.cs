@@ -147,6 +147,7 @@ public sealed partial class ProductDetailsViewModel
             return;
 
         offer.Qty = _product.BasketStep;
+        OnChangeQtySetVisible();
         await _cart.AddItem(offer);
     }
 }

@@ -1115,6 +1115,14 @@ public sealed partial class ProductDetailsViewModel : ScreenViewModel, IModifica
         {
             await LoadProductDetail();
         }
+
+        // The count in the cart follows the cart, changed here or elsewhere.
+        Observable.FromEvent<Action<ProductOffer>, ProductOffer>(h => _cart.ItemCountChanged += h, h => _cart.ItemCountChanged -= h)
+            .Subscribe(OnItemCountChanged)
+            .AddTo(CloseDisposable);
+        _cart.CartChanged
+            .Subscribe(_ => OnCartChanged())
+            .AddTo(CloseDisposable);
         
         // Runs after the product is set so that it gets the energy value. A load failure leaves
         // _product null, and the element then gets null.

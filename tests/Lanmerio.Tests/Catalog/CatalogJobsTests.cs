@@ -1,0 +1,123 @@
+using System;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Threading;
+using Android.App;
+using Lanmerio.Tests.Core;
+using Lanmerio.Tests.Start;
+using Xunit;
+
+namespace Lanmerio.Tests.Catalog
+{
+    /// <summary>Catalogue jobs, each in an app started as the host starts it, signed in as the known account.</summary>
+    [Collection(AppCollection.Name)]
+    public sealed class CatalogJobsTests : IDisposable
+    {
+        private readonly StartedApp _app = new();
+
+        public CatalogJobsTests() => _app.SignInToHome();
+
+        public void Dispose() => _app.CloseDialogsAndDispose();
+
+        [Fact]
+        public void TheCataloguesListsOpenAndABrandFilterNarrowsACategory()
+        {
+            _app.Touch("tap catalog_tabbar_item", "tap icon 2");
+            Assert.Contains("toolbar_title TextView \"Суперцены\" Visible", _app.WaitForText("\"Суперцены\""));
+
+            _app.Touch("back", "tap icon 3", "tap category_title 1");
+            Assert.Equal(new[] { "Молоко 3,2% 1 л", "Молоко 2,5% 0,9 л" }, _app.ListedProducts(rows => rows.Length == 2));
+
+            _app.Touch("tap filters_button", "tap Бренд", "tap Domik", "tap apply_button", "tap apply_button");
+            Assert.Equal(new[] { "Молоко 2,5% 0,9 л" }, _app.ListedProducts(rows => rows.Length == 1));
+        }
+
+        [Fact]
+        public void AProductShowsItsPageGoesToTheCartAndTakesAReview()
+        {
+            _app.Touch("tap catalog_tabbar_item", "tap icon 3", "tap category_title 1", "tap \"Молоко 3,2% 1 л\"");
+            var page = _app.WaitForText("Вкусное молоко, всегда свежее.");
+            Assert.Contains("toolbar_title TextView \"Молоко 3,2% 1 л\" Visible", page);
+            Assert.Contains("productDetailsBannerItemImage ImageView Visible", page);
+            Assert.Contains("characteristicValueView TextView \"Prostokvashino\" Visible", page);
+            Assert.DoesNotContain("subscribeProductButton AppCompatButton \"В лист ожидания\" Visible", page);
+
+            _app.Touch("tap productAddToCartButton");
+            Assert.Contains("productAddToCartButton MaterialButton \"В корзине 1 шт.\" Visible", _app.WaitForText("В корзине 1 шт."));
+
+            _app.Touch("tap \"Написать отзыв\"", "tap add_review_star 5", "type add_review_comment Беру каждую неделю, всегда свежее",
+                "tap add_review_terms", "tap add_review_send");
+            Assert.Contains("Спасибо за отзыв!", _app.WaitFor(() => _app.Shown.LastOrDefault(s => s.Contains("отзыв"))));
+        }
+
+        [Fact]
+        public void FavoritesAndTheWaitListListTheProductsAdded()
+        {
+            _app.Touch("tap catalog_tabbar_item", "tap icon 3", "tap category_title 1", "tap favoriteButton 1", "back", "back",
+                "tap icon 4");
+            _app.WaitForText("btnClose");
+            _app.Touch("tap btnClose", "tap category_title 2", "tap \"Огурцы короткоплодные\"", "tap subscribeProductButton");
+            _app.WaitForText("\"Отписаться\"");
+
+            _app.Touch("tap profile_tabbar_item", "tap userFavoritesView");
+            Assert.Contains("productTitle TextView \"Молоко 3,2% 1 л\" Visible", _app.WaitForText("productTitle TextView"));
+            _app.Touch("back", "tap userWaitListView");
+            Assert.Contains("product_name TextView \"Огурцы короткоплодные\" Visible", _app.WaitForText("product_name TextView"));
+        }
+
+        [Fact]
+        public void ThePriceCheckerFindsATypedBarcodesProduct()
+        {
+            _app.Touch("tap priceCheckerButton", "tap \"Ланмерио Центральный\"", "tap save_button", "tap enter_barcode_button",
+                "type textInputEditTextBarcode 4600000001001", "tap okButton");
+            Assert.Contains("Молоко 3,2% 1 л | % | 89,90 ₽", _app.WaitFor(() => _app.Shown.LastOrDefault(s => s.Contains("89,90"))));
+        }
+    }
+
+    /// <summary>A shopper's ways through the started app that the catalogue and cart jobs share.</summary>
+    internal static class Shopper
+    {
+        /// <summary>
+        /// Signs in, waits for the home page and reads its onboarding story and tooltip when they come up (an app
+        /// started after another in the same process does not show them again).
+        /// </summary>
+        public static void SignInToHome(this StartedApp app)
+        {
+            app.SignIn();
+            app.WaitForText("1250,00");
+            foreach (var button in new[] { "onboardings_button", "tooltip_next" })
+            {
+                if (app.WaitFor(() => app.Touch("screen"), screen => screen.Contains(button), TimeSpan.FromSeconds(5)).Contains(button))
+                    app.Touch("tap " + button);
+            }
+        }
+
+        /// <summary>
+        /// Dialogs left up stay in the host's list of shown dialogs, which the next started app would
+        /// find on its screen: they are dismissed before the app goes.
+        /// </summary>
+        public static void CloseDialogsAndDispose(this StartedApp app)
+        {
+            app.OnMain(() => HostDisplay.Dialogs.ToList().Select(dialog => { dialog.Dismiss(); return 0; }).Count());
+            app.Dispose();
+        }
+
+        /// <summary>The products a category lists (not the recommendations row above them), once they are as expected.</summary>
+        public static string[] ListedProducts(this StartedApp app, Func<string[], bool> expected) =>
+            app.WaitFor(() => Regex.Matches(app.Touch("screen"), "^ {24}title_text TextView \"(.*)\"", RegexOptions.Multiline)
+                .Select(m => m.Groups[1].Value).ToArray(), expected);
+
+        /// <summary>The value once it is there (and as expected), or the last one after the timeout (<see cref="StartedApp.Timeout"/>).</summary>
+        public static T WaitFor<T>(this StartedApp app, Func<T> value, Func<T, bool> expected = null, TimeSpan? timeout = null)
+        {
+            var end = DateTime.UtcNow + (timeout ?? StartedApp.Timeout);
+            while (true)
+            {
+                var current = value();
+                if (current != null && (expected == null || expected(current)) || DateTime.UtcNow > end)
+                    return current;
+                Thread.Sleep(200);
+            }
+        }
+    }
+}
