@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading;
-using Android.App;
 using Lanmerio.Tests.Core;
 using Lanmerio.Tests.Start;
 using Xunit;
@@ -17,7 +16,7 @@ namespace Lanmerio.Tests.Catalog
 
         public CatalogJobsTests() => _app.SignInToHome();
 
-        public void Dispose() => _app.CloseDialogsAndDispose();
+        public void Dispose() => _app.Dispose();
 
         [Fact]
         public void TheCataloguesListsOpenAndABrandFilterNarrowsACategory()
@@ -77,29 +76,15 @@ namespace Lanmerio.Tests.Catalog
     /// <summary>A shopper's ways through the started app that the catalogue and cart jobs share.</summary>
     internal static class Shopper
     {
-        /// <summary>
-        /// Signs in, waits for the home page and reads its onboarding story and tooltip when they come up (an app
-        /// started after another in the same process does not show them again).
-        /// </summary>
+        /// <summary>Signs in and reads the home page's onboarding story and tooltip, as a new shopper does.</summary>
         public static void SignInToHome(this StartedApp app)
         {
             app.SignIn();
-            app.WaitForText("1250,00");
             foreach (var button in new[] { "onboardings_button", "tooltip_next" })
             {
-                if (app.WaitFor(() => app.Touch("screen"), screen => screen.Contains(button), TimeSpan.FromSeconds(5)).Contains(button))
-                    app.Touch("tap " + button);
+                app.WaitForText(button);
+                app.Touch("tap " + button);
             }
-        }
-
-        /// <summary>
-        /// Dialogs left up stay in the host's list of shown dialogs, which the next started app would
-        /// find on its screen: they are dismissed before the app goes.
-        /// </summary>
-        public static void CloseDialogsAndDispose(this StartedApp app)
-        {
-            app.OnMain(() => HostDisplay.Dialogs.ToList().Select(dialog => { dialog.Dismiss(); return 0; }).Count());
-            app.Dispose();
         }
 
         /// <summary>The products a category lists (not the recommendations row above them), once they are as expected.</summary>
@@ -107,10 +92,10 @@ namespace Lanmerio.Tests.Catalog
             app.WaitFor(() => Regex.Matches(app.Touch("screen"), "^ {24}title_text TextView \"(.*)\"", RegexOptions.Multiline)
                 .Select(m => m.Groups[1].Value).ToArray(), expected);
 
-        /// <summary>The value once it is there (and as expected), or the last one after the timeout (<see cref="StartedApp.Timeout"/>).</summary>
-        public static T WaitFor<T>(this StartedApp app, Func<T> value, Func<T, bool> expected = null, TimeSpan? timeout = null)
+        /// <summary>The value once it is there (and as expected), or the last one after <see cref="StartedApp.Timeout"/>.</summary>
+        public static T WaitFor<T>(this StartedApp app, Func<T> value, Func<T, bool> expected = null)
         {
-            var end = DateTime.UtcNow + (timeout ?? StartedApp.Timeout);
+            var end = DateTime.UtcNow + StartedApp.Timeout;
             while (true)
             {
                 var current = value();

@@ -118,7 +118,7 @@ class CheckoutSuccessFragment : BaseFragment<CheckoutSuccessViewModel>
         // The activity may have no bottom navigation view; then only the back stack is cleared.
         if (_bottomNavigation != null)
         {
-            _bottomNavigation.SelectedItemId = Resource.Id.basket_tabbar_item;
+            _bottomNavigation.SelectedItemId = Resource.Id.home_tabbar_item;
         }
     }
 

@@ -26,6 +26,8 @@ namespace Android.App
 
         public static Activity Top => Stack.Count > 0 ? Stack[Stack.Count - 1] : null;
 
+        public static void Clear() => Stack.Clear();
+
         public static event Action<Activity, ActivityState> StateChanged;
 
         public static void Start(Context from, Intent intent, Bundle options, int requestCode = -1)

@@ -60,6 +60,9 @@ namespace Android.App
         public static Application StartApplication(Type applicationType)
         {
             Looper.PrepareMainLooper();
+            // A new process: no activity or dialog of an app started before in this one (a test's) is on the screen.
+            ActivityStack.Clear();
+            Dialog.Showing.Clear();
             var constructor = applicationType.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
             var app = constructor != null
                 ? (Application)constructor.Invoke(null)

@@ -1,0 +1,106 @@
+using System;
+using System.Linq;
+using Lanmerio.Tests.Catalog;
+using Lanmerio.Tests.Core;
+using Lanmerio.Tests.Start;
+using Xunit;
+
+namespace Lanmerio.Tests.Cart
+{
+    /// <summary>Cart, checkout and order jobs, each in an app started as the host starts it, signed in as the known account.</summary>
+    [Collection(AppCollection.Name)]
+    public sealed class CartJobsTests : IDisposable
+    {
+        private readonly StartedApp _app = new();
+
+        public CartJobsTests() => _app.SignInToHome();
+
+        public void Dispose() => _app.Dispose();
+
+        [Fact]
+        public void TheCartTakesAProductChangesItsQuantityAndClears()
+        {
+            PutMilkInTheCart();
+            _app.Touch("tap basket_tabbar_item", "tap cart_item_count_plus_button");
+            Assert.Contains("cart_item_count TextView \"2 шт\" Visible", _app.WaitForText("\"2 шт\""));
+
+            _app.Touch("tap home_tabbar_item", "tap basket_tabbar_item");
+            Assert.Contains("cart_item_count TextView \"2 шт\" Visible", _app.WaitForText("\"2 шт\""));
+
+            _app.Touch("tap toolbar_clear", "tap android:button1");
+            Assert.Contains("toolbar_item_count TextView \"(0)\" Visible", _app.WaitForText("\"(0)\""));
+        }
+
+        [Fact]
+        public void AStoreWithCarPickupChosenForTheCartOffersMyCars()
+        {
+            _app.Touch("tap basket_tabbar_item", "tap Самовывоз:", "tap \"Ланмерио Южный\"", "tap address_save_button");
+            _app.WaitForText("Ланмерио Южный\" Visible");
+
+            _app.Touch("tap profile_tabbar_item", "tap \"Мои автомобили\"");
+            Assert.Contains("add_new_car_button_text TextView \"Добавить новый автомобиль\" Visible", _app.WaitForText("Добавить новый автомобиль"));
+        }
+
+        [Fact]
+        public void CheckoutWithPointsAndPaymentOnReceiptPlacesTheOrder()
+        {
+            PutMilkInTheCart();
+            _app.Touch("tap basket_tabbar_item", "tap cart_next_step_container", "tap checkout_points_disabled");
+            Assert.Contains("points_available_text TextView \"Доступно 44 из 1250\" Visible", _app.WaitForText("Доступно"));
+
+            _app.Touch("tap \"Оплата при получении\"", "tap checkout_payment_button");
+            var thanks = _app.WaitForText("Спасибо за заказ!");
+            Assert.Contains("tvMessage TextView \"Спасибо за заказ!\" Visible", thanks);
+            Assert.Contains("tvCaption2 TextView \"45,90 ₽\" Visible", thanks);
+
+            _app.Touch("tap buttonAction");
+            Assert.Contains("loyaltyCardView LoyaltyCardView Visible", _app.WaitForText("loyaltyCardView LoyaltyCardView Visible"));
+        }
+
+        [Fact]
+        public void AnOnlinePaymentLeftUnfinishedShowsTheOrderNotPaid()
+        {
+            PutMilkInTheCart();
+            _app.Touch("tap basket_tabbar_item", "tap cart_next_step_container", "tap \"Оплата онлайн\"", "tap checkout_payment_button");
+            Assert.Contains("webView WebView (url \"https://mobile.retail.example/ecom/payment/", _app.WaitForText("webView WebView (url"));
+
+            _app.Touch("back");
+            Assert.Matches("title TextView \"Заказ №\\d+ не оплачен\" Visible", _app.WaitForText("не оплачен"));
+        }
+
+        [Fact]
+        public void AnOrdersDetailsListItsProductsAndRepeatingItFillsTheCart()
+        {
+            _app.Touch("tap profile_tabbar_item", "tap userOrdersView", "tap №100002");
+            Assert.Contains("itemPosition_name TextView \"Сыр Российский 45%\" Visible", _app.WaitForText("itemPosition_name"));
+
+            _app.Touch("tap repeatButton");
+            Assert.Contains("cart_item_title TextView \"Сыр Российский 45%\" Visible", _app.WaitForText("cart_item_title"));
+        }
+
+        [Fact]
+        public void AnOrderIsCancelledWithAReason()
+        {
+            _app.Touch("tap profile_tabbar_item", "tap userOrdersView", "tap №100004", "tap cancelButton",
+                "tap button_ask_do_you_want_to_cancel_order_proceed", "tap Передумал", "tap proceed_button");
+            Assert.Contains("status_text TextView \"Отменен\" Visible", _app.WaitForText("\"Отменен\""));
+            Assert.Contains("Заказ №100004 отменен", _app.WaitFor(() => _app.Shown.LastOrDefault(s => s.Contains("отменен"))));
+        }
+
+        [Fact]
+        public void CollectingAnOrderTellsTheStoreTheShopperIsThere()
+        {
+            _app.Touch("tap profile_tabbar_item", "tap userOrdersView", "tap №100002", "tap readyToReceiveButton");
+            Assert.Contains("issuing_area_store_name TextView \"Ланмерио Центральный\" Visible", _app.WaitForText("issuing_area_store_name"));
+
+            _app.Touch("tap issuing_area_ok_button");
+            Assert.Contains("already_bringing_title TextView \"Уже несём!\" Visible", _app.WaitForText("Уже несём!"));
+        }
+
+        private void PutMilkInTheCart()
+        {
+            _app.Touch("tap catalog_tabbar_item", "tap icon 3", "tap category_title 1", "tap \"Молоко 3,2% 1 л\"", "tap productAddToCartButton");
+            _app.WaitForText("В корзине 1 шт.");
+        }
+    }
+}
