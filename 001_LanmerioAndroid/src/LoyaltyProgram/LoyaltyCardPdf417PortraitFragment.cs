@@ -8,6 +8,7 @@ using Lanmerio.Common.LoyaltyProgram.ViewModels;
 using AndroidX.Fragment.App;
 using System.Reactive;
 using Android.Widget;
+using EBind;
 
 namespace Lanmerio.Android.LoyaltyProgram
 {
@@ -55,6 +56,40 @@ namespace Lanmerio.Android.LoyaltyProgram
         private Window Window => RequireActivity().Window;
         
         #region Life cycle
+
+        public override void OnViewCreated(View view, global::Android.OS.Bundle? savedInstanceState)
+        {
+            base.OnViewCreated(view, savedInstanceState);
+
+            var titleLabel = view.FindViewById<TextView>(Resource.Id.title)!;
+            var cardNumberTitleLabel = view.FindViewById<TextView>(Resource.Id.card_number_title)!;
+            var cardNumberLabel = view.FindViewById<TextView>(Resource.Id.card_number)!;
+            var cardBlockedLabel = view.FindViewById<TextView>(Resource.Id.card_blocked_label)!;
+            var noInternetTitleLabel = view.FindViewById<TextView>(Resource.Id.no_internet_title)!;
+            var noInternetDescriptionLabel = view.FindViewById<TextView>(Resource.Id.no_internet_description)!;
+            var saveToWalletButton = view.FindViewById<View>(Resource.Id.save_to_wallet_button)!;
+            var closeButton = view.FindViewById<Button>(Resource.Id.close_button)!;
+            _qrCodeImage = view.FindViewById<ImageView>(Resource.Id.loyalty_card_image)!;
+
+            titleLabel.Text = ViewModel.ScreenTitle;
+            cardNumberTitleLabel.Text = ViewModel.YourCardNumber;
+            cardBlockedLabel.Text = ViewModel.CardIsBlockedText;
+            noInternetTitleLabel.Text = ViewModel.NoInternetConnectionTitle;
+            noInternetDescriptionLabel.Text = ViewModel.NoInternetConnectionDescription;
+            closeButton.Text = ViewModel.CloseButtonText;
+
+            new EBinding
+            {
+                () => QrCode == ViewModel.QrCode,
+                () => cardNumberLabel.Text == ViewModel.CardNumber,
+                () => cardBlockedLabel.SetVisibility(ViewModel.IsCardBlocked),
+                () => noInternetTitleLabel.SetVisibility(ViewModel.IsNotInternetConnectionVisible),
+                () => noInternetDescriptionLabel.SetVisibility(ViewModel.IsNotInternetConnectionVisible),
+                () => saveToWalletButton.SetVisibility(ViewModel.SaveToWalletEnabled),
+                { saveToWalletButton, nameof(View.Click), ViewModel.SaveToWalletCommand.Trigger },
+                { closeButton, nameof(View.Click), Dismiss },
+            }.AutoDisposeOnDestroy(ViewLifecycleOwner);
+        }
 
         public override void OnAttach(global::Android.Content.Context context)
         {

@@ -10,6 +10,7 @@ using AndroidX.Fragment.App;
 using Lanmerio.Android.Base;
 using Lanmerio.Android.Common;
 using Lanmerio.Android.Common.UiExtensions;
+using Lanmerio.Android.Common.UiUtils;
 using Lanmerio.Android.Extensions;
 using Lanmerio.Common.Common;
 using Lanmerio.Common.DependencyInjection;
@@ -56,6 +57,49 @@ namespace Lanmerio.Android.LoyaltyProgram
         public override int Theme => Resource.Style.BottomSheetTheme;
 
         protected override bool FullScreen => true;
+
+        public override void OnViewCreated(View view, Bundle? savedInstanceState)
+        {
+            base.OnViewCreated(view, savedInstanceState);
+
+            droidInfoMessageService.TopFragmentView = view as ViewGroup;
+
+            var titleLabel = view.FindViewById<TextView>(Resource.Id.title)!;
+            var subtitleLabel = view.FindViewById<TextView>(Resource.Id.subtitle)!;
+            var cardNumberInputLayout = view.FindViewById<TextInputLayout>(Resource.Id.card_number_input_layout)!;
+            var cardCvcInputLayout = view.FindViewById<TextInputLayout>(Resource.Id.card_cvc_input_layout)!;
+            var signUpButton = view.FindViewById<MaterialButton>(Resource.Id.sign_up_button)!;
+            var closeButton = view.FindViewById<Button>(Resource.Id.close_button)!;
+            var progress = view.FindViewById<View>(Resource.Id.progress)!;
+            _cardNumberInput = view.FindViewById<TextInputEditText>(Resource.Id.card_number_input)!;
+            _cardCvcInput = view.FindViewById<TextInputEditText>(Resource.Id.card_cvc_input)!;
+
+            titleLabel.Text = ViewModel.ScreenTitle;
+            subtitleLabel.Text = ViewModel.Subtitle;
+            subtitleLabel.SetVisibility(ViewModel.IsSubtitleVisible);
+            cardNumberInputLayout.Hint = ViewModel.CardNumberTitle;
+            cardCvcInputLayout.Hint = ViewModel.CardCvcTitle;
+            signUpButton.Text = ViewModel.SignUpButtonTitle;
+            closeButton.Text = ViewModel.CloseButtonTitle;
+            _cardCvcInput.SetOnKeyListener(new ViewOnKeyListener(OnKeyboardKeyPressed));
+
+            new EBinding
+            {
+                () => _cardNumberInput.Text == ViewModel.CardNumberText,
+                () => _cardCvcInput.Text == ViewModel.CardCvcText,
+                EqualityFlag.OneWay,
+                () => cardNumberInputLayout.Error == (ViewModel.IsCardNumberValid ? null : ViewModel.CardNumberValidationHint),
+                () => cardCvcInputLayout.Error == (ViewModel.IsCardCvcValid ? null : ViewModel.CardCvcValidationHint),
+                () => signUpButton.Enabled == ViewModel.IsSignUpButtonEnabled,
+                () => progress.SetVisibility(ViewModel.State == VisualState.InProgress),
+                { _cardNumberInput, nameof(View.FocusChange), OnCardNumberFocusChanged },
+                { _cardCvcInput, nameof(View.FocusChange), OnCardCvcFocusChanged },
+                { signUpButton, nameof(View.Click), OnSignUpClicked },
+                { closeButton, nameof(View.Click), Dismiss },
+            }.AutoDisposeOnDestroy(ViewLifecycleOwner);
+
+            ViewModel.ShowSuccessfullyReattachedCommand.SafeSubscribe(ShowSuccessfullyReattached, ViewLifecycleOwner);
+        }
 
         public override void OnDestroyView()
         {

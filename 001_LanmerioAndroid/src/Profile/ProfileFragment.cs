@@ -136,6 +136,7 @@ namespace Lanmerio.Android.Profile
             var feedbackUnreadView = feedbackChatView.FindViewById<LinearLayout>(Resource.Id.noticeFlag)!;
             var feedbackUnreadText = feedbackChatView.FindViewById<TextView>(Resource.Id.noticeFlagText)!;
             var purchaseView = view.FindViewById<NavigationCellView>(Resource.Id.purchaseView);
+            var userCardsView = view.FindViewById<NavigationCellView>(Resource.Id.userCardsView);
 
             // These texts are assigned once when the view is created and are not bound. Later
             // changes to these view-model values are not shown until the view is recreated.
@@ -158,6 +159,10 @@ namespace Lanmerio.Android.Profile
             feedbackChatView.Text = ViewModel.FeedbackChatText;
             documentsView.Text = ViewModel.DocumentsText;
             uICellSafeEntrance.Text = ViewModel.SafeEntranceText;
+            purchaseView.Text = ViewModel.LoyaltyPurchaseHistoryText;
+            socialStatusView.Text = ViewModel.SocialStatusText;
+            aboutVacancyView.Text = ViewModel.AboutVacancyText;
+            userCardsView.Text = ViewModel.UserCardsText;
 
             // Unauthorized shows container and Authorized shows containerLogin; the switch makes
             // the mapped container visible for the current state.
@@ -231,6 +236,7 @@ namespace Lanmerio.Android.Profile
                 { feedbackChatView, nameof(feedbackChatView.Click), () => ViewModel.OnFeedbackChatClick() },
                 { socialStatusView, nameof(socialStatusView.Click), () => ViewModel.OnSocialStatusClick() },
                 { purchaseView, nameof(purchaseView.Click), () => ViewModel.OnPurchaseHistoryClick() },
+                { userCardsView, nameof(userCardsView.Click), () => ViewModel.OnUserCardsClick() },
             };
             // Disposing with the view lifecycle removes all property bindings and click handlers
             // when the view is destroyed, so a hidden or recreated view does not keep receiving

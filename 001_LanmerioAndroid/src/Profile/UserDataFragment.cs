@@ -163,7 +163,7 @@ internal sealed class UserDataFragment : BaseToolbarFragment<UserDataViewModel>,
         _saveChangesButtonContainer = view.FindViewById<FrameLayout>(Resource.Id.save_changes_button_container);
         // The bottom navigation lives in the hosting activity layout, so it is looked up on
         // Activity rather than on this fragment's view.
-        _bottomNavigationView = Activity!.FindViewById<BottomNavigationView>(Resource.Id.navigation);
+        _bottomNavigationView = Activity!.FindViewById<BottomNavigationView>(Resource.Id.tabbar_view);
         var log_out_button = view.FindViewById<Button>(Resource.Id.log_out_button);
         var log_out_all_button = view.FindViewById<Button>(Resource.Id.log_out_all_button);
         var delete_profile_button = view.FindViewById(Resource.Id.delete_profile_button);
