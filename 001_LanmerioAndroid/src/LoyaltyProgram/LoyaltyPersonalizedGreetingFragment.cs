@@ -1,8 +1,12 @@
 using Android.OS;
+using Android.Views;
+using Android.Widget;
+using AndroidX.Core.Text;
 using AndroidX.Lifecycle;
 using Lanmerio.Android.Base;
 using Lanmerio.Common.LoyaltyProgram.ViewModels;
 using System;
+using EBind;
 
 namespace Lanmerio.Android.LoyaltyProgram
 {
@@ -15,6 +19,22 @@ namespace Lanmerio.Android.LoyaltyProgram
         protected override int LayoutId => Resource.Layout.loyalty_personalized_greeting;
 
         public override int Theme => Resource.Style.Theme_Lanmerio_LoyaltyViewpager;
+
+        public override void OnViewCreated(View view, Bundle? savedInstanceState)
+        {
+            base.OnViewCreated(view, savedInstanceState);
+
+            var textLabel = view.FindViewById<TextView>(Resource.Id.text)!;
+            var continueButton = view.FindViewById<Button>(Resource.Id.continue_button)!;
+
+            continueButton.Text = ViewModel.ContinueButtonText;
+
+            new EBinding
+            {
+                () => textLabel.TextFormatted == HtmlCompat.FromHtml(ViewModel.TextHtml, HtmlCompat.FromHtmlModeLegacy),
+                { continueButton, nameof(View.Click), Dismiss },
+            }.AutoDisposeOnDestroy(ViewLifecycleOwner);
+        }
 
         /// <summary>
         /// The view model is told after base teardown, whenever the fragment is destroyed, so

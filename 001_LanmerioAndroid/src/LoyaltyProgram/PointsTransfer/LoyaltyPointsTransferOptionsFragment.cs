@@ -1,13 +1,16 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
 using Android.Graphics.Drawables;
+using Android.OS;
 using Android.Views;
+using Android.Widget;
 using AndroidX.Core.Content;
 using AndroidX.Fragment.App;
 using Lanmerio.Android.Base;
 using Lanmerio.Android.Extensions;
 using Lanmerio.Common.LoyaltyProgram.Enums;
 using Lanmerio.Common.LoyaltyProgram.ViewModels.PointsTransfer.Points;
+using EBind;
 
 namespace Lanmerio.Android.LoyaltyProgram.PointsTransfer
 {
@@ -32,6 +35,48 @@ namespace Lanmerio.Android.LoyaltyProgram.PointsTransfer
 
         protected override bool HasNavigationButton()
             => true;
+
+        public override void OnViewCreated(View view, Bundle? savedInstanceState)
+        {
+            base.OnViewCreated(view, savedInstanceState);
+
+            _pointsTab = view.FindViewById<ViewGroup>(Resource.Id.points_tab)!;
+            _stampsTab = view.FindViewById<ViewGroup>(Resource.Id.stamps_tab)!;
+            var pointsTabTitle = view.FindViewById<TextView>(Resource.Id.points_tab_title)!;
+            var stampsTabTitle = view.FindViewById<TextView>(Resource.Id.stamps_tab_title)!;
+            var balanceLabel = view.FindViewById<TextView>(Resource.Id.balance)!;
+            var phoneNumberOption = view.FindViewById<View>(Resource.Id.phone_number_option)!;
+            var phoneNumberOptionTitle = view.FindViewById<TextView>(Resource.Id.phone_number_option_title)!;
+            var phoneNumberOptionDescription = view.FindViewById<TextView>(Resource.Id.phone_number_option_description)!;
+            var charityOption = view.FindViewById<View>(Resource.Id.charity_option)!;
+            var charityOptionTitle = view.FindViewById<TextView>(Resource.Id.charity_option_title)!;
+            var charityOptionDescription = view.FindViewById<TextView>(Resource.Id.charity_option_description)!;
+            var transferRulesLabel = view.FindViewById<TextView>(Resource.Id.transfer_rules)!;
+
+            pointsTabTitle.Text = ViewModel.PointsTitle;
+            stampsTabTitle.Text = ViewModel.StampsTitle;
+            phoneNumberOptionTitle.Text = ViewModel.PhoneNumberOptionTitle;
+            phoneNumberOptionDescription.Text = ViewModel.PhoneNumberOptionDescription;
+            charityOptionTitle.Text = ViewModel.CharityOptionTitle;
+            charityOptionDescription.Text = ViewModel.CharityOptionDescription;
+            transferRulesLabel.Text = ViewModel.TransferRulesText;
+
+            new EBinding
+            {
+                () => ToolbarTitle == ViewModel.Title,
+                () => UpdateLoyaltyTabs(ViewModel.PointsType),
+                () => balanceLabel.Text == ViewModel.PointsBalanceIntString + "," + ViewModel.PointsBalanceFractionString,
+                () => phoneNumberOption.Enabled == !ViewModel.IsPointsTransferToUserDisabled,
+                () => charityOption.Enabled == !ViewModel.IsPointsTransferToLanmerioFundDisabled,
+                { _pointsTab, nameof(View.Click), ViewModel.PointsTabTapped },
+                { _stampsTab, nameof(View.Click), ViewModel.StampsTabTapped },
+                { phoneNumberOption, nameof(View.Click), ViewModel.OnTransferToPhoneNumberSelected },
+                { charityOption, nameof(View.Click), ViewModel.OnTransferToCharitySelected },
+            }.AutoDisposeOnDestroy(ViewLifecycleOwner);
+
+            ViewModel.NavigateToPhoneNumberTransferCommand.SafeSubscribe(OnNavigateToPhoneNumberTransfer, ViewLifecycleOwner);
+            ViewModel.NavigateToCharityTransferCommand.SafeSubscribe(OnNavigateToCharityTransfer, ViewLifecycleOwner);
+        }
 
         /// <summary>
         /// Exactly one tab is activated for a given type; the stamps tab is hidden rather than

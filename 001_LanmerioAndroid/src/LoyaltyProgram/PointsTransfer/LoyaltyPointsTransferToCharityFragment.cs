@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
+using Android.OS;
 using Android.Views;
 using Android.Widget;
 using AndroidX.Core.Content;
@@ -12,6 +13,8 @@ using Lanmerio.Common.LoyaltyProgram.ViewModels.PointsTransfer;
 using Lanmerio.Common.LoyaltyProgram.ViewModels.PointsTransfer.AccomplishedTransfer;
 using Lanmerio.Common.LoyaltyProgram.ViewModels.PointsTransfer.Points;
 using Google.Android.Material.Button;
+using Lanmerio.Android.Base.Widgets;
+using EBind;
 
 namespace Lanmerio.Android.LoyaltyProgram.PointsTransfer
 {
@@ -47,6 +50,57 @@ namespace Lanmerio.Android.LoyaltyProgram.PointsTransfer
 
         protected override bool HasNavigationButton()
             => true;
+
+        public override void OnViewCreated(View view, Bundle? savedInstanceState)
+        {
+            base.OnViewCreated(view, savedInstanceState);
+
+            _pointsTab = view.FindViewById<ViewGroup>(Resource.Id.points_tab)!;
+            _stampsTab = view.FindViewById<ViewGroup>(Resource.Id.stamps_tab)!;
+            var pointsTabTitle = view.FindViewById<TextView>(Resource.Id.points_tab_title)!;
+            var stampsTabTitle = view.FindViewById<TextView>(Resource.Id.stamps_tab_title)!;
+            var balanceLabel = view.FindViewById<TextView>(Resource.Id.balance)!;
+            var descriptionTitleLabel = view.FindViewById<TextView>(Resource.Id.description_title)!;
+            var descriptionLabel = view.FindViewById<TextView>(Resource.Id.description)!;
+            var moreDetailsButton = view.FindViewById<TextView>(Resource.Id.more_details_button)!;
+            var enterAmountLabel = view.FindViewById<TextView>(Resource.Id.enter_amount_label)!;
+            var amountInputLayout = view.FindViewById<OutlinedTextInput>(Resource.Id.amount_input)!;
+            var transferButton = view.FindViewById<MaterialButton>(Resource.Id.transfer_button)!;
+            _amountInput = amountInputLayout.EditText;
+
+            ToolbarTitle = ViewModel.ScreenTitle;
+            pointsTabTitle.Text = ViewModel.PointsTitle;
+            stampsTabTitle.Text = ViewModel.StampsTitle;
+            descriptionTitleLabel.Text = ViewModel.TransferOperationDescriptionTitleText;
+            descriptionLabel.Text = ViewModel.TransferOperationDescriptionText;
+            moreDetailsButton.Text = ViewModel.MoreDetailsLabel;
+            enterAmountLabel.Text = ViewModel.EnterPointsLabel;
+            amountInputLayout.Hint = ViewModel.PointsHint;
+            transferButton.Text = ViewModel.TransferButtonText;
+
+            amountInputLayout.ButtonTapped += new DisposableDelegate<Action<ButtonStyle>>(
+                    AmountInputButtonTapped, h => amountInputLayout.ButtonTapped -= h)
+                .AutoDisposeOnDestroy(ViewLifecycleOwner);
+
+            new EBinding
+            {
+                () => _amountInput.Text == ViewModel.PointsAmount,
+                EqualityFlag.OneWay,
+                () => UpdateLoyaltyTabs(ViewModel.PointsType),
+                () => balanceLabel.Text == ViewModel.PointsBalanceIntString + "," + ViewModel.PointsBalanceFractionString,
+                () => amountInputLayout.SetError(ViewModel.AmountErrorText, !ViewModel.IsAmountValid),
+                () => transferButton.Enabled == ViewModel.IsTransferButtonEnabled,
+                { _pointsTab, nameof(View.Click), ViewModel.PointsTabTapped },
+                { _stampsTab, nameof(View.Click), ViewModel.StampsTabTapped },
+                { _amountInput, nameof(View.Click), ViewModel.PointsFieldClicked },
+                { moreDetailsButton, nameof(View.Click), ViewModel.OnNavigateToCharityDetailsSelected },
+                { transferButton, nameof(View.Click), ViewModel.OnTransferButtonSelected },
+            }.AutoDisposeOnDestroy(ViewLifecycleOwner);
+
+            ViewModel.OpenCharityDetailsCommand.SafeSubscribe(NavigateToCharityDetails, ViewLifecycleOwner);
+            ViewModel.NavigateToTransferSuccess.SafeSubscribe(OnNavigateToTransferSuccess, ViewLifecycleOwner);
+            ViewModel.NavigateToTransferFailure.SafeSubscribe(OnNavigateToTransferFailure, ViewLifecycleOwner);
+        }
 
         /// <summary>
         /// Only Clear is handled; other button styles leave the amount as it is.

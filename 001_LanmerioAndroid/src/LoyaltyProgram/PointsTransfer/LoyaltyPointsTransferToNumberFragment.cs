@@ -1,4 +1,5 @@
 using System;
+using Android.OS;
 using Android.Views;
 using Android.Widget;
 using AndroidX.Fragment.App;
@@ -17,6 +18,7 @@ using System.Threading.Tasks;
 using Lanmerio.Android.Common.UiUtils;
 using AsyncAwaitBestPractices;
 using Microsoft.Maui.ApplicationModel;
+using EBind;
 
 namespace Lanmerio.Android.LoyaltyProgram.PointsTransfer
 {
@@ -54,6 +56,64 @@ namespace Lanmerio.Android.LoyaltyProgram.PointsTransfer
         protected override int LayoutId => Resource.Layout.fragment_loyalty_points_transfer_to_phone;
 
         protected override bool HasNavigationButton() => true;
+
+        public override void OnViewCreated(View view, Bundle? savedInstanceState)
+        {
+            base.OnViewCreated(view, savedInstanceState);
+
+            _pointsTab = view.FindViewById<ViewGroup>(Resource.Id.points_tab)!;
+            _stampsTab = view.FindViewById<ViewGroup>(Resource.Id.stamps_tab)!;
+            var pointsTabTitle = view.FindViewById<TextView>(Resource.Id.points_tab_title)!;
+            var stampsTabTitle = view.FindViewById<TextView>(Resource.Id.stamps_tab_title)!;
+            var balanceLabel = view.FindViewById<TextView>(Resource.Id.balance)!;
+            var enterPhoneLabel = view.FindViewById<TextView>(Resource.Id.enter_phone_label)!;
+            var enterAmountLabel = view.FindViewById<TextView>(Resource.Id.enter_amount_label)!;
+            var amountInput = view.FindViewById<OutlinedTextInput>(Resource.Id.amount_input)!;
+            var transferButton = view.FindViewById<Button>(Resource.Id.transfer_button)!;
+            _phoneInputLayout = view.FindViewById<OutlinedTextInput>(Resource.Id.phone_input)!;
+            _phoneInput = _phoneInputLayout.EditText;
+
+            ToolbarTitle = ViewModel.ScreenTitle;
+            pointsTabTitle.Text = ViewModel.PointsTitle;
+            stampsTabTitle.Text = ViewModel.StampsTitle;
+            enterPhoneLabel.Text = ViewModel.EnterPhoneLabel;
+            _phoneInputLayout.Hint = ViewModel.PhoneNumberHint;
+            transferButton.Text = ViewModel.TransferButtonText;
+
+            InputMask.MaskedTextChangedListener.Companion.InstallOn(_phoneInput, ViewModel.PhoneMask,
+                new InputMask.ValueListener(OnPhoneChanged));
+
+            _phoneInputLayout.ButtonTapped += new DisposableDelegate<Action<OutlinedTextInput.ButtonStyle>>(
+                    PhoneInputButtonTapped, h => _phoneInputLayout.ButtonTapped -= h)
+                .AutoDisposeOnDestroy(ViewLifecycleOwner);
+            amountInput.ButtonTapped += new DisposableDelegate<Action<OutlinedTextInput.ButtonStyle>>(
+                    AmountInputButtonTapped, h => amountInput.ButtonTapped -= h)
+                .AutoDisposeOnDestroy(ViewLifecycleOwner);
+
+            new EBinding
+            {
+                () => amountInput.EditText.Text == ViewModel.PointsAmount,
+                EqualityFlag.OneWay,
+                () => UpdateLoyaltyTabs(ViewModel.PointsType),
+                () => balanceLabel.Text == (ViewModel.PointsType == LoyaltyPointType.Points
+                    ? ViewModel.PointsBalanceIntString + "," + ViewModel.PointsBalanceFractionString
+                    : ViewModel.StampsBalanceString),
+                () => enterAmountLabel.Text == ViewModel.EnterPointsLabel,
+                () => amountInput.Hint == ViewModel.PointsHint,
+                () => amountInput.SetError(ViewModel.AmountErrorText, !ViewModel.IsAmountValid),
+                () => _phoneInputLayout.SetError(ViewModel.PhoneNumberNotFoundLabel, ViewModel.IsPhoneNumberInvalid),
+                () => transferButton.Enabled == ViewModel.IsTransferButtonEnabled,
+                { _pointsTab, nameof(View.Click), ViewModel.PointsTabTapped },
+                { _stampsTab, nameof(View.Click), ViewModel.StampsTabTapped },
+                { _phoneInput, nameof(View.Click), ViewModel.PhoneFieldClicked },
+                { amountInput.EditText, nameof(View.Click), ViewModel.PointsFieldClicked },
+                { transferButton, nameof(View.Click), ViewModel.OnTransferButtonSelected },
+            }.AutoDisposeOnDestroy(ViewLifecycleOwner);
+
+            ViewModel.UpdatePhoneCommand.SafeSubscribe(phone => _phoneInput.Text = phone, ViewLifecycleOwner);
+            ViewModel.NavigateToTransferSuccess.SafeSubscribe(OnNavigateToTransferSuccess, ViewLifecycleOwner);
+            ViewModel.NavigateToTransferFailure.SafeSubscribe(OnNavigateToTransferFailure, ViewLifecycleOwner);
+        }
 
         private void AmountInputButtonTapped(OutlinedTextInput.ButtonStyle style)
         {

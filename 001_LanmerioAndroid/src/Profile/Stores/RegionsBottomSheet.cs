@@ -39,6 +39,19 @@ internal sealed class RegionsBottomSheet : BaseBottomSheetDialogFragment<StoresF
 
     #endregion
 
+    public override void OnViewCreated(View view, global::Android.OS.Bundle? savedInstanceState)
+    {
+        base.OnViewCreated(view, savedInstanceState);
+
+        var regionsList = view.FindViewById<RecyclerView>(Resource.Id.regions_list)!;
+        regionsList.SetAdapter(new ObservableRecyclerAdapter<StoresFilterRegionItemViewModel, CachingViewHolder>
+        {
+            CellLayoutId = Resource.Layout.store_filter_region_item,
+            DataSource = ViewModel.Regions,
+            BindViewHolderDelegate = OnBindRegion
+        });
+    }
+
     private void OnBindRegion(CachingViewHolder viewHolder, StoresFilterRegionItemViewModel vm, int position, CompositeDisposable disposable)
     {
         var element = viewHolder.ItemView as MaterialRadioButton;

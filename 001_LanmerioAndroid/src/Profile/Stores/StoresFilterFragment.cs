@@ -38,6 +38,49 @@ namespace Lanmerio.Android.Profile.Stores
         public override int Theme => Resource.Style.MaterialTheme;
         protected override int LayoutId => Resource.Layout.store_filters_bottom_sheet;
         
+        public override void OnViewCreated(View view, Bundle? savedInstanceState)
+        {
+            base.OnViewCreated(view, savedInstanceState);
+
+            var titleLabel = view.FindViewById<TextView>(Resource.Id.title)!;
+            var regionHintLabel = view.FindViewById<TextView>(Resource.Id.region_hint)!;
+            var typeLabel = view.FindViewById<TextView>(Resource.Id.type_label)!;
+            var servicesLabel = view.FindViewById<TextView>(Resource.Id.services_label)!;
+            var allServicesButton = view.FindViewById<TextView>(Resource.Id.all_services_button)!;
+            var applyButton = view.FindViewById<MaterialButton>(Resource.Id.apply_button)!;
+            var clearButton = view.FindViewById<Button>(Resource.Id.clear_button)!;
+            _regionChoice = view.FindViewById<TextView>(Resource.Id.region_choice)!;
+            _supermarketButton = view.FindViewById<MaterialButton>(Resource.Id.supermarket_button)!;
+            _gipermarketButton = view.FindViewById<MaterialButton>(Resource.Id.gipermarket_button)!;
+
+            titleLabel.Text = ViewModel.TitleLabel;
+            regionHintLabel.Text = ViewModel.RegionHint;
+            typeLabel.Text = ViewModel.TypeLabel;
+            _supermarketButton.Text = ViewModel.SupermarketButtonLabel;
+            _gipermarketButton.Text = ViewModel.GipermarketButtonLabel;
+            servicesLabel.Text = ViewModel.ServicesLabel;
+            allServicesButton.Text = ViewModel.AllServicesText;
+            applyButton.Text = ViewModel.ApplyButtonText;
+            clearButton.Text = ViewModel.ClearButtonText;
+
+            ConfigureServiceAdapter(view);
+            ConfigureReactive();
+
+            new EBinding
+            {
+                () => _regionChoice.Text == ViewModel.RegionChoiseText,
+                () => applyButton.Enabled == ViewModel.IsApplyEnabled,
+                { _regionChoice, nameof(View.Click), ViewModel.NavigateToRegions },
+                { _supermarketButton, nameof(View.Click), () => ViewModel.SetStoreType(StoreType.Supermarket) },
+                { _gipermarketButton, nameof(View.Click), () => ViewModel.SetStoreType(StoreType.Gipermarket) },
+                { allServicesButton, nameof(View.Click), ViewModel.NavigateToServices },
+                { applyButton, nameof(View.Click), ViewModel.ApplyFilterThenDissmiss },
+                { clearButton, nameof(View.Click), ViewModel.ClearFilter },
+            }.AutoDisposeOnDestroy(ViewLifecycleOwner);
+
+            ViewModel.RestoreFilter();
+        }
+
         private void ConfigureServiceAdapter(View view)
         {
             var recyclerView = view.FindViewById<AndroidX.RecyclerView.Widget.RecyclerView>(Resource.Id.storeServicesList);

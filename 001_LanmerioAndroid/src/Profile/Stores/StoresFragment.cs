@@ -320,11 +320,7 @@ internal sealed class StoresFragment : BaseToolbarFragment<StoresViewModel>, IMa
         // on the back stack so Back shows this screen again with its state kept.
         ParentFragmentManager.BeginTransaction()
                              .Hide(this)
-                             .Add<StoreDetailsFragment>(
-                                  ParentFragment,
-                                  parameter.ToNavBundle(),
-                                  null,
-                                  Resource.Id.fragment_container)
+                             .Add<StoreDetailsFragment>(this, parameter.ToNavBundle())
                              .AddToBackStack(null)
                              .Commit();
     }
