@@ -79,7 +79,7 @@ namespace Lanmerio.Android.Profile
 
             var viewSwitch = new VisibilitySwitch<SubscriptionsViewModel.VisualState>(ViewModel.State)
             {
-                { SubscriptionsViewModel.VisualState.List, loadingView },
+                { SubscriptionsViewModel.VisualState.List, recyclerView },
                 { SubscriptionsViewModel.VisualState.Loading, fullScreenLoader },
                 { SubscriptionsViewModel.VisualState.Error, errorCell },
             };
