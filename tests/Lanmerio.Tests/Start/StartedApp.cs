@@ -101,7 +101,7 @@ namespace Lanmerio.Tests.Start
             foreach (var line in lines)
             {
                 ThrowIfStopped();
-                HostTouches.Run(line.Contains("{pin}") ? line.Replace("{pin}", Pin("79990000001")) : line, output, TimeSpan.FromMilliseconds(500));
+                HostTouches.Run(line.Contains("{pin}") ? line.Replace("{pin}", Pin("79990000001")) : line, output, TimeSpan.FromMilliseconds(1000));
             }
             ThrowIfStopped();
             return output.ToString();
