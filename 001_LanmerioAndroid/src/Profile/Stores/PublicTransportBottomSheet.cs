@@ -17,5 +17,12 @@ namespace Lanmerio.Android.Profile.Stores
 
         public override int Theme => Resource.Style.PopupStoreTheme;
         protected override int LayoutId => Resource.Layout.public_transport_bottom_sheet_layout;
+
+        public override void OnViewCreated(global::Android.Views.View view, global::Android.OS.Bundle? savedInstanceState)
+        {
+            base.OnViewCreated(view, savedInstanceState);
+
+            view.FindViewById<global::Android.Widget.TextView>(Resource.Id.publicTransportDescription)!.Text = ViewModel.Description;
+        }
     }
 }

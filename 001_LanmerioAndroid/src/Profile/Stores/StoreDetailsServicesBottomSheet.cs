@@ -28,6 +28,29 @@ namespace Lanmerio.Android.Profile.Stores
         
         public override int Theme => Resource.Style.AppDialogTheme;
 
+        public override void OnViewCreated(global::Android.Views.View view, global::Android.OS.Bundle? savedInstanceState)
+        {
+            base.OnViewCreated(view, savedInstanceState);
+
+            var titleLabel = view.FindViewById<TextView>(Resource.Id.storeServicesTitle)!;
+            var closeButton = view.FindViewById<Button>(Resource.Id.storeServicesCloseButton)!;
+            var servicesList = view.FindViewById<AndroidX.RecyclerView.Widget.RecyclerView>(Resource.Id.storeServicesRecyclerView)!;
+
+            closeButton.Text = ViewModel.CloseButtonText;
+            servicesList.SetAdapter(new ObservableRecyclerAdapter<StoreDetailsServicesItemViewModel, CachingViewHolder>
+            {
+                CellLayoutId = Resource.Layout.store_details_services_bottom_sheet_item,
+                DataSource = ViewModel.Services,
+                BindViewHolderDelegate = OnBindService
+            });
+
+            new EBind.EBinding
+            {
+                () => titleLabel.Text == ViewModel.TitleText,
+                { closeButton, nameof(global::Android.Views.View.Click), Dismiss },
+            }.AutoDisposeOnDestroy(ViewLifecycleOwner);
+        }
+
         private void OnBindService(CachingViewHolder vh, StoreDetailsServicesItemViewModel vm, int pos, CompositeDisposable disposable)
         {
             var nameTextView = vh.FindCachedView<TextView>(Resource.Id.storeServiceNameTextView);
