@@ -12,15 +12,29 @@ namespace Lanmerio.Tests.Loyalty
 
         public LoyaltyJobsTests()
         {
-            // Home's onboarding and its card tour come first, as a person sees them.
             _app.SignIn();
-            _app.WaitForText("onboardings_button");
-            _app.Touch("tap onboardings_button");
-            _app.WaitForText("tooltip_skip");
-            _app.Touch("tap tooltip_skip");
+            CloseHomePopups(_app);
         }
 
         public void Dispose() => _app.Dispose();
+
+        /// <summary>Home's onboarding, when it comes, and then its card tour are closed, as a person closes them.</summary>
+        internal static void CloseHomePopups(StartedApp app)
+        {
+            var end = System.DateTime.UtcNow + StartedApp.Timeout;
+            while (System.DateTime.UtcNow < end)
+            {
+                var screen = app.Touch("screen");
+                if (screen.Contains("tooltip_skip"))
+                {
+                    app.Touch("tap tooltip_skip");
+                    return;
+                }
+                if (screen.Contains("onboardings_button"))
+                    app.Touch("tap onboardings_button");
+                System.Threading.Thread.Sleep(200);
+            }
+        }
 
         [Fact]
         public void TheLoyaltyTabShowsTheCardAndGivesPointsToCharityWithinTheBalance()
@@ -36,6 +50,33 @@ namespace Lanmerio.Tests.Loyalty
 
             _app.Touch("type outlinedTextInput_inputEditText 100", "tap transfer_button", "tap android:button1");
             Assert.Contains("У вас осталось 1150 баллов", _app.WaitForText("Перевод выполнен успешно"));
+        }
+
+        [Fact]
+        public void TheCardCodeOpensTheCardDetailsWhereTheCardIsBlocked()
+        {
+            _app.Touch("tap cashback_tabbar_item");
+            _app.WaitForText("\"1250,00\"");
+
+            _app.Touch("tap 2775000000000017");
+            Assert.Contains("card_number TextView \"2775 0000 0000 0017\"", _app.WaitForText("Преимущества вашей карты"));
+
+            _app.Touch("tap advantages_button");
+            _app.WaitForText("block_card_button");
+            _app.Touch("tap block_card_button", "tap block_button", "tap android:button1");
+            _app.WaitForText("Ваша карта успешно заблокирована.");
+        }
+
+        [Fact]
+        public void TheBurningPointsNoteOpensThePointsExpiration()
+        {
+            _app.Touch("tap cashback_tabbar_item");
+            _app.WaitForText("Потратьте 125 баллов до 12 января");
+
+            _app.Touch("tap \"Потратьте 125\"");
+            var expiration = _app.WaitForText("Срок действия баллов");
+            Assert.Contains("\"12 Января\"", expiration);
+            Assert.Contains("\"125,00\"", expiration);
         }
 
         [Fact]

@@ -1,6 +1,5 @@
 using Android.App;
 using Android.Views;
-using Android.Widget;
 using Lanmerio.Tests.Core;
 using Lanmerio.Tests.Start;
 using Xunit;
@@ -16,12 +15,9 @@ namespace Lanmerio.Tests.Profile
 
         public ProfileJobsTests()
         {
-            // Home's onboarding and its card tour come first, as a person sees them.
             _app.SignIn();
-            _app.WaitForText("onboardings_button");
-            _app.Touch("tap onboardings_button");
-            _app.WaitForText("tooltip_skip");
-            _app.Touch("tap tooltip_skip", "tap profile_tabbar_item");
+            Loyalty.LoyaltyJobsTests.CloseHomePopups(_app);
+            _app.Touch("tap profile_tabbar_item");
         }
 
         public void Dispose() => _app.Dispose();
@@ -51,13 +47,29 @@ namespace Lanmerio.Tests.Profile
             _app.Touch("tap userDataView");
             Assert.Contains("\"14.05.1990\"", _app.WaitForText("\"anna@example.org\""));
 
-            TypeEmail("anna@");
+            _app.Touch("type default_textinputedittext 5 anna@");
             Assert.False(SaveEnabled());
-            TypeEmail("anna@example.com");
+            _app.Touch("type default_textinputedittext 5 anna@example.com");
             Assert.True(SaveEnabled());
 
             _app.Touch("tap card_subscription");
             Assert.Contains("subscriptions_list RecyclerView Visible", _app.WaitForText("Настройка уведомлений"));
+        }
+
+        [Fact]
+        public void TheStoresAreListedFilteredAndShownInDetail()
+        {
+            _app.Touch("tap storeView");
+            Assert.Contains("Ланмерио Южный", _app.WaitForText("Ланмерио Центральный"));
+
+            // The stand-in's stores are all hypermarkets.
+            _app.Touch("tap store_fragment_filter", "tap supermarket_button", "tap apply_button");
+            Assert.DoesNotContain("Ланмерио Южный", _app.WaitForText("store_fragment_empty View Visible"));
+
+            _app.Touch("tap store_fragment_filter", "tap clear_button", "back");
+            _app.WaitForText("Ланмерио Южный");
+            _app.Touch("tap store_name 2");
+            Assert.Contains("store_details_address_text TextView \"Москва, Варшавское ш., 87\"", _app.WaitForText("store_details_name TextView \"Ланмерио Южный\""));
         }
 
         [Fact]
@@ -68,13 +80,6 @@ namespace Lanmerio.Tests.Profile
             _app.Touch("tap android:button1");
             _app.WaitForText("auth_or_register_sign_button");
         }
-
-        private void TypeEmail(string text) => _app.OnMain(() =>
-        {
-            var field = AndroidHost.CurrentActivity.Window.DecorView.FindViewById(Resource.Id.email_field);
-            field.FindViewById<TextView>(Resource.Id.default_textinputedittext).Type(text);
-            return true;
-        });
 
         private bool SaveEnabled() => _app.OnMain(() =>
             AndroidHost.CurrentActivity.Window.DecorView.FindViewById<View>(Resource.Id.save_changes_button).Enabled);
