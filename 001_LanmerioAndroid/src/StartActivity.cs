@@ -44,7 +44,7 @@ namespace Lanmerio.Android
     [IntentFilter(new []{ Intent.ActionView },
         AutoVerify = true,
         Categories = new[] { Intent.CategoryDefault, Intent.CategoryBrowsable },
-        DataSchemes = new [] { "lanmerio_2" })]
+        DataSchemes = new [] { "lanmerio" })]
     [IntentFilter(new []{ Intent.ActionView },
         AutoVerify = true,
         Categories = new[] { Intent.CategoryDefault, Intent.CategoryBrowsable },
@@ -191,6 +191,7 @@ namespace Lanmerio.Android
                 : vm.LoyaltyCardSubText;
             
             qrCodeImageView.Visibility = ViewStates.Visible;
+            qrCodeText.Text = qrCode;
             qrCodeText.Visibility = ViewStates.Visible;
             qrCodeSubText.Visibility = ViewStates.Visible;
             

@@ -1,5 +1,6 @@
 using System;
 using System.Reactive;
+using Android.Content;
 using Android.OS;
 using Android.Views;
 using Android.Widget;
@@ -17,6 +18,8 @@ namespace Lanmerio.Android.Authorization;
 /// </summary>
 internal class AuthOrRegisterFragment : BaseFragment<AuthOrRegisterViewModel>
 {
+    private const int ShowCatalogRequestCode = 1;
+
     protected override int LayoutId => Resource.Layout.fragment_auth_or_register;
 
     public AuthOrRegisterFragment(Func<AuthOrRegisterViewModel.Parameter, AuthOrRegisterViewModel> newViewModel)
@@ -38,12 +41,14 @@ internal class AuthOrRegisterFragment : BaseFragment<AuthOrRegisterViewModel>
         var signButton = view.FindViewById<Button>(Resource.Id.auth_or_register_sign_button);
         var registerDescription = view.FindViewById<TextView>(Resource.Id.auth_or_register_register_description);
         var registerButton = view.FindViewById<Button>(Resource.Id.auth_or_register_register_button);
+        var showCatalogButton = view.FindViewById<Button>(Resource.Id.auth_or_register_show_catalog_button);
 
         underLogoText.Text = ViewModel.UnderLogoText;
         loginDescription.Text = ViewModel.LoginDescription;
         signButton.Text = ViewModel.SignButton;
         registerDescription.Text = ViewModel.RegisterDescription;
         registerButton.Text = ViewModel.RegisterButton;
+        showCatalogButton.Text = ViewModel.ShowCatalogButton;
 
         var parent = ParentFragment as IToolbarContainer;
 
@@ -51,7 +56,8 @@ internal class AuthOrRegisterFragment : BaseFragment<AuthOrRegisterViewModel>
         {
             () => SetTitle(parent, ViewModel.State),
             { signButton, nameof(Button.Click), ViewModel.SignClicked },
-            { registerButton, nameof(Button.Click), ViewModel.RegistrationClicked }
+            { registerButton, nameof(Button.Click), ViewModel.RegistrationClicked },
+            { showCatalogButton, nameof(Button.Click), OpenCatalog }
         }.AutoDisposeOnDestroy(ViewLifecycleOwner);
     }
 
@@ -59,6 +65,20 @@ internal class AuthOrRegisterFragment : BaseFragment<AuthOrRegisterViewModel>
     {
         if (parent != null)
             parent.Title = state == AuthOrRegisterViewModel.VisualState.NotAuth ? ViewModel.NotAuthTitle : ViewModel.Title;
+    }
+
+    /// <summary>
+    /// The guest catalogue answers with the state the sheet is to show when the guest comes back to
+    /// sign in.
+    /// </summary>
+    private void OpenCatalog() =>
+        StartActivityForResult(new Intent(RequireContext(), typeof(MainNotAuthActivity)), ShowCatalogRequestCode);
+
+    public override void OnActivityResult(int requestCode, int resultCode, Intent data)
+    {
+        base.OnActivityResult(requestCode, resultCode, data);
+        if (requestCode == ShowCatalogRequestCode && resultCode == (int)global::Android.App.Result.Ok)
+            ViewModel.ChangeStateFromResult(data.GetIntExtra("stateCode", 0));
     }
 
     private void OpenLogin(LoginViewModel.Parameter parameter)

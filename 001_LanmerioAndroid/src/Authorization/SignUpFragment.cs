@@ -6,7 +6,9 @@ using Android.Views;
 using Android.Widget;
 using Lanmerio.Android.Authorization.Login;
 using Lanmerio.Android.Base;
+using Lanmerio.Android.Common.UiUtils;
 using Lanmerio.Android.Extensions;
+using Lanmerio.Android.LoyaltyProgram;
 using Lanmerio.Android.SafeEntrance;
 using Lanmerio.Common.InfoPages;
 using Lanmerio.Common.PersonalCabinet.Authorization;
@@ -21,9 +23,10 @@ namespace Lanmerio.Android.Authorization;
 /// The registration form: name, date of birth, gender, e-mail, the plastic card when one is
 /// attached, and the agreements.
 /// </summary>
-internal class SignUpFragment : BaseFragment<SignUpViewModel>, IFragmentResultReceiver<DateTime>
+internal class SignUpFragment : BaseFragment<SignUpViewModel>, IFragmentResultReceiver<DateTime>, IFragmentResultReceiver<string>
 {
     private const int DateOfBirthRequestCode = 1;
+    private const int CardScannerRequestCode = 2;
 
     protected override int LayoutId => Resource.Layout.fragment_sign_up;
 
@@ -38,6 +41,7 @@ internal class SignUpFragment : BaseFragment<SignUpViewModel>, IFragmentResultRe
         ViewModel.OnLoginByEmailCommand.SafeSubscribe(OpenLogin, this);
         ViewModel.RestartAuthCommand.SafeSubscribe(RestartAuth, this);
         ViewModel.NavigateToAskForExtraSafeCommand.SafeSubscribe(OpenAskForExtraSafe, this);
+        ViewModel.OpenCardScannerCommand.SafeSubscribe(OpenCardScanner, this);
     }
 
     public override void OnViewCreated(View view, Bundle savedInstanceState)
@@ -90,6 +94,7 @@ internal class SignUpFragment : BaseFragment<SignUpViewModel>, IFragmentResultRe
         personalDataCheck.AddLinkedText(ViewModel.PersonalDataProcessingPolicyString);
         legalText.AddLinkedText(ViewModel.LegalString);
         signUpButton.Text = ViewModel.SignUpButtonTitle;
+        cardNumberLayout.SetEndIconOnClickListener(new ViewOnClickListener(_ => ViewModel.OnOpenCardScanner()));
 
         new EBinding
         {
@@ -126,6 +131,22 @@ internal class SignUpFragment : BaseFragment<SignUpViewModel>, IFragmentResultRe
     {
         if (requestCode == DateOfBirthRequestCode && value != DateTime.MinValue)
             ViewModel.OnDateOfBirthSelected(value);
+    }
+
+    /// <summary>
+    /// The scanner answers an empty text when it is closed without a card.
+    /// </summary>
+    public void OnResult(int requestCode, string value)
+    {
+        if (requestCode == CardScannerRequestCode && !string.IsNullOrEmpty(value))
+            ViewModel.CardNumberText = value;
+    }
+
+    private void OpenCardScanner(Unit unit)
+    {
+        var scanner = ParentFragmentManager.FragmentFactory.Instantiate<CardScannerDialogFragment>();
+        scanner.SetTargetFragment(this, CardScannerRequestCode);
+        scanner.Show(ParentFragmentManager, null);
     }
 
     private void OpenInfoPage(InfoPageViewModel.Parameter parameter)

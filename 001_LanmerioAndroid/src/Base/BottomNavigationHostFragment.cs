@@ -13,7 +13,10 @@ using AndroidX.Lifecycle;
 using Lanmerio.Android.Authorization;
 using Lanmerio.Android.Extensions;
 using Lanmerio.Common.Base;
+using Lanmerio.Common.DependencyInjection;
+using Lanmerio.Common.Navigation;
 using Lanmerio.Common.Helpers;
+using DryIoc;
 using EBind;
 using Google.Android.Material.Badge;
 using Google.Android.Material.BottomNavigation;
@@ -215,6 +218,14 @@ class BottomNavigationHostFragment : BaseFragment<BottomNavigationViewModel>
             },
             h => { _bottomNavigation.ItemSelected -= h; }
         ).AutoDispose(ViewLifecycleOwner, Lifecycle.Event.OnDestroy);
+    }
+
+    public override void OnResume()
+    {
+        base.OnResume();
+        // A screen asked for before the tabs were up (a link at start, a screen that waited for
+        // sign-in) opens once they are.
+        DI.ResolverBecauseConstructorInjectionIsNotPossible.Resolve<INavigationService>().ReadyForDelayedNavigation();
     }
 
     private void ToogleCahshbackItem(bool isCashbackDisabled) =>

@@ -197,7 +197,7 @@ internal class UnauthorizedCatalogFragment : BaseToolbarFragment<CatalogViewMode
         ParentFragmentManager
             .BeginTransaction()
             .Hide(this)
-            .Add<CategoryFragment>(ParentFragment!, parameter.ToNavBundle(), null, Resource.Id.nav_main_host)
+            .Add<CategoryFragment>(ParentFragment!, parameter.ToNavBundle(), null, Resource.Id.catalog_container)
             .AddToBackStack(null)
             .Commit();
     }
@@ -207,7 +207,7 @@ internal class UnauthorizedCatalogFragment : BaseToolbarFragment<CatalogViewMode
         ParentFragmentManager
             .BeginTransaction()
             .Hide(this)
-            .Add<ProductsFragment>(ParentFragment!, parameter.ToNavBundle(), null, Resource.Id.nav_main_host)
+            .Add<ProductsFragment>(ParentFragment!, parameter.ToNavBundle(), null, Resource.Id.catalog_container)
             .AddToBackStack(null)
             .Commit();
     }
@@ -219,7 +219,7 @@ internal class UnauthorizedCatalogFragment : BaseToolbarFragment<CatalogViewMode
     {
         ParentFragmentManager
             .BeginTransaction()
-            .Add<SearchProductsResultFragment>(this, null, null, Resource.Id.nav_main_host)
+            .Add<SearchProductsResultFragment>(this, null, null, Resource.Id.catalog_container)
             .AddToBackStack(null)
             .Commit();
     }

@@ -39,6 +39,8 @@ namespace Lanmerio.Android.SafeEntrance
         {
             base.OnCreate(savedInstanceState);
 
+            ViewModel.CloseCommand.SafeSubscribe(_ => TryCloseAndPassControlToCaller(), this);
+
             // Every back press is intercepted, so the system never pops this page on its own.
             _backPressCallback = RequireActivity().OnBackPressedDispatcher.AddCallback(this, () => { TryCloseAndPassControlToCaller(); });
         }
@@ -54,7 +56,14 @@ namespace Lanmerio.Android.SafeEntrance
             _errorLabel = view.FindViewById<TextView>(Resource.Id.error_text_view);
 
             title.Text = ViewModel.Title;
-            description.Text = ViewModel.Description;
+
+            // The second step changes the description and subtitle; a mismatch shows the error text.
+            new EBind.EBinding
+            {
+                () => description.Text == ViewModel.Description,
+                () => _subtitle.Text == ViewModel.Subtitle,
+                () => _errorLabel.Text == ViewModel.EnteredWrongPinCode,
+            }.AutoDispose(ViewLifecycleOwner);
 
             _pinArea.OnNumberClicked += (_, i) => ViewModel.AddPinCodeDigit(i);
             _pinArea.OnDeleteNumberClicked += (_, __) => ViewModel.RemovePinCodeDigit();

@@ -7,6 +7,7 @@ using CSharpFunctionalExtensions;
 using System.Reactive;
 using Lanmerio.Common.Extensions;
 using Lanmerio.Common.Base.Errors;
+using Lanmerio.Common.PersonalCabinet.Errors;
 
 namespace Lanmerio.Common.PersonalCabinet;
 
@@ -42,10 +43,11 @@ public class PersonalCabinetService : IPersonalCabinetService
         var apiResult = await _requestExecutor.Execute(t => _api.GetProfile(token80, t))
             .ConfigureAwait(false);
         // The null check runs before Map, so ToProfileModel never sees a null reply. A missing
-        // body becomes an ApiContractError and goes through the same error mapping.
+        // body becomes an ApiContractError and goes through the same error mapping; a token the
+        // server refuses (401) is an expired session.
         return apiResult.
             Ensure(p=> p is not null , new ApiContractError())
-            .Map(dto => dto.ToProfileModel(), err => err.ToBaseDomainError());
+            .Map(dto => dto.ToProfileModel(), err => err is UnsuccessfulStatusCodeError { StatusCode: System.Net.HttpStatusCode.Unauthorized } ? new SessionExpiredError() : err.ToBaseDomainError());
     }
     
     public async Task<Result<SubscriptionsListModel, DomainError>> GetSubscriptionTypes (string token80)

@@ -53,10 +53,10 @@ namespace Lanmerio.Common.UniversalLinks
         /// </summary>
         private List<string> _supportedHosts = new List<string>
         {
-            "mlnk.lanmerio.example",
-            "mlnks.lanmerio.example",
-            "test.mlnk.lanmerio.example",
-            "test.mlnks.lanmerio.example"
+            "mlnk.shop.example",
+            "mlnks.shop.example",
+            "test.mlnk.shop.example",
+            "test.mlnks.shop.example"
         };
 
         public UniversalLinksService(INavigationService navigationService, ICategoryRepository categoryRepository, IProductsManager productsManager, IEcomContext ecomContext, IUserContext userContext, IInfoPagesRepository infoPagesRepository, ILoyaltyManager loyaltyManager, ICashbackCacheService cashbackCacheService, IDataBroker dataBroker, UniversalLinkLoader universalLinkLoader)

@@ -98,7 +98,7 @@ namespace Lanmerio.Tests.SignIn
             Assert.False(links.ShouldHandleLink("https://other.example/store?id=42"));
             Assert.True(links.ShouldHandleLink("lanmerio://store?id=42"));
             await links.HandleLink("lanmerio://store?id=42");
-            await links.HandleLink("https://mlnk.lanmerio.example/promotion/?id=7");
+            await links.HandleLink("https://mlnk.shop.example/promotion/?id=7");
 
             Assert.Equal(typeof(StoreDetailsViewModel), app.Navigation.Opened[0].Screen);
             Assert.Equal(42, ((StoreDetailsViewModel.Parameter)app.Navigation.Opened[0].Parameter).StoreId);

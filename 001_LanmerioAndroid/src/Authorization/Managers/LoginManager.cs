@@ -38,15 +38,21 @@ public class LoginManager : ILoginManager
         {
             var launchState = displayOnboardings ? LoginActivityLaunchState.FirstTime : LoginActivityLaunchState.SkipOnboarding;
         
-            var intent = LoginActivity.GetLaunchIntent(Platform.CurrentActivity, launchState);
+            var activity = Platform.CurrentActivity;
+            var intent = LoginActivity.GetLaunchIntent(activity, launchState);
         
             // ClearTop with NewTask drops activities above an existing login instance, and the
             // current activity is finished so Back does not return to it.
             intent.AddFlags(ActivityFlags.ClearTop);
             intent.AddFlags(ActivityFlags.NewTask);
         
-            Platform.CurrentActivity.StartActivity(intent);
-            Platform.CurrentActivity.Finish();
+            // The caller may be off the main thread; the activity that starts the login screen is
+            // the one finished.
+            MainThread.BeginInvokeOnMainThread(() =>
+            {
+                activity.StartActivity(intent);
+                activity.Finish();
+            });
         }
 
         DoResetSearchStateAsync().SafeFireAndForget();

@@ -42,9 +42,9 @@ public class VerifyPinViewModel : ScreenViewModel, ISmsRetrieverListener
 
     public class Parameter
     {
-        public Parameter(CameFrom cameFrom, string phone, UserEmailCredentionals userEmailCredentionals, string title)
+        public Parameter(CameFrom from, string phone, UserEmailCredentionals userEmailCredentionals, string title)
         {
-            From = cameFrom;
+            From = from;
             Phone = phone;
             UserEmailCredentionals = userEmailCredentionals;
             Title = title;
@@ -250,7 +250,7 @@ public class VerifyPinViewModel : ScreenViewModel, ISmsRetrieverListener
         _pinRetryFreezeManager.OnPinRequested(_parameter.Phone);
 
         // Registering a phone that already has an account leads to that account instead.
-        if (_parameter.From == CameFrom.Register && result.Value == (int)PhoneStatus.Registered)
+        if (_parameter.From == CameFrom.Register && !_userContext.IsJustRegistered)
         {
             OpenAlreadyRegisteredScreenCommand.Trigger(new AlreadyRegisteredViewModel.Parameter(_parameter.Phone));
             return;
