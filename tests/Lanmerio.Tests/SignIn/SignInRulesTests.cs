@@ -14,6 +14,8 @@ using Lanmerio.Common.PersonalCabinet.DomainModels;
 using Lanmerio.Common.Profile.Stores;
 using Lanmerio.Common.Promotions;
 using Lanmerio.Common.SafeEntrance.Managers;
+using Lanmerio.Common.PersonalCabinet.Errors;
+using Lanmerio.Common.PersonalCabinet.Interactors;
 using Lanmerio.Common.UniversalLinks;
 using Lanmerio.Common.Vpn;
 using Lanmerio.Tests.Core;
@@ -44,6 +46,18 @@ namespace Lanmerio.Tests.SignIn
             Assert.Equal(3, safeEntrance.NumberOfPinCodeReEnters);
             Assert.Contains(app.Backend.Requests, r => r.Contains("/clientauth/logout"));
             Assert.Equal(1, app.Restart.Count);
+        }
+
+        [Fact]
+        public async Task A_token_the_server_refuses_at_the_start_s_profile_sync_is_an_expired_session()
+        {
+            var app = new TestApp();
+            await app.Resolve<ITokenService>().SaveToken(new TokenModel("token80", TokenLevel.L80));
+            app.Backend.Answer("/clientprofile/profile", HttpStatusCode.Unauthorized, "{\"error\":401,\"Msg\":\"token is unknown or expired\"}");
+
+            var sync = await app.Resolve<ProfileInteractor>().SyncProfile();
+
+            Assert.IsType<SessionExpiredError>(sync.Error);
         }
 
         [Fact]
