@@ -264,7 +264,8 @@ namespace AndroidX.AppCompat.Widget
     [Register("androidx/appcompat/widget/SearchView")]
     public class SearchView : LinearLayoutCompat
     {
-        private string _query = string.Empty;
+        private AppCompatAutoCompleteTextView _searchText;
+        private string _oldQuery = string.Empty;
 
         public SearchView(Context context) : base(context)
         {
@@ -287,16 +288,40 @@ namespace AndroidX.AppCompat.Widget
         {
         }
 
-        private void Init(Context context) =>
-            AddView(new EditText(context) { Id = AndroidX.AppCompat.Resource.Id.search_src_text });
+        /// <summary>
+        /// The views of AppCompat's search layout that the code looks up: the magnifier and the query field
+        /// (an auto-complete field with the search action key). Typing raises QueryTextChange when the text
+        /// differs from the last; the action key submits.
+        /// </summary>
+        private void Init(Context context)
+        {
+            AddView(new ImageView(context) { Id = AndroidX.AppCompat.Resource.Id.search_mag_icon });
+            _searchText = new AppCompatAutoCompleteTextView(context) { Id = AndroidX.AppCompat.Resource.Id.search_src_text, ImeOptions = Android.Views.InputMethods.ImeAction.Search };
+            _searchText.TextChanged += (sender, e) =>
+            {
+                if (_searchText.Text != _oldQuery)
+                    QueryTextChange?.Invoke(this, new QueryTextChangeEventArgs(true, _searchText.Text));
+                _oldQuery = _searchText.Text;
+            };
+            _searchText.SetOnEditorActionListener(new SubmitListener(this));
+            AddView(_searchText);
+        }
 
-        public string Query => _query;
+        public string Query => _searchText.Text;
 
-        public string QueryHint { get; set; }
+        public string QueryHint
+        {
+            get => _searchText.Hint;
+            set => _searchText.Hint = value;
+        }
 
         public bool Iconified { get; set; } = true;
 
-        public Android.Views.InputMethods.ImeAction ImeOptions { get; set; }
+        public Android.Views.InputMethods.ImeAction ImeOptions
+        {
+            get => _searchText.ImeOptions;
+            set => _searchText.ImeOptions = value;
+        }
 
         public event EventHandler<QueryTextChangeEventArgs> QueryTextChange;
 
@@ -306,12 +331,29 @@ namespace AndroidX.AppCompat.Widget
 
         public void SetQuery(string query, bool submit)
         {
-            _query = query ?? string.Empty;
-            if (FindViewById<EditText>(AndroidX.AppCompat.Resource.Id.search_src_text) is EditText text && text.Text != _query)
-                text.Text = _query;
-            QueryTextChange?.Invoke(this, new QueryTextChangeEventArgs(false, _query));
+            _searchText.Text = query;
             if (submit)
-                QueryTextSubmit?.Invoke(this, new QueryTextSubmitEventArgs(false, _query));
+                SubmitQuery();
+        }
+
+        /// <summary>A query with more than spaces in it is submitted.</summary>
+        private void SubmitQuery()
+        {
+            if (Query.Trim().Length > 0)
+                QueryTextSubmit?.Invoke(this, new QueryTextSubmitEventArgs(true, Query));
+        }
+
+        private sealed class SubmitListener : Java.Lang.Object, TextView.IOnEditorActionListener
+        {
+            private readonly SearchView _searchView;
+
+            public SubmitListener(SearchView searchView) => _searchView = searchView;
+
+            public bool OnEditorAction(TextView v, Android.Views.InputMethods.ImeAction actionId, KeyEvent e)
+            {
+                _searchView.SubmitQuery();
+                return true;
+            }
         }
 
         public class QueryTextChangeEventArgs : EventArgs
@@ -352,14 +394,17 @@ namespace AndroidX.AppCompat.Widget
 
 namespace AndroidX.AppCompat
 {
-    /// <summary>Stand-in for AppCompat's own resource ids (androidx.appcompat.R).</summary>
+    /// <summary>Stand-in for AppCompat's own resource ids (androidx.appcompat.R): on a device a library's ids are
+    /// the app's, so a name the app's resources give an id takes that id, else AppCompat's.</summary>
     public sealed class Resource
     {
         public sealed class Id
         {
-            public const int action_bar_title = 2131361850;
-            public const int search_src_text = 2131362555;
-            public const int search_mag_icon = 2131362553;
+            public static readonly int action_bar_title = AppId("action_bar_title", 2131361850);
+            public static readonly int search_src_text = AppId("search_src_text", 2131362555);
+            public static readonly int search_mag_icon = AppId("search_mag_icon", 2131362553);
+
+            private static int AppId(string name, int id) => Android.Content.Res.ResourceTable.GetId("id", name) is var app and not 0 ? app : id;
         }
     }
 }

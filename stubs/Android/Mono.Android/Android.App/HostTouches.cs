@@ -10,7 +10,7 @@
 //                                 it through its window and parents (a link in its text takes them); when
 //                                 nothing takes them, its click, else its nearest parent's that takes clicks
 //   type <view> [n] <text>        typing the text into the n-th such view
-//   submit <view>                 the keyboard's action key on that field
+//   submit <view> [n]             the keyboard's action key on the n-th such field
 //   back                          the back button
 //   screen                        the views on the screen: id name, type, text (a field's error, what a web
 //                                 view loaded), visibility
@@ -128,7 +128,7 @@ namespace Android.App
                     // type's n comes before its text: "type name 2 text"; a lone number is the text.
                     var nth = parts[2].Split(' ', 2);
                     var typedNth = parts[0] == "type" && nth.Length > 1 && int.TryParse(nth[0], out _);
-                    var n = parts[0] == "tap" && int.TryParse(parts[2], out var number) ? number : typedNth ? int.Parse(nth[0]) : 1;
+                    var n = parts[0] != "type" && int.TryParse(parts[2], out var number) ? number : typedNth ? int.Parse(nth[0]) : 1;
                     var (view, at) = Find(parts[1], n - 1);
                     if (view == null)
                     {
@@ -146,7 +146,7 @@ namespace Android.App
                         text.OnEditorAction(text.ImeOptions != ImeAction.Unspecified ? text.ImeOptions : ImeAction.Done);
                     return true;
                 default:
-                    output.WriteLine("[Android] touches: tap <view> [n] | type <view> [n] <text> | submit <view> | back | screen | quit");
+                    output.WriteLine("[Android] touches: tap <view> [n] | type <view> [n] <text> | submit <view> [n] | back | screen | quit");
                     return true;
             }
         }

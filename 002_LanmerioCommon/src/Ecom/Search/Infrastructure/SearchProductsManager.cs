@@ -91,7 +91,7 @@ namespace Lanmerio.Common.Ecom.Search.Infrastructure
 		/// Parameters are passed on by name order: this overload takes sendAnalytics before
 		/// saveQuery, while the private method takes saveQuery first.
 		/// </summary>
-		public Task<Result<SearchProducts, DomainError>> ProductsBySearchQuery(string query, string categoryCode, bool sendAnalytics, bool saveQuery) => ProductsBySearchQuery(query, categoryCode, saveQuery, sendAnalytics);
+		public Task<Result<SearchProducts, DomainError>> ProductsBySearchQuery(string query, string categoryCode, bool sendAnalytics, bool saveQuery) => ProductsBySearchQuery(query, categoryCode, saveQuery, sendAnalytics, null);
 
 		async Task<Result<SearchProducts, DomainError>> ProductsBySearchQuery(string query, string categoryCode, bool saveQuery, bool sendAnalytics, bool? isAdult = null)
 		{
