@@ -1,0 +1,24 @@
+using Lanmerio.Tests.Core;
+using Lanmerio.Tests.Start;
+using Xunit;
+
+namespace Lanmerio.Tests.Catalog
+{
+    /// <summary>The catalogue search, in an app started as the host starts it.</summary>
+    [Collection(AppCollection.Name)]
+    public sealed class SearchJobTests : System.IDisposable
+    {
+        private readonly StartedApp _app = new();
+
+        public void Dispose() => _app.Dispose();
+
+        [Fact]
+        public void AQueryTypedAndSubmittedShowsTheProductsFound()
+        {
+            _app.SignIn();
+            _app.Touch("tap onboardings_button", "tap \"Понятно\"", "tap catalog_tabbar_item", "tap search_view",
+                "type search_src_text 2 Молоко", "submit search_src_text 2");
+            Assert.Contains("title_text TextView \"Молоко 3,2% 1 л\"", _app.WaitForText("Молоко 3,2% 1 л"));
+        }
+    }
+}
