@@ -16,6 +16,8 @@ namespace Lanmerio.Tests.Start
     /// The app started once as stubs/AndroidHost starts it: the backend stand-in on a free loopback port,
     /// LANMERIO_BACKEND_URL and a fresh LANMERIO_DATA_DIR set first, HOME under the app data folder, then
     /// App.OnCreate (StartApplication) and StartActivity (LaunchMain) on a main thread that runs the main loop.
+    /// The backend's test controls given are sent before the app starts; when the app restarts itself, Android
+    /// starts it again on the same main loop (AndroidHost.EndProcess), so the test goes on.
     /// </summary>
     public sealed class StartedApp : IDisposable
     {
@@ -32,9 +34,11 @@ namespace Lanmerio.Tests.Start
         public WebApplication Backend { get; }
         public string DataDir { get; }
 
-        public StartedApp()
+        public StartedApp(params string[] backendControls)
         {
             Backend = BackendHost.Start("http://127.0.0.1:0");
+            foreach (var control in backendControls)
+                Control(control);
             DataDir = Path.Combine(Path.GetTempPath(), "lanmerio-start-" + Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable("LANMERIO_BACKEND_URL", BackendHost.Addresses(Backend).First().TrimEnd('/'));
             Environment.SetEnvironmentVariable("LANMERIO_DATA_DIR", DataDir);
@@ -138,6 +142,13 @@ namespace Lanmerio.Tests.Start
                     return "0000";
                 Thread.Sleep(200);
             }
+        }
+
+        /// <summary>Sends a test control to the backend (stubs/Backend/README.md), e.g. "/_test/maintenance/4".</summary>
+        public void Control(string path)
+        {
+            using var client = new System.Net.Http.HttpClient();
+            client.PostAsync(BackendHost.Addresses(Backend).First().TrimEnd('/') + path, null).GetAwaiter().GetResult().EnsureSuccessStatusCode();
         }
 
         /// <summary>Waits (up to <see cref="Timeout"/>) for a screen of that type name to be resumed.</summary>

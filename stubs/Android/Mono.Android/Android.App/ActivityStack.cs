@@ -20,6 +20,9 @@ namespace Android.App
     {
         private static readonly List<Activity> Stack = new List<Activity>();
 
+        /// <summary>The intents started and not yet run.</summary>
+        private static readonly List<Intent> Starting = new List<Intent>();
+
         private const long LauncherUpMillis = 1000;
 
         public static IReadOnlyList<Activity> Activities => Stack;
@@ -36,8 +39,29 @@ namespace Android.App
                 return;
             }
             var caller = from as Activity;
-            Looper.MainLooper.Post(() => DoStart(caller, intent, requestCode));
+            lock (Starting)
+                Starting.Add(intent);
+            Looper.MainLooper.Post(() =>
+            {
+                lock (Starting)
+                    Starting.Remove(intent);
+                DoStart(caller, intent, requestCode);
+            });
         }
+
+        /// <summary>The app's process ends: the intents it started and Android has not run yet.</summary>
+        public static List<Intent> TakeStarting()
+        {
+            lock (Starting)
+            {
+                var starting = Starting.ToList();
+                Starting.Clear();
+                return starting;
+            }
+        }
+
+        /// <summary>The app's process has ended: its activities are gone, with no more calls.</summary>
+        public static void Clear() => Stack.Clear();
 
         private static void DoStart(Activity caller, Intent intent, int requestCode)
         {

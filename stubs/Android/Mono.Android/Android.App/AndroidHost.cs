@@ -7,6 +7,8 @@
 //                                               the main loop (Launch(type) starts a given one);
 //   Looper.Loop() / Looper.RunUntilIdle() / Looper.RunUntil(...)  run the main loop;
 //   AndroidHost.PressBack()                      the back button; CurrentActivity, Activities;
+//   the app's process ending (Runtime.Exit) drops its work, activities and dialogs; Android starts it again
+//   in place (a new Application, its OnCreate) for the activities it started just before, else the main loop ends;
 //   AndroidHost.Navigated                        raised with each activity and fragment that is resumed.
 using System;
 using System.Collections.Generic;
@@ -60,6 +62,11 @@ namespace Android.App
         public static Application StartApplication(Type applicationType)
         {
             Looper.PrepareMainLooper();
+            // A new process: nothing of an earlier one is queued or on the screen.
+            Looper.MainLooper.Remove((_, token) => token != HostTouches.Screen);
+            ActivityStack.Clear();
+            Dialog.Showing.Clear();
+            Microsoft.Maui.ApplicationModel.Platform.Reset();
             var constructor = applicationType.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
             var app = constructor != null
                 ? (Application)constructor.Invoke(null)
@@ -94,6 +101,30 @@ namespace Android.App
             else
                 CurrentActivity?.OnBackPressed();
         });
+
+        /// <summary>
+        /// The app's process ends (Runtime.Exit, JavaSystem.Exit): its queued work goes (the touch screen's
+        /// stays). Android starts the process again for the activities it started just before (a restart: a
+        /// new Application and its OnCreate, then those activities, with the same data); with none, the app
+        /// is closed and the main loop ends.
+        /// </summary>
+        internal static void EndProcess()
+        {
+            var starting = ActivityStack.TakeStarting();
+            Looper.MainLooper.Remove((_, token) => token != HostTouches.Screen);
+            if (starting.Count == 0)
+            {
+                Looper.MainLooper.Quit();
+                return;
+            }
+            Looper.MainLooper.Post(() =>
+            {
+                Console.WriteLine("[Android] the app's process has ended; Android starts it again");
+                StartApplication(Application.Current.GetType());
+                foreach (var intent in starting)
+                    Application.Context.StartActivity(intent);
+            });
+        }
 
         internal static void RaiseNavigated(Java.Lang.Object screen)
         {

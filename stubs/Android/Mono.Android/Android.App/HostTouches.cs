@@ -34,6 +34,9 @@ namespace Android.App
         /// <summary>A touch waits for its view this long.</summary>
         public static TimeSpan ViewWait { get; set; } = TimeSpan.FromSeconds(10);
 
+        /// <summary>Posts the touches to the main loop; its work outlives the app's process (AndroidHost.EndProcess).</summary>
+        internal static readonly Handler Screen = new Handler(Looper.MainLooper);
+
         private static readonly System.Diagnostics.Stopwatch Clock = System.Diagnostics.Stopwatch.StartNew();
         private static long _lastChange;
 
@@ -51,12 +54,11 @@ namespace Android.App
             if (parts[0] == "quit")
                 return false;
             using var done = new ManualResetEventSlim();
-            var handler = new Handler(Looper.MainLooper);
             var until = Clock.Elapsed + ViewWait;
             void Touch()
             {
                 if (!Run(parts, Clock.Elapsed >= until, output))
-                    handler.PostDelayed(Touch, 100);
+                    Screen.PostDelayed(Touch, 100);
                 else
                 {
                     // A touch is a change the next line waits out; it is shown as it runs, as a device's "show taps".
@@ -68,7 +70,7 @@ namespace Android.App
                     done.Set();
                 }
             }
-            handler.Post(Touch);
+            Screen.Post(Touch);
             if (!done.Wait(ViewWait + TimeSpan.FromSeconds(30)))
                 throw new TimeoutException($"the main loop did not run '{line}'");
             return true;

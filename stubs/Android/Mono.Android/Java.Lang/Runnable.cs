@@ -28,8 +28,8 @@ namespace Java.Lang
     public static class JavaSystem
     {
 
-        /// <summary>The process ends, as on the device.</summary>
-        public static void Exit(int status) => Environment.Exit(status);
+        /// <summary>The app's process ends, as on the device (AndroidHost.EndProcess).</summary>
+        public static void Exit(int status) => Android.App.AndroidHost.EndProcess();
     }
 
     [Register("java/lang/Runtime")]
@@ -39,8 +39,8 @@ namespace Java.Lang
 
         public static Runtime GetRuntime() => Instance;
 
-        /// <summary>The process ends, as on the device.</summary>
-        public void Exit(int status) => Environment.Exit(status);
+        /// <summary>The app's process ends, as on the device (AndroidHost.EndProcess).</summary>
+        public void Exit(int status) => Android.App.AndroidHost.EndProcess();
     }
 
     [Register("java/lang/Math")]

@@ -33,6 +33,13 @@ namespace Microsoft.Maui.ApplicationModel
             CurrentActivity = activity;
         }
 
+        /// <summary>The app's process has ended: its activity and its handlers are gone.</summary>
+        internal static void Reset()
+        {
+            CurrentActivity = null;
+            ActivityStateChanged = null;
+        }
+
         /// <summary>Essentials' permission requests wait on this answer; the stand-in's Permissions answer at once.</summary>
         public static void OnRequestPermissionsResult(int requestCode, string[] permissions, Permission[] grantResults)
         {
