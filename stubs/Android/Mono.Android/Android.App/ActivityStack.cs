@@ -3,7 +3,8 @@
 // OnCreate, OnStart, OnResume (the one below is paused, then stopped); Finish and back run the way down
 // (OnPause, OnStop, OnDestroy) and resume the one below. ClearTop / ClearTask / NewTask, the SingleTop /
 // SingleTask launch modes and results for StartActivityForResult behave as on the device. An intent with no
-// activity class (a link, a dialer, a share) is for another app: it is logged.
+// activity class goes to the app's activity whose [IntentFilter] takes its action and data (a link of the
+// app's own); else (a web link, a dialer, a share) it is for another app: it is logged.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -33,6 +34,8 @@ namespace Android.App
 
         public static void Start(Context from, Intent intent, Bundle options, int requestCode = -1)
         {
+            if (intent.ComponentType == null && Resolve(intent) is Type filtered)
+                intent.SetClass(from, filtered);
             if (intent.ComponentType == null)
             {
                 Console.WriteLine($"[Android] handed to another app: {intent.Target ?? intent}");
@@ -48,6 +51,13 @@ namespace Android.App
                 DoStart(caller, intent, requestCode);
             });
         }
+
+        /// <summary>The app's activity with an intent filter that takes the intent's action and data (scheme, host), or null.</summary>
+        private static Type Resolve(Intent intent) => Application.Current.GetType().Assembly.GetTypes()
+            .Where(type => typeof(Activity).IsAssignableFrom(type))
+            .FirstOrDefault(type => type.GetCustomAttributes<IntentFilterAttribute>(false).Any(filter => filter.Actions.Contains(intent.Action)
+                && (filter.DataSchemes == null ? intent.Data == null : filter.DataSchemes.Contains(intent.Data?.Scheme))
+                && (filter.DataHosts == null || filter.DataHosts.Contains(intent.Data?.Host))));
 
         /// <summary>The app's process ends: the intents it started and Android has not run yet.</summary>
         public static List<Intent> TakeStarting()

@@ -6,7 +6,8 @@
 //   AndroidHost.LaunchMain()                    starts the launcher activity ([Activity(MainLauncher = true)]) on
 //                                               the main loop (Launch(type) starts a given one);
 //   Looper.Loop() / Looper.RunUntilIdle() / Looper.RunUntil(...)  run the main loop;
-//   AndroidHost.PressBack()                      the back button; CurrentActivity, Activities;
+//   AndroidHost.PressBack() / PressHome(s)        the back button, the home button (back after s seconds);
+//   AndroidHost.OpenLink(url)                    a link tapped outside the app; CurrentActivity, Activities;
 //   the app's process ending (Runtime.Exit) drops its work, activities and dialogs; Android starts it again
 //   in place (a new Application, its OnCreate) for the activities it started just before, else the main loop ends;
 //   AndroidHost.Navigated                        raised with each activity and fragment that is resumed.
@@ -16,6 +17,7 @@ using System.Reflection;
 using Android.Content;
 using Android.OS;
 using Android.Runtime;
+using Microsoft.Maui.ApplicationModel;
 
 namespace Android.App
 {
@@ -101,6 +103,31 @@ namespace Android.App
             else
                 CurrentActivity?.OnBackPressed();
         });
+
+        /// <summary>
+        /// The home button, then the app's icon after that many seconds, on the main loop: the current activity
+        /// goes to the background (paused, stopped) and comes back (restarted, resumed).
+        /// </summary>
+        public static void PressHome(double seconds) => Looper.MainLooper.Post(() =>
+        {
+            var activity = CurrentActivity;
+            if (activity?.State != ActivityState.Resumed)
+                return;
+            activity.PerformPause();
+            activity.PerformStop();
+            Looper.MainLooper.Post(() =>
+            {
+                if (activity == CurrentActivity && activity.State == ActivityState.Stopped)
+                {
+                    activity.PerformRestart();
+                    activity.PerformResume();
+                }
+            }, (long)(seconds * 1000));
+        });
+
+        /// <summary>A link tapped outside the app (a message, a browser): Android hands it to the activity whose intent filter takes it.</summary>
+        public static void OpenLink(string url) =>
+            Application.Context.StartActivity(new Intent(Intent.ActionView, Android.Net.Uri.Parse(url)).AddFlags(ActivityFlags.NewTask));
 
         /// <summary>
         /// The app's process ends (Runtime.Exit, JavaSystem.Exit): its queued work goes (the touch screen's

@@ -12,6 +12,10 @@
 //   type <view> [n] <text>        typing the text into the n-th such view
 //   submit <view> [n]             the keyboard's action key on the n-th such field
 //   back                          the back button
+//   home [s]                      the home button, then the app's icon after s seconds (1): the app goes to
+//                                 the background and comes back
+//   link <url>                    a link tapped outside the app: Android hands it to the activity whose
+//                                 intent filter takes it, else to another app
 //   screen                        the views on the screen: id name, type, text (a field's error, what a web
 //                                 view loaded), visibility
 //   quit                          ends
@@ -121,6 +125,12 @@ namespace Android.App
                 case "back":
                     AndroidHost.PressBack();
                     return true;
+                case "home":
+                    AndroidHost.PressHome(double.TryParse(parts[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var seconds) ? seconds : 1);
+                    return true;
+                case "link" when parts[1].Length > 0:
+                    AndroidHost.OpenLink(parts[1]);
+                    return true;
                 case "screen":
                     PrintScreen(output);
                     return true;
@@ -148,7 +158,7 @@ namespace Android.App
                         text.OnEditorAction(text.ImeOptions != ImeAction.Unspecified ? text.ImeOptions : ImeAction.Done);
                     return true;
                 default:
-                    output.WriteLine("[Android] touches: tap <view> [n] | type <view> [n] <text> | submit <view> [n] | back | screen | quit");
+                    output.WriteLine("[Android] touches: tap <view> [n] | type <view> [n] <text> | submit <view> [n] | back | home [s] | link <url> | screen | quit");
                     return true;
             }
         }
