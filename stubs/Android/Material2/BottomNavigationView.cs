@@ -1,7 +1,8 @@
 // Stand-in for the Android host (Material Components: com.google.android.material.navigation and
 // .bottomnavigation): the tab bar. Its menu comes from the layout's app:menu (res/menu/NAME.xml); selecting
 // an item (a tap on its view, or setting SelectedItemId) asks the ItemSelected handlers first, and the item
-// becomes the selected one unless a handler leaves Handled false. Badges are kept per item.
+// becomes the selected one unless a handler leaves Handled false. Each item's view shows its title and its
+// badge's number.
 using System;
 using System.Collections.Generic;
 using System.Xml.Linq;
@@ -75,11 +76,15 @@ namespace Google.Android.Material.Navigation
                     continue;
                 var id = ResourceTable.ResolveReference((string)element.Attribute(XName.Get("id", LayoutInflater.AndroidNamespace)));
                 var title = (string)element.Attribute(XName.Get("title", LayoutInflater.AndroidNamespace));
-                _menu.Add(new NavigationMenuItem(id, title));
-                // Each item is a view of the item's id on the bar; a tap on it selects the item.
-                var itemView = new TextView(Context) { Id = id, Text = title == null ? null : LayoutInflater.ResolveText(title) };
+                // Each item is a view of the item's id on the bar, its title and its badge in it; a tap on it
+                // selects the item.
+                var itemView = new FrameLayout(Context) { Id = id };
+                var label = new TextView(Context);
+                itemView.AddView(label);
+                itemView.AddView(new TextView(Context) { Visibility = ViewStates.Gone });
                 itemView.Click += (_, _) => SelectedItemId = id;
                 AddView(itemView);
+                _menu.Add(new NavigationMenuItem(id, title, label));
             }
             if (_selectedItemId == View.NoId && _menu.Size() > 0)
                 Select(_menu.GetItem(0).ItemId);
@@ -95,11 +100,15 @@ namespace Google.Android.Material.Navigation
         public BadgeDrawable GetOrCreateBadge(int menuItemId)
         {
             if (!_badges.TryGetValue(menuItemId, out var badge))
-                _badges[menuItemId] = badge = new BadgeDrawable();
+                _badges[menuItemId] = badge = new BadgeDrawable((FindViewById(menuItemId) as ViewGroup)?.GetChildAt(1) as TextView);
             return badge;
         }
 
-        public void RemoveBadge(int menuItemId) => _badges.Remove(menuItemId);
+        public void RemoveBadge(int menuItemId)
+        {
+            if (_badges.Remove(menuItemId, out var badge))
+                badge.SetVisible(false);
+        }
 
         public class ItemSelectedEventArgs : EventArgs
         {
@@ -129,10 +138,13 @@ namespace Google.Android.Material.Navigation
 
         private sealed class NavigationMenuItem : Java.Lang.Object, IMenuItem
         {
-            internal NavigationMenuItem(int itemId, string title)
+            private readonly TextView _label;
+
+            internal NavigationMenuItem(int itemId, string title, TextView label)
             {
                 ItemId = itemId;
-                TitleFormatted = title == null ? null : new Java.Lang.String(LayoutInflater.ResolveText(title));
+                _label = label;
+                SetTitle(title == null ? null : LayoutInflater.ResolveText(title));
             }
 
             public int ItemId { get; }
@@ -152,6 +164,7 @@ namespace Google.Android.Material.Navigation
             public IMenuItem SetTitle(Java.Lang.ICharSequence title)
             {
                 TitleFormatted = title;
+                _label.Text = title?.ToString();
                 return this;
             }
 
