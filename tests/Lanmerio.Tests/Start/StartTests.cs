@@ -18,11 +18,11 @@ namespace Lanmerio.Tests.Start
 {
     /// <summary>The app started as the host starts it (issue 15), its container (11) and its layouts (13).</summary>
     [Collection(AppCollection.Name)]
-    public sealed class StartTests : IClassFixture<StartedApp>
+    public sealed class StartTests : IDisposable
     {
-        private readonly StartedApp _app;
+        private readonly StartedApp _app = new();
 
-        public StartTests(StartedApp app) => _app = app;
+        public void Dispose() => _app.Dispose();
 
         [Fact]
         public void FirstStartReachesTheSignInScreenWithTheBackendsValuesAndOneTapOpensLogin()
