@@ -10,8 +10,12 @@
 //                                 it through its window and parents (a link in its text takes them); when
 //                                 nothing takes them, its click, else its nearest parent's that takes clicks
 //   type <view> [n] <text>        typing the text into the n-th such view
-//   submit <view>                 the keyboard's action key on that field
+//   submit <view> [n]             the keyboard's action key on the n-th such field
 //   back                          the back button
+//   home [s]                      the home button, then the app's icon after s seconds (1): the app goes to
+//                                 the background and comes back
+//   link <url>                    a link tapped outside the app: Android hands it to the activity whose
+//                                 intent filter takes it, else to another app
 //   screen                        the views on the screen: id name, type, text (a field's error, what a web
 //                                 view loaded), visibility
 //   quit                          ends
@@ -34,6 +38,9 @@ namespace Android.App
         /// <summary>A touch waits for its view this long.</summary>
         public static TimeSpan ViewWait { get; set; } = TimeSpan.FromSeconds(10);
 
+        /// <summary>Posts the touches to the main loop; its work outlives the app's process (AndroidHost.EndProcess).</summary>
+        internal static readonly Handler Screen = new Handler(Looper.MainLooper);
+
         private static readonly System.Diagnostics.Stopwatch Clock = System.Diagnostics.Stopwatch.StartNew();
         private static long _lastChange;
 
@@ -51,12 +58,11 @@ namespace Android.App
             if (parts[0] == "quit")
                 return false;
             using var done = new ManualResetEventSlim();
-            var handler = new Handler(Looper.MainLooper);
             var until = Clock.Elapsed + ViewWait;
             void Touch()
             {
                 if (!Run(parts, Clock.Elapsed >= until, output))
-                    handler.PostDelayed(Touch, 100);
+                    Screen.PostDelayed(Touch, 100);
                 else
                 {
                     // A touch is a change the next line waits out; it is shown as it runs, as a device's "show taps".
@@ -68,7 +74,7 @@ namespace Android.App
                     done.Set();
                 }
             }
-            handler.Post(Touch);
+            Screen.Post(Touch);
             if (!done.Wait(ViewWait + TimeSpan.FromSeconds(30)))
                 throw new TimeoutException($"the main loop did not run '{line}'");
             return true;
@@ -119,6 +125,12 @@ namespace Android.App
                 case "back":
                     AndroidHost.PressBack();
                     return true;
+                case "home":
+                    AndroidHost.PressHome(double.TryParse(parts[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var seconds) ? seconds : 1);
+                    return true;
+                case "link" when parts[1].Length > 0:
+                    AndroidHost.OpenLink(parts[1]);
+                    return true;
                 case "screen":
                     PrintScreen(output);
                     return true;
@@ -128,7 +140,7 @@ namespace Android.App
                     // type's n comes before its text: "type name 2 text"; a lone number is the text.
                     var nth = parts[2].Split(' ', 2);
                     var typedNth = parts[0] == "type" && nth.Length > 1 && int.TryParse(nth[0], out _);
-                    var n = parts[0] == "tap" && int.TryParse(parts[2], out var number) ? number : typedNth ? int.Parse(nth[0]) : 1;
+                    var n = parts[0] != "type" && int.TryParse(parts[2], out var number) ? number : typedNth ? int.Parse(nth[0]) : 1;
                     var (view, at) = Find(parts[1], n - 1);
                     if (view == null)
                     {
@@ -146,7 +158,7 @@ namespace Android.App
                         text.OnEditorAction(text.ImeOptions != ImeAction.Unspecified ? text.ImeOptions : ImeAction.Done);
                     return true;
                 default:
-                    output.WriteLine("[Android] touches: tap <view> [n] | type <view> [n] <text> | submit <view> | back | screen | quit");
+                    output.WriteLine("[Android] touches: tap <view> [n] | type <view> [n] <text> | submit <view> [n] | back | home [s] | link <url> | screen | quit");
                     return true;
             }
         }
