@@ -1,4 +1,3 @@
-using System.Linq;
 using Lanmerio.Tests.Core;
 using Lanmerio.Tests.Start;
 using Xunit;
@@ -55,18 +54,11 @@ namespace Lanmerio.Tests.SignIn
             _app.Touch("tap enterButton");
 
             _app.Touch("type sign_up_first_name Иван", "type sign_up_last_name Петров");
-            _app.Touch("tap sign_up_date_of_birth");
-            var dates = _app.WaitForText("Янв.");
-            _app.Touch($"tap days_title {Nth(dates, "days_title", "2000")}", $"tap days_title {Nth(dates, "days_title", "Май")}",
-                $"tap days_title {Nth(dates, "days_title", "15")}", "tap bt_save");
+            _app.Touch("tap sign_up_date_of_birth", "tap 2000", "tap Май", "tap 15", "tap bt_save");
             _app.Touch("tap sign_up_gender_male", "type sign_up_email ivan@example.org", "type sign_up_card_number 2775000000024",
                 "type sign_up_card_cvc 123", "tap sign_up_loyalty_check", "tap sign_up_personal_data_check", "tap sign_up_button");
 
             Assert.Contains("Вы активировали пластиковую карту", _app.WaitForText("Вы активировали пластиковую карту"));
         }
-
-        /// <summary>Which of the views of that id on the screen (1 for the first) shows that text.</summary>
-        private static int Nth(string screen, string id, string text) =>
-            screen.Split('\n').Where(l => l.TrimStart().StartsWith(id + " ")).ToList().FindIndex(l => l.Contains($"\"{text}\"")) + 1;
     }
 }
