@@ -157,7 +157,11 @@ namespace AndroidX.Fragment.App
 
         public void StartActivity(Intent intent) => RequireContext().StartActivity(intent);
 
-        public void StartActivityForResult(Intent intent, int requestCode) => RequireActivity().StartActivityForResult(intent, requestCode);
+        public void StartActivityForResult(Intent intent, int requestCode)
+        {
+            RequireActivity().FragmentResults[requestCode] = (resultCode, data) => OnActivityResult(requestCode, resultCode, data);
+            RequireActivity().StartActivityForResult(intent, requestCode);
+        }
 
         /// <summary>Nobody is at the device to grant a permission: the answer is Denied, on the main loop.</summary>
         public void RequestPermissions(string[] permissions, int requestCode)

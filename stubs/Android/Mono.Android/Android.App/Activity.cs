@@ -177,7 +177,16 @@ namespace Android.App
 
         public Permission CheckSelfPermission(string permission) => Permission.Denied;
 
-        internal void DeliverResult(int requestCode, int resultCode, Intent data) => OnActivityResult(requestCode, (Result)resultCode, data);
+        /// <summary>The fragments waiting for the result of an activity they started, by request code (AndroidX's FragmentActivity hands it to them).</summary>
+        internal Dictionary<int, Action<int, Intent>> FragmentResults { get; } = new();
+
+        internal void DeliverResult(int requestCode, int resultCode, Intent data)
+        {
+            if (FragmentResults.Remove(requestCode, out var fragment))
+                fragment(resultCode, data);
+            else
+                OnActivityResult(requestCode, (Result)resultCode, data);
+        }
 
         internal void DeliverNewIntent(Intent intent)
         {

@@ -98,8 +98,8 @@ namespace Android.App
         /// <summary>The back button, on the main loop: the dialog on top if one is up, else the current activity's OnBackPressed.</summary>
         public static void PressBack() => Looper.MainLooper.Post(() =>
         {
-            if (Dialog.Showing.Count > 0)
-                Dialog.Showing[Dialog.Showing.Count - 1].PerformBack();
+            if (HostDisplay.Dialogs.Count > 0)
+                HostDisplay.Dialogs[HostDisplay.Dialogs.Count - 1].PerformBack();
             else
                 CurrentActivity?.OnBackPressed();
         });

@@ -1,7 +1,7 @@
 // Stand-in for the Android host: what the screen shows over the activities and fragments. Stand-in-only
 // API, for the host program (stubs/AndroidHost) and tests:
 //   HostDisplay.Shown      raised on the main loop with each dialog and snackbar that comes up;
-//   HostDisplay.Dialogs    the dialogs up, the last shown last.
+//   HostDisplay.Dialogs    the dialogs up over the activity in front, the last shown last.
 using System;
 using System.Collections.Generic;
 
@@ -11,7 +11,7 @@ namespace Android.App
     {
         public static event Action<Java.Lang.Object> Shown;
 
-        public static IReadOnlyList<Dialog> Dialogs => Dialog.Showing;
+        public static IReadOnlyList<Dialog> Dialogs => Dialog.Showing.FindAll(d => d.Context is not Activity activity || activity == AndroidHost.CurrentActivity);
 
         internal static void RaiseShown(Java.Lang.Object shown)
         {
