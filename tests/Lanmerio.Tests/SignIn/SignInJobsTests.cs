@@ -1,3 +1,4 @@
+using System.Linq;
 using Lanmerio.Tests.Core;
 using Lanmerio.Tests.Start;
 using Xunit;
@@ -25,12 +26,25 @@ namespace Lanmerio.Tests.SignIn
         }
 
         [Fact]
-        public void TheKnownAccountSignsInByEmail()
+        public void AnEmailSignInConfirmsTheAccountsPhoneFirst()
         {
+            _app.Control("/_test/accounts/79990000001/phone-confirmed/false");
             _app.Touch("tap auth_or_register_sign_button", "tap loginByEmailButton", "type emailInput anna@example.org",
                 "type passwordInput Lanmerio-2026", "tap loginButton");
+            Assert.NotNull(_app.WaitForScreen<Fragment>("Lanmerio.Android.Authorization.ConfirmPhoneFragment"));
 
-            Assert.Contains("Вы успешно вошли в систему!", _app.WaitForText("Вы успешно вошли в систему!"));
+            _app.Touch("type phone_input 9990000001", "tap receive_sms_button", "type et_pin_entry {pin}");
+
+            Assert.Contains("Анна, ваша карта уже активирована", _app.WaitForText("Анна, ваша карта уже активирована"));
+        }
+
+        [Fact]
+        public void ABlockedAccountIsToldSoAtSignIn()
+        {
+            _app.Control("/_test/accounts/79990000001/blocked/true");
+            _app.Touch("tap auth_or_register_sign_button", "type inputEditText 9990000001", "tap getPinButton", "type et_pin_entry {pin}");
+
+            Assert.Contains("Ваш аккаунт заблокирован", _app.WaitForText("Аккаунт заблокирован"));
         }
 
         [Fact]
@@ -59,6 +73,77 @@ namespace Lanmerio.Tests.SignIn
                 "type sign_up_card_cvc 123", "tap sign_up_loyalty_check", "tap sign_up_personal_data_check", "tap sign_up_button");
 
             Assert.Contains("Вы активировали пластиковую карту", _app.WaitForText("Вы активировали пластиковую карту"));
+        }
+
+        [Fact]
+        public void APinOfferedAtSignInIsAskedAtTheNextStartWhichThenOpensTheLink()
+        {
+            _app.Touch("tap auth_or_register_sign_button", "type inputEditText 9990000001", "tap getPinButton",
+                "type et_pin_entry {pin}", "tap close_button", "tap useButton");
+            _app.Touch("tap 1", "tap 2", "tap 3", "tap 4", "tap 1", "tap 2", "tap 3", "tap 4");
+            Assert.Contains("PIN-код сохранен!", _app.WaitForText("PIN-код сохранен!"));
+            _app.Touch("tap ОК", "tap Нет", "tap OK");
+            Assert.NotNull(_app.WaitForScreen<Fragment>("Lanmerio.Android.Home.HomeFragment"));
+
+            _app.Touch("link lanmerio://store?id=2");
+            Assert.NotNull(_app.WaitForScreen<Fragment>("Lanmerio.Android.SafeEntrance.EnterPinCodeFragment"));
+            _app.Touch("tap 1", "tap 2", "tap 3", "tap 4");
+
+            Assert.NotNull(_app.WaitForScreen<Fragment>("Lanmerio.Android.Profile.Stores.StoreDetailsFragment"));
+            Assert.Contains("Москва, Варшавское ш., 87", _app.WaitForText("Москва, Варшавское ш., 87"));
+        }
+
+        [Fact]
+        public void APushTapOpensItsLink()
+        {
+            _app.SignIn();
+            Assert.NotNull(_app.WaitForScreen<Fragment>("Lanmerio.Android.Home.HomeFragment"));
+
+            _app.OnMain(() =>
+            {
+                var tap = new global::Android.Content.Intent();
+                tap.PutExtra("messageUniqueKey", "push-1");
+                tap.PutExtra("clickUrl", "https://mlnk.shop.example/store?id=1");
+                new Lanmerio.Android.PushNotifications.NotificationIntentReceiver().OnReceive(global::Android.App.Application.Context, tap);
+                return true;
+            });
+
+            Assert.NotNull(_app.WaitForScreen<Fragment>("Lanmerio.Android.Profile.Stores.StoreDetailsFragment"));
+            Assert.Contains("Москва, ул. Тверская, 1", _app.WaitForText("Москва, ул. Тверская, 1"));
+        }
+
+        [Fact]
+        public void ThePinTurnedOnInTheProfileIsSaved()
+        {
+            _app.SignIn();
+            _app.Touch("tap onboardings_button", "tap tooltip_skip", "tap profile_tabbar_item", "tap userSafeEntranceView", "tap switcher_safe_entrance");
+            _app.Touch("tap 1", "tap 2", "tap 3", "tap 4", "tap 1", "tap 2", "tap 3", "tap 4", "tap ОК", "tap Нет", "tap OK");
+
+            Assert.Contains("container_safe_entrance_change_pincode LinearLayout Visible", _app.WaitForText("container_safe_entrance_change_pincode LinearLayout Visible"));
+        }
+
+        [Fact]
+        public void TenTapsOnTheVersionOpenTheDeveloperMenuWhoseLogsAreSent()
+        {
+            _app.SignIn();
+            _app.Touch("tap onboardings_button", "tap tooltip_skip", "tap profile_tabbar_item");
+            _app.Touch(Enumerable.Repeat("tap versionTextView", 10).ToArray());
+            Assert.NotNull(_app.WaitForScreen<Fragment>("Lanmerio.Android.DeveloperMenu.DevMenuFragment"));
+
+            _app.Touch("tap Логи", "tap sendLogButton");
+
+            Assert.Contains("Логи успешно отправлены", _app.WaitForText("Логи успешно отправлены"));
+        }
+
+        [Fact]
+        public void AGuestSeesTheCatalogueAndIsAskedToSignInForTheProfile()
+        {
+            _app.Touch("tap Смотреть каталог");
+            Assert.NotNull(_app.WaitForScreen<Fragment>("Lanmerio.Android.Catalog.UnauthorizedCatalogFragment"));
+
+            _app.Touch("tap Профиль");
+
+            Assert.Contains("Пожалуйста, авторизуйтесь", _app.WaitForText("Пожалуйста, авторизуйтесь"));
         }
     }
 }
