@@ -34,6 +34,10 @@ namespace Lanmerio.Tests.Start
         public WebApplication Backend { get; }
         public string DataDir { get; }
 
+        public StartedApp() : this(Array.Empty<string>())
+        {
+        }
+
         public StartedApp(params string[] backendControls)
         {
             Backend = BackendHost.Start("http://127.0.0.1:0");
