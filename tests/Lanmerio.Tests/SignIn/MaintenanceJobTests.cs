@@ -8,7 +8,7 @@ namespace Lanmerio.Tests.SignIn
     [Collection(AppCollection.Name)]
     public sealed class MaintenanceJobTests : System.IDisposable
     {
-        private readonly StartedApp _app = new("/_test/maintenance/4");
+        private readonly StartedApp _app = StartedApp.After("/_test/maintenance/4");
 
         public void Dispose() => _app.Dispose();
 

@@ -16,7 +16,7 @@ namespace Lanmerio.Tests.Start
     /// The app started once as stubs/AndroidHost starts it: the backend stand-in on a free loopback port,
     /// LANMERIO_BACKEND_URL and a fresh LANMERIO_DATA_DIR set first, HOME under the app data folder, then
     /// App.OnCreate (StartApplication) and StartActivity (LaunchMain) on a main thread that runs the main loop.
-    /// The backend's test controls given are sent before the app starts; when the app restarts itself, Android
+    /// (After: once test controls were sent to the backend.) When the app restarts itself, Android
     /// starts it again on the same main loop (AndroidHost.EndProcess), so the test goes on.
     /// </summary>
     public sealed class StartedApp : IDisposable
@@ -38,7 +38,7 @@ namespace Lanmerio.Tests.Start
         {
         }
 
-        public StartedApp(params string[] backendControls)
+        private StartedApp(string[] backendControls)
         {
             Backend = BackendHost.Start("http://127.0.0.1:0");
             foreach (var control in backendControls)
@@ -147,6 +147,9 @@ namespace Lanmerio.Tests.Start
                 Thread.Sleep(200);
             }
         }
+
+        /// <summary>The app started once these test controls were sent to the backend (stubs/Backend/README.md).</summary>
+        public static StartedApp After(params string[] backendControls) => new(backendControls);
 
         /// <summary>Sends a test control to the backend (stubs/Backend/README.md), e.g. "/_test/maintenance/4".</summary>
         public void Control(string path)
