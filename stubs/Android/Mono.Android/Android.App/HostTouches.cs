@@ -24,6 +24,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading;
 using Android.Content.Res;
 using Android.Views.InputMethods;
@@ -252,6 +253,10 @@ namespace Android.App
             return field != null ? "android:" + field.Name.ToLowerInvariant() : "0x" + id.ToString("x");
         }
 
+        /// <summary>The text a web page shows: its HTML without head, styles and scripts, tags dropped, on one line.</summary>
+        private static string PageText(string html) => Regex.Replace(global::Android.Text.Html.FromHtml(
+            Regex.Replace(html, @"<(head|style|script)\b.*?</\1\s*>", string.Empty, RegexOptions.Singleline | RegexOptions.IgnoreCase), 0).ToString(), @"\s+", " ").Trim();
+
         /// <summary>A view a line (id name, type, text, visibility); what is not visible is not opened.</summary>
         private static void Print(View view, int depth, TextWriter output)
         {
@@ -260,7 +265,7 @@ namespace Android.App
             {
                 TextView textView => !string.IsNullOrEmpty(textView.Text) ? $" \"{textView.Text}\"" : !string.IsNullOrEmpty(textView.Hint) ? $" (hint \"{textView.Hint}\")" : string.Empty,
                 global::Google.Android.Material.TextField.TextInputLayout layout when !string.IsNullOrEmpty(layout.Error) => $" (error \"{layout.Error}\")",
-                global::Android.Webkit.WebView web when web.LoadedData != null => $" (html \"{(global::Android.Text.Html.FromHtml(web.LoadedData, 0).ToString().Trim())}\")",
+                global::Android.Webkit.WebView web when web.LoadedData != null => $" (html \"{PageText(web.LoadedData)}\")",
                 global::Android.Webkit.WebView web when web.Url != null => $" (url \"{web.Url}\")",
                 _ => string.Empty,
             };
