@@ -3,7 +3,8 @@
 // Android stand-in (stubs/Android) and runs the main loop. It prints each activity and fragment the app
 // shows and each dialog and snackbar it raises (toasts the stand-in prints itself), and reads a person's
 // touches from standard input, one a line, run on the main loop by the stand-in's touch screen
-// (HostTouches, which lists them); "quit" or the end of the input ends the program.
+// (HostTouches, which lists them); "quit" or the end of the input ends the program, and so does the app
+// ending its process with nothing to start (when it restarts itself, the stand-in starts it again in place).
 using System;
 using System.Reflection;
 using System.Threading;
