@@ -173,10 +173,14 @@ namespace Android.OS
             {
                 if (_quit)
                     return;
+                // Work posted since RunOne looked (delayed work too) sets how long to wait.
                 var now = _clock.ElapsedMilliseconds;
-                if (_queue.Exists(item => item.due <= now))
+                long? next = millis < 0 ? null : millis;
+                foreach (var item in _queue)
+                    next = Math.Min(next ?? long.MaxValue, item.due - now);
+                if (next <= 0)
                     return;
-                Monitor.Wait(_lock, millis < 0 ? Timeout.Infinite : (int)Math.Min(millis, int.MaxValue));
+                Monitor.Wait(_lock, next == null ? Timeout.Infinite : (int)Math.Min(next.Value, int.MaxValue));
             }
         }
 
