@@ -37,6 +37,9 @@ namespace Android.App
             set => Android.Content.Res.ResourceTable.ResourceDirectory = value;
         }
 
+        /// <summary>The app's live process; what an ended one started (its handlers, its requests) no longer runs.</summary>
+        internal static object Process { get; private set; }
+
         /// <summary>Creates the app's [Application] class (found in the loaded assemblies) and runs its OnCreate.</summary>
         public static Application StartApplication()
         {
@@ -64,7 +67,8 @@ namespace Android.App
         public static Application StartApplication(Type applicationType)
         {
             Looper.PrepareMainLooper();
-            // A new process: nothing of an earlier one is queued or on the screen.
+            // A new process: nothing of an earlier one is queued or on the screen, or answered.
+            Process = new object();
             Looper.MainLooper.Remove((_, token) => token != HostTouches.Screen);
             ActivityStack.Clear();
             Dialog.Showing.Clear();

@@ -39,7 +39,7 @@ namespace Android.App
         public static TimeSpan ViewWait { get; set; } = TimeSpan.FromSeconds(10);
 
         /// <summary>Posts the touches to the main loop; its work outlives the app's process (AndroidHost.EndProcess).</summary>
-        internal static readonly Handler Screen = new Handler(Looper.MainLooper);
+        internal static readonly object Screen = new object();
 
         private static readonly System.Diagnostics.Stopwatch Clock = System.Diagnostics.Stopwatch.StartNew();
         private static long _lastChange;
@@ -62,7 +62,7 @@ namespace Android.App
             void Touch()
             {
                 if (!Run(parts, Clock.Elapsed >= until, output))
-                    Screen.PostDelayed(Touch, 100);
+                    Looper.MainLooper.Post(Touch, 100, Screen);
                 else
                 {
                     // A touch is a change the next line waits out; it is shown as it runs, as a device's "show taps".
@@ -74,7 +74,7 @@ namespace Android.App
                     done.Set();
                 }
             }
-            Screen.Post(Touch);
+            Looper.MainLooper.Post(Touch, 0, Screen);
             if (!done.Wait(ViewWait + TimeSpan.FromSeconds(30)))
                 throw new TimeoutException($"the main loop did not run '{line}'");
             return true;

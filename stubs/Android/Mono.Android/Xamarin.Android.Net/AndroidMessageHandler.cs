@@ -2,7 +2,8 @@
 // HTTP stack, here over .NET's HttpClientHandler. The backend servers can't be had on this host: with the
 // environment variable LANMERIO_BACKEND_URL set (an origin such as http://127.0.0.1:5080), each request
 // whose host is not loopback goes to that origin instead, keeping its path and query; without it, requests
-// go out unchanged.
+// go out unchanged. A request of an app process that has ended (a restart, a test's earlier app) is never
+// answered: nothing of that process runs any more.
 using System;
 using System.Net;
 using System.Net.Http;
@@ -15,8 +16,12 @@ namespace Xamarin.Android.Net
     {
         public const string BackendUrlVariable = "LANMERIO_BACKEND_URL";
 
+        private readonly object _process = global::Android.App.AndroidHost.Process;
+
         protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
         {
+            if (_process != null && _process != global::Android.App.AndroidHost.Process)
+                return new TaskCompletionSource<HttpResponseMessage>().Task;
             Redirect(request);
             return base.SendAsync(request, cancellationToken);
         }
