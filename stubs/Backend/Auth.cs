@@ -107,8 +107,8 @@ public static class Auth
             SendPin(s, phone);
             bool known;
             lock (s.Gate) known = s.Accounts.ContainsKey(phone);
-            // 1: the phone has an account (PhoneStatus.Registered, SetUpUserStatus.Exist), 0: it is new.
-            return Wire.Json(new CheckPhoneDto { Result = known ? 1 : 0, ResultMessage = "pin sent" });
+            // 1: the phone is new, an account is made for it (PinInteractor's IsJustRegistered), 0: it has one.
+            return Wire.Json(new CheckPhoneDto { Result = known ? 0 : 1, ResultMessage = "pin sent" });
         });
 
         lk.MapGet("/clientprofile/profile", (HttpRequest r) =>

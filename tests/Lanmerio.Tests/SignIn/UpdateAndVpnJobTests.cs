@@ -11,7 +11,7 @@ namespace Lanmerio.Tests.SignIn
         [Fact]
         public void AnAppVersionTheBackendRefusesAsksForTheUpdate()
         {
-            using var app = new StartedApp("/_test/update-required/true");
+            using var app = StartedApp.After("/_test/update-required/true");
 
             Assert.Contains("Обновите приложение до последней версии", app.WaitForText("Обновите приложение"));
         }
@@ -19,7 +19,7 @@ namespace Lanmerio.Tests.SignIn
         [Fact]
         public void AStartBehindAVpnAsksToTurnItOff()
         {
-            using var app = new StartedApp("/_test/vpn/true");
+            using var app = StartedApp.After("/_test/vpn/true");
 
             Assert.NotNull(app.WaitForScreen<AndroidX.Fragment.App.Fragment>("Lanmerio.Android.Vpn.VpnDialogFragment"));
             Assert.Contains("попробуйте выключить VPN", app.WaitForText("попробуйте выключить VPN"));
