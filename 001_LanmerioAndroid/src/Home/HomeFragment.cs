@@ -738,7 +738,7 @@ namespace Lanmerio.Android.Home
             // Search is added on top of this fragment and put on the back stack, so pressing Back
             // returns to the home screen without recreating it.
             ParentFragmentManager.BeginTransaction()
-                .Add<SearchProductsResultFragment>(this, null, null, 2131297060)!
+                .Add<SearchProductsResultFragment>(this)!
                 .AddToBackStack(null)
                 .Commit();
         }
@@ -760,8 +760,8 @@ namespace Lanmerio.Android.Home
 
         private void OpenNewYearGame(Unit _)
         {
-            Activity!.SupportFragmentManager.BeginTransaction()
-                .Add<NewYearGameFragment>(this, null, null, 2131296503)
+            ParentFragmentManager.BeginTransaction()
+                .Add<NewYearGameFragment>(this)
                 .AddToBackStack(null)
                 .Commit();
         }

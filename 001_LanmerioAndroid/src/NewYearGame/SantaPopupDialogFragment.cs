@@ -72,7 +72,7 @@ internal class SantaPopupDialogFragment
         {
             if (Activity is MainActivity mainActivity)
             {
-                var navBar = mainActivity.FindViewById(Resource.Id.navigationHost);
+                var navBar = mainActivity.FindViewById(Resource.Id.tabbar_view);
                 var mainView = view.FindViewById<ConstraintLayout>(Resource.Id.rootCL);
 
                 var animationLayoutParams = _animationView.LayoutParameters as ConstraintLayout.LayoutParams;

@@ -81,7 +81,7 @@ internal class ChatFragment : BaseToolbarFragment<SupportChatViewModel>
 
         // The activity's bottom navigation panel is hidden while this screen is resumed and shown
         // again on pause.
-        _bottomNavPanel = Activity!.RequireView<global::Android.Views.View>(Resource.Id.container_bottom);
+        _bottomNavPanel = Activity!.RequireView<global::Android.Views.View>(Resource.Id.tabbar_view);
         ToolbarTitle = ViewModel.Title;
 
         _scrollView = view.RequireView<NestedScrollView>(Resource.Id.messages_scroll_view);
@@ -349,6 +349,7 @@ internal class ChatFragment : BaseToolbarFragment<SupportChatViewModel>
         NavigateTo<DynamicFeedback.DynamicFeedbackFragment, DynamicFeedbackViewModel.Parameter>(parameter);
     }
 
+    [Register("Lanmerio.Android.SupportChat.ChatInputLayout")]
     internal class ChatInputLayout : TextInputLayout
     {
         public ChatInputLayout(global::Android.Content.Context context, IAttributeSet? attrs) : base(context, attrs)
