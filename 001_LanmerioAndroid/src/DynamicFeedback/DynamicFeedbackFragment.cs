@@ -172,18 +172,18 @@ namespace Lanmerio.Android.DynamicFeedback
         {
             GoToProfile();
 
-            var bottomNavigationView = Activity!.FindViewById<BottomNavigationView>(Resource.Id.bottom_navigation_view);
+            var bottomNavigationView = Activity!.FindViewById<BottomNavigationView>(Resource.Id.tabbar_view);
             if (bottomNavigationView == null)
                 return;
-            bottomNavigationView.SelectedItemId = Resource.Id.menu_content;
+            bottomNavigationView.SelectedItemId = Resource.Id.home_tabbar_item;
         }
 
         void GoToProfile()
         {
-            var bottomNavigationView = Activity!.FindViewById<BottomNavigationView>(Resource.Id.bottom_navigation_view);
+            var bottomNavigationView = Activity!.FindViewById<BottomNavigationView>(Resource.Id.tabbar_view);
             if (bottomNavigationView == null)
                 return;
-            bottomNavigationView.SelectedItemId = Resource.Id.menu_profile;
+            bottomNavigationView.SelectedItemId = Resource.Id.profile_tabbar_item;
         }
 
         void GoToAuth()

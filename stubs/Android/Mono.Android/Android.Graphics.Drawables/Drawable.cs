@@ -1,5 +1,6 @@
 // Stand-in for the Android host (Mono.Android): Android.Graphics.Drawables. A drawable keeps its bounds,
-// colour and resource id; nothing is drawn on this host.
+// colour and resource id (a <shape> background in a layout is a GradientDrawable with its corners); nothing
+// is drawn on this host.
 using System;
 using Android.Graphics;
 using Android.Runtime;
@@ -80,6 +81,20 @@ namespace Android.Graphics.Drawables
         public void SetCornerRadii(float[] radii) => _cornerRadii = radii;
 
         public float[] GetCornerRadii() => _cornerRadii;
+
+        /// <summary>Stand-in-only: a drawable resource whose file is a &lt;shape&gt;, with its corner radius; else null.</summary>
+        internal static GradientDrawable FromShape(int resourceId, Android.Util.DisplayMetrics metrics)
+        {
+            var file = Android.Content.Res.ResourceTable.TryGetName(resourceId, out var type, out var name) ? Android.Content.Res.ResourceTable.FindFile(type, name) : null;
+            var root = file == null ? null : System.Xml.Linq.XDocument.Load(file).Root;
+            if (root?.Name.LocalName != "shape")
+                return null;
+            var drawable = new GradientDrawable();
+            var radius = root.Element("corners")?.Attribute(System.Xml.Linq.XName.Get("radius", "http://schemas.android.com/apk/res/android"))?.Value;
+            if (radius != null)
+                drawable.SetCornerRadii(System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Repeat(drawable.CornerRadius = Android.Content.Res.Resources.ParseDimension(radius, metrics), 8)));
+            return drawable;
+        }
     }
 
     public enum ShapeType

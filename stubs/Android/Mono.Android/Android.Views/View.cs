@@ -666,7 +666,7 @@ namespace Android.Views
                 Clickable = true;
             var background = ResourceTable.ResolveReference(attrs.GetAttributeValue(LayoutInflater.AndroidNamespace, "background"));
             if (background != 0)
-                Background = new ResourceDrawable(background);
+                Background = (Drawable)GradientDrawable.FromShape(background, Resources.DisplayMetrics) ?? new ResourceDrawable(background);
         }
     }
 }
