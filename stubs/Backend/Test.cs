@@ -52,7 +52,7 @@ public static class Test
             return Wire.Json(new { app_version = version });
         });
 
-        // The New Year game on (running from yesterday for a month, with its banner) or off.
+        // The New Year game on (running from yesterday for a month, with its page, banner and Santa pop-up) or off.
         test.MapPost("/game/{on}", (bool on) =>
         {
             lock (s.Gate)
@@ -61,6 +61,9 @@ public static class Test
                 config.GameEnabled = config.GameBannerEnabled = on;
                 config.GameBeginsOn = DateTime.UtcNow.Date.AddDays(-1);
                 config.GameEndsOn = DateTime.UtcNow.Date.AddDays(30);
+                config.GameUrl = "https://game.example.org/";
+                config.GameBannerImageUrl = "https://img.example.org/game-banner.png";
+                config.GameAnimations = new List<GameAnimation> { new() { AnimationUrl = "https://img.example.org/santa.json", CloseButtonEnabled = true, CloseButtonImageUrl = "https://img.example.org/close.png" } };
             }
             return Wire.Json(new { game_enabled = on });
         });
