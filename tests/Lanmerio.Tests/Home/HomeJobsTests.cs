@@ -1,0 +1,69 @@
+using System.Text.RegularExpressions;
+using Lanmerio.Tests.Core;
+using Lanmerio.Tests.Start;
+using Xunit;
+using Fragment = AndroidX.Fragment.App.Fragment;
+
+namespace Lanmerio.Tests.Home
+{
+    /// <summary>Home, the tab bar, promotions, my offers, streams and the New Year game, each in an app started as the host starts it.</summary>
+    [Collection(AppCollection.Name)]
+    public sealed class HomeJobsTests
+    {
+        [Fact]
+        public void AProductPutInTheCartFromHomeCountsOnTheCartTabAndTheSearchBarOpensSearch()
+        {
+            using var app = new StartedApp();
+            app.SignIn();
+            app.Touch("tap onboardings_button", "tap tooltip_next", "tap increaseButton 1");
+
+            var screen = app.WaitForText("\"90 ₽\"");
+            Assert.Matches(new Regex("basket_tabbar_item FrameLayout Visible\\n +- TextView \"90 ₽\" Visible\\n +- TextView \"1\" Visible"), screen);
+            Assert.Matches(new Regex("cashback_tabbar_item FrameLayout Visible\\n +- TextView \"Кешбэк\" Visible\\n +- TextView \"1\" Visible"), screen);
+
+            app.Touch("tap search_bar");
+            Assert.NotNull(app.WaitForScreen<Fragment>("Lanmerio.Android.Catalog.Search.SearchProductsResultFragment"));
+            Assert.Contains("catalogSearchView SearchView Visible", app.Touch("screen"));
+        }
+
+        [Fact]
+        public void SalesAndNewsOpenAPromotionMyOffersListTheOfferAndACategorysPopUpOpensItsProducts()
+        {
+            using var app = new StartedApp();
+            app.SignIn();
+            app.Touch("tap onboardings_button", "tap tooltip_next", "tap sales_and_news_card", "tap \"Новогодние подарки\"");
+            Assert.Contains("Подарочные наборы к празднику со скидкой 15%\") Visible", app.WaitForText("toolbar_title TextView \"Новогодние подарки\""));
+
+            app.Touch("back", "back", "tap suggestion_card");
+            Assert.Contains("txtBannerName TextView \"Ваша скидка 10% на фрукты\"", app.WaitForText("Ваша скидка 10% на фрукты"));
+            Assert.DoesNotContain("Предложений пока нет", app.Touch("screen"));
+
+            app.Touch("tap catalog_tabbar_item", "tap icon 4", "tap ivPromotion");
+            Assert.NotNull(app.WaitForScreen<Fragment>("Lanmerio.Android.Catalog.CatalogProductsFragment"));
+            Assert.Contains("Яблоки Гала", app.WaitForText("Яблоки Гала"));
+        }
+
+        [Fact]
+        public void TheStreamsBannerListsTheStreamsAndOneOpens()
+        {
+            using var app = new StartedApp();
+            app.SignIn();
+            app.Touch("tap onboardings_button", "tap tooltip_next", "tap image 2");
+            Assert.Contains("tvBlockTitle TextView \"Уже в эфире\"", app.WaitForText("Уже в эфире"));
+
+            app.Touch("tap streamImage 1");
+            Assert.NotNull(app.WaitForScreen<Fragment>("Lanmerio.Android.Streams.StreamFragment"));
+        }
+
+        [Fact]
+        public void TheSantaPopUpOfTheNewYearGameOpensTheGame()
+        {
+            using var app = new StartedApp("/_test/game/true");
+            app.SignIn();
+            app.Touch("tap onboardings_button", "tap tooltip_next", "tap congratulationAnimationView");
+
+            Assert.NotNull(app.WaitForScreen<Fragment>("Lanmerio.Android.NewYearGame.NewYearGameFragment"));
+            Assert.Contains("new_year_game_web_view WebView (url \"https://game.example.org/?token=", app.WaitForText("game.example.org"));
+        }
+    }
+}
