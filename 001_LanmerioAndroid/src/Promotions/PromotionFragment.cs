@@ -204,7 +204,7 @@ namespace Lanmerio.Android.Promotions
             ParentFragmentManager
                 .BeginTransaction()
                 .Hide(this)
-                .Add<ProductDetailsFragment>(ParentFragment, parameter.ToNavBundle(), containerViewId: Resource.Id.fragment_main_content)
+                .Add<ProductDetailsFragment>(ParentFragment, parameter.ToNavBundle(), containerViewId: Id)
                 .AddToBackStack(null)
                 .Commit();
         }
