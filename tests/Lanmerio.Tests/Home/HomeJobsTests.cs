@@ -58,7 +58,7 @@ namespace Lanmerio.Tests.Home
         [Fact]
         public void TheSantaPopUpOfTheNewYearGameOpensTheGame()
         {
-            using var app = new StartedApp("/_test/game/true");
+            using var app = StartedApp.After("/_test/game/true");
             app.SignIn();
             app.Touch("tap onboardings_button", "tap tooltip_next", "tap congratulationAnimationView");
 
