@@ -1,3 +1,4 @@
+using System.Linq;
 using Lanmerio.Tests.Core;
 using Lanmerio.Tests.Start;
 using Xunit;
@@ -14,11 +15,135 @@ namespace Lanmerio.Tests.SignIn
         public void Dispose() => _app.Dispose();
 
         [Fact]
-        public void TheKnownPhoneAndItsSmsPinReachHome()
+        public void TheKnownPhoneAndItsSmsPinReachHomeAfterAWrongPin()
+        {
+            _app.Touch("tap auth_or_register_sign_button", "type inputEditText 9990000001", "tap getPinButton", "type et_pin_entry 0000");
+            Assert.Contains("Неверный код. Попробуйте еще раз.", _app.WaitForText("Неверный код"));
+
+            _app.Touch("type et_pin_entry {pin}", "tap close_button", "tap cancelButton");
+            Assert.NotNull(_app.WaitForScreen<Fragment>("Lanmerio.Android.Home.HomeFragment"));
+            Assert.Contains("1250,00", _app.WaitForText("1250,00"));
+        }
+
+        [Fact]
+        public void AnEmailSignInConfirmsTheAccountsPhoneFirst()
+        {
+            _app.Control("/_test/accounts/79990000001/phone-confirmed/false");
+            _app.Touch("tap auth_or_register_sign_button", "tap loginByEmailButton", "type emailInput anna@example.org",
+                "type passwordInput Lanmerio-2026", "tap loginButton");
+            Assert.NotNull(_app.WaitForScreen<Fragment>("Lanmerio.Android.Authorization.ConfirmPhoneFragment"));
+
+            _app.Touch("type phone_input 9990000001", "tap receive_sms_button", "type et_pin_entry {pin}");
+
+            Assert.Contains("Анна, ваша карта уже активирована", _app.WaitForText("Анна, ваша карта уже активирована"));
+        }
+
+        [Fact]
+        public void ABlockedAccountIsToldSoAtSignIn()
+        {
+            _app.Control("/_test/accounts/79990000001/blocked/true");
+            _app.Touch("tap auth_or_register_sign_button", "type inputEditText 9990000001", "tap getPinButton", "type et_pin_entry {pin}");
+
+            Assert.Contains("Ваш аккаунт заблокирован", _app.WaitForText("Аккаунт заблокирован"));
+        }
+
+        [Fact]
+        public void RegisteringTheKnownPhoneLeadsToItsAccount()
+        {
+            _app.Touch("tap auth_or_register_register_button", "type phone_input 9990000001", "tap receive_sms_button");
+
+            Assert.NotNull(_app.WaitForScreen<Fragment>("Lanmerio.Android.Authorization.AlreadyRegisteredFragment"));
+            Assert.Contains("Войти по +7 (999) 000-00-01", _app.WaitForText("Вы уже зарегистрированы"));
+        }
+
+        [Fact]
+        public void ANewPhoneRegistersWithItsPlasticCard()
+        {
+            _app.Touch("tap auth_or_register_register_button", "type phone_input 9991234567", "tap receive_sms_button");
+            _app.Touch($"type et_pin_entry {_app.Pin("79991234567")}", "tap activate_plastic_card_button");
+
+            // The card number's scan icon opens the scanner; typing the number by hand closes it.
+            _app.Touch("tap text_input_end_icon");
+            Assert.NotNull(_app.WaitForScreen<Fragment>("Lanmerio.Android.LoyaltyProgram.CardScannerDialogFragment"));
+            _app.Touch("tap enterButton");
+
+            _app.Touch("type sign_up_first_name Иван", "type sign_up_last_name Петров");
+            _app.Touch("tap sign_up_date_of_birth", "tap 2000", "tap Май", "tap 15", "tap bt_save");
+            _app.Touch("tap sign_up_gender_male", "type sign_up_email ivan@example.org", "type sign_up_card_number 2775000000024",
+                "type sign_up_card_cvc 123", "tap sign_up_loyalty_check", "tap sign_up_personal_data_check", "tap sign_up_button");
+
+            Assert.Contains("Вы активировали пластиковую карту", _app.WaitForText("Вы активировали пластиковую карту"));
+        }
+
+        [Fact]
+        public void APinOfferedAtSignInIsAskedAtTheNextStartWhichThenOpensTheLink()
+        {
+            _app.Touch("tap auth_or_register_sign_button", "type inputEditText 9990000001", "tap getPinButton",
+                "type et_pin_entry {pin}", "tap close_button", "tap useButton");
+            _app.Touch("tap 1", "tap 2", "tap 3", "tap 4", "tap 1", "tap 2", "tap 3", "tap 4");
+            Assert.Contains("PIN-код сохранен!", _app.WaitForText("PIN-код сохранен!"));
+            _app.Touch("tap ОК", "tap Нет", "tap OK");
+            Assert.NotNull(_app.WaitForScreen<Fragment>("Lanmerio.Android.Home.HomeFragment"));
+
+            _app.Touch("link lanmerio://store?id=2");
+            Assert.NotNull(_app.WaitForScreen<Fragment>("Lanmerio.Android.SafeEntrance.EnterPinCodeFragment"));
+            _app.Touch("tap 1", "tap 2", "tap 3", "tap 4");
+
+            Assert.NotNull(_app.WaitForScreen<Fragment>("Lanmerio.Android.Profile.Stores.StoreDetailsFragment"));
+            Assert.Contains("Москва, Варшавское ш., 87", _app.WaitForText("Москва, Варшавское ш., 87"));
+        }
+
+        [Fact]
+        public void APushTapOpensItsLink()
         {
             _app.SignIn();
             Assert.NotNull(_app.WaitForScreen<Fragment>("Lanmerio.Android.Home.HomeFragment"));
-            Assert.Contains("1250,00", _app.WaitForText("1250,00"));
+
+            _app.OnMain(() =>
+            {
+                var tap = new global::Android.Content.Intent();
+                tap.PutExtra("messageUniqueKey", "push-1");
+                tap.PutExtra("clickUrl", "https://mlnk.shop.example/store?id=1");
+                new Lanmerio.Android.PushNotifications.NotificationIntentReceiver().OnReceive(global::Android.App.Application.Context, tap);
+                return true;
+            });
+
+            Assert.NotNull(_app.WaitForScreen<Fragment>("Lanmerio.Android.Profile.Stores.StoreDetailsFragment"));
+            Assert.Contains("Москва, ул. Тверская, 1", _app.WaitForText("Москва, ул. Тверская, 1"));
+        }
+
+        [Fact]
+        public void ThePinTurnedOnInTheProfileIsSaved()
+        {
+            _app.SignIn();
+            _app.Touch("tap onboardings_button", "tap tooltip_skip", "tap profile_tabbar_item", "tap userSafeEntranceView", "tap switcher_safe_entrance");
+            _app.Touch("tap 1", "tap 2", "tap 3", "tap 4", "tap 1", "tap 2", "tap 3", "tap 4", "tap ОК", "tap Нет", "tap OK");
+
+            Assert.Contains("container_safe_entrance_change_pincode LinearLayout Visible", _app.WaitForText("container_safe_entrance_change_pincode LinearLayout Visible"));
+        }
+
+        [Fact]
+        public void TenTapsOnTheVersionOpenTheDeveloperMenuWhoseLogsAreSent()
+        {
+            _app.SignIn();
+            _app.Touch("tap onboardings_button", "tap tooltip_skip", "tap profile_tabbar_item");
+            _app.Touch(Enumerable.Repeat("tap versionTextView", 10).ToArray());
+            Assert.NotNull(_app.WaitForScreen<Fragment>("Lanmerio.Android.DeveloperMenu.DevMenuFragment"));
+
+            _app.Touch("tap Логи", "tap sendLogButton");
+
+            Assert.Contains("Логи успешно отправлены", _app.WaitForText("Логи успешно отправлены"));
+        }
+
+        [Fact]
+        public void AGuestSeesTheCatalogueAndIsAskedToSignInForTheProfile()
+        {
+            _app.Touch("tap Смотреть каталог");
+            Assert.NotNull(_app.WaitForScreen<Fragment>("Lanmerio.Android.Catalog.UnauthorizedCatalogFragment"));
+
+            _app.Touch("tap Профиль");
+
+            Assert.Contains("Пожалуйста, авторизуйтесь", _app.WaitForText("Пожалуйста, авторизуйтесь"));
         }
     }
 }

@@ -10,8 +10,12 @@
 //                                 it through its window and parents (a link in its text takes them); when
 //                                 nothing takes them, its click, else its nearest parent's that takes clicks
 //   type <view> [n] <text>        typing the text into the n-th such view
-//   submit <view>                 the keyboard's action key on that field
+//   submit <view> [n]             the keyboard's action key on the n-th such field
 //   back                          the back button
+//   home [s]                      the home button, then the app's icon after s seconds (1): the app goes to
+//                                 the background and comes back
+//   link <url>                    a link tapped outside the app: Android hands it to the activity whose
+//                                 intent filter takes it, else to another app
 //   screen                        the views on the screen: id name, type, text (a field's error, what a web
 //                                 view loaded), visibility
 //   quit                          ends
@@ -20,6 +24,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading;
 using Android.Content.Res;
 using Android.Views.InputMethods;
@@ -33,6 +38,9 @@ namespace Android.App
     {
         /// <summary>A touch waits for its view this long.</summary>
         public static TimeSpan ViewWait { get; set; } = TimeSpan.FromSeconds(10);
+
+        /// <summary>Posts the touches to the main loop; its work outlives the app's process (AndroidHost.EndProcess).</summary>
+        internal static readonly object Screen = new object();
 
         private static readonly System.Diagnostics.Stopwatch Clock = System.Diagnostics.Stopwatch.StartNew();
         private static long _lastChange;
@@ -51,12 +59,11 @@ namespace Android.App
             if (parts[0] == "quit")
                 return false;
             using var done = new ManualResetEventSlim();
-            var handler = new Handler(Looper.MainLooper);
             var until = Clock.Elapsed + ViewWait;
             void Touch()
             {
                 if (!Run(parts, Clock.Elapsed >= until, output))
-                    handler.PostDelayed(Touch, 100);
+                    Looper.MainLooper.Post(Touch, 100, Screen);
                 else
                 {
                     // A touch is a change the next line waits out; it is shown as it runs, as a device's "show taps".
@@ -68,7 +75,7 @@ namespace Android.App
                     done.Set();
                 }
             }
-            handler.Post(Touch);
+            Looper.MainLooper.Post(Touch, 0, Screen);
             if (!done.Wait(ViewWait + TimeSpan.FromSeconds(30)))
                 throw new TimeoutException($"the main loop did not run '{line}'");
             return true;
@@ -119,6 +126,12 @@ namespace Android.App
                 case "back":
                     AndroidHost.PressBack();
                     return true;
+                case "home":
+                    AndroidHost.PressHome(double.TryParse(parts[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var seconds) ? seconds : 1);
+                    return true;
+                case "link" when parts[1].Length > 0:
+                    AndroidHost.OpenLink(parts[1]);
+                    return true;
                 case "screen":
                     PrintScreen(output);
                     return true;
@@ -128,7 +141,7 @@ namespace Android.App
                     // type's n comes before its text: "type name 2 text"; a lone number is the text.
                     var nth = parts[2].Split(' ', 2);
                     var typedNth = parts[0] == "type" && nth.Length > 1 && int.TryParse(nth[0], out _);
-                    var n = parts[0] == "tap" && int.TryParse(parts[2], out var number) ? number : typedNth ? int.Parse(nth[0]) : 1;
+                    var n = parts[0] != "type" && int.TryParse(parts[2], out var number) ? number : typedNth ? int.Parse(nth[0]) : 1;
                     var (view, at) = Find(parts[1], n - 1);
                     if (view == null)
                     {
@@ -146,7 +159,7 @@ namespace Android.App
                         text.OnEditorAction(text.ImeOptions != ImeAction.Unspecified ? text.ImeOptions : ImeAction.Done);
                     return true;
                 default:
-                    output.WriteLine("[Android] touches: tap <view> [n] | type <view> [n] <text> | submit <view> | back | screen | quit");
+                    output.WriteLine("[Android] touches: tap <view> [n] | type <view> [n] <text> | submit <view> [n] | back | home [s] | link <url> | screen | quit");
                     return true;
             }
         }
@@ -240,6 +253,10 @@ namespace Android.App
             return field != null ? "android:" + field.Name.ToLowerInvariant() : "0x" + id.ToString("x");
         }
 
+        /// <summary>The text a web page shows: its HTML without head, styles and scripts, tags dropped, on one line.</summary>
+        private static string PageText(string html) => Regex.Replace(global::Android.Text.Html.FromHtml(
+            Regex.Replace(html, @"<(head|style|script)\b.*?</\1\s*>", string.Empty, RegexOptions.Singleline | RegexOptions.IgnoreCase), 0).ToString(), @"\s+", " ").Trim();
+
         /// <summary>A view a line (id name, type, text, visibility); what is not visible is not opened.</summary>
         private static void Print(View view, int depth, TextWriter output)
         {
@@ -248,7 +265,7 @@ namespace Android.App
             {
                 TextView textView => !string.IsNullOrEmpty(textView.Text) ? $" \"{textView.Text}\"" : !string.IsNullOrEmpty(textView.Hint) ? $" (hint \"{textView.Hint}\")" : string.Empty,
                 global::Google.Android.Material.TextField.TextInputLayout layout when !string.IsNullOrEmpty(layout.Error) => $" (error \"{layout.Error}\")",
-                global::Android.Webkit.WebView web when web.LoadedData != null => $" (html \"{(global::Android.Text.Html.FromHtml(web.LoadedData, 0).ToString().Trim())}\")",
+                global::Android.Webkit.WebView web when web.LoadedData != null => $" (html \"{PageText(web.LoadedData)}\")",
                 global::Android.Webkit.WebView web when web.Url != null => $" (url \"{web.Url}\")",
                 _ => string.Empty,
             };
