@@ -18,21 +18,20 @@ namespace Lanmerio.Tests.Loyalty
 
         public void Dispose() => _app.Dispose();
 
-        /// <summary>Home's onboarding, when it comes, and then its card tour are closed, as a person closes them.</summary>
+        /// <summary>Home's onboarding and its card tour, which come in either order, closed as a person closes them.</summary>
         internal static void CloseHomePopups(StartedApp app)
         {
+            bool onboardingClosed = false, tourClosed = false;
             var end = System.DateTime.UtcNow + StartedApp.Timeout;
-            while (System.DateTime.UtcNow < end)
+            while (!(onboardingClosed && tourClosed) && System.DateTime.UtcNow < end)
             {
                 var screen = app.Touch("screen");
                 if (screen.Contains("tooltip_skip"))
-                {
-                    app.Touch("tap tooltip_skip");
-                    return;
-                }
-                if (screen.Contains("onboardings_button"))
-                    app.Touch("tap onboardings_button");
-                System.Threading.Thread.Sleep(200);
+                    tourClosed = app.Touch("tap tooltip_skip") != null;
+                else if (screen.Contains("onboardings_button"))
+                    onboardingClosed = app.Touch("tap onboardings_button") != null;
+                else
+                    System.Threading.Thread.Sleep(200);
             }
         }
 
