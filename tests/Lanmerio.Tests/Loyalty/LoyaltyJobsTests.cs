@@ -106,7 +106,7 @@ namespace Lanmerio.Tests.Loyalty
         public void TheSocialStatusSheetAndTheLanmerioPayBalanceOpenFromTheProfile()
         {
             _app.Touch("tap profile_tabbar_item", "tap socialStatusView");
-            Assert.Contains("button_title MaterialButton \"Понятно\"", _app.WaitForText("toolbar_title_view"));
+            Assert.Contains("Подтвердите социальный статус в магазине", _app.WaitForText("social_status_web_view"));
 
             _app.Touch("tap button_title", "tap lanmerioPayView");
             Assert.Contains("350.75 ₽", _app.WaitForText("info_label"));

@@ -57,18 +57,20 @@ namespace Lanmerio.Tests.Profile
         }
 
         [Fact]
-        public void TheStoresAreListedFilteredAndShownInDetail()
+        public void TheStoresAreListedFilteredSearchedAndShownInDetail()
         {
             _app.Touch("tap storeView");
             Assert.Contains("Ланмерио Южный", _app.WaitForText("Ланмерио Центральный"));
 
             // The stand-in's stores are all hypermarkets.
-            _app.Touch("tap store_fragment_filter", "tap supermarket_button", "tap apply_button");
-            Assert.DoesNotContain("Ланмерио Южный", _app.WaitForText("store_fragment_empty View Visible"));
+            var filtered = _app.Touch("tap store_fragment_filter", "tap supermarket_button", "tap apply_button", "screen");
+            Assert.DoesNotContain("store_name", filtered.Substring(filtered.IndexOf("[Screen]")));
 
             _app.Touch("tap store_fragment_filter", "tap clear_button", "back");
             _app.WaitForText("Ланмерио Южный");
-            _app.Touch("tap store_name 2");
+            _app.Touch("tap searchView", "type search_src_text Южный");
+            Assert.DoesNotContain("Ланмерио Центральный", _app.WaitForText("fragment_list"));
+            _app.Touch("tap store_name");
             Assert.Contains("store_details_address_text TextView \"Москва, Варшавское ш., 87\"", _app.WaitForText("store_details_name TextView \"Ланмерио Южный\""));
         }
 
