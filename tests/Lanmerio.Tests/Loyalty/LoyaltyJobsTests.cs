@@ -67,6 +67,17 @@ namespace Lanmerio.Tests.Loyalty
         }
 
         [Fact]
+        public void TheMaintenanceScreenShowsTheCardCode()
+        {
+            _app.Control("/_test/maintenance/4");
+            _app.Touch("home 2");
+            _app.WaitForText("btn_qrCode");
+
+            _app.Touch("tap btn_qrCode");
+            Assert.Contains("card_number TextView \"2775 0000 0000 0017\"", _app.WaitForText("Номер вашей карты лояльности"));
+        }
+
+        [Fact]
         public void TheBurningPointsNoteOpensThePointsExpiration()
         {
             _app.Touch("tap cashback_tabbar_item");
