@@ -63,7 +63,7 @@ namespace Lanmerio.Tests.Loyalty
             _app.Touch("tap advantages_button");
             _app.WaitForText("block_card_button");
             _app.Touch("tap block_card_button", "tap block_button", "tap android:button1");
-            _app.WaitForText("Ваша карта успешно заблокирована.");
+            Assert.Contains("Ваша карта успешно заблокирована.", _app.WaitForText("Ваша карта успешно заблокирована."));
         }
 
         [Fact]

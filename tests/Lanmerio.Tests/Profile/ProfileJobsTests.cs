@@ -31,7 +31,7 @@ namespace Lanmerio.Tests.Profile
             Assert.Contains("\"Мои карты\"", profile);
 
             _app.Touch("tap userCardsView");
-            _app.WaitForText("У вас нет сохраненных");
+            Assert.Contains("У вас нет сохраненных", _app.WaitForText("У вас нет сохраненных"));
 
             _app.Touch("back", "tap userGiftCardsView", "tap check_balance_button",
                 "type gift_card_balance_number 1234567890123456789", "type gift_card_balance_pin 9999", "tap gift_card_balance_check_button");
@@ -51,6 +51,8 @@ namespace Lanmerio.Tests.Profile
             Assert.False(SaveEnabled());
             _app.Touch("type default_textinputedittext 5 anna@example.com");
             Assert.True(SaveEnabled());
+            _app.Touch("tap save_changes_button");
+            Assert.Contains("по ссылке в письме.\" Visible", _app.WaitForText("по ссылке в письме.\" Visible"));
 
             _app.Touch("tap card_subscription");
             Assert.Contains("subscriptions_list RecyclerView Visible", _app.WaitForText("Настройка уведомлений"));
@@ -80,7 +82,9 @@ namespace Lanmerio.Tests.Profile
             _app.Touch("tap userDataView", "tap delete_profile_button");
             _app.WaitForText("Вы уверены, что хотите удалить аккаунт?");
             _app.Touch("tap android:button1");
-            _app.WaitForText("auth_or_register_sign_button");
+            Assert.Contains("Ваше обращение CAS-", _app.WaitForText("зафиксировано"));
+            _app.Touch("tap android:button1");
+            Assert.Contains("auth_or_register_sign_button", _app.WaitForText("auth_or_register_sign_button"));
         }
 
         private bool SaveEnabled() => _app.OnMain(() =>
