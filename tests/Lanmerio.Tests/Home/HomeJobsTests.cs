@@ -14,8 +14,8 @@ namespace Lanmerio.Tests.Home
         public void AProductPutInTheCartFromHomeCountsOnTheCartTabAndTheSearchBarOpensSearch()
         {
             using var app = new StartedApp();
-            app.SignIn();
-            app.Touch("tap onboardings_button", "tap tooltip_next", "tap increaseButton 1");
+            SignInPastTheTour(app);
+            app.Touch("tap increaseButton 1");
 
             var screen = app.WaitForText("\"90 ₽\"");
             Assert.Matches(new Regex("basket_tabbar_item FrameLayout Visible\\n +- TextView \"90 ₽\" Visible\\n +- TextView \"1\" Visible"), screen);
@@ -30,8 +30,8 @@ namespace Lanmerio.Tests.Home
         public void SalesAndNewsOpenAPromotionMyOffersListTheOfferAndACategorysPopUpOpensItsProducts()
         {
             using var app = new StartedApp();
-            app.SignIn();
-            app.Touch("tap onboardings_button", "tap tooltip_next", "tap sales_and_news_card", "tap \"Новогодние подарки\"");
+            SignInPastTheTour(app);
+            app.Touch("tap sales_and_news_card", "tap \"Новогодние подарки\"");
             Assert.Contains("Подарочные наборы к празднику со скидкой 15%\") Visible", app.WaitForText("toolbar_title TextView \"Новогодние подарки\""));
 
             app.Touch("back", "back", "tap suggestion_card");
@@ -47,8 +47,8 @@ namespace Lanmerio.Tests.Home
         public void TheStreamsBannerListsTheStreamsAndOneOpens()
         {
             using var app = new StartedApp();
-            app.SignIn();
-            app.Touch("tap onboardings_button", "tap tooltip_next", "tap image 2");
+            SignInPastTheTour(app);
+            app.Touch("tap image 2");
             Assert.Contains("tvBlockTitle TextView \"Уже в эфире\"", app.WaitForText("Уже в эфире"));
 
             app.Touch("tap streamImage 1");
@@ -59,11 +59,19 @@ namespace Lanmerio.Tests.Home
         public void TheSantaPopUpOfTheNewYearGameOpensTheGame()
         {
             using var app = new StartedApp("/_test/game/true");
-            app.SignIn();
-            app.Touch("tap onboardings_button", "tap tooltip_next", "tap congratulationAnimationView");
+            SignInPastTheTour(app);
+            app.Touch("tap congratulationAnimationView");
 
             Assert.NotNull(app.WaitForScreen<Fragment>("Lanmerio.Android.NewYearGame.NewYearGameFragment"));
             Assert.Contains("new_year_game_web_view WebView (url \"https://game.example.org/?token=", app.WaitForText("game.example.org"));
+        }
+
+        /// <summary>Signs in and reads the home page's onboarding story and tooltip, which come up one after the other in either order.</summary>
+        private static void SignInPastTheTour(StartedApp app)
+        {
+            app.SignIn();
+            app.WaitForText("\"Понятно\"");
+            app.Touch("tap Понятно", "tap Понятно");
         }
     }
 }

@@ -17,8 +17,8 @@ namespace Lanmerio.Tests.Profile
         public void TheProfileOpensTheFaqATutorialAndAnInfoPage()
         {
             using var app = new StartedApp();
-            app.SignIn();
-            app.Touch("tap onboardings_button", "tap tooltip_next", "tap profile_tabbar_item", "tap helpFAQView", "tap faqQuestionText 1");
+            SignInPastTheTour(app);
+            app.Touch("tap profile_tabbar_item", "tap helpFAQView", "tap faqQuestionText 1");
             Assert.Contains("faqAnswerText TextView \"Откройте заказ и нажмите «Отменить».\" Visible", app.WaitForText("«Отменить».\" Visible"));
 
             app.Touch("back", "tap helpTutorialsView", "tap \"Как сделать заказ\"");
@@ -32,8 +32,8 @@ namespace Lanmerio.Tests.Profile
         public void AnEmptyChatMessageIsNotSentAndATypedOneReachesTheChat()
         {
             using var app = new StartedApp();
-            app.SignIn();
-            app.Touch("tap onboardings_button", "tap tooltip_next", "tap profile_tabbar_item", "tap feedbackChatView", "tap text_input_end_icon");
+            SignInPastTheTour(app);
+            app.Touch("tap profile_tabbar_item", "tap feedbackChatView", "tap text_input_end_icon");
             Assert.Equal("[]", Received(app, "/_test/chat"));
 
             app.Touch("type message_input Здравствуйте", "tap text_input_end_icon");
@@ -45,8 +45,8 @@ namespace Lanmerio.Tests.Profile
         public void AFeedbackFormShowsItsEmptyRequiredFieldReachesTheBackendFilledAndTheCallDials()
         {
             using var app = new StartedApp();
-            app.SignIn();
-            app.Touch("tap onboardings_button", "tap tooltip_next", "tap cashback_tabbar_item", "tap navigationContacts",
+            SignInPastTheTour(app);
+            app.Touch("tap cashback_tabbar_item", "tap navigationContacts",
                 "tap categoryInput", "tap \"Работа приложения\"");
             app.WaitForText("categoryInput TextInputEditText \"Работа приложения\"");
             app.Touch("tap topicInput", "tap \"Ошибка в приложении\"", "tap feedbackFieldCheck", "tap Отправить");
@@ -76,6 +76,14 @@ namespace Lanmerio.Tests.Profile
         {
             using var client = new HttpClient();
             return client.GetStringAsync(BackendHost.Addresses(app.Backend).First().TrimEnd('/') + path).GetAwaiter().GetResult();
+        }
+
+        /// <summary>Signs in and reads the home page's onboarding story and tooltip, which come up one after the other in either order.</summary>
+        private static void SignInPastTheTour(StartedApp app)
+        {
+            app.SignIn();
+            app.WaitForText("\"Понятно\"");
+            app.Touch("tap Понятно", "tap Понятно");
         }
     }
 }
