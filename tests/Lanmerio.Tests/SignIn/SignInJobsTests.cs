@@ -145,5 +145,17 @@ namespace Lanmerio.Tests.SignIn
 
             Assert.Contains("Пожалуйста, авторизуйтесь", _app.WaitForText("Пожалуйста, авторизуйтесь"));
         }
+
+        [Fact]
+        public void LoggingOutOfTheOtherDevicesThenOfThisOneReturnsToSignIn()
+        {
+            _app.SignIn();
+            _app.Touch("tap onboardings_button", "tap tooltip_skip", "tap profile_tabbar_item", "tap userDataView", "tap log_out_all_button");
+            Assert.Contains("Сессии на других устройствах завершены", _app.WaitForText("Сессии на других устройствах завершены"));
+
+            _app.Touch("tap log_out_button");
+
+            Assert.Contains("Добро пожаловать!", _app.WaitForText("auth_or_register_sign_button"));
+        }
     }
 }
