@@ -1,0 +1,126 @@
+using Lanmerio.Tests.Core;
+using Lanmerio.Tests.Start;
+using Xunit;
+
+namespace Lanmerio.Tests.Loyalty
+{
+    /// <summary>Loyalty jobs, each in an app started as the host starts it and signed in as the known account (1250 points).</summary>
+    [Collection(AppCollection.Name)]
+    public sealed class LoyaltyJobsTests : System.IDisposable
+    {
+        private readonly StartedApp _app = new();
+
+        public LoyaltyJobsTests()
+        {
+            _app.SignIn();
+            CloseHomePopups(_app);
+        }
+
+        public void Dispose() => _app.Dispose();
+
+        /// <summary>Home's onboarding and its card tour, which come in either order, closed as a person closes them.</summary>
+        internal static void CloseHomePopups(StartedApp app)
+        {
+            bool onboardingClosed = false, tourClosed = false;
+            var end = System.DateTime.UtcNow + StartedApp.Timeout;
+            while (!(onboardingClosed && tourClosed) && System.DateTime.UtcNow < end)
+            {
+                var screen = app.Touch("screen");
+                if (screen.Contains("tooltip_skip"))
+                    tourClosed = app.Touch("tap tooltip_skip") != null;
+                else if (screen.Contains("onboardings_button"))
+                    onboardingClosed = app.Touch("tap onboardings_button") != null;
+                else
+                    System.Threading.Thread.Sleep(200);
+            }
+        }
+
+        [Fact]
+        public void TheLoyaltyTabShowsTheCardAndGivesPointsToCharityWithinTheBalance()
+        {
+            _app.Touch("tap cashback_tabbar_item");
+            Assert.Contains("Правила программы лояльности", _app.WaitForText("\"1250,00\""));
+
+            _app.Touch("tap pointsButton");
+            Assert.Contains("Родным и друзьям", _app.WaitForText("balance TextView \"1250,00\""));
+
+            _app.Touch("tap charity_option", "type outlinedTextInput_inputEditText 5000");
+            Assert.Contains("У вас недостаточно баллов", _app.WaitForText("outlinedTextInput_error"));
+
+            _app.Touch("type outlinedTextInput_inputEditText 100", "tap transfer_button", "tap android:button1");
+            Assert.Contains("У вас осталось 1150 баллов", _app.WaitForText("Перевод выполнен успешно"));
+        }
+
+        [Fact]
+        public void TheCardCodeOpensTheCardDetailsWhereTheCardIsBlocked()
+        {
+            _app.Touch("tap cashback_tabbar_item");
+            _app.WaitForText("\"1250,00\"");
+
+            _app.Touch("tap 2775000000000017");
+            Assert.Contains("card_number TextView \"2775 0000 0000 0017\"", _app.WaitForText("Преимущества вашей карты"));
+
+            _app.Touch("tap advantages_button");
+            _app.WaitForText("block_card_button");
+            _app.Touch("tap block_card_button", "tap block_button", "tap android:button1");
+            Assert.Contains("Ваша карта успешно заблокирована.", _app.WaitForText("Ваша карта успешно заблокирована."));
+        }
+
+        [Fact]
+        public void TheMaintenanceScreenShowsTheCardCode()
+        {
+            _app.Control("/_test/maintenance/4");
+            _app.Touch("home 2");
+            _app.WaitForText("btn_qrCode");
+
+            _app.Touch("tap btn_qrCode");
+            Assert.Contains("card_number TextView \"2775 0000 0000 0017\"", _app.WaitForText("Номер вашей карты лояльности"));
+        }
+
+        [Fact]
+        public void TheBurningPointsNoteOpensThePointsExpiration()
+        {
+            _app.Touch("tap cashback_tabbar_item");
+            _app.WaitForText("Потратьте 125 баллов до 12 января");
+
+            _app.Touch("tap \"Потратьте 125\"");
+            var expiration = _app.WaitForText("Срок действия баллов");
+            Assert.Contains("\"12 Января\"", expiration);
+            Assert.Contains("\"125,00\"", expiration);
+        }
+
+        [Fact]
+        public void AnotherPlasticCardIsAttachedInPlaceOfTheCard()
+        {
+            _app.Touch("tap cashback_tabbar_item", "tap navigationAddCard");
+            _app.WaitForText("Добавить новую карту");
+
+            _app.Touch("tap new_card_button");
+            _app.WaitForText("Укажите данные карты");
+            _app.Touch("type card_number_input 2775000000031", "type card_cvc_input 123", "tap sign_up_button");
+            Assert.Contains("Все ваши баллы успешно перенесены", _app.WaitForText("Отлично, ваша новая карта готова!"));
+        }
+
+        [Fact]
+        public void ThePurchaseHistoryListsThePurchaseAndItsDetails()
+        {
+            _app.Touch("tap profile_tabbar_item", "tap purchaseView");
+            Assert.Contains("Перевод баллов", _app.WaitForText("1 534,50 ₽"));
+
+            _app.Touch("tap name 2");
+            var details = _app.WaitForText("Москва, ул. Тверская, 1");
+            Assert.Contains("Начислено баллов: +15,00", details);
+            Assert.Contains("20 ноября 2026, 18:30", details);
+        }
+
+        [Fact]
+        public void TheSocialStatusSheetAndTheLanmerioPayBalanceOpenFromTheProfile()
+        {
+            _app.Touch("tap profile_tabbar_item", "tap socialStatusView");
+            Assert.Contains("Подтвердите социальный статус в магазине", _app.WaitForText("social_status_web_view"));
+
+            _app.Touch("tap button_title", "tap lanmerioPayView");
+            Assert.Contains("350.75 ₽", _app.WaitForText("info_label"));
+        }
+    }
+}
