@@ -13,7 +13,7 @@ namespace Lanmerio.Tests.Cart
     {
         private readonly StartedApp _app = new();
 
-        public CartJobsTests() => _app.SignInToHome();
+        public CartJobsTests() => _app.SignInPastTheTour();
 
         public void Dispose() => _app.Dispose();
 

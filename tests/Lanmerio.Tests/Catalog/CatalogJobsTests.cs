@@ -14,7 +14,7 @@ namespace Lanmerio.Tests.Catalog
     {
         private readonly StartedApp _app = new();
 
-        public CatalogJobsTests() => _app.SignInToHome();
+        public CatalogJobsTests() => _app.SignInPastTheTour();
 
         public void Dispose() => _app.Dispose();
 
@@ -76,18 +76,6 @@ namespace Lanmerio.Tests.Catalog
     /// <summary>A shopper's ways through the started app that the catalogue and cart jobs share.</summary>
     internal static class Shopper
     {
-        /// <summary>
-        /// Signs in and reads the home page's onboarding story and tooltip, as a new shopper does: they come one
-        /// after the other, in either order; the top one is the first on the screen.
-        /// </summary>
-        public static void SignInToHome(this StartedApp app)
-        {
-            const string buttons = "onboardings_button|tooltip_next";
-            app.SignIn();
-            for (var read = 0; read < 2; read++)
-                app.Touch("tap " + Regex.Match(app.WaitFor(() => app.Touch("screen"), screen => Regex.IsMatch(screen, buttons)), buttons).Value);
-        }
-
         /// <summary>The products a category lists (not the recommendations row above them), once they are as expected.</summary>
         public static string[] ListedProducts(this StartedApp app, Func<string[], bool> expected) =>
             app.WaitFor(() => Regex.Matches(app.Touch("screen"), "^ {24}title_text TextView \"(.*)\"", RegexOptions.Multiline)

@@ -18,8 +18,8 @@ namespace Lanmerio.Tests.Catalog
         [Fact]
         public void TappingASortRowAndApplyingListsTheCheapestFirst()
         {
-            _app.SignIn();
-            _app.Touch("tap onboardings_button", "tap tooltip_next", "tap catalog_tabbar_item", "tap icon 3",
+            _app.SignInPastTheTour();
+            _app.Touch("tap catalog_tabbar_item", "tap icon 3",
                 "tap category_title 1", "tap sort_button", "tap cb_order 2", "tap apply_button");
             // The category's own rows (the recommendations row above them nests its products deeper), once reloaded.
             var end = DateTime.UtcNow + StartedApp.Timeout;

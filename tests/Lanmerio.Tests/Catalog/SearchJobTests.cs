@@ -15,8 +15,8 @@ namespace Lanmerio.Tests.Catalog
         [Fact]
         public void AQueryTypedAndSubmittedShowsTheProductsFound()
         {
-            _app.SignIn();
-            _app.Touch("tap onboardings_button", "tap \"Понятно\"", "tap catalog_tabbar_item", "tap search_view",
+            _app.SignInPastTheTour();
+            _app.Touch("tap catalog_tabbar_item", "tap search_view",
                 "type search_src_text 2 Молоко", "submit search_src_text 2");
             Assert.Contains("title_text TextView \"Молоко 3,2% 1 л\"", _app.WaitForText("Молоко 3,2% 1 л"));
         }

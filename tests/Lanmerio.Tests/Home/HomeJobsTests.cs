@@ -14,7 +14,7 @@ namespace Lanmerio.Tests.Home
         public void AProductPutInTheCartFromHomeCountsOnTheCartTabAndTheSearchBarOpensSearch()
         {
             using var app = new StartedApp();
-            SignInPastTheTour(app);
+            app.SignInPastTheTour();
             app.Touch("tap increaseButton 1");
 
             var screen = app.WaitForText("\"90 ₽\"");
@@ -30,7 +30,7 @@ namespace Lanmerio.Tests.Home
         public void SalesAndNewsOpenAPromotionMyOffersListTheOfferAndACategorysPopUpOpensItsProducts()
         {
             using var app = new StartedApp();
-            SignInPastTheTour(app);
+            app.SignInPastTheTour();
             app.Touch("tap sales_and_news_card", "tap \"Новогодние подарки\"");
             Assert.Contains("Подарочные наборы к празднику со скидкой 15%\") Visible", app.WaitForText("toolbar_title TextView \"Новогодние подарки\""));
 
@@ -47,7 +47,7 @@ namespace Lanmerio.Tests.Home
         public void TheStreamsBannerListsTheStreamsAndOneOpens()
         {
             using var app = new StartedApp();
-            SignInPastTheTour(app);
+            app.SignInPastTheTour();
             app.Touch("tap image 2");
             Assert.Contains("tvBlockTitle TextView \"Уже в эфире\"", app.WaitForText("Уже в эфире"));
 
@@ -59,19 +59,11 @@ namespace Lanmerio.Tests.Home
         public void TheSantaPopUpOfTheNewYearGameOpensTheGame()
         {
             using var app = StartedApp.After("/_test/game/true");
-            SignInPastTheTour(app);
+            app.SignInPastTheTour();
             app.Touch("tap congratulationAnimationView");
 
             Assert.NotNull(app.WaitForScreen<Fragment>("Lanmerio.Android.NewYearGame.NewYearGameFragment"));
             Assert.Contains("new_year_game_web_view WebView (url \"https://game.example.org/?token=", app.WaitForText("game.example.org"));
-        }
-
-        /// <summary>Signs in and reads the home page's onboarding story and tooltip, which come up one after the other in either order.</summary>
-        private static void SignInPastTheTour(StartedApp app)
-        {
-            app.SignIn();
-            app.WaitForText("\"Понятно\"");
-            app.Touch("tap Понятно", "tap Понятно");
         }
     }
 }

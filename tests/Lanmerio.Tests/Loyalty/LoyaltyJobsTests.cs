@@ -12,28 +12,10 @@ namespace Lanmerio.Tests.Loyalty
 
         public LoyaltyJobsTests()
         {
-            _app.SignIn();
-            CloseHomePopups(_app);
+            _app.SignInPastTheTour();
         }
 
         public void Dispose() => _app.Dispose();
-
-        /// <summary>Home's onboarding and its card tour, which come in either order, closed as a person closes them.</summary>
-        internal static void CloseHomePopups(StartedApp app)
-        {
-            bool onboardingClosed = false, tourClosed = false;
-            var end = System.DateTime.UtcNow + StartedApp.Timeout;
-            while (!(onboardingClosed && tourClosed) && System.DateTime.UtcNow < end)
-            {
-                var screen = app.Touch("screen");
-                if (screen.Contains("tooltip_skip"))
-                    tourClosed = app.Touch("tap tooltip_skip") != null;
-                else if (screen.Contains("onboardings_button"))
-                    onboardingClosed = app.Touch("tap onboardings_button") != null;
-                else
-                    System.Threading.Thread.Sleep(200);
-            }
-        }
 
         [Fact]
         public void TheLoyaltyTabShowsTheCardAndGivesPointsToCharityWithinTheBalance()

@@ -15,8 +15,7 @@ namespace Lanmerio.Tests.Profile
 
         public ProfileJobsTests()
         {
-            _app.SignIn();
-            Loyalty.LoyaltyJobsTests.CloseHomePopups(_app);
+            _app.SignInPastTheTour();
             _app.Touch("tap profile_tabbar_item");
         }
 

@@ -17,7 +17,7 @@ namespace Lanmerio.Tests.Profile
         public void TheProfileOpensTheFaqATutorialAndAnInfoPage()
         {
             using var app = new StartedApp();
-            SignInPastTheTour(app);
+            app.SignInPastTheTour();
             app.Touch("tap profile_tabbar_item", "tap helpFAQView", "tap faqQuestionText 1");
             Assert.Contains("faqAnswerText TextView \"Откройте заказ и нажмите «Отменить».\" Visible", app.WaitForText("«Отменить».\" Visible"));
 
@@ -32,7 +32,7 @@ namespace Lanmerio.Tests.Profile
         public void AnEmptyChatMessageIsNotSentAndATypedOneReachesTheChat()
         {
             using var app = new StartedApp();
-            SignInPastTheTour(app);
+            app.SignInPastTheTour();
             app.Touch("tap profile_tabbar_item", "tap feedbackChatView", "tap text_input_end_icon");
             Assert.Equal("[]", Received(app, "/_test/chat"));
 
@@ -45,7 +45,7 @@ namespace Lanmerio.Tests.Profile
         public void AFeedbackFormShowsItsEmptyRequiredFieldReachesTheBackendFilledAndTheCallDials()
         {
             using var app = new StartedApp();
-            SignInPastTheTour(app);
+            app.SignInPastTheTour();
             app.Touch("tap cashback_tabbar_item", "tap navigationContacts",
                 "tap categoryInput", "tap \"Работа приложения\"");
             app.WaitForText("categoryInput TextInputEditText \"Работа приложения\"");
@@ -76,14 +76,6 @@ namespace Lanmerio.Tests.Profile
         {
             using var client = new HttpClient();
             return client.GetStringAsync(BackendHost.Addresses(app.Backend).First().TrimEnd('/') + path).GetAwaiter().GetResult();
-        }
-
-        /// <summary>Signs in and reads the home page's onboarding story and tooltip, which come up one after the other in either order.</summary>
-        private static void SignInPastTheTour(StartedApp app)
-        {
-            app.SignIn();
-            app.WaitForText("\"Понятно\"");
-            app.Touch("tap Понятно", "tap Понятно");
         }
     }
 }

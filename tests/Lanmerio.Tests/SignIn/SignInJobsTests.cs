@@ -115,8 +115,8 @@ namespace Lanmerio.Tests.SignIn
         [Fact]
         public void ThePinTurnedOnInTheProfileIsSaved()
         {
-            _app.SignIn();
-            _app.Touch("tap onboardings_button", "tap tooltip_skip", "tap profile_tabbar_item", "tap userSafeEntranceView", "tap switcher_safe_entrance");
+            _app.SignInPastTheTour();
+            _app.Touch("tap profile_tabbar_item", "tap userSafeEntranceView", "tap switcher_safe_entrance");
             _app.Touch("tap 1", "tap 2", "tap 3", "tap 4", "tap 1", "tap 2", "tap 3", "tap 4", "tap ОК", "tap Нет", "tap OK");
 
             Assert.Contains("container_safe_entrance_change_pincode LinearLayout Visible", _app.WaitForText("container_safe_entrance_change_pincode LinearLayout Visible"));
@@ -125,8 +125,8 @@ namespace Lanmerio.Tests.SignIn
         [Fact]
         public void TenTapsOnTheVersionOpenTheDeveloperMenuWhoseLogsAreSent()
         {
-            _app.SignIn();
-            _app.Touch("tap onboardings_button", "tap tooltip_skip", "tap profile_tabbar_item");
+            _app.SignInPastTheTour();
+            _app.Touch("tap profile_tabbar_item");
             _app.Touch(Enumerable.Repeat("tap versionTextView", 10).ToArray());
             Assert.NotNull(_app.WaitForScreen<Fragment>("Lanmerio.Android.DeveloperMenu.DevMenuFragment"));
 
@@ -149,8 +149,8 @@ namespace Lanmerio.Tests.SignIn
         [Fact]
         public void LoggingOutOfTheOtherDevicesThenOfThisOneReturnsToSignIn()
         {
-            _app.SignIn();
-            _app.Touch("tap onboardings_button", "tap tooltip_skip", "tap profile_tabbar_item", "tap userDataView", "tap log_out_all_button");
+            _app.SignInPastTheTour();
+            _app.Touch("tap profile_tabbar_item", "tap userDataView", "tap log_out_all_button");
             Assert.Contains("Сессии на других устройствах завершены", _app.WaitForText("Сессии на других устройствах завершены"));
 
             _app.Touch("tap log_out_button");

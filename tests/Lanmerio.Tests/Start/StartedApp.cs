@@ -119,6 +119,27 @@ namespace Lanmerio.Tests.Start
         public void SignIn() => Touch("tap auth_or_register_sign_button", "type inputEditText 9990000001", "tap getPinButton",
             "type et_pin_entry {pin}", "tap close_button", "tap cancelButton");
 
+        /// <summary>
+        /// Signs in, then closes home's onboarding story and its card tour as a person does: they come one after
+        /// the other, in either order.
+        /// </summary>
+        public void SignInPastTheTour()
+        {
+            SignIn();
+            bool onboardingClosed = false, tourClosed = false;
+            var end = DateTime.UtcNow + Timeout;
+            while (!(onboardingClosed && tourClosed) && DateTime.UtcNow < end)
+            {
+                var screen = Touch("screen");
+                if (screen.Contains("tooltip_skip"))
+                    tourClosed = Touch("tap tooltip_skip") != null;
+                else if (screen.Contains("onboardings_button"))
+                    onboardingClosed = Touch("tap onboardings_button") != null;
+                else
+                    Thread.Sleep(200);
+            }
+        }
+
         /// <summary>The screen ("screen" touch) once it shows the text, or after <see cref="Timeout"/>.</summary>
         public string WaitForText(string text)
         {
