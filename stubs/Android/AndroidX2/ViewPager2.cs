@@ -22,6 +22,7 @@ namespace AndroidX.ViewPager2.Widget
         private readonly RecyclerView.Widget.RecyclerView _recyclerView;
         private readonly List<OnPageChangeCallback> _callbacks = new List<OnPageChangeCallback>();
         private int _currentItem;
+        private readonly object _process = Android.App.AndroidHost.Process;
 
         public ViewPager2(Context context) : this(context, null)
         {
@@ -61,7 +62,8 @@ namespace AndroidX.ViewPager2.Widget
         public void SetCurrentItem(int item, bool smoothScroll)
         {
             var count = Adapter?.ItemCount ?? 0;
-            if (count == 0)
+            // A pager of an app process that has ended (a test's earlier app, whose timers still tick) no longer moves.
+            if (count == 0 || _process != Android.App.AndroidHost.Process)
                 return;
             item = Math.Clamp(item, 0, count - 1);
             if (item == _currentItem)
