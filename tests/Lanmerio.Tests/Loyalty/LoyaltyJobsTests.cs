@@ -12,15 +12,28 @@ namespace Lanmerio.Tests.Loyalty
 
         public LoyaltyJobsTests()
         {
-            // Home's onboarding and its card tour come first, as a person sees them.
             _app.SignIn();
-            _app.WaitForText("onboardings_button");
-            _app.Touch("tap onboardings_button");
-            _app.WaitForText("tooltip_skip");
-            _app.Touch("tap tooltip_skip");
+            CloseHomePopups(_app);
         }
 
         public void Dispose() => _app.Dispose();
+
+        /// <summary>Home's onboarding and its card tour, which come in either order, closed as a person closes them.</summary>
+        internal static void CloseHomePopups(StartedApp app)
+        {
+            bool onboardingClosed = false, tourClosed = false;
+            var end = System.DateTime.UtcNow + StartedApp.Timeout;
+            while (!(onboardingClosed && tourClosed) && System.DateTime.UtcNow < end)
+            {
+                var screen = app.Touch("screen");
+                if (screen.Contains("tooltip_skip"))
+                    tourClosed = app.Touch("tap tooltip_skip") != null;
+                else if (screen.Contains("onboardings_button"))
+                    onboardingClosed = app.Touch("tap onboardings_button") != null;
+                else
+                    System.Threading.Thread.Sleep(200);
+            }
+        }
 
         [Fact]
         public void TheLoyaltyTabShowsTheCardAndGivesPointsToCharityWithinTheBalance()
@@ -36,6 +49,44 @@ namespace Lanmerio.Tests.Loyalty
 
             _app.Touch("type outlinedTextInput_inputEditText 100", "tap transfer_button", "tap android:button1");
             Assert.Contains("У вас осталось 1150 баллов", _app.WaitForText("Перевод выполнен успешно"));
+        }
+
+        [Fact]
+        public void TheCardCodeOpensTheCardDetailsWhereTheCardIsBlocked()
+        {
+            _app.Touch("tap cashback_tabbar_item");
+            _app.WaitForText("\"1250,00\"");
+
+            _app.Touch("tap 2775000000000017");
+            Assert.Contains("card_number TextView \"2775 0000 0000 0017\"", _app.WaitForText("Преимущества вашей карты"));
+
+            _app.Touch("tap advantages_button");
+            _app.WaitForText("block_card_button");
+            _app.Touch("tap block_card_button", "tap block_button", "tap android:button1");
+            Assert.Contains("Ваша карта успешно заблокирована.", _app.WaitForText("Ваша карта успешно заблокирована."));
+        }
+
+        [Fact]
+        public void TheMaintenanceScreenShowsTheCardCode()
+        {
+            _app.Control("/_test/maintenance/4");
+            _app.Touch("home 2");
+            _app.WaitForText("btn_qrCode");
+
+            _app.Touch("tap btn_qrCode");
+            Assert.Contains("card_number TextView \"2775 0000 0000 0017\"", _app.WaitForText("Номер вашей карты лояльности"));
+        }
+
+        [Fact]
+        public void TheBurningPointsNoteOpensThePointsExpiration()
+        {
+            _app.Touch("tap cashback_tabbar_item");
+            _app.WaitForText("Потратьте 125 баллов до 12 января");
+
+            _app.Touch("tap \"Потратьте 125\"");
+            var expiration = _app.WaitForText("Срок действия баллов");
+            Assert.Contains("\"12 Января\"", expiration);
+            Assert.Contains("\"125,00\"", expiration);
         }
 
         [Fact]
@@ -66,7 +117,7 @@ namespace Lanmerio.Tests.Loyalty
         public void TheSocialStatusSheetAndTheLanmerioPayBalanceOpenFromTheProfile()
         {
             _app.Touch("tap profile_tabbar_item", "tap socialStatusView");
-            Assert.Contains("button_title MaterialButton \"Понятно\"", _app.WaitForText("toolbar_title_view"));
+            Assert.Contains("Подтвердите социальный статус в магазине", _app.WaitForText("social_status_web_view"));
 
             _app.Touch("tap button_title", "tap lanmerioPayView");
             Assert.Contains("350.75 ₽", _app.WaitForText("info_label"));

@@ -1,6 +1,5 @@
 using Android.App;
 using Android.Views;
-using Android.Widget;
 using Lanmerio.Tests.Core;
 using Lanmerio.Tests.Start;
 using Xunit;
@@ -16,12 +15,9 @@ namespace Lanmerio.Tests.Profile
 
         public ProfileJobsTests()
         {
-            // Home's onboarding and its card tour come first, as a person sees them.
             _app.SignIn();
-            _app.WaitForText("onboardings_button");
-            _app.Touch("tap onboardings_button");
-            _app.WaitForText("tooltip_skip");
-            _app.Touch("tap tooltip_skip", "tap profile_tabbar_item");
+            Loyalty.LoyaltyJobsTests.CloseHomePopups(_app);
+            _app.Touch("tap profile_tabbar_item");
         }
 
         public void Dispose() => _app.Dispose();
@@ -35,7 +31,7 @@ namespace Lanmerio.Tests.Profile
             Assert.Contains("\"Мои карты\"", profile);
 
             _app.Touch("tap userCardsView");
-            _app.WaitForText("У вас нет сохраненных");
+            Assert.Contains("У вас нет сохраненных", _app.WaitForText("У вас нет сохраненных"));
 
             _app.Touch("back", "tap userGiftCardsView", "tap check_balance_button",
                 "type gift_card_balance_number 1234567890123456789", "type gift_card_balance_pin 9999", "tap gift_card_balance_check_button");
@@ -51,13 +47,33 @@ namespace Lanmerio.Tests.Profile
             _app.Touch("tap userDataView");
             Assert.Contains("\"14.05.1990\"", _app.WaitForText("\"anna@example.org\""));
 
-            TypeEmail("anna@");
+            _app.Touch("type default_textinputedittext 5 anna@");
             Assert.False(SaveEnabled());
-            TypeEmail("anna@example.com");
+            _app.Touch("type default_textinputedittext 5 anna@example.com");
             Assert.True(SaveEnabled());
+            _app.Touch("tap save_changes_button");
+            Assert.Contains("по ссылке в письме.\" Visible", _app.WaitForText("по ссылке в письме.\" Visible"));
 
             _app.Touch("tap card_subscription");
             Assert.Contains("subscriptions_list RecyclerView Visible", _app.WaitForText("Настройка уведомлений"));
+        }
+
+        [Fact]
+        public void TheStoresAreListedFilteredSearchedAndShownInDetail()
+        {
+            _app.Touch("tap storeView");
+            Assert.Contains("Ланмерио Южный", _app.WaitForText("Ланмерио Центральный"));
+
+            // The stand-in's stores are all hypermarkets.
+            var filtered = _app.Touch("tap store_fragment_filter", "tap supermarket_button", "tap apply_button", "screen");
+            Assert.DoesNotContain("store_name", filtered.Substring(filtered.IndexOf("[Screen]")));
+
+            _app.Touch("tap store_fragment_filter", "tap clear_button", "back");
+            _app.WaitForText("Ланмерио Южный");
+            _app.Touch("tap searchView", "type search_src_text Южный");
+            Assert.DoesNotContain("Ланмерио Центральный", _app.WaitForText("fragment_list"));
+            _app.Touch("tap store_name");
+            Assert.Contains("store_details_address_text TextView \"Москва, Варшавское ш., 87\"", _app.WaitForText("store_details_name TextView \"Ланмерио Южный\""));
         }
 
         [Fact]
@@ -66,15 +82,10 @@ namespace Lanmerio.Tests.Profile
             _app.Touch("tap userDataView", "tap delete_profile_button");
             _app.WaitForText("Вы уверены, что хотите удалить аккаунт?");
             _app.Touch("tap android:button1");
-            _app.WaitForText("auth_or_register_sign_button");
+            Assert.Contains("Ваше обращение CAS-", _app.WaitForText("зафиксировано"));
+            _app.Touch("tap android:button1");
+            Assert.Contains("auth_or_register_sign_button", _app.WaitForText("auth_or_register_sign_button"));
         }
-
-        private void TypeEmail(string text) => _app.OnMain(() =>
-        {
-            var field = AndroidHost.CurrentActivity.Window.DecorView.FindViewById(Resource.Id.email_field);
-            field.FindViewById<TextView>(Resource.Id.default_textinputedittext).Type(text);
-            return true;
-        });
 
         private bool SaveEnabled() => _app.OnMain(() =>
             AndroidHost.CurrentActivity.Window.DecorView.FindViewById<View>(Resource.Id.save_changes_button).Enabled);
