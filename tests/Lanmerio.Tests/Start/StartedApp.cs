@@ -60,6 +60,9 @@ namespace Lanmerio.Tests.Start
                 try
                 {
                     AndroidHost.StartApplication();
+                    // A new process resolves the app's static analytics from its own container; an earlier
+                    // test's app would leave them holding its services (its e-commerce context, not started).
+                    typeof(Lanmerio.Common.Analytics.AppAnalytics).TypeInitializer.Invoke(null, null);
                     AndroidHost.LaunchMain();
                     launched.Set();
                     Looper.Loop();
