@@ -116,7 +116,8 @@ namespace Lanmerio.Tests.SignIn
         public void ThePinTurnedOnInTheProfileIsSaved()
         {
             _app.SignIn();
-            _app.Touch("tap onboardings_button", "tap tooltip_skip", "tap profile_tabbar_item", "tap userSafeEntranceView", "tap switcher_safe_entrance");
+            PastTheHomeHints();
+            _app.Touch("tap profile_tabbar_item", "tap userSafeEntranceView", "tap switcher_safe_entrance");
             _app.Touch("tap 1", "tap 2", "tap 3", "tap 4", "tap 1", "tap 2", "tap 3", "tap 4", "tap ОК", "tap Нет", "tap OK");
 
             Assert.Contains("container_safe_entrance_change_pincode LinearLayout Visible", _app.WaitForText("container_safe_entrance_change_pincode LinearLayout Visible"));
@@ -126,7 +127,8 @@ namespace Lanmerio.Tests.SignIn
         public void TenTapsOnTheVersionOpenTheDeveloperMenuWhoseLogsAreSent()
         {
             _app.SignIn();
-            _app.Touch("tap onboardings_button", "tap tooltip_skip", "tap profile_tabbar_item");
+            PastTheHomeHints();
+            _app.Touch("tap profile_tabbar_item");
             _app.Touch(Enumerable.Repeat("tap versionTextView", 10).ToArray());
             Assert.NotNull(_app.WaitForScreen<Fragment>("Lanmerio.Android.DeveloperMenu.DevMenuFragment"));
 
@@ -150,12 +152,22 @@ namespace Lanmerio.Tests.SignIn
         public void LoggingOutOfTheOtherDevicesThenOfThisOneReturnsToSignIn()
         {
             _app.SignIn();
-            _app.Touch("tap onboardings_button", "tap tooltip_skip", "tap profile_tabbar_item", "tap userDataView", "tap log_out_all_button");
+            PastTheHomeHints();
+            _app.Touch("tap profile_tabbar_item", "tap userDataView", "tap log_out_all_button");
             Assert.Contains("Сессии на других устройствах завершены", _app.WaitForText("Сессии на других устройствах завершены"));
 
             _app.Touch("tap log_out_button");
 
             Assert.Contains("Добро пожаловать!", _app.WaitForText("auth_or_register_sign_button"));
+        }
+
+        /// <summary>The first visit of home shows an onboarding, then a tooltip over the tabs; each is waited for and closed.</summary>
+        private void PastTheHomeHints()
+        {
+            _app.WaitForText("onboardings_button");
+            _app.Touch("tap onboardings_button");
+            _app.WaitForText("tooltip_skip");
+            _app.Touch("tap tooltip_skip");
         }
     }
 }
