@@ -17,12 +17,19 @@ namespace Lanmerio.Tests.SignIn
         }
 
         [Fact]
-        public void AStartBehindAVpnAsksToTurnItOff()
+        public void AStartBehindAVpnAsksToTurnItOffAndKeepsTheCardOnTheSplash()
         {
-            using var app = StartedApp.After("/_test/vpn/true");
+            using var app = new StartedApp();
+            app.SignIn();
+            Assert.NotNull(app.WaitForScreen<AndroidX.Fragment.App.Fragment>("Lanmerio.Android.Home.HomeFragment"));
+            app.Control("/_test/vpn/true");
+
+            // A link starts the app again, from its splash.
+            app.Touch("link lanmerio://cabinet");
 
             Assert.NotNull(app.WaitForScreen<AndroidX.Fragment.App.Fragment>("Lanmerio.Android.Vpn.VpnDialogFragment"));
             Assert.Contains("попробуйте выключить VPN", app.WaitForText("попробуйте выключить VPN"));
+            Assert.Contains("qr_code_card_number TextView \"2775000000000017", app.WaitForText("qr_code_card_number TextView \"2775000000000017"));
         }
     }
 }
