@@ -82,6 +82,7 @@ namespace Lanmerio.Android.LoyaltyProgram
             signUpButton.Text = ViewModel.SignUpButtonTitle;
             closeButton.Text = ViewModel.CloseButtonTitle;
             _cardCvcInput.SetOnKeyListener(new ViewOnKeyListener(OnKeyboardKeyPressed));
+            cardNumberInputLayout.SetEndIconOnClickListener(new ViewOnClickListener(_ => ViewModel.OnOpenCardScanner()));
 
             new EBinding
             {
@@ -99,6 +100,7 @@ namespace Lanmerio.Android.LoyaltyProgram
             }.AutoDisposeOnDestroy(ViewLifecycleOwner);
 
             ViewModel.ShowSuccessfullyReattachedCommand.SafeSubscribe(ShowSuccessfullyReattached, ViewLifecycleOwner);
+            ViewModel.OpenCardScannerCommand.SafeSubscribe(_ => OpenCardScanner(), ViewLifecycleOwner);
         }
 
         public override void OnDestroyView()
@@ -159,6 +161,13 @@ namespace Lanmerio.Android.LoyaltyProgram
             {
                 ViewModel.OnFinishCardCvcInput();
             }
+        }
+
+        private void OpenCardScanner()
+        {
+            var scanner = _fragmentFactory.Instantiate<CardScannerDialogFragment>();
+            scanner.SetTargetFragment(this, CardScannerDialogRequestCode);
+            scanner.Show(ParentFragmentManager, null);
         }
 
         private void ShowSuccessfullyReattached(LoyaltyCardReattachPlasticCardNavigationParameter parameter)
