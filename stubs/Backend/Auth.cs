@@ -125,6 +125,9 @@ public static class Auth
             var update = await Wire.Read<ProfileDto>(r);
             lock (s.Gate)
             {
+                // An e-mail is one account's: another account's e-mail is refused (202).
+                if (update?.Mail != null && s.Accounts.Values.Any(a => a != user && string.Equals(a.Profile?.Mail, update.Mail, StringComparison.OrdinalIgnoreCase)))
+                    return Error(202, "Пользователь с таким e-mail уже существует");
                 var p = user.Profile;
                 p.GivenName = update?.GivenName ?? p.GivenName;
                 p.Sn = update?.Sn ?? p.Sn;
