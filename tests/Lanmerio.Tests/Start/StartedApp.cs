@@ -129,6 +129,12 @@ namespace Lanmerio.Tests.Start
         public void SignInPastTheTour()
         {
             SignIn();
+            PastTheTour();
+        }
+
+        /// <summary>Closes home's onboarding story and its card tour, in whichever order they come.</summary>
+        public void PastTheTour()
+        {
             bool onboardingClosed = false, tourClosed = false;
             var end = DateTime.UtcNow + Timeout;
             while (!(onboardingClosed && tourClosed) && DateTime.UtcNow < end)
