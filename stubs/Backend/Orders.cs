@@ -1,6 +1,6 @@
 // Stand-in for the app's e-commerce checkout and order servers, and its billing service: a placed
-// order is in the order list and can be cancelled; an online order stays unpaid until a test marks
-// it paid through /_test/orders/{id}/paid.
+// order is in the order list and can be cancelled; an online order stays unpaid until it is paid on
+// the payment page, or a test marks it paid through /_test/orders/{id}/paid.
 using Lanmerio.Common.Ecom.DTO;
 using Lanmerio.Common.Profile.Orders.Dto;
 using Lanmerio.Common.Profile.Orders.Enums;
@@ -193,6 +193,7 @@ public static class Orders
                     Promocode = commit?.Receive?.Promocode,
                     DeliveryDate = date,
                     DeliveryTime = commit?.Receive?.DeliveryDateTime ?? commit?.Receive?.PickupDateTime ?? "10:00-12:00",
+                    ReturnUrl = commit?.Payment?.ReturnUrl,
                     Items = lines
                 };
                 user.Points -= points;
@@ -313,8 +314,28 @@ public static class Orders
             }
         });
 
-        // The billing service's payment page: it shows the order as not paid and never pays it.
+        // The billing service's payment page: the order's sum and, while unpaid, a link that pays it and
+        // returns to the commit's return URL (else to this page).
         ecom.MapGet("/payment/{orderId}", (int orderId) =>
-            Results.Content($"<html><body><h1>Заказ {orderId}</h1><p>Не оплачен.</p></body></html>", "text/html; charset=utf-8"));
+        {
+            lock (s.Gate)
+            {
+                var o = s.Accounts.Values.SelectMany(a => a.Orders).FirstOrDefault(o => o.Id == orderId);
+                if (o == null) return Wire.Json(new { error = 404, message = "order not found" }, 404);
+                var pay = o.Paid ? "<p>Оплачен.</p>" : $"<p>К оплате {o.Sum + o.DeliveryPrice - o.PointsUsed:0.00} ₽</p><a href=\"/ecom/payment/{orderId}/pay\">Оплатить</a>";
+                return Results.Content($"<html><body><h1>Заказ {orderId}</h1>{pay}</body></html>", "text/html; charset=utf-8");
+            }
+        });
+
+        ecom.MapGet("/payment/{orderId}/pay", (int orderId) =>
+        {
+            lock (s.Gate)
+            {
+                var o = s.Accounts.Values.SelectMany(a => a.Orders).FirstOrDefault(o => o.Id == orderId);
+                if (o == null || o.Status == (int)CustomerStatus.Canceled) return Wire.Json(new { error = 409, message = "Заказ нельзя оплатить" }, 409);
+                o.Paid = true;
+                return Results.Redirect(o.ReturnUrl?.Replace("{orderId}", orderId.ToString()) ?? PaymentPage + orderId);
+            }
+        });
     }
 }

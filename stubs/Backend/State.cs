@@ -88,6 +88,8 @@ public class Order
     public string Promocode { get; set; }
     public DateTime DeliveryDate { get; set; }
     public string DeliveryTime { get; set; }
+    /// <summary>Where the payment page returns once paid (the commit's, with "{orderId}" in it).</summary>
+    public string ReturnUrl { get; set; }
     public bool Arrived { get; set; }
     public List<CartLine> Items { get; set; } = new();
 }

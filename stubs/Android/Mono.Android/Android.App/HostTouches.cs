@@ -5,7 +5,8 @@
 //                                          and returns once it has run; false for "quit";
 //   HostTouches.Describe(shown)            one line for an activity, fragment, dialog or snackbar.
 // The touches reach the top window only (a dialog covers what is under it); a view is named by its id
-// name, else by the text it shows ("in quotes" when it has spaces: a whole text first, then one holding it):
+// name, else by the text it shows ("in quotes" when it has spaces: a whole text first, then one holding it),
+// a web page's link too:
 //   tap <view> [n]                a tap on the n-th such view (a list's rows): the touch's down and up go to
 //                                 it through its window and parents (a link in its text takes them); when
 //                                 nothing takes them, its click, else its nearest parent's that takes clicks
@@ -149,7 +150,9 @@ namespace Android.App
                             output.WriteLine($"[Android] no view '{parts[1]}' on the screen");
                         return late;
                     }
-                    if (parts[0] == "tap")
+                    if (parts[0] == "tap" && view is global::Android.Webkit.WebView web)
+                        web.TapLink(parts[1]);
+                    else if (parts[0] == "tap")
                         Tap(view, at < 0 ? 0 : at + parts[1].Length / 2);
                     else if (view is not TextView text)
                         output.WriteLine($"[Android] '{parts[1]}' is a {view.GetType().Name}, not a text field");
@@ -183,7 +186,8 @@ namespace Android.App
             var views = Windows().Take(1).SelectMany(Shown).ToList();
             if (id != 0)
                 return (views.Where(v => v.Id == id).ElementAtOrDefault(index), -1);
-            var texts = views.OfType<TextView>().Select(v => (view: (View)v, text: !string.IsNullOrEmpty(v.Text) ? v.Text : v.Hint ?? string.Empty)).ToList();
+            var texts = views.OfType<TextView>().Select(v => (view: (View)v, text: !string.IsNullOrEmpty(v.Text) ? v.Text : v.Hint ?? string.Empty))
+                .Concat(views.OfType<global::Android.Webkit.WebView>().SelectMany(w => w.Links.Select(l => (view: (View)w, text: l.Text)))).ToList();
             return texts.Where(t => t.text == name).Concat(texts.Where(t => t.text != name && t.text.Contains(name, StringComparison.Ordinal)))
                 .Select(t => (t.view, t.text.IndexOf(name, StringComparison.Ordinal))).ElementAtOrDefault(index);
         }
@@ -265,8 +269,8 @@ namespace Android.App
             {
                 TextView textView => !string.IsNullOrEmpty(textView.Text) ? $" \"{textView.Text}\"" : !string.IsNullOrEmpty(textView.Hint) ? $" (hint \"{textView.Hint}\")" : string.Empty,
                 global::Google.Android.Material.TextField.TextInputLayout layout when !string.IsNullOrEmpty(layout.Error) => $" (error \"{layout.Error}\")",
+                global::Android.Webkit.WebView web when web.Url?.StartsWith("data:") == false => $" (url \"{web.Url}\"{(web.LoadedData != null ? $" html \"{PageText(web.LoadedData)}\"" : null)})",
                 global::Android.Webkit.WebView web when web.LoadedData != null => $" (html \"{PageText(web.LoadedData)}\")",
-                global::Android.Webkit.WebView web when web.Url != null => $" (url \"{web.Url}\")",
                 _ => string.Empty,
             };
             output.WriteLine($"{new string(' ', depth * 2)}{name} {view.GetType().Name}{text} {view.Visibility}");

@@ -1,9 +1,15 @@
 // Stand-in for the Android host (Mono.Android): Android.Webkit. This host has no browser engine: a WebView
 // keeps its settings, clients and JavaScript interfaces, and loading a URL (or data) records it and tells
-// the WebViewClient the page started and finished, on the main loop, as a page that loads.
+// the WebViewClient the page started and finished, on the main loop, as a page that loads. An http(s) page
+// is fetched through the platform's HTTP handler (so a backend host reaches the backend stand-in); each
+// redirect is offered to the WebViewClient's ShouldOverrideUrlLoading, which may take it, before it loads;
+// a page that cannot be fetched stays empty. A person taps the page's links (TapLink).
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Text.RegularExpressions;
 using Android.Content;
 using Android.Graphics;
 using Android.OS;
@@ -49,8 +55,12 @@ namespace Android.Webkit
 
         public float Scale { get; private set; } = 1f;
 
-        /// <summary>Stand-in-only: the HTML last given to LoadData / LoadDataWithBaseURL.</summary>
+        /// <summary>Stand-in-only: the HTML the page shows: given to LoadData, or fetched by loading its URL.</summary>
         public string LoadedData { get; private set; }
+
+        /// <summary>Stand-in-only: the page's links, the text each shows and where it goes.</summary>
+        public IEnumerable<(string Text, string Url)> Links => Regex.Matches(LoadedData ?? string.Empty, @"<a\b[^>]*\bhref=""([^""]*)""[^>]*>(.*?)</a>", RegexOptions.Singleline | RegexOptions.IgnoreCase)
+            .Select(m => (Regex.Replace(m.Groups[2].Value, "<[^>]*>", string.Empty).Trim(), m.Groups[1].Value));
 
         /// <summary>Stand-in-only: the objects added for JavaScript, by name.</summary>
         public IReadOnlyDictionary<string, Java.Lang.Object> JavascriptInterfaces => _javascriptInterfaces;
@@ -77,6 +87,17 @@ namespace Android.Webkit
         {
             LoadedData = null;
             Load(url);
+        }
+
+        /// <summary>
+        /// Stand-in-only: a person's tap on the link showing that text (a whole text first, then one holding it):
+        /// the WebViewClient may take it, else the page goes there.
+        /// </summary>
+        public void TapLink(string text)
+        {
+            var url = new System.Uri(new System.Uri(Url), Links.OrderBy(l => l.Text != text).First(l => l.Text.Contains(text)).Url).ToString();
+            if (!_client.ShouldOverrideUrlLoading(this, new Request(url, false)))
+                LoadUrl(url);
         }
 
         public void LoadData(string data, string mimeType, string encoding)
@@ -110,15 +131,56 @@ namespace Android.Webkit
             Url = url;
             OriginalUrl ??= url;
             Progress = 0;
-            Post(() =>
+            Post(async () =>
             {
                 if (Url != url)
                     return;
                 _client.OnPageStarted(this, url, null);
+                if (url.StartsWith("http://") || url.StartsWith("https://"))
+                {
+                    try
+                    {
+                        using var response = await _http.Value.GetAsync(url);
+                        if (Url != url)
+                            return;
+                        if ((int)response.StatusCode is >= 300 and < 400 && response.Headers.Location != null)
+                        {
+                            var to = new System.Uri(new System.Uri(url), response.Headers.Location).ToString();
+                            if (!_client.ShouldOverrideUrlLoading(this, new Request(to, true)))
+                                Load(to);
+                            return;
+                        }
+                        if (response.Content.Headers.ContentType?.MediaType == "text/html")
+                            LoadedData = await response.Content.ReadAsStringAsync();
+                    }
+                    catch (HttpRequestException)
+                    {
+                    }
+                }
                 Progress = 100;
                 _chromeClient?.OnProgressChanged(this, 100);
                 _client.OnPageFinished(this, url);
             });
+        }
+
+        private readonly Lazy<HttpClient> _http = new Lazy<HttpClient>(() => new HttpClient(new Xamarin.Android.Net.AndroidMessageHandler { AllowAutoRedirect = false }));
+
+        /// <summary>A navigation the page makes itself: a tapped link, or a redirect.</summary>
+        private sealed class Request : Java.Lang.Object, IWebResourceRequest
+        {
+            public Request(string url, bool redirect) => (Url, IsRedirect) = (Android.Net.Uri.Parse(url), redirect);
+
+            public Android.Net.Uri Url { get; }
+
+            public string Method => "GET";
+
+            public IDictionary<string, string> RequestHeaders { get; } = new Dictionary<string, string>();
+
+            public bool IsForMainFrame => true;
+
+            public bool HasGesture => !IsRedirect;
+
+            public bool IsRedirect { get; }
         }
     }
 
