@@ -26,6 +26,7 @@ namespace Android.Webkit
         private WebViewClient _client = new WebViewClient();
         private WebChromeClient _chromeClient;
         private readonly Dictionary<string, Java.Lang.Object> _javascriptInterfaces = new Dictionary<string, Java.Lang.Object>();
+        private readonly Lazy<HttpClient> _http = new Lazy<HttpClient>(() => new HttpClient(new Xamarin.Android.Net.AndroidMessageHandler { AllowAutoRedirect = false }));
 
         public WebView(Context context) : base(context)
         {
@@ -162,8 +163,6 @@ namespace Android.Webkit
                 _client.OnPageFinished(this, url);
             });
         }
-
-        private readonly Lazy<HttpClient> _http = new Lazy<HttpClient>(() => new HttpClient(new Xamarin.Android.Net.AndroidMessageHandler { AllowAutoRedirect = false }));
 
         /// <summary>A navigation the page makes itself: a tapped link, or a redirect.</summary>
         private sealed class Request : Java.Lang.Object, IWebResourceRequest
