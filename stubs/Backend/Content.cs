@@ -32,7 +32,7 @@ public static class Content
             Address = dto.AddressString,
             Phone = "8 800 000-00-00",
             CashlessPayment = true,
-            StoreFormat = "hypermarket",
+            StoreFormat = (string)shop["store_format"],
             Latitude = (double?)shop["lat"],
             Longitude = (double?)shop["lon"],
             Description = "",
