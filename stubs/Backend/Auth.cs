@@ -162,7 +162,7 @@ public static class Auth
             return Wire.Json(new SubscriptionsListDto
             {
                 SubscriptionTypes = new() { new SubscriptionTypeDto { Id = 1, Title = "Акции и скидки" }, new SubscriptionTypeDto { Id = 2, Title = "Опросы" } },
-                SubscriptionCommunicationTypes = new() { new SubscriptionCommunicationDto { Id = 1, Title = "SMS" }, new SubscriptionCommunicationDto { Id = 2, Title = "E-mail" }, new SubscriptionCommunicationDto { Id = 3, Title = "Push" } }
+                SubscriptionCommunicationTypes = new() { new SubscriptionCommunicationDto { Id = 6, Title = "sms" }, new SubscriptionCommunicationDto { Id = 1, Title = "e-mail" }, new SubscriptionCommunicationDto { Id = 3, Title = "mobile_push" } }
             });
         });
 
