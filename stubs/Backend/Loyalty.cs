@@ -198,7 +198,7 @@ public static class Loyalty
             if (Wire.Header(r, "pointsType") == "STAMP_PT") return Error(2, "Недостаточно марок");
             lock (s.Gate)
             {
-                if (!s.Accounts.TryGetValue(to, out var recipient) || recipient.CardNumber == null) return Error(3, "Получатель не участвует в программе лояльности");
+                if (!s.Accounts.TryGetValue(to, out var recipient) || recipient.CardNumber == null) return Error(302, "Получатель не участвует в программе лояльности", 200);
                 if (recipient == user) return Error(4, "Нельзя перевести баллы самому себе");
                 if (user.Points < amount) return Error(2, "Недостаточно баллов");
                 user.Points -= amount;
