@@ -63,7 +63,7 @@ namespace Lanmerio.Tests.Profile
             _app.Touch("tap storeView");
             Assert.Contains("Ланмерио Южный", _app.WaitForText("Ланмерио Центральный"));
 
-            // The stand-in's stores are all hypermarkets.
+            // The stand-in's Moscow stores (the default region's) are hypermarkets.
             var filtered = _app.Touch("tap store_fragment_filter", "tap supermarket_button", "tap apply_button", "screen");
             Assert.DoesNotContain("store_name", filtered.Substring(filtered.IndexOf("[Screen]")));
 
