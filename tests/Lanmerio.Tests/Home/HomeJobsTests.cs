@@ -35,7 +35,9 @@ namespace Lanmerio.Tests.Home
             Assert.Contains("Подарочные наборы к празднику со скидкой 15%\") Visible", app.WaitForText("toolbar_title TextView \"Новогодние подарки\""));
 
             app.Touch("back", "back", "tap suggestion_card");
-            Assert.Contains("txtBannerName TextView \"Ваша скидка 10% на фрукты\"", app.WaitForText("Ваша скидка 10% на фрукты"));
+            var offers = app.WaitForText("Ваша скидка 10% на фрукты");
+            Assert.Contains("txtBannerName TextView \"Ваша скидка 10% на фрукты\"", offers);
+            Assert.Contains("txtBannerDate TextView \"с 01.12.2026 до 01.02.2027\"", offers);
             Assert.DoesNotContain("Предложений пока нет", app.Touch("screen"));
 
             app.Touch("tap catalog_tabbar_item", "tap icon 4", "tap ivPromotion");
@@ -53,6 +55,16 @@ namespace Lanmerio.Tests.Home
 
             app.Touch("tap streamImage 1");
             Assert.NotNull(app.WaitForScreen<Fragment>("Lanmerio.Android.Streams.StreamFragment"));
+        }
+
+        [Fact]
+        public void HomesLastOrderIsRepeatedIntoTheCart()
+        {
+            using var app = new StartedApp();
+            app.SignInPastTheTour();
+            app.WaitForText("home_orders_card CardView Visible");
+            app.Touch("tap order_repeat_button");
+            Assert.Contains("cart_item_title TextView \"Сыр Российский 45%\" Visible", app.WaitForText("cart_item_title"));
         }
 
         [Fact]

@@ -104,5 +104,15 @@ namespace Lanmerio.Tests.Loyalty
             _app.Touch("tap button_title", "tap lanmerioPayView");
             Assert.Contains("350.75 ₽", _app.WaitForText("info_label"));
         }
+
+        [Fact]
+        public void PointsGivenToAPhoneOutsideTheProgrammeAreRefusedUnderThePhone()
+        {
+            _app.Touch("tap cashback_tabbar_item", "tap pointsButton", "tap \"Родным и друзьям\"",
+                "type outlinedTextInput_inputEditText 1 9990000099", "type outlinedTextInput_inputEditText 2 100",
+                "tap transfer_button", "tap android:button1");
+            Assert.Contains("outlinedTextInput_error TextView \"Получатель не участвует в программе лояльности\" Visible",
+                _app.WaitForText("outlinedTextInput_error TextView \"Получатель"));
+        }
     }
 }

@@ -54,7 +54,9 @@ namespace Lanmerio.Tests.Profile
             Assert.Contains("по ссылке в письме.\" Visible", _app.WaitForText("по ссылке в письме.\" Visible"));
 
             _app.Touch("tap card_subscription");
-            Assert.Contains("subscriptions_list RecyclerView Visible", _app.WaitForText("Настройка уведомлений"));
+            var subscriptions = _app.WaitForText("subscription_title");
+            Assert.Contains("subscription_title TextView \"СМС-сообщения\"", subscriptions);
+            Assert.Contains("subscription_title TextView \"Push-уведомления\"", subscriptions);
         }
 
         [Fact]
@@ -63,7 +65,7 @@ namespace Lanmerio.Tests.Profile
             _app.Touch("tap storeView");
             Assert.Contains("Ланмерио Южный", _app.WaitForText("Ланмерио Центральный"));
 
-            // The stand-in's stores are all hypermarkets.
+            // The stand-in's Moscow stores (the default region's) are hypermarkets.
             var filtered = _app.Touch("tap store_fragment_filter", "tap supermarket_button", "tap apply_button", "screen");
             Assert.DoesNotContain("store_name", filtered.Substring(filtered.IndexOf("[Screen]")));
 
