@@ -101,7 +101,7 @@ internal class LoyaltyCardReattachedFragment(Func<LoyaltyCardReattachPlasticCard
 
                 var navHostFragment =
                     mainActivity.SupportFragmentManager.FindFragmentById(
-                            Resource.Id.navBottomHostFragment) as BottomNavigationHostFragment;
+                            Resource.Id.fragment) as BottomNavigationHostFragment;
                 var fragmentManager = navHostFragment!.GetContainer().ChildFragmentManager;
                 // Pops once per child fragment beyond the first, so with 4 fragments it pops 3
                 // times and only the tab's root stays; with 0 or 1 fragment nothing is popped.
@@ -111,11 +111,11 @@ internal class LoyaltyCardReattachedFragment(Func<LoyaltyCardReattachPlasticCard
                 }
 
                 var bottomNavigationView =
-                    mainActivity.FindViewById<BottomNavigationView>(Resource.Id.navigationBar);
+                    mainActivity.FindViewById<BottomNavigationView>(Resource.Id.tabbar_view);
                 // Setting the home item twice is intentional; the shown code gives no further
                 // reason, so both assignments must stay as they are.
-                bottomNavigationView.SelectedItemId = Resource.Id.bottomNavRoot;
-                bottomNavigationView.SelectedItemId = Resource.Id.bottomNavRoot;
+                bottomNavigationView.SelectedItemId = Resource.Id.home_tabbar_item;
+                bottomNavigationView.SelectedItemId = Resource.Id.home_tabbar_item;
             }
         }
     }

@@ -81,6 +81,9 @@ namespace Lanmerio.Tests.Loyalty
             _app.WaitForText("Укажите данные карты");
             _app.Touch("type card_number_input 2775000000031", "type card_cvc_input 123", "tap sign_up_button");
             Assert.Contains("Все ваши баллы успешно перенесены", _app.WaitForText("Отлично, ваша новая карта готова!"));
+
+            _app.Touch("tap button");
+            Assert.Contains("MainActivity, 0 dialog(s) up", _app.WaitForText("home_root"));
         }
 
         [Fact]
