@@ -192,7 +192,8 @@ public static class Orders
                     DeliveryPrice = DeliveryPrice(shop, method, sum),
                     Promocode = commit?.Receive?.Promocode,
                     DeliveryDate = date,
-                    DeliveryTime = commit?.Receive?.DeliveryDateTime ?? commit?.Receive?.PickupDateTime ?? "10:00-12:00",
+                    DeliveryTime = Slots().Dates.SelectMany(x => x.Times).Where(t => t.Id == (commit?.Receive?.DeliveryDateTime ?? commit?.Receive?.PickupDateTime))
+                        .Select(t => $"{t.From}-{t.To}").FirstOrDefault() ?? "10:00-12:00",
                     ReturnUrl = commit?.Payment?.ReturnUrl,
                     Items = lines
                 };

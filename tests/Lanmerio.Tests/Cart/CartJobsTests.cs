@@ -52,6 +52,7 @@ namespace Lanmerio.Tests.Cart
             var thanks = _app.WaitForText("Спасибо за заказ!");
             Assert.Contains("tvMessage TextView \"Спасибо за заказ!\" Visible", thanks);
             Assert.Contains("tvCaption2 TextView \"45,90 ₽\" Visible", thanks);
+            Assert.Contains(", 10:00-12:00\" Visible", thanks);
 
             _app.Touch("tap buttonAction");
             Assert.Contains("loyaltyCardView LoyaltyCardView Visible", _app.WaitForText("loyaltyCardView LoyaltyCardView Visible"));
