@@ -24,7 +24,7 @@ public class ListPickerViewModel : ScreenViewModel
 
     public IReadOnlyList<ListPickerItemViewModel> Items { get; }
 
-    public IObservable<Result> ReturnCommand => _returnSubject.Debounce(300);
+    public IObservable<Result> ReturnCommand => _returnSubject;
 
     public IObservable<Unit> DismissCommand => _dismissSubject.Debounce(300);
 
