@@ -346,6 +346,7 @@ internal sealed partial class ProductDetailsFragment : BaseToolbarFragment<Produ
                     (itemVh, itemVm, _, itemDisposables) => OnBindImageModification(vm, itemVh, itemVm, itemDisposables));
                 break;
             case ProductModificationViewType.Options:
+            case ProductModificationViewType.Color:
                 BindPicker(
                     vh,
                     vm,

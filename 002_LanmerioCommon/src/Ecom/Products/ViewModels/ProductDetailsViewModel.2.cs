@@ -74,7 +74,7 @@ public sealed partial class ProductDetailsViewModel
         AllCharacteristicsButtonVisible = AllCharacteristics.Count > CharacteristicsLimit;
         AllCharacteristicsString = "Смотреть все";
 
-        Modifications = new ObservableRangeCollection<ProductModificationItemViewModel>(
+        Modifications.ReplaceRange(
             (product.Modifications ?? new List<ProductModification>()).Select(m => _viewModelFactory(m, CloseDisposable)));
         GluingRows.ReplaceRange(ArrangeGluings(product.Gluings ?? new List<GluingProperty>()));
 
