@@ -220,11 +220,11 @@ namespace Lanmerio.Android.Tooltips
             // Posted so that measuring and scrolling run after the current layout pass.
             View.Post(() =>
             {
-                // The fragment may already be destroyed by the time this runs.
-                if (_targets is null) return;
+                // The fragment may already be destroyed by the time this runs, and a step whose
+                // type is not in the passed map has no view on this screen to draw over.
+                if (_targets is null || !_targets.TryGetValue(target, out var step)) return;
 
-                // Throws if the step type was not in the passed map.
-                var (targetView, tailOffset, contentOffset, scrollTarget) = _targets[target];
+                var (targetView, tailOffset, contentOffset, scrollTarget) = step;
                 var topOffset = scrollTarget.GetTopRelativeTo(_scrollView);
                 // The step's anchor is placed Offset (12dp) below the top of the viewport. For
                 // example, an anchor 500px down with a 36px offset scrolls to 464, and an anchor
@@ -256,9 +256,9 @@ namespace Lanmerio.Android.Tooltips
             // on screen after the first measurement.
             View.PostDelayed(() =>
             {
-                if (_targets is null) return;
+                if (_targets is null || !_targets.TryGetValue(target, out var step)) return;
 
-                var (targetView, _, _, _) = _targets[target];
+                var (targetView, _, _, _) = step;
                 if (target == TooltipTargetType.Card && _cardLayout!.LayoutParameters is ConstraintLayout.LayoutParams layoutParameters)
                 {
                     var outLocation = new int[2];
