@@ -1,11 +1,13 @@
+using Google.Android.Material.BottomNavigation;
 using Lanmerio.Tests.Core;
 using Lanmerio.Tests.Start;
 using Xunit;
 using Fragment = AndroidX.Fragment.App.Fragment;
+using Resource = Lanmerio.Android.Resource;
 
 namespace Lanmerio.Tests.Loyalty
 {
-    /// <summary>Jobs of the sign-in and catalogue screens, each in an app started as the host starts it.</summary>
+    /// <summary>Jobs of the sign-in, loyalty and catalogue screens, each in an app started as the host starts it.</summary>
     [Collection(AppCollection.Name)]
     public sealed class LeftoverJobsTests : System.IDisposable
     {
@@ -23,6 +25,19 @@ namespace Lanmerio.Tests.Loyalty
             var screen = _app.WaitForText("register_button");
             Assert.Contains("register_button Button \"Регистрация с этим номером\" Visible", screen);
             Assert.Contains("receive_sms_button Button \"Получить код\" Gone", screen);
+        }
+
+        [Fact]
+        public void TheLoyaltyTabOpenedBeforeHomesTourShowsTheTourThere()
+        {
+            _app.SignIn();
+            var home = _app.WaitForScreen<Fragment>("Lanmerio.Android.Home.HomeFragment");
+
+            // Chosen as soon as home is up, before home's popups cover the tab bar.
+            _app.OnMain(() => home.Activity.FindViewById<BottomNavigationView>(Resource.Id.tabbar_view).SelectedItemId = Resource.Id.cashback_tabbar_item);
+
+            Assert.NotNull(_app.WaitForScreen<Fragment>("Lanmerio.Android.LoyaltyProgram.LoyaltyTabFragment"));
+            Assert.Contains("tooltip_header AppCompatTextView \"Ваша карта\" Visible", _app.WaitForText("tooltip_header"));
         }
 
         [Fact]
