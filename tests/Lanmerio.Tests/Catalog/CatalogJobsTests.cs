@@ -71,6 +71,22 @@ namespace Lanmerio.Tests.Catalog
                 "type textInputEditTextBarcode 4600000001001", "tap okButton");
             Assert.Contains("Молоко 3,2% 1 л | % | 89,90 ₽", _app.WaitFor(() => _app.Shown.LastOrDefault(s => s.Contains("89,90"))));
         }
+
+        [Fact]
+        public void ASizeAndColourChosenOnTheProductPageGoToTheCart()
+        {
+            _app.Touch("tap catalog_tabbar_item", "tap icon 5", "tap category_title 1", "tap \"Футболка базовая\"");
+            _app.WaitForText("modificationValueHolder");
+
+            _app.Touch("tap modificationValueHolder 2", "tap modificationValueHolder 4", "tap productAddToCartButton");
+            Assert.Contains("productAddToCartButton MaterialButton \"В корзине 1 шт.\"", _app.WaitForText("В корзине 1 шт."));
+
+            _app.Touch("tap basket_tabbar_item");
+            var cart = _app.WaitForText("modNameView");
+            Assert.Contains("cart_item_title TextView \"Футболка базовая\" Visible", cart);
+            Assert.Matches("modNameView TextView \"Размер: \" Visible\n +modValueView TextView \"M\" Visible", cart);
+            Assert.Matches("modNameView TextView \"Цвет: \" Visible\n +modValueView TextView \"Белый\" Visible", cart);
+        }
     }
 
     /// <summary>A shopper's ways through the started app that the catalogue and cart jobs share.</summary>

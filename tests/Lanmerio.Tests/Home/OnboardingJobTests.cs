@@ -1,10 +1,13 @@
+using Google.Android.Material.BottomNavigation;
 using Lanmerio.Tests.Core;
 using Lanmerio.Tests.Start;
 using Xunit;
+using Fragment = AndroidX.Fragment.App.Fragment;
+using Resource = Lanmerio.Android.Resource;
 
 namespace Lanmerio.Tests.Home
 {
-    /// <summary>The home page's onboarding story and, once it is read, the tooltip tour, in an app started as the host starts it.</summary>
+    /// <summary>The home page's onboarding story and, once it is read, the tooltip tour (also on the loyalty tab), in an app started as the host starts it.</summary>
     [Collection(AppCollection.Name)]
     public sealed class OnboardingJobTests : System.IDisposable
     {
@@ -20,6 +23,19 @@ namespace Lanmerio.Tests.Home
 
             _app.Touch("tap onboardings_button");
             Assert.Contains("Нажмите, чтобы показать карту на кассе.", _app.WaitForText("Нажмите, чтобы показать карту на кассе."));
+        }
+
+        [Fact]
+        public void TheLoyaltyTabOpenedBeforeHomesTourShowsTheTourThere()
+        {
+            _app.SignIn();
+            var home = _app.WaitForScreen<Fragment>("Lanmerio.Android.Home.HomeFragment");
+
+            // Chosen as soon as home is up, before home's popups cover the tab bar.
+            _app.OnMain(() => home.Activity.FindViewById<BottomNavigationView>(Resource.Id.tabbar_view).SelectedItemId = Resource.Id.cashback_tabbar_item);
+
+            Assert.NotNull(_app.WaitForScreen<Fragment>("Lanmerio.Android.LoyaltyProgram.LoyaltyTabFragment"));
+            Assert.Contains("tooltip_header AppCompatTextView \"Ваша карта\" Visible", _app.WaitForText("tooltip_header"));
         }
     }
 }

@@ -157,5 +157,17 @@ namespace Lanmerio.Tests.SignIn
 
             Assert.Contains("Добро пожаловать!", _app.WaitForText("auth_or_register_sign_button"));
         }
+
+        [Fact]
+        public void ANewPhoneFromSignInIsOfferedRegistrationNotTheCode()
+        {
+            _app.Touch("tap auth_or_register_sign_button", "type inputEditText 9990000002", "tap getPinButton");
+            _app.Touch("type et_pin_entry " + _app.Pin("79990000002"));
+            Assert.NotNull(_app.WaitForScreen<Fragment>("Lanmerio.Android.Authorization.PhoneNotFoundFragment"));
+
+            var screen = _app.WaitForText("register_button");
+            Assert.Contains("register_button Button \"Регистрация с этим номером\" Visible", screen);
+            Assert.Contains("receive_sms_button Button \"Получить код\" Gone", screen);
+        }
     }
 }
