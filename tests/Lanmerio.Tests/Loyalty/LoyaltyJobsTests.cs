@@ -81,6 +81,9 @@ namespace Lanmerio.Tests.Loyalty
             _app.WaitForText("Укажите данные карты");
             _app.Touch("type card_number_input 2775000000031", "type card_cvc_input 123", "tap sign_up_button");
             Assert.Contains("Все ваши баллы успешно перенесены", _app.WaitForText("Отлично, ваша новая карта готова!"));
+
+            _app.Touch("tap button");
+            Assert.Contains("MainActivity, 0 dialog(s) up", _app.WaitForText("home_root"));
         }
 
         [Fact]
@@ -103,6 +106,16 @@ namespace Lanmerio.Tests.Loyalty
 
             _app.Touch("tap button_title", "tap lanmerioPayView");
             Assert.Contains("350.75 ₽", _app.WaitForText("info_label"));
+        }
+
+        [Fact]
+        public void PointsGivenToAPhoneOutsideTheProgrammeAreRefusedUnderThePhone()
+        {
+            _app.Touch("tap cashback_tabbar_item", "tap pointsButton", "tap \"Родным и друзьям\"",
+                "type outlinedTextInput_inputEditText 1 9990000099", "type outlinedTextInput_inputEditText 2 100",
+                "tap transfer_button", "tap android:button1");
+            Assert.Contains("outlinedTextInput_error TextView \"Получатель не участвует в программе лояльности\" Visible",
+                _app.WaitForText("outlinedTextInput_error TextView \"Получатель"));
         }
     }
 }
