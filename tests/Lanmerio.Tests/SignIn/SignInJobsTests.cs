@@ -50,10 +50,13 @@ namespace Lanmerio.Tests.SignIn
         [Fact]
         public void RegisteringTheKnownPhoneLeadsToItsAccount()
         {
-            _app.Touch("tap auth_or_register_register_button", "type phone_input 9990000001", "tap receive_sms_button");
-
+            _app.Touch("tap auth_or_register_register_button", "type phone_input 9990000001", "tap receive_sms_button", "type et_pin_entry {pin}");
             Assert.NotNull(_app.WaitForScreen<Fragment>("Lanmerio.Android.Authorization.AlreadyRegisteredFragment"));
             Assert.Contains("Войти по +7 (999) 000-00-01", _app.WaitForText("Вы уже зарегистрированы"));
+
+            _app.Touch("tap auth_button");
+
+            Assert.Contains("Вы успешно вошли в приложение.", _app.WaitForText("Вы успешно вошли в приложение."));
         }
 
         [Fact]

@@ -249,13 +249,6 @@ public class VerifyPinViewModel : ScreenViewModel, ISmsRetrieverListener
 
         _pinRetryFreezeManager.OnPinRequested(_parameter.Phone);
 
-        // Registering a phone that already has an account leads to that account instead.
-        if (_parameter.From == CameFrom.Register && !_userContext.IsJustRegistered)
-        {
-            OpenAlreadyRegisteredScreenCommand.Trigger(new AlreadyRegisteredViewModel.Parameter(_parameter.Phone));
-            return;
-        }
-
         StartCountdown();
     }
 
@@ -332,6 +325,14 @@ public class VerifyPinViewModel : ScreenViewModel, ISmsRetrieverListener
         if (statusResult.IsFailure)
         {
             HandleError(statusResult.Error);
+            return;
+        }
+
+        // Registering a phone that already has an account leads to that account instead,
+        // signed in by its PIN.
+        if (_parameter.From == CameFrom.Register && !_userContext.IsJustRegistered)
+        {
+            OpenAlreadyRegisteredScreenCommand.Trigger(new AlreadyRegisteredViewModel.Parameter(_parameter.Phone));
             return;
         }
 
