@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Lanmerio.Tests.SignIn
 {
-    /// <summary>Registration jobs, each in an app started as the host starts it.</summary>
+    /// <summary>Registration and account conflict jobs, each in an app started as the host starts it.</summary>
     [Collection(AppCollection.Name)]
     public sealed class RegistrationJobTests : System.IDisposable
     {
@@ -45,6 +45,16 @@ namespace Lanmerio.Tests.SignIn
             SignUp("anna@example.org");
 
             Assert.True(SpinWait.SpinUntil(() => _app.Shown.Any(s => s.Contains("Пользователь с таким e-mail уже существует")), StartedApp.Timeout));
+        }
+
+        [Fact]
+        public void APhoneAccountThatNeedsAnEmailSignsInToTheRegisteredEmailAccount()
+        {
+            _app.Control("/_test/accounts/79991234567/mail-required/true");
+            _app.Touch("tap auth_or_register_sign_button", "type inputEditText 9991234567", "tap getPinButton");
+            _app.Touch($"type et_pin_entry {_app.Pin("79991234567")}", "type email anna@example.org", "type password Lanmerio-2026", "tap login");
+
+            Assert.Contains("Вы успешно вошли в систему!", _app.WaitForText("Рады вас видеть!"));
         }
     }
 }
