@@ -70,6 +70,19 @@ namespace Lanmerio.Tests.Cart
         }
 
         [Fact]
+        public void AnOrderPaidOnThePaymentPageShowsThePaymentResult()
+        {
+            PutMilkInTheCart();
+            _app.Touch("tap basket_tabbar_item", "tap cart_next_step_container", "tap \"Оплата онлайн\"", "tap checkout_payment_button");
+            _app.WaitForText("Оплатить\")");
+
+            _app.Touch("tap Оплатить");
+            var result = _app.WaitForText("Спасибо за заказ!");
+            Assert.Contains("tvMessage TextView \"Спасибо за заказ!\" Visible", result);
+            Assert.Contains("tvStatus TextView \"Оплачен\" Visible", result);
+        }
+
+        [Fact]
         public void AnOrdersDetailsListItsProductsAndRepeatingItFillsTheCart()
         {
             _app.Touch("tap profile_tabbar_item", "tap userOrdersView", "tap №100002");
