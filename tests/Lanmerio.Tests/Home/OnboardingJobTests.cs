@@ -7,7 +7,7 @@ using Resource = Lanmerio.Android.Resource;
 
 namespace Lanmerio.Tests.Home
 {
-    /// <summary>The home page's onboarding story and, once it is read, the tooltip tour (also on the loyalty tab), in an app started as the host starts it.</summary>
+    /// <summary>The home page's onboarding story and tooltip tour, which come one after the other in either order (the tour also on the loyalty tab), in an app started as the host starts it.</summary>
     [Collection(AppCollection.Name)]
     public sealed class OnboardingJobTests : System.IDisposable
     {
@@ -16,13 +16,12 @@ namespace Lanmerio.Tests.Home
         public void Dispose() => _app.Dispose();
 
         [Fact]
-        public void TheOnboardingStoryAndThenTheTooltipShowOnHome()
+        public void TheOnboardingStoryAndTheTooltipShowOnHomeOneAfterTheOther()
         {
             _app.SignIn();
-            Assert.Contains("Покажите карту на кассе или оплатите заказ в приложении.", _app.WaitForText("Покажите карту на кассе или оплатите заказ в приложении."));
-
-            _app.Touch("tap onboardings_button");
-            Assert.Contains("Нажмите, чтобы показать карту на кассе.", _app.WaitForText("Нажмите, чтобы показать карту на кассе."));
+            var seen = _app.PastTheTour();
+            Assert.Contains("Покажите карту на кассе или оплатите заказ в приложении.", seen);
+            Assert.Contains("Нажмите, чтобы показать карту на кассе.", seen);
         }
 
         [Fact]

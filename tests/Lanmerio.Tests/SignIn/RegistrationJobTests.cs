@@ -16,6 +16,7 @@ namespace Lanmerio.Tests.SignIn
 
         private void SignUp(string email)
         {
+            _app.WaitForText("create_virtual_card_button");
             _app.Touch("tap create_virtual_card_button", "type sign_up_first_name Иван", "type sign_up_last_name Петров");
             _app.Touch("tap sign_up_date_of_birth", "tap 2000", "tap Май", "tap 15", "tap bt_save");
             _app.Touch("tap sign_up_gender_male", $"type sign_up_email {email}", "tap sign_up_loyalty_check",
@@ -27,7 +28,9 @@ namespace Lanmerio.Tests.SignIn
         {
             _app.Control("/_test/accounts/79991234567/phone-confirmed/true");
             _app.Touch("tap auth_or_register_sign_button", "type inputEditText 9991234567", "tap getPinButton");
-            _app.Touch($"type et_pin_entry {_app.Pin("79991234567")}", "tap register_button");
+            _app.Touch($"type et_pin_entry {_app.Pin("79991234567")}");
+            _app.WaitForText("register_button");
+            _app.Touch("tap register_button");
             SignUp("ivan@example.org");
             Assert.Contains("Вы создали виртуальную карту", _app.WaitForText("Вы создали виртуальную карту"));
 
@@ -52,7 +55,9 @@ namespace Lanmerio.Tests.SignIn
         {
             _app.Control("/_test/accounts/79991234567/mail-required/true");
             _app.Touch("tap auth_or_register_sign_button", "type inputEditText 9991234567", "tap getPinButton");
-            _app.Touch($"type et_pin_entry {_app.Pin("79991234567")}", "type email anna@example.org", "type password Lanmerio-2026", "tap login");
+            _app.Touch($"type et_pin_entry {_app.Pin("79991234567")}");
+            _app.WaitForText("emailTextBox");
+            _app.Touch("type email anna@example.org", "type password Lanmerio-2026", "tap login");
 
             Assert.Contains("Вы успешно вошли в систему!", _app.WaitForText("Рады вас видеть!"));
         }

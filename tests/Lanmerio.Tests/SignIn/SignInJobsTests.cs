@@ -20,7 +20,11 @@ namespace Lanmerio.Tests.SignIn
             _app.Touch("tap auth_or_register_sign_button", "type inputEditText 9990000001", "tap getPinButton", "type et_pin_entry 0000");
             Assert.Contains("Неверный код. Попробуйте еще раз.", _app.WaitForText("Неверный код"));
 
-            _app.Touch("type et_pin_entry {pin}", "tap close_button", "tap cancelButton");
+            _app.Touch("type et_pin_entry {pin}");
+            _app.WaitForText("close_button");
+            _app.Touch("tap close_button");
+            _app.WaitForText("cancelButton");
+            _app.Touch("tap cancelButton");
             Assert.NotNull(_app.WaitForScreen<Fragment>("Lanmerio.Android.Home.HomeFragment"));
             Assert.Contains("1250,00", _app.WaitForText("1250,00"));
         }
@@ -82,7 +86,11 @@ namespace Lanmerio.Tests.SignIn
         public void APinOfferedAtSignInIsAskedAtTheNextStartWhichThenOpensTheLink()
         {
             _app.Touch("tap auth_or_register_sign_button", "type inputEditText 9990000001", "tap getPinButton",
-                "type et_pin_entry {pin}", "tap close_button", "tap useButton");
+                "type et_pin_entry {pin}");
+            _app.WaitForText("close_button");
+            _app.Touch("tap close_button");
+            _app.WaitForText("useButton");
+            _app.Touch("tap useButton");
             _app.Touch("tap 1", "tap 2", "tap 3", "tap 4", "tap 1", "tap 2", "tap 3", "tap 4");
             Assert.Contains("PIN-код сохранен!", _app.WaitForText("PIN-код сохранен!"));
             _app.Touch("tap ОК", "tap Нет", "tap OK");

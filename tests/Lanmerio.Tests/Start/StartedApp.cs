@@ -119,8 +119,14 @@ namespace Lanmerio.Tests.Start
         }
 
         /// <summary>Signs in as the backend's known account and reaches the main tabs, as ../shared/tools/signin.txt does.</summary>
-        public void SignIn() => Touch("tap auth_or_register_sign_button", "type inputEditText 9990000001", "tap getPinButton",
-            "type et_pin_entry {pin}", "tap close_button", "tap cancelButton");
+        public void SignIn()
+        {
+            Touch("tap auth_or_register_sign_button", "type inputEditText 9990000001", "tap getPinButton", "type et_pin_entry {pin}");
+            WaitForText("close_button");
+            Touch("tap close_button");
+            WaitForText("cancelButton");
+            Touch("tap cancelButton");
+        }
 
         /// <summary>
         /// Signs in, then closes home's onboarding story and its card tour as a person does: they come one after
@@ -132,14 +138,16 @@ namespace Lanmerio.Tests.Start
             PastTheTour();
         }
 
-        /// <summary>Closes home's onboarding story and its card tour, in whichever order they come.</summary>
-        public void PastTheTour()
+        /// <summary>Closes home's onboarding story and its card tour, in whichever order they come; returns the screens read on the way.</summary>
+        public string PastTheTour()
         {
+            var seen = new StringWriter();
             bool onboardingClosed = false, tourClosed = false;
             var end = DateTime.UtcNow + Timeout;
             while (!(onboardingClosed && tourClosed) && DateTime.UtcNow < end)
             {
                 var screen = Touch("screen");
+                seen.Write(screen);
                 if (screen.Contains("tooltip_skip"))
                     tourClosed = Touch("tap tooltip_skip") != null;
                 else if (screen.Contains("onboardings_button"))
@@ -147,6 +155,7 @@ namespace Lanmerio.Tests.Start
                 else
                     Thread.Sleep(200);
             }
+            return seen.ToString();
         }
 
         /// <summary>The screen ("screen" touch) once it shows the text, or after <see cref="Timeout"/>.</summary>
