@@ -32,7 +32,6 @@ namespace Lanmerio.Tests.Start
         private Exception _crash;
 
         public WebApplication Backend { get; }
-        public string DataDir { get; }
 
         public StartedApp() : this(Array.Empty<string>())
         {
@@ -43,9 +42,8 @@ namespace Lanmerio.Tests.Start
             Backend = BackendHost.Start("http://127.0.0.1:0");
             foreach (var control in backendControls)
                 Control(control);
-            DataDir = Path.Combine(Path.GetTempPath(), "lanmerio-start-" + Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable("LANMERIO_BACKEND_URL", BackendHost.Addresses(Backend).First().TrimEnd('/'));
-            Environment.SetEnvironmentVariable("LANMERIO_DATA_DIR", DataDir);
+            Environment.SetEnvironmentVariable("LANMERIO_DATA_DIR", Path.Combine(Path.GetTempPath(), "lanmerio-start-" + Guid.NewGuid().ToString("N")));
             var home = Path.Combine(Microsoft.Maui.Storage.FileSystem.AppDataDirectory, "home");
             Directory.CreateDirectory(Path.Combine(home, "Documents"));
             Environment.SetEnvironmentVariable("HOME", home);
