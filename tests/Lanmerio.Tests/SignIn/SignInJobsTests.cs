@@ -32,14 +32,17 @@ namespace Lanmerio.Tests.SignIn
         [Fact]
         public void AnEmailSignInConfirmsTheAccountsPhoneFirst()
         {
-            _app.Control("/_test/accounts/79990000001/phone-confirmed/false");
-            _app.Touch("tap auth_or_register_sign_button", "tap loginByEmailButton", "type emailInput anna@example.org",
-                "type passwordInput Lanmerio-2026", "tap loginButton");
-            Assert.NotNull(_app.WaitForScreen<Fragment>("Lanmerio.Android.Authorization.ConfirmPhoneFragment"));
-
-            _app.Touch("type phone_input 9990000001", "tap receive_sms_button", "type et_pin_entry {pin}");
-
-            Assert.Contains("Анна, ваша карта уже активирована", _app.WaitForText("Анна, ваша карта уже активирована"));
+            _app.Control("/_test/accounts/79991234567/mail-required/true");
+            _app.Touch("tap auth_or_register_sign_button", "type inputEditText 9991234567", "tap getPinButton");
+            _app.Touch($"type et_pin_entry {_app.Pin("79991234567")}");
+            _app.WaitForText("emailTextBox");
+            _app.Touch("type email anna@example.org", "type password Lanmerio-2026", "tap login");
+            _app.WaitForText("close_button");
+            _app.Touch("tap close_button");
+            _app.WaitForText("cancelButton");
+            _app.Touch("tap cancelButton");
+            Assert.NotNull(_app.WaitForScreen<Fragment>("Lanmerio.Android.Home.HomeFragment"));
+            Assert.Contains("1250,00", _app.WaitForText("1250,00"));
         }
 
         [Fact]
