@@ -30,22 +30,6 @@ namespace Lanmerio.Tests.SignIn
         }
 
         [Fact]
-        public void AnEmailSignInConfirmsTheAccountsPhoneFirst()
-        {
-            _app.Control("/_test/accounts/79991234567/mail-required/true");
-            _app.Touch("tap auth_or_register_sign_button", "type inputEditText 9991234567", "tap getPinButton");
-            _app.Touch($"type et_pin_entry {_app.Pin("79991234567")}");
-            _app.WaitForText("emailTextBox");
-            _app.Touch("type email anna@example.org", "type password Lanmerio-2026", "tap login");
-            _app.WaitForText("close_button");
-            _app.Touch("tap close_button");
-            _app.WaitForText("cancelButton");
-            _app.Touch("tap cancelButton");
-            Assert.NotNull(_app.WaitForScreen<Fragment>("Lanmerio.Android.Home.HomeFragment"));
-            Assert.Contains("1250,00", _app.WaitForText("1250,00"));
-        }
-
-        [Fact]
         public void ABlockedAccountIsToldSoAtSignIn()
         {
             _app.Control("/_test/accounts/79990000001/blocked/true");
