@@ -83,7 +83,7 @@ internal class CheckoutFragment : BaseFragment<CheckoutViewModel>, IFragmentResu
             () => deliveryHeader.Text == ViewModel.DeliveryHeaderText,
             () => deliveryInfo.Text == ViewModel.DeliveryInfoText,
             () => dateHeader.Text == ViewModel.DateHeaderText,
-            () => selectDeliveryButton.Text == ViewModel.DateHeaderText,
+            () => selectDeliveryButton.Text == ViewModel.SelectedDeliveryDate,
             () => totalHeader.Text == ViewModel.TotalHeaderText,
             () => totalItemsCount.Text == ViewModel.TotalItemsCountText,
             () => pointsDisabled.Visibility == Converter.BoolToVisible(ViewModel.PointsPaymentState == AccordionElementState.Inactive),

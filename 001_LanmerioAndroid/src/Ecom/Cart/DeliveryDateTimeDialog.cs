@@ -6,6 +6,7 @@ using AndroidX.Core.Content;
 using AndroidX.Lifecycle;
 using AndroidX.RecyclerView.Widget;
 using Lanmerio.Android.Base;
+using Lanmerio.Android.Extensions;
 using Lanmerio.Common.Ecom.Cart;
 using Lanmerio.Common.Ecom.Cart.ViewModels;
 using Lanmerio.Common.Extensions;
@@ -61,6 +62,55 @@ namespace Lanmerio.Android.Ecom.Cart
                 .AutoDispose(this, Lifecycle.Event.OnDestroy);
         }
 
+        public override void OnViewCreated(View view, Bundle savedInstanceState)
+        {
+            base.OnViewCreated(view, savedInstanceState);
+
+            _title = view.FindViewById<TextView>(Lanmerio.Cart.Droid.Resource.Id.tvTitle);
+            _description = view.FindViewById<TextView>(Lanmerio.Cart.Droid.Resource.Id.tvDescription);
+            _timeHeader = view.FindViewById<TextView>(Lanmerio.Cart.Droid.Resource.Id.tvTimeHeader);
+            var dateHeader = view.FindViewById<TextView>(Lanmerio.Cart.Droid.Resource.Id.tvDateHeader);
+            var dates = view.FindViewById<RecyclerView>(Lanmerio.Cart.Droid.Resource.Id.rvDates);
+            var times = view.FindViewById<RecyclerView>(Lanmerio.Cart.Droid.Resource.Id.rvTimes);
+            var save = view.FindViewById<Button>(Lanmerio.Cart.Droid.Resource.Id.btnSave);
+            var clear = view.FindViewById<Button>(Lanmerio.Cart.Droid.Resource.Id.btnClear);
+
+            _title.Text = ViewModel.ReceiveTimeTitleString;
+            _description.Text = ViewModel.ReceiveTimeSubTitleString;
+            _timeHeader.Text = ViewModel.ReceiveTimeString;
+            dateHeader.Text = ViewModel.DateTitle;
+            save.Text = ViewModel.SaveButtonText;
+            clear.Text = ViewModel.ClearButtonText;
+
+            _datesAdapter = new ObservableRecyclerAdapter<DeliveryDateItemViewModel, CachingViewHolder>
+            {
+                CellLayoutId = Lanmerio.Cart.Droid.Resource.Layout.delivery_date_item,
+                DataSource = ViewModel.DeliveryDates,
+                BindViewHolderDelegate = BindDate,
+            };
+            _timeAdapter = new ObservableRecyclerAdapter<DeliveryTimeItemViewModel, CachingViewHolder>
+            {
+                CellLayoutId = Lanmerio.Cart.Droid.Resource.Layout.delivery_time_item,
+                DataSource = ViewModel.DeliveryTimes,
+                BindViewHolderDelegate = BindTime,
+            };
+            dates.SetLayoutManager(new LinearLayoutManager(Context, LinearLayoutManager.Horizontal, false));
+            dates.AddItemDecoration(new DeliveryTimeDivider { Offset = 8 });
+            dates.SetAdapter(_datesAdapter);
+            times.SetLayoutManager(new GridLayoutManager(Context, 2));
+            times.AddItemDecoration(new DeliveryTimeDivider { Offset = 8 });
+            times.SetAdapter(_timeAdapter);
+
+            new global::EBind.EBinding
+                {
+                    { save, nameof(View.Click), ViewModel.Save },
+                    { clear, nameof(View.Click), ViewModel.Clear },
+                    () => save.Enabled == ViewModel.CanSave,
+                }
+                .AutoDisposeOnDestroy(ViewLifecycleOwner);
+
+            ViewModel.DeliveryTimes.SafeSubscribeToCollectionChanged(_ => CheckHeader(), ViewLifecycleOwner);
+        }
 
         public override void OnDestroyView()
         {

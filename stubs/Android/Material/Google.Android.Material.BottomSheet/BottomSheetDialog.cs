@@ -1,6 +1,6 @@
 // Stand-in for the Android host (Material Components): BottomSheetDialog, a dialog whose content sits in a
 // bottom sheet (a FrameLayout with the id design_bottom_sheet inside a CoordinatorLayout, as in Material's
-// own layout), and BottomSheetDialogFragment, the dialog fragment that shows one.
+// own layout; a sheet put in its hidden state cancels the dialog, as Material's does), and BottomSheetDialogFragment, the dialog fragment that shows one.
 using System;
 using Android.App;
 using Android.Content;
@@ -31,6 +31,7 @@ namespace Google.Android.Material.BottomSheet
             base.SetContentView(coordinator);
             // A cancelable dialog's sheet can be swiped away, as Android sets it.
             Behavior.Hideable = true;
+            Behavior.AddBottomSheetCallback(new CancelWhenHidden(this));
         }
 
         protected BottomSheetDialog(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
@@ -49,6 +50,19 @@ namespace Google.Android.Material.BottomSheet
         {
             _bottomSheet.RemoveAllViews();
             LayoutInflater.From(Context).Inflate(layoutResID, _bottomSheet, true);
+        }
+
+        private sealed class CancelWhenHidden(BottomSheetDialog dialog) : BottomSheetBehavior.BottomSheetCallback
+        {
+            public override void OnSlide(View bottomSheet, float slideOffset)
+            {
+            }
+
+            public override void OnStateChanged(View bottomSheet, int newState)
+            {
+                if (newState == BottomSheetBehavior.StateHidden)
+                    dialog.Cancel();
+            }
         }
     }
 
