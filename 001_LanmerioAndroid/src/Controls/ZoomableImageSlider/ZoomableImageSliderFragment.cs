@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using Android.OS;
 using Android.Views;
 using AndroidX.Fragment.App;
+using AndroidX.ViewPager2.Widget;
 using Lanmerio.Android.Base;
 using Lanmerio.Android.Common.UiUtils;
 using Lanmerio.Android.Extensions;
@@ -29,6 +30,24 @@ namespace Lanmerio.Android.Controls.ZoomableImageSlider
         }
 
         protected override bool FullScreen => true;
+
+        public override void OnViewCreated(View view, Bundle savedInstanceState)
+        {
+            base.OnViewCreated(view, savedInstanceState);
+
+            var pager = view.FindViewById<ViewPager2>(Resource.Id.zoomable_image_pager);
+            var indicator = view.FindViewById<CircleIndicator>(Resource.Id.zoomable_image_indicator);
+
+            pager.Adapter = new ObservableRecyclerAdapter<ImageItemViewModel, CachingViewHolder>
+            {
+                CellLayoutId = Resource.Layout.zoomable_image_item,
+                DataSource = ImageItemViewModels,
+                BindViewHolderDelegate = OnBindBanner,
+            };
+            pager.SetCurrentItem(CurrentIndex, false);
+            pager.RegisterOnPageChangeCallback(new ViewPager2OnPageChangeCallback(pageSelected: indicator.AnimatePageSelected));
+            indicator.CreateIndicators(ImageItemViewModels.Count, CurrentIndex);
+        }
 
         void OnBindBanner(CachingViewHolder holder, ImageItemViewModel model, int position, CompositeDisposable disposable)
         {
