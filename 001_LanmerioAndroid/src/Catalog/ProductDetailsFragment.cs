@@ -13,6 +13,7 @@ using AndroidX.Lifecycle;
 using AndroidX.RecyclerView.Widget;
 using AndroidX.ViewPager2.Widget;
 using Lanmerio.Android.Base;
+using Lanmerio.Android.Recommendations;
 using Lanmerio.Android.Common;
 using Lanmerio.Android.Common.UiUtils;
 using Lanmerio.Android.Deeplinks;
@@ -182,6 +183,7 @@ namespace Lanmerio.Android.Catalog
 
             var (imagesAdapter, imagesScroller) = SetupBannerPager(imagesPager, view.FindViewById<TouchListenerViewGroup>(Resource.Id.productImagesTouchListener)!, imagesIndicator);
             Disposable.Create(imagesScroller.Stop).AutoDisposeOnDestroy(ViewLifecycleOwner);
+            view.FindViewById<RecommendationsView>(Resource.Id.productRecommendationsView)!.Setup(ViewModel, ViewModel.Recommendations, ViewLifecycleOwner, null);
 
             ViewModel.OpenReviewsCommand.SafeSubscribe(NavigateToReviews, ViewLifecycleOwner);
             ViewModel.NavigateToProductCommand.SafeSubscribe(OpenProductDetails, ViewLifecycleOwner);
