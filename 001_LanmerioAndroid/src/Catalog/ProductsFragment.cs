@@ -175,14 +175,13 @@ namespace Lanmerio.Android.Catalog
             var okButton = emptyLayout.RequireView<Button>(Resource.Id.ok_button);
             var emptyTitle = emptyLayout.RequireView<TextView>(Resource.Id.errorMessage);
 
-            // Content maps to the empty layout here; the real list sits outside the switch and is
-            // expected to be visible in every state.
+            // The list sits outside the switch; with products it shows alone, the panels cover
+            // the loading, a failure and an empty result.
             var visibilitySwitch = new VisibilitySwitch<VisualState>(VisualState.Content)
             {
                 { VisualState.Placeholder, progress },
-                { VisualState.NetworkError, isEmptyOrError },
-                { VisualState.Error, errorLayout },
-                { VisualState.Content, emptyLayout }
+                { VisualState.Error, isEmptyOrError, errorLayout },
+                { VisualState.Empty, isEmptyOrError, emptyLayout }
             };
 
             new EBinding

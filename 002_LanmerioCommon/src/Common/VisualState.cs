@@ -30,7 +30,6 @@ namespace Lanmerio.Common.Common
 		StateEmpty = Empty,
 		ActiveContent = Default,
 		Placeholder = InProgress,
-		NetworkError = Empty,
 		NotAuthorized = Error,
 		BrowserMask = InProgress
 	}
