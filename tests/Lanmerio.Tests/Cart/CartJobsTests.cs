@@ -111,6 +111,33 @@ namespace Lanmerio.Tests.Cart
             Assert.Contains("already_bringing_title TextView \"Уже несём!\" Visible", _app.WaitForText("Уже несём!"));
         }
 
+        [Fact]
+        public void ADeliverySlotChosenOnItsSheetShowsAtCheckout()
+        {
+            PutMilkInTheCart();
+            _app.Touch("tap basket_tabbar_item", "tap cart_next_step_container", "tap checkout_select_delivery_button");
+            Assert.Contains("tvTimeHeader TextView \"Время получения\" Visible", _app.WaitForText("Сохранить выбранное время"));
+
+            _app.Touch("tap tvMonthDay 2", "tap tvTime 2", "tap btnSave");
+            Assert.Matches("checkout_select_delivery_button Button \"\\d+ \\w+ 18:00-20:00\" Visible", _app.WaitForText("18:00-20:00\" Visible"));
+        }
+
+        [Fact]
+        public void ACarAddedInMyCarsIsChosenForACarOrderThatIsCollected()
+        {
+            _app.Touch("tap basket_tabbar_item", "tap Самовывоз:", "tap \"Ланмерио Южный\"", "tap address_save_button");
+            _app.WaitForText("Ланмерио Южный\" Visible");
+            _app.Touch("tap profile_tabbar_item", "tap \"Мои автомобили\"", "tap \"Добавить новый автомобиль\"",
+                "type add_car_number А123ВС77", "type add_car_color Белый", "type add_car_brand Лада", "tap add_car_save_button");
+            Assert.Contains("car_description TextView \"Белый Лада\" Visible", _app.WaitForText("Белый Лада"));
+
+            _app.Touch("back", "tap userOrdersView", "tap №100005", "tap readyToReceiveButton", "tap default_car_cell", "tap А123ВС77");
+            Assert.Contains("car_number TextView \"А123ВС77\" Visible", _app.WaitForText("1 dialog(s) up"));
+
+            _app.Touch("tap yes_button");
+            Assert.Contains("already_bringing_title TextView \"Уже несём!\" Visible", _app.WaitForText("Уже несём!"));
+        }
+
         private void PutMilkInTheCart()
         {
             _app.Touch("tap catalog_tabbar_item", "tap icon 3", "tap category_title 1", "tap \"Молоко 3,2% 1 л\"", "tap productAddToCartButton");

@@ -87,6 +87,34 @@ namespace Lanmerio.Tests.Catalog
             Assert.Matches("modNameView TextView \"Размер: \" Visible\n +modValueView TextView \"M\" Visible", cart);
             Assert.Matches("modNameView TextView \"Цвет: \" Visible\n +modValueView TextView \"Белый\" Visible", cart);
         }
+
+        [Fact]
+        public void AProductsPhotoOpensFullScreen()
+        {
+            _app.Touch("tap catalog_tabbar_item", "tap icon 3", "tap category_title 1", "tap \"Молоко 3,2% 1 л\"", "tap productDetailsBannerItemImage");
+            var photo = _app.WaitForText("zoomable_image_pager");
+            Assert.Contains("1 dialog(s) up", photo);
+            Assert.Contains("image_view PhotoView Visible", photo);
+        }
+
+        [Fact]
+        public void TheProductPageRecommendsSimilarProductsAndThoseBoughtWithIt()
+        {
+            _app.Touch("tap catalog_tabbar_item", "tap icon 3", "tap category_title 1", "tap \"Молоко 3,2% 1 л\"");
+            var page = _app.WaitForText("С этим товаром покупают");
+            Assert.Contains("titleTextView TextView \"Похожие товары\" Visible", page);
+            Assert.Contains("titleTextView TextView \"С этим товаром покупают\" Visible", page);
+        }
+
+        [Fact]
+        public void AProductListShowsItsProductsAloneAndAnEmptyOneItsMessage()
+        {
+            _app.Touch("tap catalog_tabbar_item", "tap icon 2");
+            Assert.Contains("empty FrameLayout Gone", _app.WaitForText("title_text TextView"));
+
+            _app.Touch("tap cashback_tabbar_item", "tap cashbackButton");
+            Assert.Contains("errorMessage TextView \"Скоро появятся новые предложения\" Visible", _app.WaitForText("Скоро появятся новые предложения"));
+        }
     }
 
     /// <summary>A shopper's ways through the started app that the catalogue and cart jobs share.</summary>
