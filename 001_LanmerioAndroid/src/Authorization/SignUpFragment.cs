@@ -111,8 +111,10 @@ internal class SignUpFragment : BaseFragment<SignUpViewModel>, IFragmentResultRe
             () => plasticCardCheck.Checked == ViewModel.IsPlasticCardOwnershipChecked,
             () => cardNumberLayout.Visibility == Converter.BoolToVisible(ViewModel.IsLoyaltyCardInfoNeeded && ViewModel.IsPlasticCardOwnershipChecked),
             () => cardNumber.Text == ViewModel.CardNumberText,
+            () => cardNumberLayout.Error == (ViewModel.IsCardNumberValid ? null : ViewModel.CardNumberValidationHint),
             () => cardCvcLayout.Visibility == Converter.BoolToVisible(ViewModel.IsLoyaltyCardInfoNeeded && ViewModel.IsPlasticCardOwnershipChecked),
             () => cardCvc.Text == ViewModel.CardCvcText,
+            () => cardCvcLayout.Error == (ViewModel.IsCardCvcValid ? null : ViewModel.CardCvcValidationHint),
             () => suggestionsCheck.Checked == ViewModel.IsWantToReceiveSuggestions,
             () => loyaltyCheck.Checked == ViewModel.IsAgreeWithLoyaltyProgram,
             () => personalDataCheck.Checked == ViewModel.IsPersonalDataProcessingPolicy,
@@ -120,6 +122,8 @@ internal class SignUpFragment : BaseFragment<SignUpViewModel>, IFragmentResultRe
             { dateOfBirth, nameof(View.Click), ViewModel.TapOnDate },
             { male, nameof(View.Click), () => ViewModel.SelectedGender = Gender.Male },
             { female, nameof(View.Click), () => ViewModel.SelectedGender = Gender.Female },
+            { cardNumber, nameof(View.FocusChange), () => { if (!cardNumber.HasFocus) ViewModel.OnFinishCardNumberInput(); } },
+            { cardCvc, nameof(View.FocusChange), () => { if (!cardCvc.HasFocus) ViewModel.OnFinishCardCvcInput(); } },
             { signUpButton, nameof(View.Click), ViewModel.SignUp }
         }.AutoDisposeOnDestroy(ViewLifecycleOwner);
     }
