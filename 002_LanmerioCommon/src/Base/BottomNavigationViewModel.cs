@@ -1,10 +1,12 @@
 using System;
 using System.Linq;
 using System.Reactive.Linq;
+using System.Threading.Tasks;
 using Lanmerio.Common.AdminTool;
 using Lanmerio.Common.Analytics;
 using Lanmerio.Common.Common.Binding;
 using Lanmerio.Common.Ecom.Cart;
+using Lanmerio.Common.PersonalCabinet.Authorization.Managers;
 using Lanmerio.Common.Profile.WaitList;
 
 namespace Lanmerio.Common.Base
@@ -16,9 +18,11 @@ namespace Lanmerio.Common.Base
     public class BottomNavigationViewModel : ScreenViewModel
     {
         private int _commonCounter;
+        private readonly ILoginManager _loginManager;
 
-        public BottomNavigationViewModel(Cart cart, IAdminContext adminContext, WaitListProducts waitListProducts)
+        public BottomNavigationViewModel(Cart cart, IAdminContext adminContext, WaitListProducts waitListProducts, ILoginManager loginManager)
         {
+            _loginManager = loginManager;
             BasketItemCount = cart.ItemsChanged
                 .Select(_ => cart.TotalItemsQty)
                 .StartWith(cart.TotalItemsQty)
@@ -51,6 +55,16 @@ namespace Lanmerio.Common.Base
         {
             get => _commonCounter;
             private set => Set(ref _commonCounter, value);
+        }
+
+        /// <summary>
+        /// After "Перейти в профиль" at sign-up the tabs open on the profile, which clears the flag.
+        /// </summary>
+        public override Task OnResumed()
+        {
+            if (_loginManager.ShouldNavigateToProfile)
+                ShowSProfileCommand.Trigger();
+            return base.OnResumed();
         }
 
         public void OnClicked(TabbarItem previousItem, TabbarItem item)
