@@ -526,6 +526,11 @@ namespace Lanmerio.Android.Home
             ordersBlockTitle.Text = ViewModel.OrdersHomeViewModel.OrdersBlockTitle;
 
             _ordersBlockViewHandler = new OrdersBlockViewHandler(view);
+            new EBind.EBinding
+            {
+                { () => _ordersBlockViewHandler.Bind(ViewModel.OrdersHomeViewModel.LastOrder, ViewLifecycleOwner,
+                    _ => OpenIsArrivedDialog(ViewModel.OrdersHomeViewModel.LastOrder)) }
+            }.AutoDisposeOnDestroy(ViewLifecycleOwner);
         }
 
         private void SetupGameView()

@@ -39,12 +39,13 @@ public class LastOrderHeaderLayout : ConstraintLayout
     }
 
     /// <summary>
-    /// Can be called again for a new order. Each call overwrites the number, change label, delivery
-    /// time and price.
+    /// Can be called again for a new order. Each call overwrites the number, status, change label,
+    /// delivery time and price.
     /// </summary>
     public void Bind(LastOrderHeaderViewModel vm)
     {
         _numberTextView.Text = vm.NumberText;
+        _orderItemHeaderUtils.SetupStatus(vm, _statusTextView, _statusLayout);
         _orderItemHeaderUtils.SetupHasChangesLabel(vm.IsChangedLabelText, _isChangedLayout, _isChangedTextView);
         SetDeliveryTime(vm.DeliveryTimeText);
         _priceTextView.Text = vm.PriceText;
