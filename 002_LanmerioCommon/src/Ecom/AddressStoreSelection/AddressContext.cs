@@ -31,13 +31,14 @@ public class AddressContext : IAddressContext
     }
 
     /// <summary>
-    /// Only pickup methods have a store list. Other methods get a new empty list. Before
-    /// SetupShopsAndCities has succeeded, the pickup fields are null.
+    /// Delivery and the pickup methods have a store list. Other methods get a new empty list.
+    /// Before SetupShopsAndCities has succeeded, their fields are null.
     /// </summary>
     public IReadOnlyList<StoreItemViewModel> GetStores(ReceivingMethod receivingMethod)
     {
         return receivingMethod switch
         {
+            ReceivingMethod.Delivery => DeliveryData.StoresOfSelectedCityWithCurrentReceivingMethod,
             ReceivingMethod.Pickup => PickupData.StoresOfSelectedCityWithCurrentReceivingMethod,
             ReceivingMethod.CarPickup => CarPickupData.StoresOfSelectedCityWithCurrentReceivingMethod,
             _ => new List<StoreItemViewModel>(),

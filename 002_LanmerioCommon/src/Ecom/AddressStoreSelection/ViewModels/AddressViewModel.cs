@@ -847,6 +847,8 @@ namespace Lanmerio.Common.Ecom.AddressStoreSelection.ViewModels
             if (_addressContext.SelectedReceivingMethod is null)
                 return;
 
+            DeliveryAvailable = _addressContext.GetStores(ReceivingMethod.Delivery).Any();
+
             {
                 var pickupStores = _addressContext.GetStores(ReceivingMethod.Pickup);
                 PickupAvailable = pickupStores.Any();
