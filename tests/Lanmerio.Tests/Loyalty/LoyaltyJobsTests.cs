@@ -117,5 +117,14 @@ namespace Lanmerio.Tests.Loyalty
             Assert.Contains("outlinedTextInput_error TextView \"Получатель не участвует в программе лояльности\" Visible",
                 _app.WaitForText("outlinedTextInput_error TextView \"Получатель"));
         }
+
+        [Fact]
+        public void APlasticCardNumberShortOfThirteenDigitsIsRefusedOnceTheFieldIsLeft()
+        {
+            _app.Touch("tap cashback_tabbar_item", "tap navigationAddCard", "tap new_card_button",
+                "type card_number_input 277500000003", "type card_cvc_input 123", "tap sign_up_button");
+            Assert.Contains("card_number_input_layout TextInputLayout (error \"Номер карты должен содержать 13 цифр\")",
+                _app.WaitForText("Номер карты должен содержать 13 цифр"));
+        }
     }
 }

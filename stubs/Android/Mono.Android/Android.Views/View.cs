@@ -1,8 +1,8 @@
 // Stand-in for the Android host (Mono.Android): android.view.View. There is no screen: a view keeps what
 // is set on it (id, visibility, size, padding, layout params, listeners), sits in its parent's tree, and
 // fires its events when they are raised (PerformClick / CallOnClick raise Click, PerformLongClick
-// LongClick, DispatchTouchEvent Touch, RequestFocus / ClearFocus FocusChange, ScrollTo ScrollChange). Work
-// posted to a view runs on the main loop.
+// LongClick, DispatchTouchEvent Touch, RequestFocus / ClearFocus FocusChange, ScrollTo ScrollChange); a
+// tap's up focuses a focusable view, taking the focus from the one that had it. Work posted to a view runs on the main loop.
 using System;
 using System.Collections.Generic;
 using Android.Content;
@@ -342,6 +342,8 @@ namespace Android.Views
 
         public virtual bool OnTouchEvent(MotionEvent e)
         {
+            if (e.Action == MotionEventActions.Up && Focusable && Enabled)
+                RequestFocus();
             if (e.Action == MotionEventActions.Up && (Clickable || HasOnClickListeners))
                 return PerformClick();
             return false;

@@ -146,8 +146,12 @@ namespace Android.Widget
 
         public void Append(string text) => Text = Text + text;
 
-        /// <summary>Stand-in-only: the user types this text over the current text (input filters apply).</summary>
-        public void Type(string text) => SetTextInternal(new SpannableStringBuilder(text ?? string.Empty), BufferType.Editable, true);
+        /// <summary>Stand-in-only: the user focuses the field and types this text over its text (input filters apply).</summary>
+        public void Type(string text)
+        {
+            RequestFocus();
+            SetTextInternal(new SpannableStringBuilder(text ?? string.Empty), BufferType.Editable, true);
+        }
 
         private void SetTextInternal(ICharSequence text, BufferType type, bool filter)
         {
