@@ -88,6 +88,16 @@ namespace Lanmerio.Tests.Profile
             Assert.Contains("auth_or_register_sign_button", _app.WaitForText("auth_or_register_sign_button"));
         }
 
+        [Fact]
+        public void TheFavoritesOpenAgainWithTheProductAdded()
+        {
+            _app.Touch("tap catalog_tabbar_item", "tap icon 3", "tap category_title 1", "tap favoriteButton 1", "back", "back",
+                "tap profile_tabbar_item", "tap userFavoritesView");
+            _app.WaitForText("productTitle TextView");
+            _app.Touch("back", "tap userFavoritesView");
+            Assert.Contains("productTitle TextView \"Молоко 3,2% 1 л\" Visible", _app.WaitForText("productTitle TextView"));
+        }
+
         private bool SaveEnabled() => _app.OnMain(() =>
             AndroidHost.CurrentActivity.Window.DecorView.FindViewById<View>(Resource.Id.save_changes_button).Enabled);
     }

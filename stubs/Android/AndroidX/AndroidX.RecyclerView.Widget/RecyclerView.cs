@@ -1,5 +1,6 @@
 // Stand-in for the Android host (AndroidX RecyclerView). There is no screen to fill, so every item is laid
-// out: when an adapter is set or notifies a change, the next layout pass (on the main loop) asks the
+// out: when an adapter is set or notifies a change, the next layout pass (on the main loop, once the list is
+// in a window: a detached list lays nothing out until it is attached again) asks the
 // adapter for its items (ItemCount; OnCreateViewHolder for each view type, holders being reused as a real
 // recycler reuses them; OnBindViewHolder for each position) through the layout manager's OnLayoutChildren,
 // and holds their views as its children. Scroll listeners hear ScrollToPosition / ScrollBy.
@@ -155,11 +156,19 @@ namespace AndroidX.RecyclerView.Widget
             if (_layoutPosted)
                 return;
             _layoutPosted = true;
-            Post(() =>
-            {
-                if (_layoutPosted)
-                    LayoutNow();
-            });
+            Post(LayoutPosted);
+        }
+
+        private void LayoutPosted()
+        {
+            if (_layoutPosted && IsAttachedToWindow)
+                LayoutNow();
+        }
+
+        protected override void OnAttachedToWindow()
+        {
+            base.OnAttachedToWindow();
+            Post(LayoutPosted);
         }
 
         internal void DispatchScrolled(int dx, int dy)
