@@ -111,6 +111,19 @@ namespace Lanmerio.Tests.Cart
             Assert.Contains("already_bringing_title TextView \"Уже несём!\" Visible", _app.WaitForText("Уже несём!"));
         }
 
+        [Fact]
+        public void DeliveryToAnAddressIsChosenForTheCartWithItsFee()
+        {
+            PutMilkInTheCart();
+            _app.Touch("tap basket_tabbar_item", "tap Самовывоз:", "tap address_delivery_button", "tap address_input", "type address_input Тверская");
+            _app.WaitForText("\"Москва, ул. Тверская, 1\"");
+
+            _app.Touch("tap \"Москва, ул. Тверская, 1\"", "tap save_button", "tap address_save_button");
+            var cart = _app.WaitForText("\"199 ₽\"");
+            Assert.Contains("TextView \"Москва, ул. Тверская, 1\" Visible", cart);
+            Assert.Contains("cart_delivery_price TextView \"199 ₽\" Visible", cart);
+        }
+
         private void PutMilkInTheCart()
         {
             _app.Touch("tap catalog_tabbar_item", "tap icon 3", "tap category_title 1", "tap \"Молоко 3,2% 1 л\"", "tap productAddToCartButton");

@@ -68,6 +68,19 @@ namespace Lanmerio.Tests.Home
         }
 
         [Fact]
+        public void HomesLastOrderCardShowsTheCarPickupOrderAndAsksIfTheShopperIsThere()
+        {
+            using var app = new StartedApp();
+            app.SignInPastTheTour();
+            var card = app.WaitForText("orders_store TextView");
+            Assert.Contains("numberTextView TextView \"Заказ №100005\" Visible", card);
+            Assert.Contains("orders_store TextView \"Ланмерио Южный\" Visible", card);
+
+            app.Touch("tap orders_ready_button");
+            Assert.Contains("yes_button MaterialButton \"Да, я уже тут\" Visible", app.WaitForText("Вы в зоне выдачи?"));
+        }
+
+        [Fact]
         public void TheSantaPopUpOfTheNewYearGameOpensTheGame()
         {
             using var app = StartedApp.After("/_test/game/true");
