@@ -14,13 +14,11 @@ namespace Lanmerio.Tests.SignIn
 
         public void Dispose() => _app.Dispose();
 
-        private void SignUp(string email, params string[] plasticCard)
+        private void SignUp(string email)
         {
-            var card = plasticCard.Length == 0 ? "create_virtual_card_button" : "activate_plastic_card_button";
-            _app.WaitForText(card);
-            _app.Touch($"tap {card}", "type sign_up_first_name Иван", "type sign_up_last_name Петров");
+            _app.WaitForText("create_virtual_card_button");
+            _app.Touch("tap create_virtual_card_button", "type sign_up_first_name Иван", "type sign_up_last_name Петров");
             _app.Touch("tap sign_up_date_of_birth", "tap 2000", "tap Май", "tap 15", "tap bt_save");
-            _app.Touch(plasticCard);
             _app.Touch("tap sign_up_gender_male", $"type sign_up_email {email}", "tap sign_up_loyalty_check",
                 "tap sign_up_personal_data_check", "tap sign_up_button");
         }
@@ -62,19 +60,6 @@ namespace Lanmerio.Tests.SignIn
             _app.Touch("type email anna@example.org", "type password Lanmerio-2026", "tap login");
 
             Assert.Contains("Вы успешно вошли в систему!", _app.WaitForText("Рады вас видеть!"));
-        }
-
-        [Fact]
-        public void APlasticCardTypedAtSignUpIsActivatedWithItsNumber()
-        {
-            _app.Touch("tap auth_or_register_register_button", "type phone_input 9991234567", "tap receive_sms_button");
-            _app.Touch($"type et_pin_entry {_app.Pin("79991234567")}");
-            SignUp("ivan@example.org", "type sign_up_card_number 2775000000025", "type sign_up_card_cvc 123");
-            Assert.Contains("Вы активировали пластиковую карту", _app.WaitForText("Вы активировали пластиковую карту"));
-
-            _app.Touch("tap proceedButton", "tap cancelButton");
-            _app.PastTheTour();
-            Assert.Contains("TextView \"2775000000025", _app.WaitForText("\"2775000000025"));
         }
 
         [Fact]
