@@ -61,5 +61,17 @@ namespace Lanmerio.Tests.SignIn
 
             Assert.Contains("Вы успешно вошли в систему!", _app.WaitForText("Рады вас видеть!"));
         }
+
+        [Fact]
+        public void GoingToTheProfileAfterSigningUpOpensTheProfileTab()
+        {
+            _app.Touch("tap auth_or_register_register_button", "type phone_input 9991234567", "tap receive_sms_button");
+            _app.Touch($"type et_pin_entry {_app.Pin("79991234567")}");
+            SignUp("ivan@example.org");
+            _app.WaitForText("goToProfileButton");
+
+            _app.Touch("tap goToProfileButton");
+            Assert.Contains("authorizedUserName TextView \"Иван Петров\" Visible", _app.WaitForText("authorizedUserName"));
+        }
     }
 }
