@@ -32,7 +32,7 @@ until (exec 3<>"/dev/tcp/127.0.0.1/$port") 2>/dev/null; do
 	fi
 	sleep 0.25
 done
-echo "[Android] backend stand-in at $LANMERIO_BACKEND_URL, app data in $LANMERIO_DATA_DIR; touches: tap <view> [n] | type <view> [n] <text> | submit <view> [n] | back | home [s] | link <url> | screen | quit (README)" >&2
+echo "[Android] backend stand-in at $LANMERIO_BACKEND_URL, app data in $LANMERIO_DATA_DIR; touches: tap <view> [n] | type <view> [n] <text> | submit <view> [n] | back | home [s] | link <url> | push <url> | screen | quit (README)" >&2
 
 set +e
 dotnet run --no-build --project stubs/AndroidHost "$@"

@@ -180,5 +180,15 @@ namespace Lanmerio.Tests.SignIn
             Assert.Contains("register_button Button \"Регистрация с этим номером\" Visible", screen);
             Assert.Contains("receive_sms_button Button \"Получить код\" Gone", screen);
         }
+
+        [Fact]
+        public void APushWithAProductsLinkOpensTheProduct()
+        {
+            _app.SignInPastTheTour();
+            _app.Touch("push https://mlnk.shop.example/product?code=milk-32");
+
+            Assert.NotNull(_app.WaitForScreen<Fragment>("Lanmerio.Android.Catalog.ProductDetailsFragment"));
+            Assert.Contains("productTitleLabel TextView \"Молоко 3,2% 1 л\"", _app.WaitForText("productTitleLabel"));
+        }
     }
 }

@@ -8,11 +8,13 @@
 //   Looper.Loop() / Looper.RunUntilIdle() / Looper.RunUntil(...)  run the main loop;
 //   AndroidHost.PressBack() / PressHome(s)        the back button, the home button (back after s seconds);
 //   AndroidHost.OpenLink(url)                    a link tapped outside the app; CurrentActivity, Activities;
+//   AndroidHost.TapNotification(url)             a tapped notification of the app's push service with that link;
 //   the app's process ending (Runtime.Exit) drops its work, activities and dialogs; Android starts it again
 //   in place (a new Application, its OnCreate) for the activities it started just before, else the main loop ends;
 //   AndroidHost.Navigated                        raised with each activity and fragment that is resumed.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using Android.Content;
 using Android.OS;
@@ -132,6 +134,19 @@ namespace Android.App
         /// <summary>A link tapped outside the app (a message, a browser): Android hands it to the activity whose intent filter takes it.</summary>
         public static void OpenLink(string url) =>
             Application.Context.StartActivity(new Intent(Intent.ActionView, Android.Net.Uri.Parse(url)).AddFlags(ActivityFlags.NewTask));
+
+        /// <summary>
+        /// A tapped notification of the app's push service carrying that link: Android hands the intent its tap
+        /// holds (the push's unique key and its link) to the app's own receiver of it (not exported, with no
+        /// intent filter), which opens the app.
+        /// </summary>
+        public static void TapNotification(string url)
+        {
+            var receiver = Application.Current.GetType().Assembly.GetTypes().First(type => typeof(BroadcastReceiver).IsAssignableFrom(type)
+                && type.GetCustomAttribute<BroadcastReceiverAttribute>(false) is { Exported: false } && type.GetCustomAttribute<IntentFilterAttribute>(false) == null);
+            var intent = new Intent(Application.Context, receiver).PutExtra("messageUniqueKey", Guid.NewGuid().ToString()).PutExtra("clickUrl", url);
+            ((BroadcastReceiver)Activator.CreateInstance(receiver)).OnReceive(Application.Context, intent);
+        }
 
         /// <summary>
         /// The app's process ends (Runtime.Exit, JavaSystem.Exit): its queued work goes (the touch screen's

@@ -17,6 +17,7 @@
 //                                 the background and comes back
 //   link <url>                    a link tapped outside the app: Android hands it to the activity whose
 //                                 intent filter takes it, else to another app
+//   push <url>                    a tap on a notification of the app's push service with that link
 //   screen                        the views on the screen: id name, type, text (a field's error, what a web
 //                                 view loaded), visibility
 //   quit                          ends
@@ -133,6 +134,9 @@ namespace Android.App
                 case "link" when parts[1].Length > 0:
                     AndroidHost.OpenLink(parts[1]);
                     return true;
+                case "push" when parts[1].Length > 0:
+                    AndroidHost.TapNotification(parts[1]);
+                    return true;
                 case "screen":
                     PrintScreen(output);
                     return true;
@@ -162,7 +166,7 @@ namespace Android.App
                         text.OnEditorAction(text.ImeOptions != ImeAction.Unspecified ? text.ImeOptions : ImeAction.Done);
                     return true;
                 default:
-                    output.WriteLine("[Android] touches: tap <view> [n] | type <view> [n] <text> | submit <view> [n] | back | home [s] | link <url> | screen | quit");
+                    output.WriteLine("[Android] touches: tap <view> [n] | type <view> [n] <text> | submit <view> [n] | back | home [s] | link <url> | push <url> | screen | quit");
                     return true;
             }
         }
