@@ -58,7 +58,7 @@ namespace Lanmerio.Tests.Catalog
             _app.Touch("tap btnClose", "tap category_title 2", "tap \"Огурцы короткоплодные\"", "tap subscribeProductButton");
             _app.WaitForText("\"Отписаться\"");
 
-            _app.Touch("tap profile_tabbar_item", "tap userFavoritesView");
+            _app.Touch("back", "tap profile_tabbar_item", "tap userFavoritesView");
             Assert.Contains("productTitle TextView \"Молоко 3,2% 1 л\" Visible", _app.WaitForText("productTitle TextView"));
             _app.Touch("back", "tap userWaitListView");
             Assert.Contains("product_name TextView \"Огурцы короткоплодные\" Visible", _app.WaitForText("product_name TextView"));

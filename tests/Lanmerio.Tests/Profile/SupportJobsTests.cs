@@ -34,9 +34,10 @@ namespace Lanmerio.Tests.Profile
             using var app = new StartedApp();
             app.SignInPastTheTour();
             app.Touch("tap profile_tabbar_item", "tap feedbackChatView", "tap text_input_end_icon");
+            Assert.Contains("gallery_label TextView \"Медиатека\" Visible", app.WaitForText("gallery_label"));
             Assert.Equal("[]", Received(app, "/_test/chat"));
 
-            app.Touch("type message_input Здравствуйте", "tap text_input_end_icon");
+            app.Touch("back", "type message_input Здравствуйте", "tap text_input_end_icon");
             Assert.Contains("message_text TextView \"Здравствуйте\"", app.WaitForText("\"Здравствуйте\""));
             Assert.Contains("\"text\":\"Здравствуйте\"", Received(app, "/_test/chat"));
         }

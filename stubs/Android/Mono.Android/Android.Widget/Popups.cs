@@ -1,5 +1,5 @@
-// Stand-in for the Android host (Mono.Android): PopupWindow, DatePicker and DatePickerDialog. A popup keeps
-// its content view and whether it is showing; a date dialog hands the date it was opened with to its
+// Stand-in for the Android host (Mono.Android): PopupWindow, DatePicker and DatePickerDialog. A shown popup
+// is a window over the screen (a dialog's window, so the top one: back dismisses it); a date dialog hands the date it was opened with to its
 // listener when the stand-in-only PerformDateSet is called (nobody picks a date on this host).
 using System;
 using Android.App;
@@ -15,6 +15,7 @@ namespace Android.Widget
     public class PopupWindow : Java.Lang.Object
     {
         private IOnDismissListener _dismissListener;
+        private Dialog _window;
 
         public PopupWindow()
         {
@@ -60,11 +61,20 @@ namespace Android.Widget
 
         public void SetOnDismissListener(IOnDismissListener listener) => _dismissListener = listener;
 
-        public void ShowAsDropDown(View anchor) => IsShowing = true;
+        public void ShowAsDropDown(View anchor) => Show(anchor);
 
-        public void ShowAsDropDown(View anchor, int xoff, int yoff) => IsShowing = true;
+        public void ShowAsDropDown(View anchor, int xoff, int yoff) => Show(anchor);
 
-        public void ShowAsDropDown(View anchor, int xoff, int yoff, GravityFlags gravity) => IsShowing = true;
+        public void ShowAsDropDown(View anchor, int xoff, int yoff, GravityFlags gravity) => Show(anchor);
+
+        private void Show(View anchor)
+        {
+            IsShowing = true;
+            _window = new Dialog(anchor.Context);
+            _window.SetContentView(ContentView);
+            _window.DismissEvent += (sender, e) => Dismiss();
+            _window.Show();
+        }
 
         public void Update(int width, int height)
         {
@@ -77,6 +87,7 @@ namespace Android.Widget
             if (!IsShowing)
                 return;
             IsShowing = false;
+            _window.Dismiss();
             _dismissListener?.OnDismiss();
             DismissEvent?.Invoke(this, EventArgs.Empty);
         }
