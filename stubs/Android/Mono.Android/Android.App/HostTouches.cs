@@ -21,7 +21,7 @@
 //   screen                        the views on the screen: id name, type, text (a field's error, what a web
 //                                 view loaded), visibility
 //   quit                          ends
-// The next line waits until the screen has been still after a touch.
+// The next line waits until the screen has been still after a touch (at most ViewWait).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -56,7 +56,9 @@ namespace Android.App
             var parts = Parse(line?.Trim() ?? "quit");
             if (parts[0].Length == 0)
                 return true;
-            while (Clock.ElapsedMilliseconds - Interlocked.Read(ref _lastChange) < still.TotalMilliseconds)
+            // A screen that keeps changing (an animation that runs on) holds a touch back no longer than a view is waited for.
+            var since = Clock.Elapsed;
+            while (Clock.ElapsedMilliseconds - Interlocked.Read(ref _lastChange) < still.TotalMilliseconds && Clock.Elapsed - since < ViewWait)
                 Thread.Sleep(50);
             if (parts[0] == "quit")
                 return false;
