@@ -3,7 +3,8 @@
 // the WebViewClient the page started and finished, on the main loop, as a page that loads. An http(s) page
 // is fetched through the platform's HTTP handler (so a backend host reaches the backend stand-in); each
 // redirect is offered to the WebViewClient's ShouldOverrideUrlLoading, which may take it, before it loads;
-// a page that cannot be fetched stays empty. A person taps the page's links (TapLink).
+// a page that answers an HTTP error is reported to its OnReceivedHttpError; a page that cannot be fetched
+// stays empty. A person taps the page's links (TapLink).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -151,6 +152,9 @@ namespace Android.Webkit
                                 Load(to);
                             return;
                         }
+                        if ((int)response.StatusCode >= 400)
+                            _client.OnReceivedHttpError(this, new Request(url, false), new WebResourceResponse(response.Content.Headers.ContentType?.MediaType,
+                                response.Content.Headers.ContentType?.CharSet, (int)response.StatusCode, response.ReasonPhrase, null, null));
                         if (response.Content.Headers.ContentType?.MediaType == "text/html")
                             LoadedData = await response.Content.ReadAsStringAsync();
                     }
