@@ -1,7 +1,7 @@
 // Stand-in for the Android host (Mono.Android): adapter views (ListView, Spinner) and their adapters. When
 // an adapter is set or notifies a change, the view asks it for its items (Count, GetView for each
 // position) and holds the views it gets; the stand-in-only PerformItemClick / SetSelection raise
-// ItemClick / ItemSelected.
+// ItemClick / ItemSelected. A tapped spinner shows its rows over the screen; a tapped row is selected.
 using System;
 using System.Collections.Generic;
 using Android.Content;
@@ -383,6 +383,29 @@ namespace Android.Widget
 
         protected Spinner(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
         {
+        }
+
+        public override bool OnTouchEvent(MotionEvent e) => e.Action != MotionEventActions.Up || PerformClick();
+
+        /// <summary>A tap shows the rows (the adapter's drop-down views) in a window over the screen; a tap on a row selects it and closes them.</summary>
+        public override bool PerformClick()
+        {
+            var window = new Android.App.Dialog(Context);
+            var rows = new LinearLayout(Context) { Orientation = Orientation.Vertical };
+            for (var i = 0; i < Count; i++)
+            {
+                var position = i;
+                var row = Adapter.GetDropDownView(i, null, rows);
+                row.Click += (sender, args) =>
+                {
+                    SetSelection(position);
+                    window.Dismiss();
+                };
+                rows.AddView(row);
+            }
+            window.SetContentView(rows);
+            window.Show();
+            return true;
         }
     }
 }
