@@ -17,10 +17,11 @@
 //                                 the background and comes back
 //   link <url>                    a link tapped outside the app: Android hands it to the activity whose
 //                                 intent filter takes it, else to another app
+//   push <url>                    a tap on a notification of the app's push service with that link
 //   screen                        the views on the screen: id name, type, text (a field's error, what a web
 //                                 view loaded), visibility
 //   quit                          ends
-// The next line waits until the screen has been still after a touch.
+// The next line waits until the screen has been still after a touch (at most ViewWait).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -55,7 +56,9 @@ namespace Android.App
             var parts = Parse(line?.Trim() ?? "quit");
             if (parts[0].Length == 0)
                 return true;
-            while (Clock.ElapsedMilliseconds - Interlocked.Read(ref _lastChange) < still.TotalMilliseconds)
+            // A screen that keeps changing (an animation that runs on) holds a touch back no longer than a view is waited for.
+            var since = Clock.Elapsed;
+            while (Clock.ElapsedMilliseconds - Interlocked.Read(ref _lastChange) < still.TotalMilliseconds && Clock.Elapsed - since < ViewWait)
                 Thread.Sleep(50);
             if (parts[0] == "quit")
                 return false;
@@ -133,6 +136,9 @@ namespace Android.App
                 case "link" when parts[1].Length > 0:
                     AndroidHost.OpenLink(parts[1]);
                     return true;
+                case "push" when parts[1].Length > 0:
+                    AndroidHost.TapNotification(parts[1]);
+                    return true;
                 case "screen":
                     PrintScreen(output);
                     return true;
@@ -162,7 +168,7 @@ namespace Android.App
                         text.OnEditorAction(text.ImeOptions != ImeAction.Unspecified ? text.ImeOptions : ImeAction.Done);
                     return true;
                 default:
-                    output.WriteLine("[Android] touches: tap <view> [n] | type <view> [n] <text> | submit <view> [n] | back | home [s] | link <url> | screen | quit");
+                    output.WriteLine("[Android] touches: tap <view> [n] | type <view> [n] <text> | submit <view> [n] | back | home [s] | link <url> | push <url> | screen | quit");
                     return true;
             }
         }
