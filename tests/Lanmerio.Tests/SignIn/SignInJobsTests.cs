@@ -137,6 +137,18 @@ namespace Lanmerio.Tests.SignIn
         }
 
         [Fact]
+        public void AnEnvironmentChosenInTheDeveloperMenuRestartsTheAppAgainstIt()
+        {
+            _app.SignInPastTheTour();
+            _app.Touch("tap profile_tabbar_item");
+            _app.Touch(Enumerable.Repeat("tap versionTextView", 10).ToArray());
+            _app.Touch("tap devEnvironmentSpinner", "tap Test", "tap saveButton");
+
+            // The backend stand-in serves the production servers' paths only: the Test servers answer nothing.
+            Assert.Contains("Упс! Что-то пошло не так.", _app.WaitForText("Упс! Что-то пошло не так."));
+        }
+
+        [Fact]
         public void AGuestSeesTheCatalogueAndIsAskedToSignInForTheProfile()
         {
             _app.Touch("tap Смотреть каталог");
