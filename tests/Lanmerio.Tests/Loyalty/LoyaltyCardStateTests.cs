@@ -23,6 +23,10 @@ public class LoyaltyCardStateTests
 {
     private static readonly Result<Unit, DomainError> Done = Result.Success<Unit, DomainError>(Unit.Default);
 
+    // The manager refreshes the card's code every 15 minutes for as long as the test process runs; that refresh gets nothing.
+    private static readonly (string, System.Func<object[], object>) NoCodeRefresh =
+        ("GetLoyaltyCode", _ => Result.Failure<LoyaltyCardEntity, DomainError>(new CancellationError()));
+
     [Fact]
     public async Task Blocking_keeps_the_card_data_and_a_reissue_activates_it_but_the_same_old_number_is_refused_before_any_request()
     {
@@ -35,7 +39,7 @@ public class LoyaltyCardStateTests
             }
         };
         var (service, calls) = Edge<ILoyaltyCardService>.Create(
-            ("BlockCardAsync", _ => Done), ("BlockAndReissueCardAsync", _ => Done));
+            ("BlockCardAsync", _ => Done), ("BlockAndReissueCardAsync", _ => Done), NoCodeRefresh);
         var manager = new LoyaltyCardManager(service, Edge<ILoyaltyManager>.Create().Api, user);
 
         Assert.True((await manager.BlockCardAsync()).IsSuccess);
@@ -65,7 +69,7 @@ public class LoyaltyCardStateTests
             LoyaltyCard = new LoyaltyCardEntity { CardNumber = "2775000000000017", CardStatus = status }
         };
         var (loyalty, balance) = Edge<ILoyaltyManager>.Create();
-        var manager = new LoyaltyCardManager(Edge<ILoyaltyCardService>.Create().Api, loyalty, user);
+        var manager = new LoyaltyCardManager(Edge<ILoyaltyCardService>.Create(NoCodeRefresh).Api, loyalty, user);
 
         Assert.Equal(state, await manager.GetCardState());
         Assert.Equal(loyaltyId == null ? 0 : 1, balance.Calls.Count);
