@@ -1,5 +1,6 @@
 // Stand-in for the app's backend servers: the in-memory state, seeded from seed.json beside the
-// program. One lock guards it all; requests are few.
+// program, kept after each request in the data folder (backend-state.json) and read back from it at
+// the next start. One lock guards it all; requests are few.
 using Lanmerio.Common.AdminTool.DTO;
 using Lanmerio.Common.AdminTool.Onboardings.DTO;
 using Lanmerio.Common.Ecom.DTO;
@@ -123,8 +124,10 @@ public record Session(int Level, string Phone);
 
 public class State
 {
-    public readonly object Gate = new();
-    public Seed Seed { get; }
+    [JsonIgnore] public readonly object Gate = new();
+    [JsonIgnore] public Seed Seed { get; }
+    /// <summary>Where the state is kept between starts (in the data folder), or null: in memory only.</summary>
+    [JsonIgnore] public string SavedPath { get; }
     public Dictionary<string, Account> Accounts { get; } = new();
     public Dictionary<string, Session> Tokens { get; } = new();
     public HashSet<string> UdidKeys { get; } = new();
@@ -133,18 +136,24 @@ public class State
     public List<JObject> ChatMessages { get; } = new();
     public List<JObject> FeedbackCases { get; } = new();
     /// <summary>The shops as written in seed.json, with the fields the shop DTO may not carry (region_id, lat, lon).</summary>
-    public List<JObject> SeedShops { get; }
+    [JsonIgnore] public List<JObject> SeedShops { get; }
     public int NextOrderId { get; set; } = 100001;
     /// <summary>Set by a test: the admin tool refuses app-config with 403, as it does behind a VPN.</summary>
     public bool VpnSeen { get; set; }
     /// <summary>Set by a test: the admin tool refuses the app's version ("update_required").</summary>
     public bool UpdateRequired { get; set; }
 
-    public State(string seedPath)
+    public State(string seedPath, string dataDir = null)
     {
         var text = File.ReadAllText(seedPath);
         Seed = JsonConvert.DeserializeObject<Seed>(text, Wire.Settings);
         SeedShops = JObject.Parse(text)["shops"].Children<JObject>().ToList();
+        SavedPath = string.IsNullOrEmpty(dataDir) ? null : Path.Combine(dataDir, "backend-state.json");
+        if (File.Exists(SavedPath))
+        {
+            JsonConvert.PopulateObject(File.ReadAllText(SavedPath), this, Wire.Settings);
+            return;
+        }
         var a = Seed.Account;
         // Each operation must read as the app reads it.
         a.Purchases.ForEach(p => p.ToObject<LoyaltyProgramPurchaseDto>());
@@ -169,6 +178,15 @@ public class State
         Accounts[account.Phone] = account;
         Reviews.AddRange(Seed.Reviews);
         NextOrderId = Math.Max(NextOrderId, account.Orders.Select(o => o.Id + 1).DefaultIfEmpty(0).Max());
+    }
+
+    /// <summary>Keeps the state in the data folder, for the next start.</summary>
+    public void Save()
+    {
+        if (SavedPath == null) return;
+        Directory.CreateDirectory(Path.GetDirectoryName(SavedPath));
+        File.WriteAllText(SavedPath + ".new", JsonConvert.SerializeObject(this, Wire.Settings));
+        File.Move(SavedPath + ".new", SavedPath, true);
     }
 
     /// <summary>The account of a phone; a phone not known yet gets a new, empty account.</summary>

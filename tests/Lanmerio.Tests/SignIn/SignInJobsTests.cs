@@ -180,5 +180,18 @@ namespace Lanmerio.Tests.SignIn
             Assert.Contains("register_button Button \"Регистрация с этим номером\" Visible", screen);
             Assert.Contains("receive_sms_button Button \"Получить код\" Gone", screen);
         }
+
+        [Fact]
+        public void ASecondStartOnTheSameDataOpensTheTabsSignedIn()
+        {
+            _app.SignInPastTheTour();
+            var dataDir = System.Environment.GetEnvironmentVariable("LANMERIO_DATA_DIR");
+            _app.Dispose();
+
+            using var again = StartedApp.Again(dataDir);
+
+            Assert.NotNull(again.WaitForScreen<Fragment>("Lanmerio.Android.Home.HomeFragment"));
+            Assert.Contains("1250,00", again.WaitForText("1250,00"));
+        }
     }
 }

@@ -37,13 +37,13 @@ namespace Lanmerio.Tests.Start
         {
         }
 
-        private StartedApp(string[] backendControls)
+        private StartedApp(string[] backendControls, string dataDir = null)
         {
+            Environment.SetEnvironmentVariable("LANMERIO_DATA_DIR", dataDir ?? Path.Combine(Path.GetTempPath(), "lanmerio-start-" + Guid.NewGuid().ToString("N")));
             Backend = BackendHost.Start("http://127.0.0.1:0");
             foreach (var control in backendControls)
                 Control(control);
             Environment.SetEnvironmentVariable("LANMERIO_BACKEND_URL", BackendHost.Addresses(Backend).First().TrimEnd('/'));
-            Environment.SetEnvironmentVariable("LANMERIO_DATA_DIR", Path.Combine(Path.GetTempPath(), "lanmerio-start-" + Guid.NewGuid().ToString("N")));
             var home = Path.Combine(Microsoft.Maui.Storage.FileSystem.AppDataDirectory, "home");
             Directory.CreateDirectory(Path.Combine(home, "Documents"));
             Environment.SetEnvironmentVariable("HOME", home);
@@ -187,6 +187,9 @@ namespace Lanmerio.Tests.Start
 
         /// <summary>The app started once these test controls were sent to the backend (stubs/Backend/README.md).</summary>
         public static StartedApp After(params string[] backendControls) => new(backendControls);
+
+        /// <summary>The app (and its backend) started again on the data folder an earlier start left.</summary>
+        public static StartedApp Again(string dataDir) => new(Array.Empty<string>(), dataDir);
 
         /// <summary>Sends a test control to the backend (stubs/Backend/README.md), e.g. "/_test/maintenance/4".</summary>
         public void Control(string path)
