@@ -148,6 +148,9 @@ public class State
         var text = File.ReadAllText(seedPath);
         Seed = JsonConvert.DeserializeObject<Seed>(text, Wire.Settings);
         SeedShops = JObject.Parse(text)["shops"].Children<JObject>().ToList();
+        // A product's discount (per unit) is what its old price exceeds its price by, as the app subtracts it.
+        foreach (var p in Seed.Products.Where(p => p.Discount == null && p.OldPrice?.Value > Price(p)))
+            p.Discount = new DiscountDto { Value = Math.Round(p.OldPrice.Value.Value - Price(p), 2), ValueInPercent = (int)Math.Round(100 * (1 - Price(p) / p.OldPrice.Value.Value)), EndDate = DateTime.Today.AddDays(7).ToString("yyyy-MM-dd") };
         SavedPath = string.IsNullOrEmpty(dataDir) ? null : Path.Combine(dataDir, "backend-state.json");
         if (File.Exists(SavedPath))
         {

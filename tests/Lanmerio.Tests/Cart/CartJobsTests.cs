@@ -111,6 +111,18 @@ namespace Lanmerio.Tests.Cart
             Assert.Contains("already_bringing_title TextView \"Уже несём!\" Visible", _app.WaitForText("Уже несём!"));
         }
 
+        [Fact]
+        public void ACartLineWithAnOldPriceTotalsToItsPrice()
+        {
+            _app.Touch("tap catalog_tabbar_item", "tap icon 3", "tap category_title 1", "tap \"Молоко 2,5% 0,9 л\"", "tap productAddToCartButton");
+            _app.WaitForText("В корзине 1 шт.");
+            _app.Touch("tap basket_tabbar_item");
+
+            var cart = _app.WaitForText("cart_total_final_price");
+            Assert.Contains("cart_total_discount TextView \"-7,50 ₽\" Visible", cart);
+            Assert.Contains("cart_total_final_price TextView \"74,50 ₽\" Visible", cart);
+        }
+
         private void PutMilkInTheCart()
         {
             _app.Touch("tap catalog_tabbar_item", "tap icon 3", "tap category_title 1", "tap \"Молоко 3,2% 1 л\"", "tap productAddToCartButton");
