@@ -138,7 +138,7 @@ public static class Cart
             lock (s.Gate)
             {
                 var changed = Apply(s, user.Cart, request?.Items, s.Shop(user.ShopId).MerchantId);
-                return Wire.Json(new CartItemChangedDto { Basket = new MinCart(), Changed = changed.ToArray() });
+                return Wire.Json(new { basket = Build(s, user.Cart, s.Shop(user.ShopId).MerchantId, user.DeliveryMethod), changed });
             }
         });
 
