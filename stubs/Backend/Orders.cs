@@ -46,7 +46,7 @@ public static class Orders
             DeliveryPrice = o.DeliveryPrice,
             UsedPoints = o.PointsUsed,
             ProductsOnlyPrice = o.Sum,
-            PaymentStatus = o.Paid || !o.Online ? PaymentStatus.Paid : PaymentStatus.NotPaid,
+            PaymentStatus = o.Paid ? PaymentStatus.Paid : PaymentStatus.NotPaid,
             AwaitingPayment = o.Online && !o.Paid && o.Status != (int)CustomerStatus.Canceled,
             PaymentUrl = o.Online && !o.Paid ? PaymentPage + o.Id : string.Empty,
             CustomerStatus = (CustomerStatus)o.Status,
@@ -227,7 +227,7 @@ public static class Orders
                                 .Select(x => new ProductShort { LanmerioCode = x.p.Id ?? 0, Name = x.p.Title, Price = (decimal)State.Price(x.p), Qty = (decimal)x.l.Count }).ToArray()
                         }
                     },
-                    Payments = new[] { new OrderDetailsDto.PaymentDto { Sum = o.Sum + o.DeliveryPrice - o.PointsUsed } }
+                    Payments = new[] { new OrderDetailsDto.PaymentDto { Sum = o.Paid ? o.Sum + o.DeliveryPrice - o.PointsUsed : 0 } }
                 }).ToList();
                 if (found.Count == 0) return Wire.Json(new { error = 404, message = "order not found" }, 404);
                 return ids.Count > 1 ? Wire.Json(found) : Wire.Json(found[0]);

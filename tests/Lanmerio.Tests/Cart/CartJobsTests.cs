@@ -51,7 +51,7 @@ namespace Lanmerio.Tests.Cart
             _app.Touch("tap \"Оплата при получении\"", "tap checkout_payment_button");
             var thanks = _app.WaitForText("Спасибо за заказ!");
             Assert.Contains("tvMessage TextView \"Спасибо за заказ!\" Visible", thanks);
-            Assert.Contains("tvCaption2 TextView \"45,90 ₽\" Visible", thanks);
+            Assert.Contains("tvStatus TextView \"Не оплачен\" Visible", thanks);
             Assert.Contains(", 10:00-12:00\" Visible", thanks);
 
             _app.Touch("tap buttonAction");
