@@ -19,6 +19,13 @@ public static class Loyalty
 
     private static string NewCardNumber() => "2775" + Rng.NextInt64(100000000000, 999999999999);
 
+    /// <summary>A plastic card as its owner types it: 13 digits and a 3-digit CVC.</summary>
+    private static bool Plastic(string number, string cvc) =>
+        number?.Length == 13 && number.All(char.IsDigit) && cvc?.Length == 3 && cvc.All(char.IsDigit);
+
+    /// <summary>Any other card: the answer the app reads as a wrong number or CVC (403).</summary>
+    private static IResult WrongCard() => Wire.Json(new LoyaltyProgramBlockCardResponseDto { Error = 1, Message = "Неверный номер карты или CVC" }, 403);
+
     /// <summary>A points operation in its wire form ("type": ER purchase, PF points income; "products" for its details).</summary>
     private static void AddOperation(Account user, string type, decimal points, decimal total, string comment)
     {
@@ -111,8 +118,8 @@ public static class Loyalty
             var user = Auth.User(s, r);
             if (user == null) return Auth.SessionExpired();
             var request = await Wire.Read<LoyaltyCardRolloutDto>(r);
-            if (!string.IsNullOrEmpty(request?.CardNumber) && string.IsNullOrEmpty(request.CvcCode))
-                return Wire.Json(new LoyaltyProgramBlockCardResponseDto { Error = 1, Message = "Неверный код карты" }, 400);
+            if (!string.IsNullOrEmpty(request?.CardNumber) && !Plastic(request.CardNumber, request.CvcCode))
+                return WrongCard();
             lock (s.Gate)
             {
                 var plastic = State.Digits(request?.CardNumber);
@@ -137,12 +144,13 @@ public static class Loyalty
         {
             var user = Auth.User(s, r);
             if (user == null) return Auth.SessionExpired();
-            var number = Wire.Header(r, "identifierNo");
-            if (string.IsNullOrEmpty(number) || string.IsNullOrEmpty(Wire.Header(r, "identifierSecretNo")))
-                return Wire.Json(new LoyaltyProgramBlockCardResponseDto { Error = 1, Message = "Неверный номер карты" }, 400);
+            // With no number the account gets a new virtual card; its points stay.
+            var number = Wire.Header(r, "identifierNo")?.Replace(" ", "");
+            if (!string.IsNullOrEmpty(number) && !Plastic(number, Wire.Header(r, "identifierSecretNo")))
+                return WrongCard();
             lock (s.Gate)
             {
-                user.CardNumber = State.Digits(number);
+                user.CardNumber = string.IsNullOrEmpty(number) ? NewCardNumber() : number;
                 user.CardBlocked = false;
             }
             return Wire.Json(new LoyaltyProgramBlockCardResponseDto());

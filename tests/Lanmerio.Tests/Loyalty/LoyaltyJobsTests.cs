@@ -117,5 +117,22 @@ namespace Lanmerio.Tests.Loyalty
             Assert.Contains("outlinedTextInput_error TextView \"Получатель не участвует в программе лояльности\" Visible",
                 _app.WaitForText("outlinedTextInput_error TextView \"Получатель"));
         }
+
+        [Fact]
+        public void BlockingTheCardForANewVirtualOneKeepsThePoints()
+        {
+            _app.Touch("tap cashback_tabbar_item");
+            _app.WaitForText("\"1250,00\"");
+            _app.Touch("tap 2775000000000017", "tap advantages_button");
+            _app.WaitForText("block_card_button");
+
+            _app.Touch("tap block_card_button", "tap \"Заблокировать и создать новую\"", "tap android:button1", "tap Нет", "tap android:button1",
+                "tap sign_up_loyalty_check", "tap sign_up_personal_data_check", "tap sign_up_button");
+            Assert.Contains("Поздравляем!", _app.WaitForText("proceedButton"));
+
+            _app.Touch("tap proceedButton", "tap cancelButton", "tap cashback_tabbar_item");
+            var card = _app.WaitForText("\"1250,00\"");
+            Assert.DoesNotContain("\"2775000000000017", card);
+        }
     }
 }
