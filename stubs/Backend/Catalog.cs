@@ -41,7 +41,7 @@ public static class Catalog
         return p.CategoryCodes?.Any(c => codes.Contains(c.Code)) == true;
     }
 
-    /// <summary>The product as the shop of merchantId sells it: its stock there.</summary>
+    /// <summary>The product as the shop of merchantId sells it: its stock there, and the stores holding it.</summary>
     public static ProductDto ForShop(State s, ProductDto p, int merchantId, Account user)
     {
         var copy = JObject.FromObject(p).ToObject<ProductDto>();
@@ -52,6 +52,8 @@ public static class Catalog
             copy.Stock.StoreId = merchantId;
             copy.Stock.NotAvailable = !(here.Qty > 0);
         }
+        // Its stores are those that hold it.
+        if (copy.Stock?.Shops != null) copy.Stock.Shops = copy.Stock.Shops.Where(x => x.Qty > 0).ToList();
         copy.InWaitList = user?.WaitList.Contains(p.GimaId);
         // The rating and its counts come from the product's stored reviews.
         var rates = s.Reviews.Where(x => (string)x["gima_id"] == p.GimaId).Select(x => (int)x["rate"]).ToList();

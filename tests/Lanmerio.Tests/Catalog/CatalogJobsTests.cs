@@ -87,6 +87,16 @@ namespace Lanmerio.Tests.Catalog
             Assert.Matches("modNameView TextView \"Размер: \" Visible\n +modValueView TextView \"M\" Visible", cart);
             Assert.Matches("modNameView TextView \"Цвет: \" Visible\n +modValueView TextView \"Белый\" Visible", cart);
         }
+
+        [Fact]
+        public void AProductOutOfStockInTheStoreNamesTheStoresHoldingIt()
+        {
+            _app.Touch("tap basket_tabbar_item", "tap Самовывоз:", "tap \"Ланмерио Южный\"", "tap address_save_button");
+            _app.WaitForText("Ланмерио Южный\" Visible");
+
+            _app.Touch("tap catalog_tabbar_item", "tap icon 3", "tap category_title 1", "tap \"Молоко 2,5% 0,9 л\"");
+            Assert.Contains("availableInShopLabel TextView \"Есть в 2 магазинах\" Visible", _app.WaitForText("Есть в"));
+        }
     }
 
     /// <summary>A shopper's ways through the started app that the catalogue and cart jobs share.</summary>
