@@ -46,6 +46,8 @@ public class AccountSeed
     /// <summary>Kept in their wire form: the DTO's own "type" converter only reads.</summary>
     public List<JObject> Purchases { get; set; } = new();
     public List<OrderSeed> Orders { get; set; } = new();
+    /// <summary>The cars of the account (the car pickup order's among them).</summary>
+    public List<CarDto> Cars { get; set; } = new();
 }
 
 public class OrderSeed
@@ -178,6 +180,7 @@ public class State
             var shop = Shop(o.ShopId ?? a.ShopId);
             account.Orders.Add(new Order { Id = o.Id, Date = o.Date, Status = o.Status, Paid = o.Paid && o.Online, Online = o.Online, ShopId = shop.MerchantId, ReceiveMethod = o.ReceiveMethod, Items = o.Items, Sum = sum, DeliveryPrice = Orders.DeliveryPrice(shop, o.ReceiveMethod, sum), DeliveryDate = o.Date.Date.AddDays(1), DeliveryTime = "10:00-12:00" });
         }
+        account.Cars.AddRange(a.Cars);
         Accounts[account.Phone] = account;
         Reviews.AddRange(Seed.Reviews);
         NextOrderId = Math.Max(NextOrderId, account.Orders.Select(o => o.Id + 1).DefaultIfEmpty(0).Max());

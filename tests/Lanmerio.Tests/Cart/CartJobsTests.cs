@@ -112,6 +112,16 @@ namespace Lanmerio.Tests.Cart
         }
 
         [Fact]
+        public void ACarPickupShopperAtTheStoreIsToldTheOrderIsBrought()
+        {
+            _app.Touch("tap profile_tabbar_item", "tap userOrdersView", "tap №100005", "tap readyToReceiveButton");
+            Assert.Contains("car_number TextView \"А123ВС777\" Visible", _app.WaitForText("car_number"));
+
+            _app.Touch("tap \"Да, я уже тут\"");
+            Assert.Contains("already_bringing_title TextView \"Уже несём!\" Visible", _app.WaitForText("Уже несём!"));
+        }
+
+        [Fact]
         public void ACartLineWithAnOldPriceTotalsToItsPrice()
         {
             _app.Touch("tap catalog_tabbar_item", "tap icon 3", "tap category_title 1", "tap \"Молоко 2,5% 0,9 л\"", "tap productAddToCartButton");
