@@ -1,5 +1,6 @@
 // Stand-in for the app's analytics, tracking and push-contact servers (they accept and drop what
-// is sent) and for its recommendations server (it recommends products of the catalogue).
+// is sent) and for its recommendations server (it recommends products of the catalogue, by what
+// each request names).
 using Lanmerio.Common.Analytics.Loymax.DTO.Response;
 using Lanmerio.Common.Recommendations.API.DTO;
 using Microsoft.AspNetCore.Http;
@@ -27,14 +28,23 @@ public static class Tracking
         app.MapPost("/api/1.0/event/{**rest}", Drop);
         app.MapPost("/api/1.0/partner/{**rest}", Drop);
 
-        // Recommendations: the catalogue's products, those asked about (productIds) left out.
-        app.MapGet("/api/2.0/recommendation/{**rest}", (HttpRequest r) =>
+        // Recommendations: the catalogue's products, those asked about (productIds) left out; alternatives
+        // from the asked products' categories, related ones from others; those of a category (categoryIds,
+        // or categoryPaths of names, the last one the category's) from that category.
+        app.MapGet("/api/2.0/recommendation/{**rest}", (HttpRequest r, string rest) =>
         {
             var asked = (Wire.Query(r, "productIds") ?? "").Split(',');
+            var categories = (Wire.Query(r, "categoryIds") ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries)
+                .Concat(r.Query["categoryPaths"].SelectMany(x => x.Split('&', StringSplitOptions.RemoveEmptyEntries)).Select(x => x.Split('/').Last())).ToList();
             lock (s.Gate)
             {
-                return Wire.Json(s.Seed.Products.Where(p => p.GimaId != null && !asked.Contains(p.GimaId)).Take(10)
-                    .Select(p => new RecommendationResponse.Item { GimaId = p.GimaId }).ToArray());
+                var nodes = Catalog.Flatten(s.Seed.Categories).Where(c => categories.Contains(c.Id.ToString()) || categories.Contains(c.Code) || categories.Contains(c.Name)).ToList();
+                var askedCodes = s.Seed.Products.Where(p => asked.Contains(p.GimaId)).SelectMany(p => p.CategoryCodes ?? new()).Select(c => c.Code).ToHashSet();
+                var items = s.Seed.Products.Where(p => p.GimaId != null && !asked.Contains(p.GimaId));
+                if (rest.Contains("alternatives")) items = items.Where(p => p.CategoryCodes?.Any(c => askedCodes.Contains(c.Code)) == true);
+                if (rest.Contains("related")) items = items.Where(p => p.CategoryCodes?.Any(c => askedCodes.Contains(c.Code)) != true);
+                if (categories.Count > 0) items = items.Where(p => nodes.Any(c => Catalog.InCategory(s, p, c.Code)));
+                return Wire.Json(items.Take(10).Select(p => new RecommendationResponse.Item { GimaId = p.GimaId }).ToArray());
             }
         });
     }

@@ -89,6 +89,16 @@ namespace Lanmerio.Tests.Catalog
         }
 
         [Fact]
+        public void TheCategorysBestSellersAreItsOwnProducts()
+        {
+            _app.Touch("tap catalog_tabbar_item", "tap icon 3", "tap category_title 1");
+
+            var hits = _app.WaitFor(() => Regex.Matches(_app.Touch("screen"), "^ {34}title_text TextView \"(.*)\"", RegexOptions.Multiline)
+                .Select(m => m.Groups[1].Value).ToArray(), rows => rows.Length > 0);
+            Assert.Equal(new[] { "Молоко 3,2% 1 л", "Молоко 2,5% 0,9 л" }, hits);
+        }
+
+        [Fact]
         public void AProductOutOfStockInTheStoreNamesTheStoresHoldingIt()
         {
             _app.Touch("tap basket_tabbar_item", "tap Самовывоз:", "tap \"Ланмерио Южный\"", "tap address_save_button");
