@@ -210,5 +210,8 @@ public static class Content
             StreamsDtos.StreamDto Stream(string id, string name) => new() { Id = id, Application = application, Name = name, Description = "", PreviewImages = new() { new() { Src = "/previews/" + id + ".jpg" } } };
             return Wire.Json(new StreamsDtos.StreamBlockDto { Status = 200, Body = new StreamsDtos.StreamsDto { AvailableStreams = new() { Stream("s-1", "Готовим ужин") }, PlannedStreams = new() { Stream("s-2", "Сыры к празднику") } } });
         });
+
+        // A stream's player page (the stream is named in the address's fragment, #/translation/{id}, which stays in the page).
+        app.MapGet("/sdk/", () => Results.Content("<html><body><h1>Прямой эфир</h1><video controls autoplay></video></body></html>", "text/html; charset=utf-8"));
     }
 }

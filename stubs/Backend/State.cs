@@ -117,6 +117,8 @@ public class Account
     public List<string> Favorites { get; } = new();
     public List<string> WaitList { get; } = new();
     public List<CarDto> Cars { get; } = new();
+    /// <summary>Saved bank cards (the processing service's tokens).</summary>
+    public List<Lanmerio.Common.Profile.UserCards.DTO.CardDto> BankCards { get; } = new();
     public List<Order> Orders { get; } = new();
     public List<JObject> Purchases { get; set; } = new();
 }

@@ -88,6 +88,16 @@ namespace Lanmerio.Tests.Profile
             Assert.Contains("auth_or_register_sign_button", _app.WaitForText("auth_or_register_sign_button"));
         }
 
+        [Fact]
+        public void ABankCardSavedOnTheCardPageIsListed()
+        {
+            _app.Touch("tap profile_tabbar_item", "tap \"Мои карты\"", "tap add_card_button");
+            _app.WaitForText("Сохранить карту");
+
+            _app.Touch("tap \"Сохранить карту\"");
+            Assert.Matches("item_title TextView \"2200[^\"]*\" Visible", _app.WaitForText("item_title"));
+        }
+
         private bool SaveEnabled() => _app.OnMain(() =>
             AndroidHost.CurrentActivity.Window.DecorView.FindViewById<View>(Resource.Id.save_changes_button).Enabled);
     }
