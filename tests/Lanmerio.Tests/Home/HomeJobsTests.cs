@@ -55,6 +55,7 @@ namespace Lanmerio.Tests.Home
 
             app.Touch("tap streamImage 1");
             Assert.NotNull(app.WaitForScreen<Fragment>("Lanmerio.Android.Streams.StreamFragment"));
+            Assert.Contains("html \"Прямой эфир\")", app.WaitForText("Прямой эфир"));
         }
 
         [Fact]

@@ -98,6 +98,16 @@ namespace Lanmerio.Tests.Profile
             Assert.Matches("item_title TextView \"2200[^\"]*\" Visible", _app.WaitForText("item_title"));
         }
 
+        [Fact]
+        public void TheGiftCardShopSellsACard()
+        {
+            _app.Touch("tap profile_tabbar_item", "tap \"Подарочные карты\"", "tap \"Купить карту\"");
+            _app.WaitForText("Карта на 1000 ₽");
+
+            _app.Touch("tap \"Купить карту\"");
+            Assert.Matches("html \"Ваша подарочная картаНомер \\d{19}, PIN 1234, 1000 ₽\"", _app.WaitForText("Ваша подарочная карта"));
+        }
+
         private bool SaveEnabled() => _app.OnMain(() =>
             AndroidHost.CurrentActivity.Window.DecorView.FindViewById<View>(Resource.Id.save_changes_button).Enabled);
     }
