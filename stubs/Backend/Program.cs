@@ -1,7 +1,8 @@
 // Stand-in for the app's backend servers (cabinet and auth, e-commerce, loyalty, admin config,
 // stores, orders, support chat, reviews, recommendations, analytics, payment). It serves the
 // endpoints the app calls, under the path prefixes of the app's production base URLs, from
-// in-memory state seeded by seed.json and kept in $LANMERIO_DATA_DIR between starts. It listens on 127.0.0.1 only:
+// in-memory state seeded by seed.json and kept in $LANMERIO_DATA_DIR between starts. It listens
+// on 127.0.0.1 only:
 //   dotnet run --project stubs/Backend -- --urls http://127.0.0.1:5080
 // A test may also start it in its own process with BackendHost.Start("http://127.0.0.1:0").
 using Lanmerio.Backend;
