@@ -51,7 +51,7 @@ namespace Lanmerio.Tests.Cart
             _app.Touch("tap \"Оплата при получении\"", "tap checkout_payment_button");
             var thanks = _app.WaitForText("Спасибо за заказ!");
             Assert.Contains("tvMessage TextView \"Спасибо за заказ!\" Visible", thanks);
-            Assert.Contains("tvCaption2 TextView \"45,90 ₽\" Visible", thanks);
+            Assert.Contains("tvStatus TextView \"Не оплачен\" Visible", thanks);
             Assert.Contains(", 10:00-12:00\" Visible", thanks);
 
             _app.Touch("tap buttonAction");
@@ -149,6 +149,18 @@ namespace Lanmerio.Tests.Cart
             var cart = _app.WaitForText("\"199 ₽\"");
             Assert.Contains("TextView \"Москва, ул. Тверская, 1\" Visible", cart);
             Assert.Contains("cart_delivery_price TextView \"199 ₽\" Visible", cart);
+        }
+
+        [Fact]
+        public void ACartLineWithAnOldPriceTotalsToItsPrice()
+        {
+            _app.Touch("tap catalog_tabbar_item", "tap icon 3", "tap category_title 1", "tap \"Молоко 2,5% 0,9 л\"", "tap productAddToCartButton");
+            _app.WaitForText("В корзине 1 шт.");
+            _app.Touch("tap basket_tabbar_item");
+
+            var cart = _app.WaitForText("cart_total_final_price");
+            Assert.Contains("cart_total_discount TextView \"-7,50 ₽\" Visible", cart);
+            Assert.Contains("cart_total_final_price TextView \"74,50 ₽\" Visible", cart);
         }
 
         private void PutMilkInTheCart()

@@ -98,6 +98,26 @@ namespace Lanmerio.Tests.Profile
             Assert.Contains("productTitle TextView \"Молоко 3,2% 1 л\" Visible", _app.WaitForText("productTitle TextView"));
         }
 
+        [Fact]
+        public void ABankCardSavedOnTheCardPageIsListed()
+        {
+            _app.Touch("tap profile_tabbar_item", "tap \"Мои карты\"", "tap add_card_button");
+            _app.WaitForText("Сохранить карту");
+
+            _app.Touch("tap \"Сохранить карту\"");
+            Assert.Matches("item_title TextView \"2200[^\"]*\" Visible", _app.WaitForText("item_title"));
+        }
+
+        [Fact]
+        public void TheGiftCardShopSellsACard()
+        {
+            _app.Touch("tap profile_tabbar_item", "tap \"Подарочные карты\"", "tap \"Купить карту\"");
+            _app.WaitForText("Карта на 1000 ₽");
+
+            _app.Touch("tap \"Купить карту\"");
+            Assert.Matches("html \"Ваша подарочная картаНомер \\d{19}, PIN 1234, 1000 ₽\"", _app.WaitForText("Ваша подарочная карта"));
+        }
+
         private bool SaveEnabled() => _app.OnMain(() =>
             AndroidHost.CurrentActivity.Window.DecorView.FindViewById<View>(Resource.Id.save_changes_button).Enabled);
     }

@@ -192,5 +192,18 @@ namespace Lanmerio.Tests.SignIn
             Assert.NotNull(_app.WaitForScreen<Fragment>("Lanmerio.Android.Catalog.ProductDetailsFragment"));
             Assert.Contains("productTitleLabel TextView \"Молоко 3,2% 1 л\"", _app.WaitForText("productTitleLabel"));
         }
+
+        [Fact]
+        public void ASecondStartOnTheSameDataOpensTheTabsSignedIn()
+        {
+            _app.SignInPastTheTour();
+            var dataDir = System.Environment.GetEnvironmentVariable("LANMERIO_DATA_DIR");
+            _app.Dispose();
+
+            using var again = StartedApp.Again(dataDir);
+
+            Assert.NotNull(again.WaitForScreen<Fragment>("Lanmerio.Android.Home.HomeFragment"));
+            Assert.Contains("1250,00", again.WaitForText("1250,00"));
+        }
     }
 }
