@@ -124,7 +124,8 @@ internal class SignUpFragment : BaseFragment<SignUpViewModel>, IFragmentResultRe
             { female, nameof(View.Click), () => ViewModel.SelectedGender = Gender.Female },
             { cardNumber, nameof(View.FocusChange), () => { if (!cardNumber.HasFocus) ViewModel.OnFinishCardNumberInput(); } },
             { cardCvc, nameof(View.FocusChange), () => { if (!cardCvc.HasFocus) ViewModel.OnFinishCardCvcInput(); } },
-            { signUpButton, nameof(View.Click), ViewModel.SignUp }
+            // Moving focus to the root takes it off the card fields, so a card typed last counts as finished.
+            { signUpButton, nameof(View.Click), () => { view.RequestFocus(); ViewModel.SignUp(); } }
         }.AutoDisposeOnDestroy(ViewLifecycleOwner);
     }
 

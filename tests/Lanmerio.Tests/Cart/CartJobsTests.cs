@@ -42,6 +42,15 @@ namespace Lanmerio.Tests.Cart
         }
 
         [Fact]
+        public void ACityChosenInTheAddressSheetShowsItsStores()
+        {
+            _app.Touch("tap basket_tabbar_item", "tap Самовывоз:", "tap address_city_text", "tap Санкт-Петербург", "tap save_button");
+            var sheet = _app.WaitForText("\"Санкт-Петербург, Невский пр., 100\"");
+            Assert.Contains("address_city_text TextView \"Санкт-Петербург\" Visible", sheet);
+            Assert.DoesNotContain("Москва, ул. Тверская, 1", sheet);
+        }
+
+        [Fact]
         public void CheckoutWithPointsAndPaymentOnReceiptPlacesTheOrder()
         {
             PutMilkInTheCart();

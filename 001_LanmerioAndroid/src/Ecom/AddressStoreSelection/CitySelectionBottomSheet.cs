@@ -3,6 +3,7 @@ using Android.Views;
 using Android.Widget;
 
 using Lanmerio.Android.Base;
+using Lanmerio.Android.Extensions;
 using Lanmerio.Common.Ecom.AddressStoreSelection.ViewModels;
 using Lanmerio.Common.Extensions;
 using EBind;
@@ -27,6 +28,16 @@ internal class CitySelectionBottomSheet : BaseBottomSheetDialogFragment<CitySele
     /// CitySelectorViewModel.Parameter.
     /// </summary>
     public CitySelectionBottomSheet(Func<CitySelectorViewModel.Parameter, CitySelectorViewModel> newViewModel) : base(thisFragment => newViewModel(thisFragment.RequireNavParam<CitySelectorViewModel.Parameter>())) { }
+
+    /// <summary>
+    /// The chosen city goes back to the target fragment before the sheet closes.
+    /// </summary>
+    public override void OnCreate(Bundle savedInstanceState)
+    {
+        base.OnCreate(savedInstanceState);
+        ViewModel.ReturnCommand.SafeSubscribe(result => this.ReturnResult(result), this);
+        ViewModel.DismissCommand.SafeSubscribe(OnCloseRequested, this);
+    }
 
     public override void OnViewCreated(View view, Bundle savedInstanceState)
     {
