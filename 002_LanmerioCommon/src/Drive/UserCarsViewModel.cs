@@ -117,13 +117,21 @@ public class UserCarsViewModel : ScreenViewModel
     }
 
     /// <summary>
-    /// Saves the item's car; subscribers are notified only after the repository reports success.
+    /// Saves the item's car as the default car; subscribers are notified only after the repository
+    /// reports success.
     /// </summary>
     public async Task UpdateCar(UserCarsItemViewModel itemModel)
     {
         // The "add new car" entry has no car, so it is ignored here and in EditCarClick.
         if (itemModel.Car == null) return;
-        var updateResult = await _carsRepository.UpdateCar(itemModel.Car);
+        var updateResult = await _carsRepository.UpdateCar(new Car
+        {
+            CarNumber = itemModel.Car.CarNumber,
+            CarColor = itemModel.Car.CarColor,
+            CarMark = itemModel.Car.CarMark,
+            IsDefault = true,
+            Id = itemModel.Car.Id,
+        });
         if (updateResult.IsSuccess)
         {
             State = VisualState.Default;

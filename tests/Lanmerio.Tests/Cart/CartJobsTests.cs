@@ -134,6 +134,10 @@ namespace Lanmerio.Tests.Cart
             _app.Touch("back", "tap userOrdersView", "tap №100005", "tap readyToReceiveButton", "tap default_car_cell", "tap А123ВС77");
             Assert.Contains("car_number TextView \"А123ВС77\" Visible", _app.WaitForText("1 dialog(s) up"));
 
+            // A car picked there becomes the account's default: the sheet opened again shows it.
+            _app.Touch("tap default_car_cell", "tap А123ВС777", "back", "tap readyToReceiveButton");
+            Assert.Contains("car_number TextView \"А123ВС777\" Visible", _app.WaitForText("\"А123ВС777\" Visible"));
+
             _app.Touch("tap yes_button");
             Assert.Contains("already_bringing_title TextView \"Уже несём!\" Visible", _app.WaitForText("Уже несём!"));
         }

@@ -77,9 +77,10 @@ namespace Lanmerio.Common.Ecom.Drive
         {
             if (newCar.IsDefault)
             {
+                // newCar may be one of the cached cars itself, so it keeps its flag.
                 foreach (var car in Cars)
                 {
-                    car.IsDefault = false;
+                    car.IsDefault = car == newCar;
                 }
             }
 
