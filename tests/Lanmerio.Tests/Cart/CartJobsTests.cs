@@ -48,7 +48,12 @@ namespace Lanmerio.Tests.Cart
             _app.Touch("tap basket_tabbar_item", "tap cart_next_step_container", "tap checkout_points_disabled");
             Assert.Contains("points_available_text TextView \"Доступно 44 из 1250\" Visible", _app.WaitForText("Доступно"));
 
-            _app.Touch("tap \"Оплата при получении\"", "tap checkout_payment_button");
+            _app.Touch("tap \"Оплата при получении\"");
+            var checkout = _app.WaitForText("\"45,90 ₽\"");
+            Assert.Contains("checkout_total_items_price TextView \"89,90 ₽\" Visible", checkout);
+            Assert.Contains("checkout_total_price TextView \"45,90 ₽\" Visible", checkout);
+
+            _app.Touch("tap checkout_payment_button");
             var thanks = _app.WaitForText("Спасибо за заказ!");
             Assert.Contains("tvMessage TextView \"Спасибо за заказ!\" Visible", thanks);
             Assert.Contains("tvStatus TextView \"Не оплачен\" Visible", thanks);

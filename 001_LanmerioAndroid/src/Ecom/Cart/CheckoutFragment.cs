@@ -56,6 +56,16 @@ internal class CheckoutFragment : BaseFragment<CheckoutViewModel>, IFragmentResu
         var promocode = view.FindViewById<PromocodeViewActivated>(Resource.Id.checkout_promocode);
         var totalHeader = view.FindViewById<TextView>(Resource.Id.checkout_total_header);
         var totalItemsCount = view.FindViewById<TextView>(Resource.Id.checkout_total_items_count);
+        var totalItemsPriceText = view.FindViewById<TextView>(Resource.Id.checkout_total_items_price_text);
+        var totalItemsPrice = view.FindViewById<TextView>(Resource.Id.checkout_total_items_price);
+        var totalDiscountTitle = view.FindViewById<TextView>(Resource.Id.checkout_total_discount_title);
+        var totalDiscount = view.FindViewById<TextView>(Resource.Id.checkout_total_discount);
+        var totalOrderPriceText = view.FindViewById<TextView>(Resource.Id.checkout_total_order_price_text);
+        var totalOrderPrice = view.FindViewById<TextView>(Resource.Id.checkout_total_order_price);
+        var deliveryPriceText = view.FindViewById<TextView>(Resource.Id.checkout_delivery_price_text);
+        var deliveryPrice = view.FindViewById<TextView>(Resource.Id.checkout_delivery_price);
+        var totalPriceText = view.FindViewById<TextView>(Resource.Id.checkout_total_price_text);
+        var totalPrice = view.FindViewById<TextView>(Resource.Id.checkout_total_price);
         var progress = view.FindViewById<ProgressBar>(Resource.Id.checkout_progress);
         var errorTitle = view.FindViewById<TextView>(Resource.Id.checkout_error_title);
         var errorButton = view.FindViewById<Button>(Resource.Id.checkout_error_button);
@@ -86,6 +96,18 @@ internal class CheckoutFragment : BaseFragment<CheckoutViewModel>, IFragmentResu
             () => selectDeliveryButton.Text == ViewModel.SelectedDeliveryDate,
             () => totalHeader.Text == ViewModel.TotalHeaderText,
             () => totalItemsCount.Text == ViewModel.TotalItemsCountText,
+            () => totalItemsPriceText.Text == ViewModel.TotalItemsPriceText,
+            () => totalItemsPrice.Text == ViewModel.TotalItemsPrice,
+            () => totalDiscountTitle.Text == ViewModel.TotalDiscountTitle,
+            () => totalDiscount.Text == ViewModel.TotalDiscount,
+            () => totalDiscountTitle.Visibility == Converter.BoolToVisible(ViewModel.HasDiscount),
+            () => totalDiscount.Visibility == Converter.BoolToVisible(ViewModel.HasDiscount),
+            () => totalOrderPriceText.Text == ViewModel.TotalOrderPriceText,
+            () => totalOrderPrice.Text == ViewModel.TotalOrderPrice,
+            () => deliveryPriceText.Text == ViewModel.PriceText,
+            () => deliveryPrice.Text == ViewModel.DeliveryPrice,
+            () => totalPriceText.Text == ViewModel.TotalPriceText,
+            () => totalPrice.Text == ViewModel.TotalPrice,
             () => pointsDisabled.Visibility == Converter.BoolToVisible(ViewModel.PointsPaymentState == AccordionElementState.Inactive),
             () => pointsActivated.Visibility == Converter.BoolToVisible(ViewModel.PointsPaymentState == AccordionElementState.Active),
             () => paymentHeader.Text == ViewModel.PaymentHeaderText,
