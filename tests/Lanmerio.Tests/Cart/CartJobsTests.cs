@@ -57,7 +57,12 @@ namespace Lanmerio.Tests.Cart
             _app.Touch("tap basket_tabbar_item", "tap cart_next_step_container", "tap checkout_points_disabled");
             Assert.Contains("points_available_text TextView \"Доступно 44 из 1250\" Visible", _app.WaitForText("Доступно"));
 
-            _app.Touch("tap \"Оплата при получении\"", "tap checkout_payment_button");
+            _app.Touch("tap \"Оплата при получении\"");
+            var checkout = _app.WaitForText("\"45,90 ₽\"");
+            Assert.Contains("checkout_total_items_price TextView \"89,90 ₽\" Visible", checkout);
+            Assert.Contains("checkout_total_price TextView \"45,90 ₽\" Visible", checkout);
+
+            _app.Touch("tap checkout_payment_button");
             var thanks = _app.WaitForText("Спасибо за заказ!");
             Assert.Contains("tvMessage TextView \"Спасибо за заказ!\" Visible", thanks);
             Assert.Contains("tvStatus TextView \"Не оплачен\" Visible", thanks);
@@ -142,6 +147,10 @@ namespace Lanmerio.Tests.Cart
 
             _app.Touch("back", "tap userOrdersView", "tap №100005", "tap readyToReceiveButton", "tap default_car_cell", "tap А123ВС77");
             Assert.Contains("car_number TextView \"А123ВС77\" Visible", _app.WaitForText("1 dialog(s) up"));
+
+            // A car picked there becomes the account's default: the sheet opened again shows it.
+            _app.Touch("tap default_car_cell", "tap А123ВС777", "back", "tap readyToReceiveButton");
+            Assert.Contains("car_number TextView \"А123ВС777\" Visible", _app.WaitForText("\"А123ВС777\" Visible"));
 
             _app.Touch("tap yes_button");
             Assert.Contains("already_bringing_title TextView \"Уже несём!\" Visible", _app.WaitForText("Уже несём!"));
