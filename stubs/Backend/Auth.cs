@@ -152,7 +152,9 @@ public static class Auth
             lock (s.Gate)
             {
                 profile.TelNumForReg = user.Phone;
-                profile.ClientAccountId = Rng.Next(1000000, 9999999).ToString();
+                var id = Rng.Next(1000000, 9999999);
+                profile.ClientAccountId = id.ToString();
+                profile.MagentoAccountId = id;
                 user.Profile = profile;
                 user.CardNumber = null;
                 return Wire.Json(new CreateNewAccountResponseDto { AccessToken = s.Issue(80, user.Phone), Profile = profile });

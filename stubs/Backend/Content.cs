@@ -1,5 +1,6 @@
 // Stand-in for the app's admin-tool content endpoints (info pages, FAQ, tutorials, the full store
-// list, loyalty greetings, feedback, the support chat's messages, count and socket) and its live-streams server.
+// list, loyalty greetings, feedback, the support chat's messages, count and socket), its live-streams server
+// and the New Year game's page.
 using Lanmerio.Common.Common;
 using Lanmerio.Common.Feedback.DTO;
 using Lanmerio.Common.InfoPages;
@@ -213,5 +214,10 @@ public static class Content
 
         // A stream's player page (the stream is named in the address's fragment, #/translation/{id}, which stays in the page).
         app.MapGet("/sdk/", () => Results.Content("<html><body><h1>Прямой эфир</h1><video controls autoplay></video></body></html>", "text/html; charset=utf-8"));
+
+        // The New Year game's page (its own host, at seed.json's game_url): it plays for the session id in its query (token).
+        app.MapGet("/new-year", (HttpRequest r) => Results.Content(Wire.Query(r, "token") is { Length: > 0 }
+            ? "<html><body><h1>Новогодняя игра</h1><p>Играйте и выигрывайте баллы!</p></body></html>"
+            : "<html><body><h1>Новогодняя игра</h1><p>Откройте игру в приложении</p></body></html>", "text/html; charset=utf-8"));
     }
 }

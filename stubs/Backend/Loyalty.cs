@@ -26,7 +26,7 @@ public static class Loyalty
     /// <summary>Any other card: the answer the app reads as a wrong number or CVC (403).</summary>
     private static IResult WrongCard() => Wire.Json(new LoyaltyProgramBlockCardResponseDto { Error = 1, Message = "Неверный номер карты или CVC" }, 403);
 
-    /// <summary>A points operation in its wire form ("type": ER purchase, PF points income; "products" for its details).</summary>
+    /// <summary>A points operation in its wire form ("type": ER purchase, PF points received or, negative, given away; "products" for its details).</summary>
     private static void AddOperation(Account user, string type, decimal points, decimal total, string comment)
     {
         var operation = new JObject
@@ -211,7 +211,7 @@ public static class Loyalty
                 if (user.Points < amount) return Error(2, "Недостаточно баллов");
                 user.Points -= amount;
                 recipient.Points += amount;
-                AddOperation(user, "ER", -amount, 0, "Перевод баллов на номер +" + to);
+                AddOperation(user, "PF", -amount, 0, "Перевод баллов на номер +" + to);
                 AddOperation(recipient, "PF", amount, 0, "Перевод баллов от +" + user.Phone);
             }
             return Wire.Json(new PointsTransferResponseDto { Msg = "OK", Message = "OK" });
@@ -226,7 +226,7 @@ public static class Loyalty
             {
                 if (user.Points < amount) return Error(2, "Недостаточно баллов");
                 user.Points -= amount;
-                AddOperation(user, "ER", -amount, 0, "Перевод баллов в благотворительный фонд");
+                AddOperation(user, "PF", -amount, 0, "Перевод баллов в благотворительный фонд");
             }
             return Wire.Json(new PointsTransferResponseDto { Msg = "OK", Message = "OK" });
         });

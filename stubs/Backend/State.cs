@@ -202,10 +202,11 @@ public class State
     {
         if (!Accounts.TryGetValue(phone, out var account))
         {
+            var id = Random.Shared.Next(1000000, 9999999);
             account = Accounts[phone] = new Account
             {
                 Phone = phone,
-                Profile = new ProfileDto { TelNumForReg = phone, PhoneConfirmation = true, ClientAccountId = Random.Shared.Next(1000000, 9999999).ToString() }
+                Profile = new ProfileDto { TelNumForReg = phone, PhoneConfirmation = true, ClientAccountId = id.ToString(), MagentoAccountId = id }
             };
         }
         return account;

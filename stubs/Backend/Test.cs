@@ -61,7 +61,6 @@ public static class Test
                 config.GameEnabled = config.GameBannerEnabled = on;
                 config.GameBeginsOn = DateTime.UtcNow.Date.AddDays(-1);
                 config.GameEndsOn = DateTime.UtcNow.Date.AddDays(30);
-                config.GameUrl = "https://game.example.org/";
                 config.GameBannerImageUrl = "https://img.example.org/game-banner.png";
                 config.GameAnimations = new List<GameAnimation> { new() { AnimationUrl = "https://img.example.org/santa.json", CloseButtonEnabled = true, CloseButtonImageUrl = "https://img.example.org/close.png" } };
             }

@@ -89,7 +89,7 @@ namespace Lanmerio.Tests.Home
             app.Touch("tap congratulationAnimationView");
 
             Assert.NotNull(app.WaitForScreen<Fragment>("Lanmerio.Android.NewYearGame.NewYearGameFragment"));
-            Assert.Contains("new_year_game_web_view WebView (url \"https://game.example.org/?token=", app.WaitForText("game.example.org"));
+            Assert.Matches("new_year_game_web_view WebView \\(url \"https://game.example.org/new-year\\?token=\\w+\" html \"Новогодняя игра", app.WaitForText("game.example.org"));
         }
     }
 }

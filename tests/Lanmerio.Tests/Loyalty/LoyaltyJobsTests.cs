@@ -31,6 +31,9 @@ namespace Lanmerio.Tests.Loyalty
 
             _app.Touch("type outlinedTextInput_inputEditText 100", "tap transfer_button", "tap android:button1");
             Assert.Contains("У вас осталось 1150 баллов", _app.WaitForText("Перевод выполнен успешно"));
+
+            _app.Touch("back", "back", "tap profile_tabbar_item", "tap purchaseView");
+            Assert.Matches("name TextView \"Перевод баллов\" Visible\\n +purchaseTotal TextView \"-100\"", _app.WaitForText("\"-100\""));
         }
 
         [Fact]

@@ -63,7 +63,7 @@ namespace Lanmerio.Tests.SignIn
         }
 
         [Fact]
-        public void GoingToTheProfileAfterSigningUpOpensTheProfileTab()
+        public void GoingToTheProfileAfterSigningUpShowsItsClientNumberAndSavesABankCard()
         {
             _app.Touch("tap auth_or_register_register_button", "type phone_input 9991234567", "tap receive_sms_button");
             _app.Touch($"type et_pin_entry {_app.Pin("79991234567")}");
@@ -71,7 +71,14 @@ namespace Lanmerio.Tests.SignIn
             _app.WaitForText("goToProfileButton");
 
             _app.Touch("tap goToProfileButton");
-            Assert.Contains("authorizedUserName TextView \"Иван Петров\" Visible", _app.WaitForText("authorizedUserName"));
+            var profile = _app.WaitForText("authorizedUserName");
+            Assert.Contains("authorizedUserName TextView \"Иван Петров\" Visible", profile);
+            Assert.Matches("muidTextView TextView \"Номер клиента: [1-9]", profile);
+
+            _app.Touch("tap \"Мои карты\"", "tap add_card_button");
+            _app.WaitForText("Сохранить карту");
+            _app.Touch("tap \"Сохранить карту\"");
+            Assert.Matches("item_title TextView \"2200[^\"]*\" Visible", _app.WaitForText("item_title"));
         }
     }
 }
