@@ -1,3 +1,5 @@
+using System;
+using System.Globalization;
 using Lanmerio.Tests.Core;
 using Lanmerio.Tests.Start;
 using Xunit;
@@ -65,12 +67,13 @@ namespace Lanmerio.Tests.Loyalty
         [Fact]
         public void TheBurningPointsNoteOpensThePointsExpiration()
         {
+            var burnsOn = DateTime.Today.AddDays(30).ToString("M", new CultureInfo("ru-RU"));
             _app.Touch("tap cashback_tabbar_item");
-            _app.WaitForText("Потратьте 125 баллов до 12 января");
+            _app.WaitForText("Потратьте 125 баллов до " + burnsOn);
 
             _app.Touch("tap \"Потратьте 125\"");
             var expiration = _app.WaitForText("Срок действия баллов");
-            Assert.Contains("\"12 Января\"", expiration);
+            Assert.Contains($"\"{burnsOn}\"", expiration, StringComparison.OrdinalIgnoreCase);
             Assert.Contains("\"125,00\"", expiration);
         }
 
