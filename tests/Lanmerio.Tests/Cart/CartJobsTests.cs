@@ -23,6 +23,7 @@ namespace Lanmerio.Tests.Cart
             PutMilkInTheCart();
             _app.Touch("tap basket_tabbar_item", "tap cart_item_count_plus_button");
             Assert.Contains("cart_item_count TextView \"2 шт\" Visible", _app.WaitForText("\"2 шт\""));
+            Assert.DoesNotContain("В вашей корзине пусто", _app.Touch("screen"));
 
             _app.Touch("tap home_tabbar_item", "tap basket_tabbar_item");
             Assert.Contains("cart_item_count TextView \"2 шт\" Visible", _app.WaitForText("\"2 шт\""));
@@ -85,8 +86,11 @@ namespace Lanmerio.Tests.Cart
         [Fact]
         public void AnOrdersDetailsListItsProductsAndRepeatingItFillsTheCart()
         {
-            _app.Touch("tap profile_tabbar_item", "tap userOrdersView", "tap №100002");
+            _app.Touch("tap profile_tabbar_item", "tap userOrdersView");
+            Assert.DoesNotContain("Вы еще не оформляли заказы", _app.WaitForText("№100002"));
+            _app.Touch("tap №100002");
             Assert.Contains("itemPosition_name TextView \"Сыр Российский 45%\" Visible", _app.WaitForText("itemPosition_name"));
+            Assert.DoesNotContain("Информация об Авто", _app.Touch("screen"));
 
             _app.Touch("tap repeatButton");
             Assert.Contains("cart_item_title TextView \"Сыр Российский 45%\" Visible", _app.WaitForText("cart_item_title"));
@@ -143,7 +147,7 @@ namespace Lanmerio.Tests.Cart
         {
             PutMilkInTheCart();
             _app.Touch("tap basket_tabbar_item", "tap Самовывоз:", "tap address_delivery_button", "tap address_input", "type address_input Тверская");
-            _app.WaitForText("\"Москва, ул. Тверская, 1\"");
+            Assert.Contains("save_button TextView \"Сохранить\" Visible", _app.WaitForText("\"Москва, ул. Тверская, 1\""));
 
             _app.Touch("tap \"Москва, ул. Тверская, 1\"", "tap save_button", "tap address_save_button");
             var cart = _app.WaitForText("\"199 ₽\"");

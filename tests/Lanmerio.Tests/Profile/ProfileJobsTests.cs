@@ -57,6 +57,7 @@ namespace Lanmerio.Tests.Profile
             var subscriptions = _app.WaitForText("subscription_title");
             Assert.Contains("subscription_title TextView \"СМС-сообщения\"", subscriptions);
             Assert.Contains("subscription_title TextView \"Push-уведомления\"", subscriptions);
+            Assert.DoesNotContain("retry_button", subscriptions);
         }
 
         [Fact]
@@ -101,11 +102,12 @@ namespace Lanmerio.Tests.Profile
         [Fact]
         public void ABankCardSavedOnTheCardPageIsListed()
         {
-            _app.Touch("tap profile_tabbar_item", "tap \"Мои карты\"", "tap add_card_button");
+            _app.Touch("tap profile_tabbar_item", "tap \"Мои карты\"", "tap add_card_button_with");
             _app.WaitForText("Сохранить карту");
 
             _app.Touch("tap \"Сохранить карту\"");
             Assert.Matches("item_title TextView \"2200[^\"]*\" Visible", _app.WaitForText("item_title"));
+            Assert.DoesNotMatch("(У вас нет сохраненных|Карта удалена!).* Visible", _app.Touch("screen"));
         }
 
         [Fact]

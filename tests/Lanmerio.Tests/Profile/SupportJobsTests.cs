@@ -40,6 +40,9 @@ namespace Lanmerio.Tests.Profile
             app.Touch("back", "type message_input Здравствуйте", "tap text_input_end_icon");
             Assert.Contains("message_text TextView \"Здравствуйте\"", app.WaitForText("\"Здравствуйте\""));
             Assert.Contains("\"text\":\"Здравствуйте\"", Received(app, "/_test/chat"));
+
+            app.Touch("back", "tap home_tabbar_item", "tap profile_tabbar_item");
+            Assert.Contains("noticeFlagText TextView \"1\" Visible", app.WaitForText("noticeFlagText TextView \"1\""));
         }
 
         [Fact]
