@@ -1,5 +1,9 @@
 using System;
+using System.Collections.Specialized;
 using System.Linq;
+using Android.OS;
+using DryIoc;
+using Lanmerio.Common.DependencyInjection;
 using Lanmerio.Tests.Catalog;
 using Lanmerio.Tests.Core;
 using Lanmerio.Tests.Start;
@@ -34,8 +38,13 @@ namespace Lanmerio.Tests.Cart
         [Fact]
         public void AStoreWithCarPickupChosenForTheCartOffersMyCars()
         {
+            // The cart screen reads the cart's items on the main thread, so they change only there.
+            var changedOffMain = 0;
+            ((INotifyCollectionChanged)DI.ResolverBecauseConstructorInjectionIsNotPossible.Resolve<Lanmerio.Common.Ecom.Cart.Cart>().Items).CollectionChanged +=
+                (_, _) => changedOffMain += Looper.MainLooper.IsCurrentThread ? 0 : 1;
             _app.Touch("tap basket_tabbar_item", "tap Самовывоз:", "tap \"Ланмерио Южный\"", "tap address_save_button");
             _app.WaitForText("Ланмерио Южный\" Visible");
+            Assert.Equal(0, changedOffMain);
 
             _app.Touch("tap profile_tabbar_item", "tap \"Мои автомобили\"");
             Assert.Contains("add_new_car_button_text TextView \"Добавить новый автомобиль\" Visible", _app.WaitForText("Добавить новый автомобиль"));

@@ -523,15 +523,16 @@ namespace Lanmerio.Common.Ecom.Cart
         public async Task<Result<CartModel, DomainError>> Update(bool forCheckout = false)
         {
             // Only one Update runs at a time; every return path below must release the semaphore,
-            // or later calls wait forever.
-            await _semaphoreCartUpdate.WaitAsync().ConfigureAwait(false);
+            // or later calls wait forever. The awaits keep the caller's (main) thread, where the
+            // cart screen reads the lists this replaces.
+            await _semaphoreCartUpdate.WaitAsync();
 
             var state = State.Value;
             switch (state)
             {
                 case CartState.Offline:
                     {
-                        var persistedItems = await LoadFromPersistence().ConfigureAwait(false);
+                        var persistedItems = await LoadFromPersistence();
 
                         // A guest basket is priced by the server only when something is stored; on
                         // failure, memory is filled from storage only if it is empty, so existing
@@ -539,8 +540,7 @@ namespace Lanmerio.Common.Ecom.Cart
                         if (persistedItems.Count > 0)
                         {
                             var updatedItems = await _remoteCartService
-                                .PrepareForCheckoutNotAuth(_ecomContext.ActiveStore.Id, persistedItems.ToList())
-                                .ConfigureAwait(false);
+                                .PrepareForCheckoutNotAuth(_ecomContext.ActiveStore.Id, persistedItems.ToList());
 
                             if (updatedItems.IsSuccess)
                             {
@@ -569,8 +569,8 @@ namespace Lanmerio.Common.Ecom.Cart
                     // For checkout the server prepares the cart; otherwise it just returns the
                     // current items.
                     var remoteItemsResult = forCheckout
-                        ? await _remoteCartService.PrepareForCheckout().ConfigureAwait(false)
-                        : await _remoteCartService.Items().ConfigureAwait(false); ;
+                        ? await _remoteCartService.PrepareForCheckout()
+                        : await _remoteCartService.Items(); ;
 
                     if (remoteItemsResult.IsFailure)
                     {
