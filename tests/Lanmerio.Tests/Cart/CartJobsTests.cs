@@ -34,6 +34,7 @@ namespace Lanmerio.Tests.Cart
 
             _app.Touch("tap toolbar_clear", "tap android:button1");
             Assert.Contains("toolbar_item_count TextView \"(0)\" Visible", _app.WaitForText("\"(0)\""));
+            Assert.DoesNotContain("Оформить заказ\" Visible", _app.WaitForText("В вашей корзине пусто\" Visible"));
         }
 
         [Fact]
