@@ -75,7 +75,7 @@ namespace Lanmerio.Tests.SignIn
             Assert.Contains("authorizedUserName TextView \"Иван Петров\" Visible", profile);
             Assert.Matches("muidTextView TextView \"Номер клиента: [1-9]", profile);
 
-            _app.Touch("tap \"Мои карты\"", "tap add_card_button");
+            _app.Touch("tap \"Мои карты\"", "tap add_card_button_with");
             _app.WaitForText("Сохранить карту");
             _app.Touch("tap \"Сохранить карту\"");
             Assert.Matches("item_title TextView \"2200[^\"]*\" Visible", _app.WaitForText("item_title"));
