@@ -70,11 +70,12 @@ public static class Content
             Page(InfoPagePosition.Documents, "giftcardfaq", "Вопросы о подарочных картах", "Баланс карты можно проверить в приложении.")
         }));
 
-        api.MapGet("/faq", (HttpRequest r) => !Admin.KnownKey(s, r) ? Admin.Unauthorized() : Wire.Json(new List<FAQResponseDto>
+        // The FAQ groups of the type asked (FAQType's values: default, employees, loyalty).
+        api.MapGet("/faq", (HttpRequest r) => !Admin.KnownKey(s, r) ? Admin.Unauthorized() : Wire.Json(new List<(string Type, FAQResponseDto Group)>
         {
-            new(1, "Заказы", new() { new FAQEntryDto(1, "Как отменить заказ?", "Откройте заказ и нажмите «Отменить»."), new FAQEntryDto(2, "Когда привезут заказ?", "В выбранный интервал доставки.") }),
-            new(2, "Баллы", new() { new FAQEntryDto(3, "Как списать баллы?", "При оформлении заказа укажите, сколько баллов списать.") })
-        }));
+            ("default", new(1, "Заказы", new() { new FAQEntryDto(1, "Как отменить заказ?", "Откройте заказ и нажмите «Отменить»."), new FAQEntryDto(2, "Когда привезут заказ?", "В выбранный интервал доставки.") })),
+            ("loyalty", new(2, "Баллы", new() { new FAQEntryDto(3, "Как списать баллы?", "При оформлении заказа укажите, сколько баллов списать.") }))
+        }.Where(x => x.Type == (Wire.Query(r, "type") ?? "default")).Select(x => x.Group).ToList()));
 
         api.MapGet("/tutorials", (HttpRequest r) => !Admin.KnownKey(s, r) ? Admin.Unauthorized() : Wire.Json(new List<TutorialDto>
         {
@@ -129,11 +130,14 @@ public static class Content
             return Wire.Json(new FeedbackAttachmentResponseDto(Random.Shared.Next(1, 1000000), file.ContentType, "https://files.example.org/feedback/" + file.FileName) { Errors = Array.Empty<FeedbackErrorDto>() });
         });
 
-        // Support chat: a message posted to the chat is kept; the count is the user's messages.
+        // Support chat: a message posted to the chat is the operator's to the account of its cmd_id, unseen
+        // until that account's chat is opened; the count is the account's operator messages not yet seen.
         api.MapPost("/beesender/mob-app-chat-test", async (HttpRequest r) =>
         {
             var message = await Wire.Read(r) as JObject ?? new JObject();
             message["received_at"] = DateTime.Now;
+            message["channel"] = "chat." + message["cmd_id"];
+            message["seen"] = false;
             lock (s.Gate) s.ChatMessages.Add(message);
             return Wire.Json(new { success = true });
         });
@@ -142,7 +146,7 @@ public static class Content
         {
             var user = Stores.User(s, r);
             if (user == null) return Stores.Unauthorized();
-            lock (s.Gate) return Wire.Json(new MessageCountResponseDTO { Count = s.ChatMessages.Count });
+            lock (s.Gate) return Wire.Json(new MessageCountResponseDTO { Count = s.ChatMessages.Count(x => (string)x["channel"] == "chat." + user.Profile?.ClientAccountId && (bool?)x["seen"] == false) });
         });
 
         // Chat attachments (the file server's base URL, path "/"): the file is kept by name only.
@@ -154,8 +158,9 @@ public static class Content
             return Wire.Json(new UploadFileResponseDTO { Url = "https://files.example.org/chat/" + Guid.NewGuid().ToString("N") + "/" + file.FileName, ContentType = file.ContentType });
         });
 
-        // The chat's socket (Pusher frames): a subscription is confirmed; a message the user sends is
-        // kept, confirmed as received and answered by the operator.
+        // The chat's socket (Pusher frames): a subscription is confirmed and gets the channel's unseen
+        // operator messages (from the queue), now seen; a message the user sends is kept, confirmed as
+        // received and answered by the operator (seen in the open chat).
         app.Map("/v2/api/chat/socket", async (HttpContext context) =>
         {
             if (!context.WebSockets.IsWebSocketRequest)
@@ -185,6 +190,14 @@ public static class Content
                 {
                     case "pusher:subscribe":
                         await Send("pusher_internal:subscription_succeeded", channel, new JObject());
+                        List<JObject> queued;
+                        lock (s.Gate)
+                        {
+                            queued = s.ChatMessages.Where(x => (string)x["channel"] == channel && (bool?)x["seen"] == false).ToList();
+                            queued.ForEach(x => x["seen"] = true);
+                            queued = queued.Select(x => (JObject)x.DeepClone()).ToList();
+                        }
+                        foreach (var m in queued) await Send("new_message.from_queue", channel, m);
                         break;
                     case "new_message":
                         var data = message["data"] as JObject ?? new JObject();

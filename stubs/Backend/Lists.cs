@@ -12,7 +12,7 @@ namespace Lanmerio.Backend;
 
 public static class Lists
 {
-    private static readonly string[] FavoriteKeys = { "id", "code", "categoryCodes", "title", "price", "stock", "saleActive", "active", "isAdult", "is_new", "oldPrice", "media", "description", "rate", "basketStep" };
+    private static readonly string[] FavoriteKeys = { "id", "code", "categoryCodes", "title", "price", "stock", "saleActive", "active", "isAdult", "is_new", "oldPrice", "discount", "media", "description", "rate", "basketStep" };
 
     private static FavoriteProductDto ToFavorite(ProductDto p, bool inWaitList)
     {

@@ -89,12 +89,9 @@ public static class Reviews
             return result;
         });
 
-        // The review partner: the product is its sku (the gima id).
-        app.MapPost("/v2.1/clients/{clientId}/reviews/Product/{sku}", async (HttpRequest r, string clientId, string sku) =>
-        {
-            var body = await Wire.Read<AddReviewRequestDto>(r);
-            var text = string.Join("\n", new[] { body?.ReviewText, body?.Pros, body?.Cons }.Where(x => !string.IsNullOrEmpty(x)));
-            return Add(s, sku, body?.AuthorName, body?.Rate ?? 5, text, null);
-        });
+        // The review partner: the product is its sku (the gima id). It accepts the review; the app lists
+        // the e-commerce reviews, which keep the same review from /reviews/create.
+        app.MapPost("/v2.1/clients/{clientId}/reviews/Product/{sku}", (string clientId, string sku) =>
+            Wire.Json(new AddReviewResponseDto { Message = "OK", ReviewId = Guid.NewGuid().ToString("N") }));
     }
 }

@@ -47,6 +47,9 @@ namespace Lanmerio.Tests.Catalog
             _app.Touch("tap \"Написать отзыв\"", "tap add_review_star 5", "type add_review_comment Беру каждую неделю, всегда свежее",
                 "tap add_review_terms", "tap add_review_send");
             Assert.Contains("Спасибо за отзыв!", _app.WaitFor(() => _app.Shown.LastOrDefault(s => s.Contains("отзыв"))));
+
+            _app.Touch("tap android:button1", "back", "tap \"Молоко 3,2% 1 л\"");
+            Assert.Contains("smallRateReviewCountTextView TextView \"3 отзыва\"", _app.WaitForText("- TextView \"Беру каждую неделю, всегда свежее\" Visible"));
         }
 
         [Fact]

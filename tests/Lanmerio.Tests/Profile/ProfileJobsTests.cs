@@ -92,11 +92,13 @@ namespace Lanmerio.Tests.Profile
         [Fact]
         public void TheFavoritesOpenAgainWithTheProductAdded()
         {
-            _app.Touch("tap catalog_tabbar_item", "tap icon 3", "tap category_title 1", "tap favoriteButton 1", "back", "back",
+            _app.Touch("tap catalog_tabbar_item", "tap icon 3", "tap category_title 1", "tap favoriteButton 1", "tap favoriteButton 2", "back", "back",
                 "tap profile_tabbar_item", "tap userFavoritesView");
             _app.WaitForText("productTitle TextView");
             _app.Touch("back", "tap userFavoritesView");
-            Assert.Contains("productTitle TextView \"Молоко 3,2% 1 л\" Visible", _app.WaitForText("productTitle TextView"));
+            var favorites = _app.WaitForText("productTitle TextView");
+            Assert.Contains("productTitle TextView \"Молоко 3,2% 1 л\" Visible", favorites);
+            Assert.Contains("oldPrice TextView \"82,00\" Visible", favorites);
         }
 
         [Fact]

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Net.Http;
 using Lanmerio.Backend;
+using Lanmerio.Tests.Catalog;
 using Lanmerio.Tests.Core;
 using Lanmerio.Tests.Start;
 using Xunit;
@@ -14,11 +15,16 @@ namespace Lanmerio.Tests.Profile
     public sealed class SupportJobsTests
     {
         [Fact]
-        public void TheProfileOpensTheFaqATutorialAndAnInfoPage()
+        public void TheProfileAndTheLoyaltyTabOpenTheirFaqATutorialAndAnInfoPage()
         {
             using var app = new StartedApp();
             app.SignInPastTheTour();
-            app.Touch("tap profile_tabbar_item", "tap helpFAQView", "tap faqQuestionText 1");
+            app.Touch("tap cashback_tabbar_item");
+            app.WaitForText("navigationFaq");
+            app.Touch("tap navigationFaq");
+            Assert.Contains("faqQuestionText TextView \"1. Как списать баллы?\" Visible", app.WaitForText("faqQuestionText"));
+
+            app.Touch("back", "tap profile_tabbar_item", "tap helpFAQView", "tap faqQuestionText 1");
             Assert.Contains("faqAnswerText TextView \"Откройте заказ и нажмите «Отменить».\" Visible", app.WaitForText("«Отменить».\" Visible"));
 
             app.Touch("back", "tap helpTutorialsView", "tap \"Как сделать заказ\"");
@@ -41,8 +47,18 @@ namespace Lanmerio.Tests.Profile
             Assert.Contains("message_text TextView \"Здравствуйте\"", app.WaitForText("\"Здравствуйте\""));
             Assert.Contains("\"text\":\"Здравствуйте\"", Received(app, "/_test/chat"));
 
-            app.Touch("back", "tap home_tabbar_item", "tap profile_tabbar_item");
+            // The operator's answer was seen in the chat; a message of the operator's while it is closed counts until it is opened.
+            app.Touch("back");
+            using (var client = new HttpClient())
+                client.PostAsync(BackendHost.Addresses(app.Backend).First().TrimEnd('/') + "/v2/api/beesender/mob-app-chat-test",
+                    new StringContent("{\"type\":\"text\",\"text\":\"Ваш заказ собран\",\"cmd_id\":\"4815162\"}")).GetAwaiter().GetResult();
+            app.Touch("tap home_tabbar_item", "tap profile_tabbar_item");
             Assert.Contains("noticeFlagText TextView \"1\" Visible", app.WaitForText("noticeFlagText TextView \"1\""));
+
+            app.Touch("tap feedbackChatView");
+            Assert.Contains("message_text TextView \"Ваш заказ собран\"", app.WaitForText("Ваш заказ собран"));
+            app.Touch("back", "tap home_tabbar_item", "tap profile_tabbar_item");
+            Assert.DoesNotContain("noticeFlagText", app.WaitFor(() => app.Touch("screen"), s => s.Contains("feedbackChatView") && !s.Contains("noticeFlagText")));
         }
 
         [Fact]
