@@ -20,6 +20,9 @@ public static class Orders
     /// <summary>Where the app opens the payment page; the Android stand-in sends this host here.</summary>
     public const string PaymentPage = "https://mobile.retail.example/ecom/payment/";
 
+    /// <summary>The app's return URL (its checkout thanks page), for an order committed without one (a seeded order).</summary>
+    public const string ReturnPage = "https://api.delivery.retailer.example/v1/checkout/thanks?orderId={orderId}";
+
     public static decimal DeliveryPrice(EcomShopDto shop, int method, decimal sum) =>
         method is 1 or 4 && sum < (shop.Delivery?.CostFree ?? int.MaxValue) ? shop.Delivery?.CostMin ?? 0 : 0;
 
@@ -105,6 +108,9 @@ public static class Orders
                 var delivery = DeliveryPrice(shop, method, sum);
                 var count = lines.Count;
                 var promo = request?.Recieve?.Promocode;
+                // The items at their old prices less each line's discount, as the cart shows them.
+                var discounts = Cart.Build(s, lines, shop.MerchantId, method).Items.Where(i => i.Product.Discount?.Value > 0).Select(i => new CheckoutDiscountDto
+                    { Id = (int)(i.Product.Id ?? 0), Type = CheckoutDiscountType.Product, Name = i.Product.Name, Change = (decimal)(i.Product.Discount.Value.Value * i.Count) }).ToList();
                 return Wire.Json(new CheckoutDto
                 {
                     Data = new CheckoutDataDto
@@ -128,9 +134,9 @@ public static class Orders
                         DeliveryPrice = Price(delivery),
                         Price = Price(sum + delivery, count),
                         AdultItemsPrice = Price(0),
-                        NonAdultItemsPrice = Price(sum, count),
+                        NonAdultItemsPrice = Price(sum + discounts.Sum(d => d.Change ?? 0), count),
                         Promocodes = string.IsNullOrEmpty(promo) ? new() : new() { new PromocodeDto { Code = promo, Condition = "Промокод не найден" } },
-                        Discounts = new()
+                        Discounts = discounts
                     },
                     AvailablePayments = new()
                     {
@@ -214,7 +220,7 @@ public static class Orders
                 var ids = r.Query["orderId"].Concat(r.Query["orderId[]"]).SelectMany(x => x.Split(',', StringSplitOptions.RemoveEmptyEntries)).ToList();
                 var found = user.Orders.Where(o => ids.Contains(o.Id.ToString())).Select(o => new OrderDetailsDto
                 {
-                    Order = new OrderDetailsDto.OrderInfoDto { Id = o.Id, Number = o.Id.ToString(), IsAdult = false, Promocode = o.Promocode },
+                    Order = new OrderDetailsDto.OrderInfoDto { Id = o.Id, Number = o.Id.ToString(), IsAdult = false, Promocode = o.Promocode, Price = o.Sum + o.DeliveryPrice - o.PointsUsed },
                     Shop = s.Shop(o.ShopId),
                     Deliveries = new[]
                     {
@@ -316,7 +322,7 @@ public static class Orders
         });
 
         // The billing service's payment page: the order's sum and, while unpaid, a link that pays it and
-        // returns to the commit's return URL (else to this page).
+        // returns to the commit's return URL (else to the app's).
         ecom.MapGet("/payment/{orderId}", (int orderId) =>
         {
             lock (s.Gate)
@@ -335,7 +341,7 @@ public static class Orders
                 var o = s.Accounts.Values.SelectMany(a => a.Orders).FirstOrDefault(o => o.Id == orderId);
                 if (o == null || o.Status == (int)CustomerStatus.Canceled) return Wire.Json(new { error = 409, message = "Заказ нельзя оплатить" }, 409);
                 o.Paid = true;
-                return Results.Redirect(o.ReturnUrl?.Replace("{orderId}", orderId.ToString()) ?? PaymentPage + orderId);
+                return Results.Redirect((o.ReturnUrl ?? ReturnPage).Replace("{orderId}", orderId.ToString()));
             }
         });
     }

@@ -31,9 +31,12 @@ public static class Stores
 
         ecom.MapGet("/shops", () => { lock (s.Gate) return Wire.Json(new ShopsResponse { Shops = s.Seed.Shops }); });
 
-        ecom.MapGet("/shops/for-address", () =>
+        // The delivery shops, the nearest to the address first.
+        ecom.MapGet("/shops/for-address", (HttpRequest r) =>
         {
-            lock (s.Gate) return Wire.Json(new ShopsResponse { Shops = s.Seed.Shops.Where(x => x.ReceiveMethods.Contains(ReceiveMethod.Delivery)).ToList() });
+            var (lat, lon) = (Coordinate(r, "lat"), Coordinate(r, "lon"));
+            lock (s.Gate) return Wire.Json(new ShopsResponse { Shops = s.Seed.Shops.Where(x => x.ReceiveMethods.Contains(ReceiveMethod.Delivery))
+                .OrderBy(x => Distance(s.SeedShops.First(j => (int)j["merchant_id"] == x.MerchantId), lat, lon)).ToList() });
         });
 
         ecom.MapGet("/shops/current", (HttpRequest r) =>
@@ -157,15 +160,21 @@ public static class Stores
 
         ecom.MapGet("/address/geolocate", (HttpRequest r) =>
         {
-            var lat = double.TryParse(Wire.Query(r, "lat"), System.Globalization.CultureInfo.InvariantCulture, out var la) ? la : 0;
-            var lon = double.TryParse(Wire.Query(r, "lon"), System.Globalization.CultureInfo.InvariantCulture, out var lo) ? lo : 0;
+            var (lat, lon) = (Coordinate(r, "lat"), Coordinate(r, "lon"));
             lock (s.Gate)
             {
-                var nearest = s.SeedShops.OrderBy(x => Math.Pow(((double?)x["lat"] ?? 0) - lat, 2) + Math.Pow(((double?)x["lon"] ?? 0) - lon, 2)).Take(1).Select(Address).ToList();
+                var nearest = s.SeedShops.OrderBy(x => Distance(x, lat, lon)).Take(1).Select(Address).ToList();
                 return Wire.Json(new SuggestResponse { Suggestions = nearest });
             }
         });
     }
+
+    private static double Coordinate(HttpRequest r, string name) =>
+        double.TryParse(Wire.Query(r, name), System.Globalization.CultureInfo.InvariantCulture, out var x) ? x : 0;
+
+    /// <summary>How far a seed shop is from a point (squared degrees: enough to order shops by).</summary>
+    private static double Distance(Newtonsoft.Json.Linq.JObject shop, double lat, double lon) =>
+        Math.Pow(((double?)shop["lat"] ?? 0) - lat, 2) + Math.Pow(((double?)shop["lon"] ?? 0) - lon, 2);
 
     /// <summary>The address of a seed shop as an address suggestion.</summary>
     private static UserAddress Address(Newtonsoft.Json.Linq.JObject shop)

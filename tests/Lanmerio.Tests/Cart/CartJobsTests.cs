@@ -77,6 +77,7 @@ namespace Lanmerio.Tests.Cart
             var thanks = _app.WaitForText("Спасибо за заказ!");
             Assert.Contains("tvMessage TextView \"Спасибо за заказ!\" Visible", thanks);
             Assert.Contains("tvStatus TextView \"Не оплачен\" Visible", thanks);
+            Assert.Contains("tvCaption2 TextView \"45,90 ₽\" Visible", thanks);
             Assert.Contains(", 10:00-12:00\" Visible", thanks);
 
             _app.Touch("tap buttonAction");
@@ -103,6 +104,14 @@ namespace Lanmerio.Tests.Cart
 
             _app.Touch("tap Оплатить");
             var result = _app.WaitForText("Спасибо за заказ!");
+            Assert.Contains("tvMessage TextView \"Спасибо за заказ!\" Visible", result);
+            Assert.Contains("tvStatus TextView \"Оплачен\" Visible", result);
+
+            // A seeded unpaid order, paid from its details, reaches the result too.
+            _app.Touch("tap buttonAction", "tap profile_tabbar_item", "tap userOrdersView", "tap №100004", "tap payButton");
+            _app.WaitForText("Оплатить\")");
+            _app.Touch("tap Оплатить");
+            result = _app.WaitForText("\"Заказ №100004\"");
             Assert.Contains("tvMessage TextView \"Спасибо за заказ!\" Visible", result);
             Assert.Contains("tvStatus TextView \"Оплачен\" Visible", result);
         }
@@ -173,7 +182,9 @@ namespace Lanmerio.Tests.Cart
         [Fact]
         public void DeliveryToAnAddressIsChosenForTheCartWithItsFee()
         {
-            PutMilkInTheCart();
+            // Milk 2,5% is held in Moscow and St Petersburg, so neither address changes the cart.
+            _app.Touch("tap catalog_tabbar_item", "tap icon 3", "tap category_title 1", "tap \"Молоко 2,5% 0,9 л\"", "tap productAddToCartButton");
+            _app.WaitForText("В корзине 1 шт.");
             _app.Touch("tap basket_tabbar_item", "tap Самовывоз:", "tap address_delivery_button", "tap address_input", "type address_input Тверская");
             Assert.Contains("save_button TextView \"Сохранить\" Visible", _app.WaitForText("\"Москва, ул. Тверская, 1\""));
 
@@ -181,6 +192,9 @@ namespace Lanmerio.Tests.Cart
             var cart = _app.WaitForText("\"199 ₽\"");
             Assert.Contains("TextView \"Москва, ул. Тверская, 1\" Visible", cart);
             Assert.Contains("cart_delivery_price TextView \"199 ₽\" Visible", cart);
+
+            _app.Touch("tap \"Москва, ул. Тверская, 1\"", "tap address_input", "type address_input Невский", "tap \"Санкт-Петербург, Невский пр., 100\"", "tap save_button", "tap address_save_button");
+            Assert.Contains("cart_delivery_price TextView \"249 ₽\" Visible", _app.WaitForText("\"249 ₽\""));
         }
 
         [Fact]
@@ -193,6 +207,11 @@ namespace Lanmerio.Tests.Cart
             var cart = _app.WaitForText("cart_total_final_price");
             Assert.Contains("cart_total_discount TextView \"-7,50 ₽\" Visible", cart);
             Assert.Contains("cart_total_final_price TextView \"74,50 ₽\" Visible", cart);
+
+            _app.Touch("tap cart_next_step_container");
+            var checkout = _app.WaitForText("checkout_total_items_price");
+            Assert.Contains("checkout_total_items_price TextView \"82,00 ₽\" Visible", checkout);
+            Assert.Contains("checkout_total_discount TextView \"-7,50 ₽\" Visible", checkout);
         }
 
         private void PutMilkInTheCart()

@@ -38,6 +38,10 @@ namespace Lanmerio.Common.Ecom.DTO
 
             [JsonProperty("promocode")]
             public string? Promocode { get; set; }
+
+            /// <summary>The order's sum, paid or not.</summary>
+            [JsonProperty("price")]
+            public decimal Price { get; set; }
         }
 
         public class DeliveryDto

@@ -23,7 +23,7 @@ public class CheckoutItemViewModel : IDisposable
             ? string.Empty
             : $"{(ReceivingMethod.IsDelivery() ? "Доставка" : "Самовывоз")}: " +
               $"{(delivery.Date.HasValue ? DateTimeExtensions.ToLongDateWithFullMonth(delivery.Date.Value) + ", " : string.Empty)}{delivery.Time}";
-        Price = $"{orderDetails.Payments?.Sum(p => p.Sum ?? 0) ?? 0:N2} ₽";
+        Price = $"{orderDetails.Order.Price:N2} ₽";
         ShopName = orderDetails.Shop?.Name ?? string.Empty;
     }
 
