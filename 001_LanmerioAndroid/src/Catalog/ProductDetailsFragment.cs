@@ -184,6 +184,7 @@ namespace Lanmerio.Android.Catalog
             var (imagesAdapter, imagesScroller) = SetupBannerPager(imagesPager, view.FindViewById<TouchListenerViewGroup>(Resource.Id.productImagesTouchListener)!, imagesIndicator);
             Disposable.Create(imagesScroller.Stop).AutoDisposeOnDestroy(ViewLifecycleOwner);
             view.FindViewById<RecommendationsView>(Resource.Id.productRecommendationsView)!.Setup(ViewModel, ViewModel.Recommendations, ViewLifecycleOwner, null);
+            ViewModel.Recommendations.NavigateToProductCommand.SafeSubscribe(NavigateTo<ProductDetailsFragment, ProductDetailsViewModel.Parameter>, ViewLifecycleOwner);
 
             ViewModel.OpenReviewsCommand.SafeSubscribe(NavigateToReviews, ViewLifecycleOwner);
             ViewModel.NavigateToProductCommand.SafeSubscribe(OpenProductDetails, ViewLifecycleOwner);

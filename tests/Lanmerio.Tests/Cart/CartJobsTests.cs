@@ -55,10 +55,15 @@ namespace Lanmerio.Tests.Cart
         [Fact]
         public void ACityChosenInTheAddressSheetShowsItsStores()
         {
+            PutMilkInTheCart();
             _app.Touch("tap basket_tabbar_item", "tap Самовывоз:", "tap address_city_text", "tap Санкт-Петербург", "tap save_button");
             var sheet = _app.WaitForText("\"Санкт-Петербург, Невский пр., 100\"");
             Assert.Contains("address_city_text TextView \"Санкт-Петербург\" Visible", sheet);
             Assert.DoesNotContain("Москва, ул. Тверская, 1", sheet);
+
+            // The milk is not on sale there: confirming the cart's change closes the address sheet with the pop-up.
+            _app.Touch("tap \"Ланмерио Невский\"", "tap address_save_button", "tap \"Подтвердить переход\"");
+            Assert.DoesNotContain("address_save_button", _app.WaitForText("0 dialog(s) up"));
         }
 
         [Fact]

@@ -106,6 +106,9 @@ namespace Lanmerio.Tests.Catalog
             var page = _app.WaitForText("С этим товаром покупают");
             Assert.Contains("titleTextView TextView \"Похожие товары\" Visible", page);
             Assert.Contains("titleTextView TextView \"С этим товаром покупают\" Visible", page);
+
+            _app.Touch("tap \"Молоко 2,5% 0,9 л\"");
+            Assert.Contains("toolbar_title TextView \"Молоко 2,5% 0,9 л\" Visible", _app.WaitForText("toolbar_title TextView \"Молоко 2,5% 0,9 л\" Visible"));
         }
 
         [Fact]

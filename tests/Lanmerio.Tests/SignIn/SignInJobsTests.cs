@@ -63,9 +63,9 @@ namespace Lanmerio.Tests.SignIn
 
             _app.Touch("type sign_up_first_name Иван", "type sign_up_last_name Петров");
             _app.Touch("tap sign_up_date_of_birth", "tap 2000", "tap Май", "tap 15", "tap bt_save");
-            // The card is typed last: its CVC still has the focus when the button is tapped.
-            _app.Touch("tap sign_up_gender_male", "type sign_up_email ivan@example.org", "type sign_up_card_number 2775000000024",
-                "type sign_up_card_cvc 123", "tap sign_up_loyalty_check", "tap sign_up_personal_data_check", "tap sign_up_button");
+            // The boxes are ticked first and the card typed last: its CVC still has the focus when the button is tapped.
+            _app.Touch("tap sign_up_gender_male", "type sign_up_email ivan@example.org", "tap sign_up_loyalty_check", "tap sign_up_personal_data_check",
+                "type sign_up_card_number 2775000000024", "type sign_up_card_cvc 123", "tap sign_up_button");
 
             Assert.Contains("Вы активировали пластиковую карту", _app.WaitForText("Вы активировали пластиковую карту"));
             _app.Touch("tap proceedButton", "tap cancelButton");

@@ -428,6 +428,7 @@ namespace Lanmerio.Common.PersonalCabinet.Authorization
                 }
 
                 _cardInfoComponent.CardCvcText = value;
+                RaisePropertyChanged(nameof(IsSignUpButtonEnabled));
                 RaisePropertyChanged(nameof(CardCvcText));
             }
         }

@@ -1,7 +1,7 @@
 // Stand-in for the Android host (AndroidX Fragment / AppCompat): DialogFragment, a fragment shown in its
 // own dialog. Show adds it to the fragment manager (its life runs as any fragment's); its view becomes the
 // dialog's content, the dialog shows when the fragment starts, and dismissing the dialog (Dismiss, back,
-// cancel) removes the fragment.
+// cancel) calls OnDismiss once and removes the fragment.
 using System;
 using Android.App;
 using Android.Content;
@@ -62,7 +62,7 @@ namespace AndroidX.Fragment.App
 
         public virtual void DismissAllowingStateLoss() => DismissInternal();
 
-        private void DismissInternal(bool now = false)
+        private void DismissInternal(bool now = false, bool fromOnDismiss = false)
         {
             if (_dismissed)
                 return;
@@ -71,6 +71,8 @@ namespace AndroidX.Fragment.App
             {
                 Dialog.SetOnDismissListener(null);
                 Dialog.Dismiss();
+                if (!fromOnDismiss)
+                    OnDismiss(Dialog);
             }
             if (Manager == null)
                 return;
@@ -98,7 +100,7 @@ namespace AndroidX.Fragment.App
         public virtual void OnDismiss(IDialogInterface dialog)
         {
             if (!_viewDestroyed)
-                DismissInternal();
+                DismissInternal(fromOnDismiss: true);
         }
 
         public override LayoutInflater OnGetLayoutInflater(Bundle savedInstanceState)
