@@ -35,6 +35,7 @@ namespace Lanmerio.Tests.Cart
             _app.Touch("tap toolbar_clear", "tap android:button1");
             Assert.Contains("toolbar_item_count TextView \"(0)\" Visible", _app.WaitForText("\"(0)\""));
             Assert.DoesNotContain("Оформить заказ\" Visible", _app.WaitForText("В вашей корзине пусто\" Visible"));
+            Assert.DoesNotContain("cart_recommendations_items", _app.Touch("screen"));
         }
 
         [Fact]
@@ -132,7 +133,9 @@ namespace Lanmerio.Tests.Cart
         [Fact]
         public void CollectingAnOrderTellsTheStoreTheShopperIsThere()
         {
-            _app.Touch("tap profile_tabbar_item", "tap userOrdersView", "tap №100002", "tap readyToReceiveButton");
+            _app.Touch("tap profile_tabbar_item", "tap userOrdersView");
+            Assert.Contains("getOrdersButton MaterialButton \"Забрать заказ\" Visible", _app.WaitForText("№100002"));
+            _app.Touch("tap №100002", "tap readyToReceiveButton");
             Assert.Contains("issuing_area_store_name TextView \"Ланмерио Центральный\" Visible", _app.WaitForText("issuing_area_store_name"));
 
             _app.Touch("tap issuing_area_ok_button");

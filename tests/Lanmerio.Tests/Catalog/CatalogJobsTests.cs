@@ -71,7 +71,7 @@ namespace Lanmerio.Tests.Catalog
             Assert.DoesNotContain("Произошла ошибка", _app.WaitForText("Ланмерио Центральный"));
             _app.Touch("tap \"Ланмерио Центральный\"", "tap save_button", "tap enter_barcode_button",
                 "type textInputEditTextBarcode 4600000001001", "tap okButton");
-            Assert.Contains("Молоко 3,2% 1 л | % | 89,90 ₽", _app.WaitFor(() => _app.Shown.LastOrDefault(s => s.Contains("89,90"))));
+            Assert.Contains("Молоко 3,2% 1 л | 89,90 ₽", _app.WaitFor(() => _app.Shown.LastOrDefault(s => s.Contains("89,90"))));
         }
 
         [Fact]

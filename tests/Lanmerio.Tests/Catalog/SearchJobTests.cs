@@ -18,7 +18,9 @@ namespace Lanmerio.Tests.Catalog
             _app.SignInPastTheTour();
             _app.Touch("tap catalog_tabbar_item", "tap search_view",
                 "type search_src_text 2 Молоко", "submit search_src_text 2");
-            Assert.Contains("title_text TextView \"Молоко 3,2% 1 л\"", _app.WaitForText("Молоко 3,2% 1 л"));
+            var found = _app.WaitForText("Молоко 3,2% 1 л");
+            Assert.Contains("title_text TextView \"Молоко 3,2% 1 л\"", found);
+            Assert.DoesNotContain("Ничего не найдено.", found);
         }
     }
 }

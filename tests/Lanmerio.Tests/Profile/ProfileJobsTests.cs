@@ -65,6 +65,7 @@ namespace Lanmerio.Tests.Profile
         {
             _app.Touch("tap storeView");
             Assert.Contains("Ланмерио Южный", _app.WaitForText("Ланмерио Центральный"));
+            Assert.DoesNotContain("cell_store_distance_label_view TextView Visible", _app.Touch("screen"));
 
             // The stand-in's Moscow stores (the default region's) are hypermarkets.
             var filtered = _app.Touch("tap store_fragment_filter", "tap supermarket_button", "tap apply_button", "screen");
@@ -85,6 +86,7 @@ namespace Lanmerio.Tests.Profile
             _app.WaitForText("Вы уверены, что хотите удалить аккаунт?");
             _app.Touch("tap android:button1");
             Assert.Contains("Ваше обращение CAS-", _app.WaitForText("зафиксировано"));
+            Assert.DoesNotContain("\"anna@example.org\"", _app.Touch("screen"));
             _app.Touch("tap android:button1");
             Assert.Contains("auth_or_register_sign_button", _app.WaitForText("auth_or_register_sign_button"));
         }
