@@ -71,9 +71,12 @@ namespace Lanmerio.Tests.Catalog
         public void ThePriceCheckerFindsATypedBarcodesProduct()
         {
             _app.Touch("tap priceCheckerButton");
-            Assert.DoesNotContain("Произошла ошибка", _app.WaitForText("Ланмерио Центральный"));
-            _app.Touch("tap \"Ланмерио Центральный\"", "tap save_button", "tap enter_barcode_button",
-                "type textInputEditTextBarcode 4600000001001", "tap okButton");
+            var stores = _app.WaitForText("Ланмерио Центральный");
+            Assert.DoesNotContain("Произошла ошибка", stores);
+            Assert.Contains("save_button TextView \"Сохранить\" Visible", stores);
+            _app.Touch("tap \"Ланмерио Центральный\"", "tap save_button", "tap enter_barcode_button");
+            Assert.Contains("okButton Button \"Готово\" Visible", _app.WaitForText("okButton"));
+            _app.Touch("type textInputEditTextBarcode 4600000001001", "tap okButton");
             Assert.Contains("Молоко 3,2% 1 л | 89,90 ₽", _app.WaitFor(() => _app.Shown.LastOrDefault(s => s.Contains("89,90"))));
         }
 
