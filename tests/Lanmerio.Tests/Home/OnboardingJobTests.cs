@@ -22,6 +22,7 @@ namespace Lanmerio.Tests.Home
             var seen = _app.PastTheTour();
             Assert.Contains("Покажите карту на кассе или оплатите заказ в приложении.", seen);
             Assert.Contains("Нажмите, чтобы показать карту на кассе.", seen);
+            Assert.DoesNotContain("tooltip_card_button Button \"Понятно\" Visible", seen);
         }
 
         [Fact]

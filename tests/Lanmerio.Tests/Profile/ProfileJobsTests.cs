@@ -75,6 +75,7 @@ namespace Lanmerio.Tests.Profile
             _app.WaitForText("Ланмерио Южный");
             _app.Touch("tap searchView", "type search_src_text Южный");
             Assert.DoesNotContain("Ланмерио Центральный", _app.WaitForText("fragment_list"));
+            Assert.DoesNotContain("store_distance TextView Visible", _app.WaitForText("store_location"));
             _app.Touch("tap store_name");
             Assert.Contains("store_details_address_text TextView \"Москва, Варшавское ш., 87\"", _app.WaitForText("store_details_name TextView \"Ланмерио Южный\""));
         }
