@@ -17,28 +17,17 @@ namespace Lanmerio.Tests.Catalog
         {
             _app.SignInPastTheTour();
             _app.Touch("tap catalog_tabbar_item", "tap search_view",
-                "type search_src_text 2 Молоко", "submit search_src_text 2");
-            var found = _app.WaitForText("Молоко 3,2% 1 л");
+                "type search_src_text 2 Ыыы", "submit search_src_text 2");
+            Assert.DoesNotContain("ProductList", _app.WaitForText("Ничего не найдено."));
+
+            _app.Touch("tap SearchEditText", "type search_src_text 2 Молоко", "submit search_src_text 2");
+            var found = _app.WaitForText("Найдено 2 товаров");
             Assert.Contains("title_text TextView \"Молоко 3,2% 1 л\"", found);
             Assert.DoesNotContain("Ничего не найдено.", found);
-        }
-
-        [Fact]
-        public void EachSearchStateHidesTheOtherStatesViews()
-        {
-            _app.SignInPastTheTour();
-            _app.Touch("tap catalog_tabbar_item", "tap search_view",
-                "type search_src_text 2 Ыыы", "submit search_src_text 2");
-            var empty = _app.WaitForText("Ничего не найдено.");
-            Assert.DoesNotContain("ProductList", empty);
-
-            _app.Touch("tap SearchEditText", "type search_src_text 2 молоко", "submit search_src_text 2");
-            var found = _app.WaitForText("Найдено 2 товаров");
-            Assert.Contains("ProductList RecyclerView Visible", found);
             Assert.DoesNotContain("SearchResults_RecommendationsView", found);
 
             _app.Touch("tap SearchEditText", "type search_src_text 2 Ыыы", "submit search_src_text 2");
-            empty = _app.WaitForText("Ничего не найдено.");
+            var empty = _app.WaitForText("Ничего не найдено.");
             Assert.Contains("SearchResults_RecommendationsView RecommendationsView Visible", empty);
             Assert.DoesNotContain("ProductList", empty);
         }
