@@ -205,6 +205,9 @@ namespace Lanmerio.Android.Catalog
                 () => qtyLabel.Text == ViewModel.ItemsInCartCountPresentation,
                 () => _descriptionLabel.Text == ViewModel.Description,
                 () => _allCharacteristicsButton.Text == ViewModel.AllCharacteristicsString,
+                () => _allCharacteristicsButton.Visibility == (ViewModel.AllCharacteristicsButtonVisible && _characteristicList.Visibility == ViewStates.Visible).ToInvisibleVisibility(),
+                () => availableShopsButton.SetVisibility(ViewModel.IsBlockShopsAvailable),
+                () => _notifyWhenGoodsArriveLabel.Text == ViewModel.NotifyWhenGoodsArriveText,
                 () => ConfigureReviewViews(ViewModel.Rate, ViewModel.Reviews),
                 () => BindFavoriteButton(ViewModel.FavoritesButtonViewModel),
                 () => OnSubscribeProductButtonClicked(ViewModel.WaitListButtonViewModel),
@@ -218,6 +221,7 @@ namespace Lanmerio.Android.Catalog
                 { increaseButton, nameof(View.Click), ViewModel.AddOneItemToCart },
                 { decreaseButton, nameof(View.Click), ViewModel.RemoveOneItemFromCart },
                 { availableShopsButton, nameof(View.Click), AvailableShopsButtonClicked },
+                { _allCharacteristicsButton, nameof(View.Click), ViewModel.ShowAllCharacteristicsCommand.Trigger },
                 { _productRateView!.ShowAllReviewsButton, nameof(View.Click), () => ViewModel.NavigateToReviews() },
                 { _productRateView!.AddReviewButton, nameof(View.Click), ViewModel.AddReviewCommand.Trigger },
             }.AutoDisposeOnDestroy(ViewLifecycleOwner);

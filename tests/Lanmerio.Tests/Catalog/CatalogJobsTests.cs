@@ -40,6 +40,13 @@ namespace Lanmerio.Tests.Catalog
             Assert.Contains("productDetailsBannerItemImage ImageView Visible", page);
             Assert.Contains("characteristicValueView TextView \"Prostokvashino\" Visible", page);
             Assert.DoesNotContain("subscribeProductButton AppCompatButton \"В лист ожидания\" Visible", page);
+            Assert.Contains("availableShopsButton LinearLayout Gone", page);
+            Assert.DoesNotContain("\"10 суток\"", page);
+
+            _app.Touch("tap allCharacteristicsButton");
+            Assert.Contains("characteristicValueView TextView \"10 суток\" Visible", _app.WaitForText("allCharacteristicsButton TextView \"Свернуть\" Visible"));
+            _app.Touch("tap allCharacteristicsButton");
+            Assert.DoesNotContain("\"10 суток\"", _app.WaitForText("allCharacteristicsButton TextView \"Смотреть все\" Visible"));
 
             _app.Touch("tap productAddToCartButton");
             Assert.Contains("productAddToCartButton MaterialButton \"В корзине 1 шт.\" Visible", _app.WaitForText("В корзине 1 шт."));
@@ -50,6 +57,13 @@ namespace Lanmerio.Tests.Catalog
 
             _app.Touch("tap android:button1", "back", "tap \"Молоко 3,2% 1 л\"");
             Assert.Contains("smallRateReviewCountTextView TextView \"3 отзыва\"", _app.WaitForText("- TextView \"Беру каждую неделю, всегда свежее\" Visible"));
+
+            _app.Touch("back", "back", "back", "tap icon 4");
+            _app.WaitForText("btnClose");
+            _app.Touch("tap btnClose", "tap category_title 2", "tap \"Огурцы короткоплодные\"");
+            var outOfStock = _app.WaitForText("toolbar_title TextView \"Огурцы короткоплодные\" Visible");
+            Assert.Contains("notifyWhenGoodsArriveLabel TextView \"Сообщим о поступлении товара\" Visible", outOfStock);
+            Assert.Contains("allCharacteristicsButton TextView \"Смотреть все\" Invisible", outOfStock);
         }
 
         [Fact]
