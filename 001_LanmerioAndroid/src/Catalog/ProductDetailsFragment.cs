@@ -169,6 +169,7 @@ namespace Lanmerio.Android.Catalog
             ConfigureGluings(view);
             ConfigureModifications(view);
             ConfigureInfoTabsLayout(infoTabs);
+            infoTabs.AddOnTabSelectedListener(this);
 
             _availableShopsList!.SetLayoutManager(new LinearLayoutManager(Context));
             _availableShopsList.SetVisibility(false);

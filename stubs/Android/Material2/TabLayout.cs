@@ -1,7 +1,8 @@
 // Stand-in for the Android host (Material Components: com.google.android.material.tabs): the tab strip.
 // As on Android, its first child is the strip holding one tab view per tab (a LinearLayout with weighted
-// LinearLayout params); the TabItems of the layout file become its tabs. (On Android TabLayout is a
-// HorizontalScrollView; here it is the FrameLayout that class extends.)
+// LinearLayout params); the TabItems of the layout file become its tabs, the first one selected. A tap on a
+// tab's view selects it and tells the listeners. (On Android TabLayout is a HorizontalScrollView; here it is
+// the FrameLayout that class extends.)
 using System;
 using System.Collections.Generic;
 using Android.Content;
@@ -17,6 +18,8 @@ namespace Google.Android.Material.Tabs
     {
         private readonly List<Tab> _tabs = new List<Tab>();
         private readonly LinearLayout _strip;
+        private readonly List<IOnTabSelectedListener> _listeners = new List<IOnTabSelectedListener>();
+        private Tab _selected;
 
         public TabLayout(Context context) : this(context, null)
         {
@@ -49,7 +52,28 @@ namespace Google.Android.Material.Tabs
             tab.Position = _tabs.Count;
             _tabs.Add(tab);
             tab.View = new LinearLayout(Context);
+            tab.View.AddView(new TextView(Context) { Text = tab.Text });
+            tab.View.Click += (sender, e) => SelectTab(tab);
             _strip.AddView(tab.View, new LinearLayout.LayoutParams(0, ViewGroup.LayoutParams.MatchParent, 1f));
+            _selected ??= tab;
+        }
+
+        public void AddOnTabSelectedListener(IOnTabSelectedListener listener) => _listeners.Add(listener);
+
+        private void SelectTab(Tab tab)
+        {
+            var unselected = _selected;
+            _selected = tab;
+            foreach (var listener in _listeners.ToArray())
+            {
+                if (tab == unselected)
+                {
+                    listener.OnTabReselected(tab);
+                    continue;
+                }
+                listener.OnTabUnselected(unselected);
+                listener.OnTabSelected(tab);
+            }
         }
 
         [Register("com/google/android/material/tabs/TabLayout$Tab")]

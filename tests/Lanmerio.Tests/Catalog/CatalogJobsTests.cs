@@ -47,6 +47,12 @@ namespace Lanmerio.Tests.Catalog
             Assert.Contains("characteristicValueView TextView \"10 суток\" Visible", _app.WaitForText("allCharacteristicsButton TextView \"Свернуть\" Visible"));
             _app.Touch("tap allCharacteristicsButton");
             Assert.DoesNotContain("\"10 суток\"", _app.WaitForText("allCharacteristicsButton TextView \"Смотреть все\" Visible"));
+            _app.Touch("tap Описание");
+            var description = _app.WaitForText("characteristicList RecyclerView Gone");
+            Assert.Contains("descriptionLabel TextView \"Пастеризованное молоко из Подмосковья.\" Visible", description);
+            Assert.Contains("allCharacteristicsButton TextView \"Смотреть все\" Invisible", description);
+            _app.Touch("tap Характеристики");
+            _app.WaitForText("allCharacteristicsButton TextView \"Смотреть все\" Visible");
 
             _app.Touch("tap productAddToCartButton");
             Assert.Contains("productAddToCartButton MaterialButton \"В корзине 1 шт.\" Visible", _app.WaitForText("В корзине 1 шт."));
