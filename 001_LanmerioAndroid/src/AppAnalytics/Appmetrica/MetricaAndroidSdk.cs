@@ -232,9 +232,8 @@ public class MetricaAndroidSdk : IMetricaPlatformSdk
 
     private ECommerceCartItem CreateCartItem(ECommerceProduct product, ECommerceReferrer referrer, double qty)
     {
-        // The cart item's price is the unit actual price already on the product. qty is passed
-        // separately, so the amount is not multiplied by it.
-        return new ECommerceCartItem(product, new ECommercePrice(new ECommerceAmount(product.ActualPrice?.Fiat.Amount, "RUB")), qty)
+        // The cart item's price is the unit actual price already on the product multiplied by qty.
+        return new ECommerceCartItem(product, new ECommercePrice(new ECommerceAmount(product.ActualPrice?.Fiat.Amount?.Multiply(new Java.Math.BigDecimal(qty)), "RUB")), qty)
             .SetReferrer(referrer);
     }
 
