@@ -25,6 +25,12 @@ namespace Lanmerio.Android.AppAnalytics.Appmetrica
             // string.
             var userName = profile?.LoyaltyId ?? profile?.FullName ?? string.Empty;
 
+            if (profile == null)
+            {
+                YandexMetrica.SetUserProfileID("");
+                return;
+            }
+
             // Any gender value outside these three throws, so no profile is reported at all.
             var gender = profile.Gender switch
             {
@@ -34,8 +40,9 @@ namespace Lanmerio.Android.AppAnalytics.Appmetrica
                 _ => throw new ArgumentOutOfRangeException()
             };
 
-            // The birth date is required here. Without one, Value throws before anything is sent.
-            var birthday = profile.Birthday.Value;
+            // The birth date is optional; it is reported only when one has been filled in.
+            var hasBirthday = profile.Birthday.HasValue;
+            var birthday = hasBirthday ? profile.Birthday.Value : default;
             var day = birthday.Day;
             var month = birthday.Month;
             var year = birthday.Year;
@@ -44,12 +51,14 @@ namespace Lanmerio.Android.AppAnalytics.Appmetrica
             var isSocial = profile.IsConfirmedSocialStatus;
 
             // Notifications are always reported as disabled, whatever the shopper has set.
-            var userProfile = UserProfile.NewBuilder()
+            var userProfileBuilder = UserProfile.NewBuilder()
                 .Apply(((StringAttribute)Attribute.Name()).WithValue(userName))
-                .Apply(Attribute.Gender().WithValue(gender))
-                .Apply(Attribute
+                .Apply(Attribute.Gender().WithValue(gender));
+            if (hasBirthday)
+                userProfileBuilder.Apply(Attribute
                     .BirthDate()
-                    .WithBirthDate(year, month, day))
+                    .WithBirthDate(year, month, day));
+            var userProfile = userProfileBuilder
                 .Apply(((BooleanAttribute)Attribute.NotificationsEnabled()).WithValue(false))
                 .Apply(Attribute.CustomBoolean("FLAG_EMPLOYEE").WithValue(isEmployee))
                 .Apply(Attribute.CustomBoolean("FLAG_SOCIAL").WithValue(isSocial))
