@@ -62,12 +62,12 @@ internal class AttachToEmailFragment : BaseFragment<AttachToEmailViewModel>
         var toolbarContainerFragment = (IToolbarContainer)RequireParentFragment();
         var toolbar = toolbarContainerFragment.Toolbar;
 
-        // Loading lists the progress view and the parent's toolbar. Ready lists only the form
-        // layout.
+        // Loading lists only the progress view. Ready lists the form layout and the parent's
+        // toolbar.
         var visibilitySwitch = new VisibilitySwitch<VisualState>(VisualState.Loading)
         {
-            { VisualState.Loading, progress, toolbar },
-            { VisualState.Ready, layout }
+            { VisualState.Loading, progress },
+            { VisualState.Ready, layout, toolbar }
         };
 
         var hint = view.FindViewById<SnackView>(Resource.Id.hint);
