@@ -95,7 +95,7 @@ namespace Lanmerio.Android.Authorization
             // Side padding is reduced by one gap so the decoration's outer spacing on the first
             // and last columns lines up with the 8 dp edge; with an 11 dp gap this gives negative
             // padding of about -3 dp.
-            daysList.SetPadding(8f.DpToPx() - horizontalOffset, daysList.PaddingTop, 8f.DpToPx() - horizontalOffset, daysList.PaddingBottom);
+            daysList.SetPadding((8f - horizontalOffset).DpToPx(), daysList.PaddingTop, (8f - horizontalOffset).DpToPx(), daysList.PaddingBottom);
             // Seven columns, one per weekday; this must match the 7 used in the gap calculation
             // above.
             daysList.SetLayoutManager(new GridLayoutManager(Activity, 7, GridLayoutManager.Vertical, false));
