@@ -188,7 +188,7 @@ internal class ToolbarContainerFragment : BaseBottomSheetDialogFragment, IDialog
     public bool OnKey(IDialogInterface dialog, Keycode keyCode, KeyEvent e)
     {
         // Returning true consumes the key, so the dialog does nothing further with it.
-        return keyCode == Keycode.Back && OnBackPressed();
+        return keyCode == Keycode.Back && e.Action == KeyEventActions.Up && OnBackPressed();
     }
 
     /// <summary>
