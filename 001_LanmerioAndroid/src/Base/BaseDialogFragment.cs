@@ -25,6 +25,12 @@ namespace Lanmerio.Android.Base
         public override int Theme => Resource.Style.FullscreenDialog;
         public override bool Cancelable => false;
 
+        public override void OnCreate(Bundle savedInstanceState)
+        {
+            base.OnCreate(savedInstanceState);
+            base.Cancelable = false;
+        }
+
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
             // attachToRoot is false because the fragment framework adds the returned view to the
