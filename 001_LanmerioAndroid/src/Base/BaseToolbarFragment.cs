@@ -7,6 +7,7 @@ using Lanmerio.Android.Common.UiUtils;
 using Lanmerio.Android.Extensions;
 using Lanmerio.Common.Base;
 using AndroidX.AppCompat.Widget;
+using Toolbar = AndroidX.AppCompat.Widget.Toolbar;
 using AndroidX.Fragment.App;
 using AsyncAwaitBestPractices;
 
