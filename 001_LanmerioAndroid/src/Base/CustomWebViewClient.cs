@@ -27,6 +27,8 @@ namespace Lanmerio.Android.Base
 		private readonly IHeaderInjector _injector =
 			DI.ResolverBecauseConstructorInjectionIsNotPossible.Resolve<IHeaderInjector>();
 
+		private string _retried403Url;
+
 		public UrlLoadingHandler Loading { get; set; }
 
 		public PageStartedHandler Started { get; set; }
@@ -116,11 +118,12 @@ namespace Lanmerio.Android.Base
 			var haveNotEmptyUrl = !string.IsNullOrWhiteSpace(url);
 			// A 403 is taken as a rejected protection check; the page reloads once with new
 			// headers and no error is raised.
-			if (InjectQratorHeaders && errorResponse.StatusCode == 403 && haveNotEmptyUrl)
+			if (InjectQratorHeaders && errorResponse.StatusCode == 403 && haveNotEmptyUrl && request.IsForMainFrame && url != _retried403Url)
 			{
 				var headers = request.RequestHeaders ?? new Dictionary<string, string>();
 				if (_injector.Inject(url, headers))
 				{
+					_retried403Url = url;
 					view.LoadUrl(url, headers);
 					return;
 				}
@@ -135,9 +138,12 @@ namespace Lanmerio.Android.Base
 
 		public override void OnReceivedHttpAuthRequest(WebView view, HttpAuthHandler handler, string host, string realm)
 		{
-			// With no credentials the handler is neither continued nor cancelled.
+			// With no credentials the request is cancelled.
 			if (!HttpAuthCredentials.HasValue)
+			{
+				handler.Cancel();
 				return;
+			}
 			handler.Proceed(HttpAuthCredentials.Value.Username, HttpAuthCredentials.Value.Password);
 		}
 	}
