@@ -70,11 +70,11 @@ class CategoryFragment : BaseToolbarFragment<CategoryViewModel>
 		this.ToolbarTitle = ViewModel.Title;
 
 		// Data is the initial state. NoData lists no views, and the progress bar is registered
-		// under Error, so it shows only in that state.
+		// under Loading, so it shows only in that state.
 		var visibilitySwitch = new VisibilitySwitch.VisibilitySwitch<VisualState>(VisualState.Data)
 		{
 			{ VisualState.NoData},
-			{ VisualState.Error, progressBar },
+			{ VisualState.Loading, progressBar },
 		};
 
 		var ebinder = new EBind.EBinding();
