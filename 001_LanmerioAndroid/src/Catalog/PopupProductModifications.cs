@@ -181,10 +181,15 @@ internal class PopupProductModifications : BaseBottomSheetDialogFragment<PopupMo
         var imageView = vh.RequireCachedView<ImageView>(Resource.Id.buttonImageView);
         var card = vh.RequireCachedView<View>(Resource.Id.buttonCardView);
 
-        // Tiles without a preview URL skip loading, so a recycled tile can keep the previous
-        // image.
+        // Tiles without a preview URL cancel any pending load and clear the image, so a recycled
+        // tile does not keep the previous image.
         if (!string.IsNullOrEmpty(vm.Preview))
             imageView.FromUrl(vm.Preview, false);
+        else
+        {
+            Bumptech.Glide.Glide.With(imageView.Context).Clear(imageView);
+            imageView.SetImageDrawable(null);
+        }
 
         card.Activated = true;
         vm.OnPropertyChanges(c => c.Selected)
