@@ -67,7 +67,7 @@ namespace Lanmerio.Android.Catalog
             {
                 DataSource = ViewModel.Filters,
                 BindViewHolderDelegate = OnBindFilter,
-                GetItemViewTypeDelegate = position => position,
+                GetItemViewTypeDelegate = position => (int)ViewModel.Filters.ElementAt(position).Filter.Type,
                 CreateViewHolderDelegate = OnCreateFilterView
             };
             _filtersRecycler.SetAdapter(filtersAdapter);
@@ -136,25 +136,20 @@ namespace Lanmerio.Android.Catalog
         }
 
         /// <summary>
-        /// The int argument is the view type. Because view types equal positions, it is used here
-        /// as an index into Filters. A missing element or an unknown filter type throws, and no
-        /// empty row is shown.
+        /// The int argument is the view type, which is the filter type of the row. An unknown
+        /// filter type throws, and no empty row is shown.
         /// </summary>
         private CachingViewHolder OnCreateFilterView(ViewGroup recyclerView, int position)
         {
-            var viewModel = ViewModel.Filters.ElementAtOrDefault(position);
-            if (viewModel == null)
-            {
-                throw new InvalidOperationException($"not found filter at position {position}");
-            }
+            var filterType = (ProductFilterType)position;
 
-            CachingViewHolder viewHolder = viewModel.Filter.Type switch
+            CachingViewHolder viewHolder = filterType switch
             {
                 ProductFilterType.Range => new CachingViewHolder(new RangeFilterItemView(Context!)),
                 ProductFilterType.Check => new CachingViewHolder(new CheckFilterItemView(Context!)),
                 ProductFilterType.Radio => new CachingViewHolder(new RadioFilterItemView(Context!)),
                 ProductFilterType.MultiCheck => new CachingViewHolder(new MulticheckFilterItemView(Context!)),
-                _ => throw new InvalidOperationException($"got filter of unknown type {viewModel.Filter.Type}")
+                _ => throw new InvalidOperationException($"got filter of unknown type {filterType}")
             };
             // Copies the recycler's own layout params so every filter row takes the width and
             // height set on the recycler in the layout.
