@@ -221,7 +221,9 @@ internal class HighlightScreenFragment :
         {
             // Ids that cannot be found under the root are dropped silently, so the result may be
             // shorter than the JSON map or even empty.
-            var view = rootView.FindViewById(viewId);
+            var view = rootView != null
+                ? rootView.FindViewById(viewId)
+                : RequireActivity().FindViewById(viewId);
 
             if (view != null)
             {
