@@ -30,8 +30,22 @@ namespace Lanmerio.Android.Common.UiUtils
         /// The bottom gap equals the divider height, so the divider drawn below the item fits
         /// exactly. The last item gets no gap when SkipLastItem is set.
         /// </summary>
-        protected override int GetBottomOffset(RecyclerView parent, View currentView) =>
-            SkipLastItem && IsLastItem(parent, currentView) ? 0 : GetDividerHeight(_getDividerByPosition(parent.GetChildAdapterPosition(currentView)));
+        protected override int GetBottomOffset(RecyclerView parent, View currentView)
+        {
+            if (SkipLastItem && IsLastItem(parent, currentView))
+                return 0;
+            var divider = GetDividerForView(parent, currentView);
+            if (divider is View dividerView)
+                LayoutDividerView(parent, dividerView);
+            return GetDividerHeight(divider);
+        }
+
+        private static void LayoutDividerView(RecyclerView parent, View dividerView)
+        {
+            dividerView.Measure(View.MeasureSpec.MakeMeasureSpec(parent.Width, MeasureSpecMode.Exactly),
+                View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified));
+            dividerView.Layout(0, 0, dividerView.MeasuredWidth, dividerView.MeasuredHeight);
+        }
 
         public override void OnDraw(Canvas c, RecyclerView recycler, RecyclerView.State state)
         {
