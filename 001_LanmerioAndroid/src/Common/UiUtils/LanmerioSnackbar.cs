@@ -39,10 +39,12 @@ namespace Lanmerio.Android.Common.UiUtils
         public static LanmerioSnackbar Make(ViewGroup parent, string message, SnackbarImage image, int topMargin)
         {
             // Throws when neither a CoordinatorLayout nor a FrameLayout exists up the tree.
-            if (FindSuitableParent(parent) == null)
+            var suitableParent = FindSuitableParent(parent);
+            if (suitableParent == null)
             {
                 throw new IllegalArgumentException("No suitable parent found from the given view. Please provide a valid view.");
             }
+            parent = suitableParent;
             // The layout's root must be a LanmerioSnackbarView, otherwise the cast yields null. It
             // is inflated with attachToRoot false, so the bar itself adds it.
             var content = LayoutInflater.From(parent.Context).Inflate(Resource.Layout.snack_bar_lanmerio, parent, false) as LanmerioSnackbarView;
