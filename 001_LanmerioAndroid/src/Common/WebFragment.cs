@@ -39,10 +39,10 @@ namespace Lanmerio.Android.Common
             ViewModel.OpenSystemBrowserCommand.SafeSubscribe(OpenBrowser, this);
             ViewModel.OpenProductDetailsCommand.SafeSubscribe(OpenProductDetails, this);
             ViewModel.CloseCommand.SafeSubscribe(_ => ParentFragmentManager.PopBackStackImmediate(), this);
-            // StartWith makes the view model's initial Content and Url the first values, with no
+            // The view model's initial Content and Url are loaded once the view exists, with no
             // command needed. The loaders ignore empty values.
-            ViewModel.LoadContentCommand.StartWith(ViewModel.Content).SafeSubscribe(LoadNative, this);
-            ViewModel.LoadUrlCommand.StartWith(ViewModel.Url).SafeSubscribe(LoadWeb, this);
+            ViewModel.LoadContentCommand.SafeSubscribe(LoadNative, this);
+            ViewModel.LoadUrlCommand.SafeSubscribe(LoadWeb, this);
         }
 
         public override void OnViewCreated(View view, Bundle savedInstanceState)
@@ -65,6 +65,9 @@ namespace Lanmerio.Android.Common
             _webView.Settings.LoadWithOverviewMode = true;
 
             _webView.SetWebChromeClient(new WebChromeClient());
+
+            LoadNative(ViewModel.Content);
+            LoadWeb(ViewModel.Url);
         }
 
         /// <summary>
