@@ -57,7 +57,7 @@ namespace Lanmerio.Android.Controls
             _textView = _view.FindViewById<TextView>(Resource.Id.textView)!;
 
             // If an attribute is missing, the text comes out null and the size comes out 0 px.
-            var textColor = styleAttributes.GetColor(Resource.Styleable.CrossingTextView_CrossingTextViewText_color, Resource.Color.charcoalV2);
+            var textColor = styleAttributes.GetColor(Resource.Styleable.CrossingTextView_CrossingTextViewText_color, ContextCompat.GetColor(context, Resource.Color.charcoalV2));
             var text = styleAttributes.GetString(Resource.Styleable.CrossingTextView_CrossingTextViewText_text);
             // The size is read in pixels and applied with the Px unit, so it is not scaled a
             // second time.
