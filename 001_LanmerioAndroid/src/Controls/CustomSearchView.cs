@@ -84,6 +84,8 @@ public class CustomSearchView : SearchView
 
         var a = context.ObtainStyledAttributes(attrs, Resource.Styleable.CustomSearchView);
         _searchIconDrawable = a.GetDrawable(Resource.Styleable.CustomSearchView_searchIcon)!;
+        if (_searchIconDrawable != null && _isSearchIconVisible)
+            _searchIconImage.SetImageDrawable(_searchIconDrawable);
         a.Recycle();
     }
 
