@@ -310,6 +310,8 @@ public class DotsIndicatorView : View, ValueAnimator.IAnimatorUpdateListener, IC
 
             dotsList.Add(dot);
         }
+        CurrentPage = 0;
+        previousPage = 0;
         Invalidate();
     }
 
