@@ -98,10 +98,13 @@ namespace Lanmerio.Android.Controls.DynamicShadows
 
         protected override void OnDraw(Canvas? canvas)
         {
-            // Only the first child is shadowed; the layout expects at least one child, or the draw
-            // fails.
-            BlurChild(GetChildAt(0));
-            DrawShadow(canvas);
+            // Only the first child is shadowed; without a child no shadow is drawn.
+            View? child = GetChildAt(0);
+            if (child is not null)
+            {
+                BlurChild(child);
+                DrawShadow(canvas);
+            }
             base.OnDraw(canvas);
         }
 
@@ -155,7 +158,10 @@ namespace Lanmerio.Android.Controls.DynamicShadows
             _canvas.Restore();
 
             // The blur writes back into the same bitmap, so the reference stays the same object.
-            _bitmap = renderScript!.Blur(_bitmap, _blurRadius);
+            if (_blurRadius > 0f)
+            {
+                _bitmap = renderScript!.Blur(_bitmap, _blurRadius);
+            }
         }
 
         /// a canvas matrix makes it possible to use a smaller bitmap that is required to blur the background view
