@@ -87,12 +87,12 @@ namespace Lanmerio.Android.Controls.DynamicShadows
 
         private void ComputeRect(int width, int height)
         {
-            // The rect uses Left, Top, Right and Bottom, which are in the parent's coordinates,
-            // while the canvas is in this view's own coordinates.
-            int left = Left + _paddingHorizontal;
-            int top = Top + _paddingVertical;
-            int right = Right - _paddingHorizontal;
-            int bottom = Bottom - _paddingVertical + (int)(height * _offsetBottom);
+            // The rect uses this view's own width and height, matching the canvas, which is in
+            // this view's own coordinates.
+            int left = _paddingHorizontal;
+            int top = _paddingVertical;
+            int right = width - _paddingHorizontal;
+            int bottom = height - _paddingVertical + (int)(height * _offsetBottom);
             _drawingRect = new Rect(left, top, right, bottom);
         }
     }
