@@ -51,20 +51,20 @@ namespace Lanmerio.Android.Controls
             dataSetObserver.ItemRangeChanged += (sender, args) =>
             {
                 mValid = mBaseAdapter.ItemCount > 0;
-                NotifyItemRangeChanged(args.PositionStart, args.ItemCount);
+                NotifyItemRangeChanged(PositionToSectionedPosition(args.PositionStart), args.ItemCount);
             };
 
             dataSetObserver.ItemRangeInserted += (sender, args) =>
             {
                 mValid = mBaseAdapter.ItemCount > 0;
-                NotifyItemRangeInserted(args.PositionStart, args.ItemCount);
+                NotifyItemRangeInserted(PositionToSectionedPosition(args.PositionStart), args.ItemCount);
             };
 
             dataSetObserver.ItemRangeRemoved += (sender, args) => 
             {
                 // Removals do not refresh mValid, so after removing the last base item the headers
                 // stay counted until the next change, insert or full refresh.
-                NotifyItemRangeRemoved(args.PositionStart, args.ItemCount);
+                NotifyItemRangeRemoved(PositionToSectionedPosition(args.PositionStart), args.ItemCount);
             };
 
             mBaseAdapter.RegisterAdapterDataObserver(dataSetObserver);
