@@ -65,6 +65,7 @@ public sealed class SkottieAnimationView : FrameLayout
 	/// </summary>
 	private volatile Animation _animation;
 	private DateTime _startTime;
+	private DateTime _pauseTime;
 	private TimeSpan _animationDuration;
 	private bool _visible;
 	private State _state;
@@ -204,6 +205,7 @@ public sealed class SkottieAnimationView : FrameLayout
 
 	private void RemoveAnimationView()
 	{
+		(_animationView as GLAnimationView)?.ReleaseLifecycle();
 		RemoveView(_animationView as View);
 		_animationView = null;
 	}
@@ -314,11 +316,12 @@ public sealed class SkottieAnimationView : FrameLayout
 			case State.Play:
 				return;
 			case State.Stop:
-				// Only a start from Stop resets the clock. Resuming from Pause keeps the old start
-				// time, so time spent paused still counts as elapsed.
+				// Only a start from Stop resets the clock. Resuming from Pause shifts the start
+				// time by the paused span, so time spent paused does not count as elapsed.
 				_startTime = DateTime.UtcNow;
 				break;
 			case State.Pause:
+				_startTime += DateTime.UtcNow - _pauseTime;
 				break;
 		}
 		_state = State.Play;
@@ -337,6 +340,7 @@ public sealed class SkottieAnimationView : FrameLayout
 		if (_state == State.Play)
 		{
 			_state = State.Pause;
+			_pauseTime = DateTime.UtcNow;
 			_animationView?.Pause();
 		}
 	}
@@ -375,7 +379,7 @@ public sealed class SkottieAnimationView : FrameLayout
 		{
 			var elapsed = DateTime.UtcNow - _startTime;
 			// Example: with a 2 s animation and 5 s elapsed, the frame is at 1 s. Without looping,
-			// any time past one full duration pins the animation to its last frame and then pauses
+			// any time past one full duration pins the animation to its last frame and then stops
 			// it.
 			var frame = TimeSpan.FromTicks(elapsed.Ticks % _animationDuration.Ticks);
 			var finished = elapsed.Ticks / _animationDuration.Ticks > 0 && !_loop;
@@ -385,7 +389,7 @@ public sealed class SkottieAnimationView : FrameLayout
 
 			if (finished)
 			{
-				Pause();
+				Stop();
 			}
 		}
 	}
@@ -498,6 +502,7 @@ public sealed class SkottieAnimationView : FrameLayout
         : SKGLTextureView, IAnimationView, ILifecycleEventObserver
     {
         private readonly SkottieAnimationView _parent;
+        private readonly Lifecycle _lifecycle;
 
         public GLAnimationView(SkottieAnimationView parent, Context context)
             : base(context)
@@ -505,11 +510,17 @@ public sealed class SkottieAnimationView : FrameLayout
             _parent = parent;
             SetOpaque(false);
             // Follows the current activity's lifecycle so GL rendering pauses and resumes with it.
-            // The observer is never removed here.
+            // The observer is removed when the parent removes this view.
             if (Platform.CurrentActivity is FragmentActivity activity)
             {
-                activity.Lifecycle.AddObserver(this);
+                _lifecycle = activity.Lifecycle;
+                _lifecycle.AddObserver(this);
             }
+        }
+
+        public void ReleaseLifecycle()
+        {
+            _lifecycle?.RemoveObserver(this);
         }
 
         public void StartAnimation()
