@@ -1,4 +1,5 @@
 using System;
+using Android.Content;
 using Android.Graphics;
 using Android.Graphics.Drawables;
 using Android.Text;
@@ -91,6 +92,12 @@ namespace Lanmerio.Android.Drive
         {
             _tcs.TrySetResult(null);
             base.Dismiss();
+        }
+
+        public override void OnDismiss(IDialogInterface dialog)
+        {
+            _tcs.TrySetResult(null);
+            base.OnDismiss(dialog);
         }
 
         private void OnSaveClick()
