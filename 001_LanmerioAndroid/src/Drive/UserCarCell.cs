@@ -22,12 +22,13 @@ public class UserCarCell : ConstraintLayout
     public string? CarDescription { get; set; }
 
     /// <summary>
-    /// The runtime uses this constructor when wrapping an existing Java object. No Context is
-    /// passed, so the application context is used for inflation.
+    /// The runtime uses this constructor when wrapping an existing Java object. Its layout is
+    /// already inflated, so only the existing views are looked up.
     /// </summary>
     public UserCarCell(nint javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
     {
-        Init(Application.Context);
+        _carNumber = FindViewById<TextView>(Resource.Id.car_number);
+        _carDescription = FindViewById<TextView>(Resource.Id.car_description);
     }
 
     public UserCarCell(Context context, IAttributeSet attrs) : base(context, attrs)
