@@ -96,9 +96,9 @@ class CheckoutSuccessFragment : BaseFragment<CheckoutSuccessViewModel>
         rootLayout.SetBackgroundResource(Converter.BoolToInts(item.IsPayed, Resource.Drawable.background_order, Resource.Drawable.background_order_unpaid));
         iconImageView.SetImageResource(ReceiveMethodConverter.FromReceiveMethodToIcon(item.ReceivingMethod));
         
-        // Colour is chosen from IsPayed alone: paid status text is red and unpaid is green, so
+        // Colour is chosen from IsPayed alone: paid status text is green and unpaid is red, so
         // changing the rule must be checked against the background choice above.
-        var colorRes = item.IsPayed ? Resource.Color.appRed : Resource.Color.appGreen;
+        var colorRes = item.IsPayed ? Resource.Color.appGreen : Resource.Color.appRed;
         var color = AndroidX.Core.Content.ContextCompat.GetColor(Context, colorRes);
         statusTextView.SetTextColor(global::Android.Content.Res.ColorStateList.ValueOf(new global::Android.Graphics.Color(color)));
         
