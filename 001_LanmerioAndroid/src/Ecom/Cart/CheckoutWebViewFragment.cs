@@ -251,6 +251,10 @@ class CheckoutWebViewFragment : BaseFragment<CheckoutWebViewModel>
             // The URL is parsed as an intent URI with no special scheme, so a malformed URL or a
             // missing target app throws and is caught below, leaving the user on the page.
             Intent thirdPartyPaymentAppIntent = Intent.ParseUri(url, IntentUriType.None);
+            thirdPartyPaymentAppIntent.AddCategory(Intent.CategoryBrowsable);
+            thirdPartyPaymentAppIntent.SetComponent(null);
+            thirdPartyPaymentAppIntent.SetSelector(null);
+            thirdPartyPaymentAppIntent.SetFlags((ActivityFlags)0);
             Platform.CurrentActivity?.StartActivity(thirdPartyPaymentAppIntent);
         }
         catch (System.Exception)

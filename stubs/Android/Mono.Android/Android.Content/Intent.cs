@@ -81,6 +81,26 @@ namespace Android.Content
             return this;
         }
 
+        public Intent AddCategory(string category)
+        {
+            Categories.Add(category);
+            return this;
+        }
+
+        /// <summary>Stand-in-only: the categories added.</summary>
+        public System.Collections.Generic.ISet<string> Categories { get; } = new System.Collections.Generic.HashSet<string>();
+
+        public Intent SetComponent(ComponentName component)
+        {
+            Component = component;
+            return this;
+        }
+
+        /// <summary>Stand-in-only: the selector intent, if any.</summary>
+        public Intent Selector { get; private set; }
+
+        public void SetSelector(Intent selector) => Selector = selector;
+
         public Intent SetPackage(string packageName)
         {
             Package = packageName;
