@@ -119,7 +119,7 @@ internal class InfoPageFragment(Func<InfoPageViewModel.Parameter, InfoPageViewMo
 		// The HTML string is passed with an explicit utf-8 charset so non-ASCII text is not
 		// decoded with the WebView default encoding.
 		_webView.Settings.DefaultTextEncodingName = "utf-8";
-		_webView.LoadData(ViewModel.HtmlWrappedInfoContent, "text/html; charset=utf-8", "utf-8");
+		_webView.LoadDataWithBaseURL(null, ViewModel.HtmlWrappedInfoContent, "text/html; charset=utf-8", "utf-8", null);
 	}
 
 	private void SetupDataAsWebView()

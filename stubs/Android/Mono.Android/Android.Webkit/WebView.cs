@@ -108,6 +108,13 @@ namespace Android.Webkit
             Load("data:" + mimeType + "," + data);
         }
 
+        /// <summary>Shows the data as the page at baseUrl (about:blank when none is given).</summary>
+        public void LoadDataWithBaseURL(string baseUrl, string data, string mimeType, string encoding, string historyUrl)
+        {
+            LoadedData = data;
+            Load(baseUrl ?? "about:blank");
+        }
+
         public void Reload()
         {
             if (Url != null)
