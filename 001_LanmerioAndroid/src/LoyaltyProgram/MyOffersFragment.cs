@@ -102,7 +102,7 @@ namespace Lanmerio.Android.LoyaltyProgram
             // re-run when the view-model values it reads change.
             new EBinding()
                 .Add(() => viewSwitch.State == ViewModel.State)
-                .Add(() => emptyView.Visibility == Converter.BoolToVisible(!ViewModel.HasBanners))
+                .Add(() => emptyView.Visibility == Converter.BoolToVisible(ViewModel.State == MyOffersViewModel.VisualState.Empty))
                 .Add(() => SetupBannersList(ViewModel.BannerList))
                 .Add(() => offersCounter.Visibility == Converter.BoolToVisible(!string.IsNullOrEmpty(ViewModel.NewOffersCountText)))
                 .Add(() => offersCounterText.Text == ViewModel.NewOffersCountText)
