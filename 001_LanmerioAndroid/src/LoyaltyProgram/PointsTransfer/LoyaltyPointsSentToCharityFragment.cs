@@ -30,6 +30,8 @@ internal class LoyaltyPointsSentToCharityFragment : BaseBottomSheetDialogFragmen
 
     public override int Theme => Resource.Style.Base_Theme_AppCompat_DarkActionBar_ActionModeStyle;
 
+    private bool _isClosing;
+
     public override void OnViewCreated(View view, Bundle savedInstanceState)
     {
         base.OnViewCreated(view, savedInstanceState);
@@ -58,11 +60,15 @@ internal class LoyaltyPointsSentToCharityFragment : BaseBottomSheetDialogFragmen
     }
 
     /// <summary>
-    /// Dismissing the sheet by other means, for example a swipe, also goes through the view model.
+    /// Dismissing the sheet by other means, for example a swipe, also goes through the view model;
+    /// its close command then dismisses the fragment and reports the result once.
     /// </summary>
     public override void OnDismiss(IDialogInterface dialog)
     {
-        ViewModel.OnCloseButtonSelected();
+        if (!_isClosing)
+        {
+            ViewModel.OnCloseButtonSelected();
+        }
     }
 
     /// <summary>
@@ -70,6 +76,11 @@ internal class LoyaltyPointsSentToCharityFragment : BaseBottomSheetDialogFragmen
     /// </summary>
     private void OnClose(Unit _)
     {
+        if (_isClosing)
+        {
+            return;
+        }
+        _isClosing = true;
         Dismiss();
         this.ReturnResult(global::Android.App.Activity.ResultCanceled);
     }
