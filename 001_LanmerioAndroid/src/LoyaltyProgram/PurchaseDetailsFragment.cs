@@ -183,11 +183,16 @@ namespace Lanmerio.Android.LoyaltyProgram
             var pointsExpressContainer = viewHolder.RequireCachedView<View>(Resource.Id.purchase_product_points_express_container);
             var pointsExpressText = viewHolder.RequireCachedView<TextView>(Resource.Id.purchase_product_points_express);
 
-            // With no image the previous row's picture is left in a recycled holder, since nothing
-            // is cleared here.
+            // With no image a pending load is cancelled and the picture is cleared, so a recycled
+            // holder does not keep the previous row's picture.
             if (item.HasImage)
             {
                 productImg.FromUrl(item.ImageUrl, false);
+            }
+            else
+            {
+                Bumptech.Glide.Glide.With(productImg.Context).Clear(productImg);
+                productImg.SetImageDrawable(null);
             }
 
             productName.Text = item.Name;
