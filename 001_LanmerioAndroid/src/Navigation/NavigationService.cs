@@ -137,7 +137,7 @@ public class NavigationService : BaseNavigationService
             return;
         }
 
-        _ = NavigateAsync(currentFragment, fragment);
+        NavigateAsync(currentFragment, fragment).SafeFireAndForget(_ => NavigationFailure(), true);
     }
     
     /// <summary>
