@@ -37,7 +37,7 @@ namespace Lanmerio.Android.Profile
             base.OnCreate(savedInstanceState);
             // Back reports "not changed" through ReturnResult. Only the close command below also
             // dismisses the sheet.
-            Activity.OnBackPressedDispatcher.AddCallback(new Base.DelegateOnBackPressedCallback(() =>
+            Activity.OnBackPressedDispatcher.AddCallback(this, new Base.DelegateOnBackPressedCallback(() =>
             {
                 this.ReturnResult(false);
             }));
