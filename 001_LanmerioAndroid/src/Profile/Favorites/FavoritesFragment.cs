@@ -75,7 +75,10 @@ internal class FavoritesFragment : BaseFragment<FavoritesViewModel>
         {
             // _sectionedAdapter is only assigned in OnViewCreated, so a change arriving before the
             // view exists would find it null.
-            UpdateTitles(ViewModel.CategoryTitleItemViewModel.ToList());
+            if (_sectionedAdapter != null)
+            {
+                UpdateTitles(ViewModel.CategoryTitleItemViewModel.ToList());
+            }
         }, this);
         ViewModel.NavigateToProductDetailsCommand.SafeSubscribe(NavigateTo<ProductDetailsFragment, ProductDetailsViewModel.Parameter>, this);
         ViewModel.OpenReviewsCommand.SafeSubscribe(p => {
@@ -142,6 +145,11 @@ internal class FavoritesFragment : BaseFragment<FavoritesViewModel>
             {
                 new GridSection { FirstPosition = 0, Title = "\u0417\u0430\u0433\u043e\u043b\u043e\u0432\u043e\u043a" },
             });
+
+        if (ViewModel.CategoryTitleItemViewModel.Any())
+        {
+            UpdateTitles(ViewModel.CategoryTitleItemViewModel.ToList());
+        }
 
         // ITEM_MARGIN is applied as a raw pixel offset, not converted from dp.
         _favoritesRecyclerView.AddItemDecoration(new SectionedGridDecoration { Offset = ITEM_MARGIN });
