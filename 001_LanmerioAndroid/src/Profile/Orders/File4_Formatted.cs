@@ -249,9 +249,8 @@ internal class OrdersFragment : BaseToolbarFragment<OrdersViewModel>
 	private void OnItemClick(CachingViewHolder vh, List<OrderItemViewModel> vm, int pos)
 	{
 		// Only single-order rows open details here; rows holding several orders are left to
-		// MultiOrdersItemViewHolder. An empty list would make First throw, so rows are expected to
-		// hold at least one order.
-		if (vm.Count <= 1)
+		// MultiOrdersItemViewHolder. Rows holding no order open nothing.
+		if (vm.Count == 1)
 		{
 			OrderItemViewModel vm2 = System.Linq.Enumerable.First(vm);
 			ViewModel!.NavigateToDetails(vm2);
