@@ -49,6 +49,7 @@ internal class OrderDetailsFragment(
     private OneTwoImages _oneTwoImages = new OneTwoImages();
     private View? _selfPickupPointView;
     private View? _readyToReceiveLayout;
+    private EBind.EBinding? _mapBinding;
 
     protected override bool HasNavigationButton() => true;
 
@@ -232,9 +233,11 @@ internal class OrderDetailsFragment(
             pickupPointImageView.FromUrl(ViewModel.ShopImage);
             mapBlockImageView.FromUrl(ViewModel.ShopImage);
 
-            // The click binding is created on every load that has an image and lives until the
-            // view is destroyed.
+            // The click binding is created on every load that has an image, replacing the one from
+            // the previous load, and the last one lives until the view is destroyed.
+            _mapBinding?.Dispose();
             var mapBinding = new EBind.EBinding();
+            _mapBinding = mapBinding;
             mapBinding.Add(mapBlockImageView, nameof(mapBlockImageView.Click), () => NavigateToMap(ViewModel.LanmerioDriveMapBlockTitle, ViewModel.ShopImage));
             mapBinding.AutoDisposeOnDestroy(ViewLifecycleOwner);
         }
