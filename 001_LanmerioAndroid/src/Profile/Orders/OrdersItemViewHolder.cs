@@ -123,17 +123,28 @@ namespace Lanmerio.Android.Profile.Orders
                     _getOrdersButton, nameof(_getOrdersButton.Click),
                     () => _ordersViewModel.OnGetOrderClick(_orderItemViewModels)
                 },
-                { _productsRecyclerView, nameof(_productsRecyclerView.Touch), NavigateToOrderDetails },
                 { _payButton, nameof(_payButton.Click), () => _ordersViewModel.PayCommand.Trigger(_orderItemViewModels) }
             }.AddTo(_reuseDisposable);
+            _productsRecyclerView.Touch += OnProductsTouch;
+            _reuseDisposable.Add(Disposable.Create(() => _productsRecyclerView.Touch -= OnProductsTouch));
+        }
+
+        private void OnProductsTouch(object sender, View.TouchEventArgs e)
+        {
+            e.Handled = false;
+            if (e.Event?.Action == MotionEventActions.Up
+                && _productsRecyclerView.ScrollState == RecyclerView.ScrollStateIdle)
+            {
+                NavigateToOrderDetails();
+            }
         }
 
         private void OnClickCallback(CachingViewHolder vh, OrderItemProductItemViewModel vm, int pos) =>
             NavigateToOrderDetails();
 
         /// <summary>
-        /// Tapping a product image or touching the image strip opens details of the first item in
-        /// the group.
+        /// Tapping a product image, or a touch on the image strip that ends without a scroll, opens
+        /// details of the first item in the group.
         /// </summary>
         private void NavigateToOrderDetails() =>
             _ordersViewModel.NavigateToDetails(_orderItemViewModels.First());
