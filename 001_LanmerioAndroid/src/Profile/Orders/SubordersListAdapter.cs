@@ -35,13 +35,12 @@ namespace Lanmerio.Android.Profile.Orders
 
         public override View GetView(int position, View convertView, ViewGroup parent)
         {
-            var view = convertView;
+            var view = convertView ?? LayoutInflater.From(Context)?.Inflate(Resource.Layout.OrdersItem, parent, false);
 
-            // Views are filled and handlers attached only when a row is first inflated. A
-            // passed-in convertView is returned as it is.
-            if (view == null)
+            // Views are filled on every call; handlers are attached only when a row is first
+            // inflated.
+            if (view != null)
             {
-                view = LayoutInflater.From(Context)?.Inflate(Resource.Layout.OrdersItem, parent, false);
                 var headerLayout = view.RequireView<OrdersItemHeaderLayout>(Resource.Id.headerLayout);
                 var decriptionTextView = view.FindViewById<TextView>(Resource.Id.deliveryDateTextView);
                 var priceTextView = view.FindViewById<TextView>(Resource.Id.priceTextView);
@@ -49,9 +48,10 @@ namespace Lanmerio.Android.Profile.Orders
                 var detailsTextView = view.FindViewById<TextView>(Resource.Id.detailsTextView);
                 var productsRecyclerView = view.FindViewById<RecyclerView>(Resource.Id.productImagesRecyclerView);
 
-                // Each handler below captures this item, so a row navigates to the suborder it was
-                // created for.
+                // The row handlers read the current position from the row tag, so a row navigates
+                // to the suborder it currently shows.
                 var item = _orderItemViewModels[position];
+                view.Tag = new Java.Lang.Integer(position);
                 decriptionTextView.Text = item.CountOfProductsText;
                 priceTextView.Text = item.PriceText;
                 detailsTextView.Text = item.DetailLabel;
@@ -74,16 +74,24 @@ namespace Lanmerio.Android.Profile.Orders
                 };
                 productsRecyclerView.SetAdapter(ordersAdapter);
 
-                // A row tap, a product tap and any touch on the image strip all open details of
+                // A row tap, a product tap and a tap on the image strip all open details of
                 // the same suborder.
-                view.Click += (o, e) =>
+                if (convertView == null)
                 {
-                    _ordersViewModel.NavigateToDetails(item);
-                };
-                productsRecyclerView.Touch += (o, e) =>
-                {
-                    _ordersViewModel.NavigateToDetails(item);
-                };
+                    view.Click += (o, e) =>
+                    {
+                        _ordersViewModel.NavigateToDetails(_orderItemViewModels[((Java.Lang.Integer)view.Tag).IntValue()]);
+                    };
+                    productsRecyclerView.Touch += (o, e) =>
+                    {
+                        e.Handled = false;
+                        if (e.Event?.ActionMasked == MotionEventActions.Up
+                            && productsRecyclerView.ScrollState == RecyclerView.ScrollStateIdle)
+                        {
+                            _ordersViewModel.NavigateToDetails(_orderItemViewModels[((Java.Lang.Integer)view.Tag).IntValue()]);
+                        }
+                    };
+                }
             }
 
             return view;

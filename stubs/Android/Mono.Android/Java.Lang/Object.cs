@@ -79,6 +79,8 @@ namespace Java.Lang
         public Integer(int value) : base(value)
         {
         }
+
+        public int IntValue() => Value;
     }
 
     public sealed class Long : Boxed<long>
