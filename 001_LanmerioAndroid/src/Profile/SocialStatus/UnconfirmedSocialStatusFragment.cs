@@ -49,7 +49,7 @@ class UnconfirmedSocialStatusFragment : BaseBottomSheetDialogFragment<Unconfirme
         webView.Settings.DefaultTextEncodingName = "utf-8";
         // The charset is set both in the MIME type and in the encoding argument so that non-ASCII
         // text is decoded as UTF-8.
-        webView.LoadData(ViewModel.Content, "text/html; charset=utf-8", "utf-8");
+        webView.LoadDataWithBaseURL(null, ViewModel.Content, "text/html; charset=utf-8", "utf-8", null);
         
         var viewBinding = new EBinding();
         // The close control and the main button share one handler; both end in OnCloseCommand.
