@@ -141,8 +141,8 @@ namespace Lanmerio.Android.Profile.Stores
 
             ebind.Add(() => visibilitySwitch.SwitchState(ViewModel.State));
             ebind.Add(popupServices, nameof(Button.Click), ViewModel.OpenPopupServices);
-            ebind.Add(addressCell, nameof(Button.Click), ViewModel.MakeCall);
-            ebind.Add(scheduleCell, nameof(Button.Click), ViewModel.BuildRoute);
+            ebind.Add(addressCell, nameof(Button.Click), ViewModel.BuildRoute);
+            ebind.Add(scheduleCell, nameof(Button.Click), ViewModel.MakeCall);
             ebind.Add(_publicTransportCell, nameof(Button.Click), ViewModel.NavigateToPublicTransport);
             // These bindings are disposed with the view lifecycle, so they do not outlive the view
             // whose widgets they hold.
