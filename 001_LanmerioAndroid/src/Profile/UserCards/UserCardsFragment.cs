@@ -121,10 +121,10 @@ namespace Lanmerio.Android.Profile.UserCards
         /// </summary>
         private void OnBindItem(CachingViewHolder viewHolder, CardItemViewModel item, int position, System.Reactive.Disposables.CompositeDisposable disposable)
         {
-            // These fields keep only the last bound cell; the removal animation in AskDeleteCard
-            // uses them, not the tapped card's cell.
-            _deleteLayout = viewHolder.FindCachedView<FrameLayout>(Resource.Id.deleteLayout)!;
-            _cardCellView = viewHolder.FindCachedView<ConstraintLayout>(Resource.Id.item_constraintlayout)!;
+            // The fields are set to the tapped card's cell on click; the removal animation in
+            // AskDeleteCard uses them.
+            var deleteLayout = viewHolder.FindCachedView<FrameLayout>(Resource.Id.deleteLayout)!;
+            var cardCellView = viewHolder.FindCachedView<ConstraintLayout>(Resource.Id.item_constraintlayout)!;
             var swipeLayout = viewHolder.FindCachedView<SwipeLayout>(Resource.Id.swipe_layout);
             var titleTextView = viewHolder.FindCachedView<TextView>(Resource.Id.item_title);
             var cardIconImageView = viewHolder.FindCachedView<ImageView>(Resource.Id.item_icon);
@@ -135,8 +135,10 @@ namespace Lanmerio.Android.Profile.UserCards
             titleTextView.Text = item.Pan;
             cardIconImageView.SetImageResource(UserCardsConverter.FromSchemeToResourceId(item.Scheme));
             new EBinding()
-                .Add(_deleteLayout, nameof(_deleteLayout.Click), () =>
+                .Add(deleteLayout, nameof(deleteLayout.Click), () =>
                 {
+                    _deleteLayout = deleteLayout;
+                    _cardCellView = cardCellView;
                     ViewModel.DeleteCardClick(item);
                     // The swipe closes straight away; the removal happens only after the dialog is
                     // confirmed.
