@@ -355,7 +355,10 @@ internal sealed class UserDataFragment : BaseToolbarFragment<UserDataViewModel>,
             // first comparison starts from zero and any inset would count as a keyboard opening.
             // RootWindowInsets needs API 23, which is why this block and the toggle method are
             // guarded by the version check.
-            _previousSystemWindowYInsetSum = View!.RootWindowInsets!.SystemWindowInsetTop + View.RootWindowInsets.SystemWindowInsetBottom;
+            // Before the view is attached the insets are not available yet; the baseline is then
+            // taken on the first layout pass instead.
+            var rootInsets = View!.RootWindowInsets;
+            _previousSystemWindowYInsetSum = rootInsets is null ? -1 : rootInsets.SystemWindowInsetTop + rootInsets.SystemWindowInsetBottom;
             View.ViewTreeObserver!.GlobalLayout += new DisposableDelegate<EventHandler>(
                     (object? sender, EventArgs args) => ToggleBottomNavViewVisibilityIfNeeded().SafeFireAndForget(),
                     h => View!.ViewTreeObserver!.GlobalLayout -= h)
@@ -445,6 +448,12 @@ internal sealed class UserDataFragment : BaseToolbarFragment<UserDataViewModel>,
         // Top plus bottom system window insets grow when the soft keyboard opens; e.g. 24 + 48 =
         // 72 with no keyboard and 24 + 900 = 924 with it, which is read as the keyboard appearing.
         var currentSystemWindowYInsetSum = View!.RootWindowInsets!.SystemWindowInsetTop + View.RootWindowInsets.SystemWindowInsetBottom;
+
+        if (_previousSystemWindowYInsetSum < 0)
+        {
+            _previousSystemWindowYInsetSum = currentSystemWindowYInsetSum;
+            return;
+        }
 
         var isBottomNavVisible = _bottomNavigationView.Visibility == ViewStates.Visible;
 
