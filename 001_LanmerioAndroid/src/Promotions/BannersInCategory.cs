@@ -20,6 +20,7 @@ namespace Lanmerio.Android.Promotions;
 public class BannersInCategory : FrameLayout
 {
     private Action<SalesAndNewsItemViewModel> _bannerClick;
+    private EBind.EBinding? _linkBinding;
     
     private SliderView _sliderView;
     private TextView _salesAndNewsTitle;
@@ -120,14 +121,15 @@ public class BannersInCategory : FrameLayout
             _salesAndNewsLinkTextView.Visibility = ViewStates.Visible;
         }
 
-        // A new click binding is added on every sync and lives until the owner is destroyed, so
-        // repeated syncs add more handlers.
-        new EBind.EBinding
+        // The previous click binding is released on every sync, so only the latest one handles
+        // clicks; the current one lives until the owner is destroyed.
+        _linkBinding?.Dispose();
+        _linkBinding = new EBind.EBinding
             {
                 { _salesAndNewsLinkTextView, nameof(_salesAndNewsLinkTextView.Click),
                     () => { _bannerClick(newBanners[0]); } }
-            }
-            .AutoDisposeOnDestroy(lifecycleOwner);
+            };
+        _linkBinding.AutoDisposeOnDestroy(lifecycleOwner);
 
         var pager = _sliderView.ViewPager;
         var adapter = (EndlessRecyclerAdapter<SalesAndNewsItemViewModel>)_sliderView.ViewPager.Adapter;
