@@ -131,9 +131,9 @@ namespace Lanmerio.Android.Promotions
             _webView.SetInitialScale(300);
             _webView.Settings.UseWideViewPort = false;
             _webView.Settings.DefaultTextEncodingName = "utf-8";
-            // LoadData needs the charset both in the MIME type and as the encoding argument, or
+            // The markup is loaded as-is with the charset given as the encoding argument, or
             // non-ASCII text can be garbled.
-            _webView.LoadData(ViewModel.DescriptionHtml, "text/html; charset=utf-8", "utf-8");
+            _webView.LoadDataWithBaseURL(null, ViewModel.DescriptionHtml, "text/html", "utf-8", null);
         }
 
         private void SetupAsWebView()
