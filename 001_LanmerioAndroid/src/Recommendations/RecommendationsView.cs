@@ -172,7 +172,7 @@ namespace Lanmerio.Android.Recommendations
             var recyclerView = viewHolder.FindCachedView<RecyclerView>(Resource.Id.rowRecyclerView);
 
             // A recycled holder already carries an adapter from an earlier bind, so only the data
-            // source and click callback are replaced below.
+            // source, bind delegate and click callback are replaced below.
             var adapter = recyclerView.GetAdapter() as ObservableRecyclerAdapter<ProductItemViewModel, ProductItemViewHolder>;
 
             if (adapter == null)
@@ -183,8 +183,8 @@ namespace Lanmerio.Android.Recommendations
                     BindViewHolderDelegate = (holder, model, positions, disposabless) =>
                     {
                         // The captured itemViewModel belongs to the first bind of this holder;
-                        // BindProduct reads Preview.Count and ShowAllButton from it, so after
-                        // recycling those come from the earlier section.
+                        // the delegate is reassigned on every bind below so BindProduct reads
+                        // Preview.Count and ShowAllButton from the current section.
                         BindProduct(holder, _screenViewModel, model, positions, disposabless, itemViewModel);
                     }
                 };
@@ -201,6 +201,11 @@ namespace Lanmerio.Android.Recommendations
 
                 recyclerView.AddItemDecoration(recyclerViewDivider);
             }
+
+            adapter.BindViewHolderDelegate = (holder, model, positions, disposabless) =>
+            {
+                BindProduct(holder, _screenViewModel, model, positions, disposabless, itemViewModel);
+            };
 
             // With "show all" on, the last preview item is appended a second time as a placeholder
             // for the extra tile. For example, 5 previews give 6 entries, and position 5 renders
