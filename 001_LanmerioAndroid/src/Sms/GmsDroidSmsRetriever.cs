@@ -48,6 +48,6 @@ public class GmsDroidSmsRetriever : IAndroidSmsRetriever
     public void RetrieveSms(string sms)
     {
         // Listeners run in order on the caller's thread.
-        _listeners.ForEach(l => l.OnSmsRecieved(sms));
+        new List<ISmsRetrieverListener>(_listeners).ForEach(l => l.OnSmsRecieved(sms));
     }
 }
