@@ -46,9 +46,9 @@ internal class StreamFragment : BaseFragment<StreamViewModel>
         var contactSupport = contentError.RequireView<Button>(Resource.Id.contact_support);
 
         var viewSwitch = new VisibilitySwitch.VisibilitySwitch<StreamViewModel.VisualState>(ViewModel.State)
-            .Add(StreamViewModel.VisualState.Loading, viewContent)
-            .Add(StreamViewModel.VisualState.Error, contentLoader)
-            .Add(StreamViewModel.VisualState.ErrorLoaded, contentError);
+            .Add(StreamViewModel.VisualState.Loading, contentLoader)
+            .Add(StreamViewModel.VisualState.Error, contentError)
+            .Add(StreamViewModel.VisualState.Default, viewContent);
 
         _webView.Settings.JavaScriptEnabled = true;
         _webView.AddJavascriptInterface(new WebAppInterface(Context!, ViewModel), "shopstory");
