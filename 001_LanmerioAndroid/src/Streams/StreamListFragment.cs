@@ -41,7 +41,8 @@ namespace Lanmerio.Android.Streams
             {
                 // Builds a fresh adapter on every collection change, because the adapter copies
                 // the items when it is constructed and never sees later changes.
-                SetupStreamList();
+                if (View != null)
+                    SetupStreamList();
             }, this);
         }
 
@@ -67,6 +68,7 @@ namespace Lanmerio.Android.Streams
             swipeRefreshLayout.SetColorSchemeResources(Resource.Color.BrandColor);
             swipeRefreshLayout.SetOnRefreshListener(this);
             _bannersList = view.FindViewById<ListView>(Resource.Id.banners_list);
+            SetupStreamList();
             (Activity as AppCompatActivity)?.SetSupportActionBar(toolbar);
 
             ToolbarTitle = ViewModel.Title;
