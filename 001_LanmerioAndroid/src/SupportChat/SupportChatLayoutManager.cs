@@ -187,12 +187,12 @@ namespace Lanmerio.Android.SupportChat
 					{
 						// Cached views keep their old bounds; only views that were newly obtained
 						// get positioned here.
-						AttachView(viewInfo.View, 0);
+						AttachView(viewInfo.View, i);
 						_viewCache.Remove(viewInfo.Pos);
 					}
 					else
 					{
-						AddView(viewInfo.View, 0);
+						AddView(viewInfo.View, i);
 						LayoutDecorated(viewInfo.View, left, prevViewRect.Top - viewInfo.Height, left + viewInfo.Width, prevViewRect.Top);
 					}
 
@@ -347,13 +347,13 @@ namespace Lanmerio.Android.SupportChat
 		(int width, int height) MakeMeasureSpecForView(View view, bool enforceWidth)
 		{
 			// The width is capped at the inner width; wrap-content views get AtMost unless full
-			// width is forced, and the height is AtMost with size 0.
+			// width is forced, and the height is Unspecified.
 			var measuredContentWidth = View.MeasureSpec.MakeMeasureSpec(
 				Width - PaddingRight - PaddingLeft,
 				!enforceWidth && view.LayoutParameters!.Width == ViewGroup.LayoutParams.WrapContent ? MeasureSpecMode.AtMost : MeasureSpecMode.Exactly);
 			var measuredContentHeight = View.MeasureSpec.MakeMeasureSpec(
 				0,
-				MeasureSpecMode.AtMost);
+				MeasureSpecMode.Unspecified);
 			return (measuredContentWidth, measuredContentHeight);
 		}
 
