@@ -151,6 +151,9 @@ public sealed class MessageView : ConstraintLayout, IChatContentView, IRequestLi
         else
         {
             MessageContainerLayoutParams.MatchConstraintMaxWidth = LayoutParams.WrapContent;
+            Bumptech.Glide.Glide.With(MessageImageView).Clear(MessageImageView);
+            MessageImageLoadingText.Text = "";
+            MessageImageLoadingText.Visibility = ViewStates.Gone;
         }
     }
 

@@ -30,6 +30,8 @@ namespace Bumptech.Glide
 
         public static RequestManager With(Context context) => new RequestManager(Get(context));
 
+        public static RequestManager With(View view) => With(view.Context);
+
         public void OnTrimMemory(Android.Content.TrimMemory level)
         {
         }
