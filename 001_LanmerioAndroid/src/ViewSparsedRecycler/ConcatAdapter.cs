@@ -36,6 +36,7 @@ public class ConcatAdapter : RecyclerView.Adapter
 
     private List<RecyclerView.Adapter> _adapters = new();
     private Dictionary<RecyclerView.Adapter, EventAdapterDataObserver> _subscriptions = new();
+    private Dictionary<RecyclerView.ViewHolder, RecyclerView.Adapter> _boundAdapters = new();
 
     #endregion
 
@@ -129,6 +130,7 @@ public class ConcatAdapter : RecyclerView.Adapter
     public override void OnBindViewHolder(RecyclerView.ViewHolder holder, int position)
     {
         (int adapterPosition, int localPosition) = ResolveAdapterPosition(position);
+        _boundAdapters[holder] = _adapters[adapterPosition];
         _adapters[adapterPosition].OnBindViewHolder(holder, localPosition);
     }
 
@@ -138,6 +140,7 @@ public class ConcatAdapter : RecyclerView.Adapter
         IList<Java.Lang.Object> payloads)
     {
         (int adapterPosition, int localPosition) = ResolveAdapterPosition(position);
+        _boundAdapters[holder] = _adapters[adapterPosition];
         _adapters[adapterPosition].OnBindViewHolder(holder, localPosition, payloads);
     }
 
@@ -176,7 +179,10 @@ public class ConcatAdapter : RecyclerView.Adapter
         => GetAdapterForHolder(holder).OnViewDetachedFromWindow(holder);
 
     public override void OnViewRecycled(Java.Lang.Object holder)
-        => GetAdapterForHolder(holder).OnViewRecycled(holder);
+    {
+        GetAdapterForHolder(holder).OnViewRecycled(holder);
+        _boundAdapters.Remove(holder.JavaCast<RecyclerView.ViewHolder>());
+    }
 
     public override void RegisterAdapterDataObserver(RecyclerView.AdapterDataObserver observer)
     {
@@ -228,9 +234,10 @@ public class ConcatAdapter : RecyclerView.Adapter
         var holder = javaHolder.JavaCast<RecyclerView.ViewHolder>();
         int adapterIndex = -1;
         // With common views the type carries no source index, so the source comes from the
-        // holder's list position instead.
+        // source that last bound the holder, or else from its list position.
         if (UsesCommonViews)
         {
+            if (_boundAdapters.TryGetValue(holder, out var bound)) return bound;
             adapterIndex = ResolveAdapterPosition(holder.AdapterPosition).adapter;
         }
         else
