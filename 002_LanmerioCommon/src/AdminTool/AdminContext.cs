@@ -8,6 +8,7 @@ using Lanmerio.Common.Extensions;
 using Lanmerio.Common.PersonalCabinet;
 using CSharpFunctionalExtensions;
 using Microsoft.Maui.Storage;
+using Microsoft.Maui.ApplicationModel;
 
 namespace Lanmerio.Common.AdminTool;
 
@@ -408,12 +409,15 @@ public class AdminContext : IAdminContext, INotifyPropertyChanged
         
         if (result.IsSuccess)
         {
-            // After ConfigureAwait(false) this may run off the calling thread. The lock keeps two
-            // loads from replacing the range at once.
-            lock (_promotions)
+            // The collection is bound to the UI, so it is replaced on the main thread. The lock keeps
+            // two loads from replacing the range at once.
+            await MainThread.InvokeOnMainThreadAsync(() =>
             {
-                _promotions.ReplaceRange(result.Value);
-            }
+                lock (_promotions)
+                {
+                    _promotions.ReplaceRange(result.Value);
+                }
+            });
         }
         
         return result;
