@@ -389,9 +389,9 @@ namespace Lanmerio.Common.AdminTool.Onboardings
 
         private void OpenDetails(OnboardingItemViewModel itemViewModel)
         {
-            // The event is sent before the null check, and it reads Title and ButtonText straight
-            // from itemViewModel.
-            AppMetrica.TrackEvent("onboardingButton", ("onboardingName", itemViewModel.Title ?? ""), ("buttonName", itemViewModel.ButtonText ?? ""));
+            // The event is sent before the null check, and it reads Title and ButtonText from
+            // itemViewModel, falling back to empty text when there is none.
+            AppMetrica.TrackEvent("onboardingButton", ("onboardingName", itemViewModel?.Title ?? ""), ("buttonName", itemViewModel?.ButtonText ?? ""));
             
             // If there is no model, the button simply advances to the next slide.
             var model = itemViewModel?.Model;
