@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Lanmerio.Common.Deeplinks;
 using Lanmerio.Common.Helpers;
 
@@ -109,7 +110,7 @@ namespace Lanmerio.Common.AdminTool
                     CategoryLink == other.CategoryLink &&
                 Description == other.Description &&
                 Url == other.Url &&
-                Positions == other.Positions &&
+                (Positions == other.Positions || (Positions != null && other.Positions != null && Positions.SequenceEqual(other.Positions))) &&
                 PromotionKind == other.PromotionKind &&
                 Deeplink == other.Deeplink &&
                 DeeplinkId == other.DeeplinkId &&
