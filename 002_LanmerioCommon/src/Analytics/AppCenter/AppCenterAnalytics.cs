@@ -12,7 +12,7 @@ namespace Lanmerio.Common.Analytics.AppCenter
 	{
 		public AppCenterAnalytics(IUserContext userContext) : base(userContext)
 		{
-
+			Initialize();
 		}
 
 		public override void TrackScreen(string screenName)
