@@ -8,5 +8,5 @@ internal interface IDigeneticaApi
     /// The body is already serialized JSON; the caller passes the content type with charset.
     /// </summary>
     [Post("/api/event_log")]
-    Task TrackEvent([Body(BodySerializationMethod.Serialized)] string json, [Header("Content-Type")] string contentType = "application/json");
+    Task TrackEvent([Body(BodySerializationMethod.Default)] string json, [Header("Content-Type")] string contentType = "application/json");
 }
