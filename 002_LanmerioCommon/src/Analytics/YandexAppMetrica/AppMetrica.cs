@@ -36,8 +36,8 @@ public class AppMetrica : IApplicationStateObserver
       /// </summary>
       private int _eventsCount;
       /// <summary>
-      /// Empty means no batch is open; the next row writes the header first, so the header reflects
-      /// only the first row's id kind.
+      /// Empty means no batch is open; the next row writes the header first, and a row of the other
+      /// id kind hands off the open batch before starting a new one.
       /// </summary>
       private string _csvString = string.Empty;
       private string _metricaDeviceID = string.Empty;
@@ -579,10 +579,13 @@ public class AppMetrica : IApplicationStateObserver
                   // CSV quoting: inner quotes are doubled and the whole field wrapped, e.g.
                   // {"a":"b"} becomes "{""a"":""b""}".
                   var escapedEventJson = $"\"{eventJson.Replace("\"", "\"\"")}\"";
+                  var header = sendWithMetricaDeviceID
+                              ? "application_id,appmetrica_device_id,event_name,event_timestamp,event_json"
+                              : "application_id,profile_id,event_name,event_timestamp,event_json";
+                  if (!string.IsNullOrEmpty(_csvString) && !_csvString.StartsWith(header))
+                        SendIfLimitIsReached(_csvString, _eventsCount, 1);
                   if (string.IsNullOrEmpty(_csvString))
-                        _csvString = sendWithMetricaDeviceID
-                                    ? "application_id,appmetrica_device_id,event_name,event_timestamp,event_json"
-                                    : "application_id,profile_id,event_name,event_timestamp,event_json";
+                        _csvString = header;
                   var newLine = $"\n{applicationID},{deviceID},{eventName},{timeStamp},{escapedEventJson}";
                   _csvString += newLine;
                   _eventsCount += 1;
