@@ -103,8 +103,8 @@ public class MetricaCsvRepository
         
         foreach (var csv in _csvList.Where(static csv => !csv.IsSent))
         {
-            // A false result means the daily limit is reached; the batch stays in the list for a
-            // later call.
+            // A false result means the daily limit is reached or the upload failed; the batch stays
+            // in the list for a later call.
             if (await SendCsv(csv.CsvData))
             {
                 csv.IsSent = true;
@@ -143,8 +143,8 @@ public class MetricaCsvRepository
             return false;
         }
 
-        // SendCsv returns true even when this call fails, so a failed batch is marked sent and
-        // removed; only successes count toward the limit.
+        // SendCsv returns false when this call fails, so a failed batch stays unsent for a later
+        // call; only successes count toward the limit.
         Result<string, DomainError> result = await _metricaService.TrackEvent(POST_API_KEY, csvData);
 
         if (result.IsSuccess)
@@ -153,6 +153,6 @@ public class MetricaCsvRepository
             await _cache.Save(METRICA_REQ_TIME_CACHE_KEY, limitData);
         }
         
-        return true;
+        return result.IsSuccess;
     }
 }
