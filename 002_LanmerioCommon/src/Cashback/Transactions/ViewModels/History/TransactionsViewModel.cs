@@ -135,6 +135,8 @@ namespace Lanmerio.Common.Cashback.Transactions.ViewModels.History
         {
             await base.Start();
 
+            InitFilters();
+
             await LoadTransactionsAsync();
         }
         #endregion
