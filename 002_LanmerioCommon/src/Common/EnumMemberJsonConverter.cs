@@ -1,5 +1,6 @@
 using Lanmerio.Common.Extensions;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Converters;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Runtime.Serialization;
@@ -14,9 +15,9 @@ namespace Lanmerio.Common.Common
 	{
 		public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
 		{
-			// Writing goes through JToken.FromObject with a fresh default serializer, so the
-			// settings of the calling serializer do not apply.
-			var obj = JToken.FromObject(value);
+			// Writing goes through JToken.FromObject with a fresh serializer that writes enum values
+			// by their member names, so the settings of the calling serializer do not apply.
+			var obj = JToken.FromObject(value, JsonSerializer.Create(new JsonSerializerSettings { Converters = { new StringEnumConverter() } }));
 			obj.WriteTo(writer);
 		}
 
