@@ -691,14 +691,17 @@ namespace Lanmerio.Common.DynamicFeedback
             foreach (var fieldViewModel in FieldViewModels) fieldViewModel.RemoveError();
             // An empty field list always passes validation.
             if (FieldViewModels.Count == 0) return true;
-            // && binds tighter than ||. This reads as: a required (Binding) non-Header,
-            // non-SendButton, non-File field is empty; or a Date holds 1 to 5 characters; or a
+            // && binds tighter than ||. This reads as: a required (Binding) displayed non-Header,
+            // non-SendButton, non-File field is empty; or a required displayed File field has no
+            // media attached; or a Date holds 1 to 5 characters; or a
             // DateTime holds 1 to 9 characters; or an email or phone mask fails its check. An
-            // empty Date or DateTime passes unless it is Binding.
+            // empty Date or DateTime passes unless it is Binding and displayed.
             var anyNeedRequiredField = FieldViewModels.Any(x => x.FieldType != FieldType.Header &&
                                                                 x.FieldType != FieldType.SendButton &&
                                                                 x.FieldType != FieldType.File &&
+                                                                x.Display &&
                                                                 x.Binding && string.IsNullOrEmpty(x.Text)
+                                                                || x.FieldType == FieldType.File && x.Binding && x.Display && MediaFiles.Count == 0
                                                                 || x.FieldType == FieldType.Date && (x.Text.Length > 0 &&
                                                                     x.Text.Length < 6)
                                                                 || x.FieldType == FieldType.DateTime && (x.Text.Length > 0 &&
@@ -872,7 +875,7 @@ namespace Lanmerio.Common.DynamicFeedback
                 {
                     // The city list and _cities are filled only for the city field. _cities is
                     // what GetItemList uses to narrow shops by the chosen city.
-                    case CitiesEnglishName when citiesResult.Value.Cities is not null:
+                    case CitiesEnglishName when citiesResult.IsSuccess && citiesResult.Value.Cities is not null:
                         _cities.Clear();
                         _cities.AddRange(citiesResult.Value.Cities);
                         fieldItemViewModel.ListPickerItemViewModels = citiesResult.Value.Cities.Select(city =>
@@ -880,7 +883,7 @@ namespace Lanmerio.Common.DynamicFeedback
                         break;
                     // The shop field first lists the shops of all cities. _shops keeps this flat
                     // list for mapping a label back to its SiteCrmId on send.
-                    case ShopsEnglishName when citiesResult.Value.Cities is not null:
+                    case ShopsEnglishName when citiesResult.IsSuccess && citiesResult.Value.Cities is not null:
                         List<ListPickerItemViewModel> listFromCity = new List<ListPickerItemViewModel>();
                         _shops.Clear();
                         citiesResult.Value.Cities.ForEach(city =>
