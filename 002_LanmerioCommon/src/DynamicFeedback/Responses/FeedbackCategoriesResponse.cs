@@ -123,8 +123,8 @@ namespace Lanmerio.Common.DynamicFeedback.Responses
     }
 
     /// <summary>
-    /// CanConvert returns true for every type, so once registered in Settings it is offered every
-    /// value in the document.
+    /// CanConvert returns true only for string, so once registered in Settings it is offered every
+    /// string value in the document.
     /// </summary>
     internal class NameFosConverter : JsonConverter
     {
@@ -132,7 +132,7 @@ namespace Lanmerio.Common.DynamicFeedback.Responses
 
         public override bool CanConvert(Type t)
         {
-            return true;
+            return t == typeof(string);
         }
 
         public override object ReadJson(JsonReader reader, Type t, object existingValue, JsonSerializer serializer)
@@ -143,7 +143,7 @@ namespace Lanmerio.Common.DynamicFeedback.Responses
                 return null;
             }
             
-            return serializer.Deserialize<string>(reader);
+            return reader.Value?.ToString();
         }
 
         /// <summary>
@@ -164,7 +164,7 @@ namespace Lanmerio.Common.DynamicFeedback.Responses
 
         public override bool CanConvert(Type objectType)
         {
-            return true;
+            return objectType == typeof(string);
         }
 
         public override object ReadJson(JsonReader reader, Type t, object existingValue, JsonSerializer serializer)
@@ -174,7 +174,7 @@ namespace Lanmerio.Common.DynamicFeedback.Responses
                 return null;
             }
             
-            return serializer.Deserialize<string>(reader);
+            return reader.Value?.ToString();
         }
 
         public override void WriteJson(JsonWriter writer, object untypedValue, JsonSerializer serializer)
