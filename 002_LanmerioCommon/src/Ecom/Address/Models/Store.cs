@@ -99,10 +99,10 @@ namespace Lanmerio.Common.Ecom.Address.Models
         public bool HasExpressDelivery { get; private set; }
 
         /// <summary>
-        /// Private and set only in the constructor; Copy does not transfer it, so a copied store
-        /// keeps its own value.
+        /// Private; set in the constructor and transferred by Copy together with the express
+        /// bounds.
         /// </summary>
-        private bool HasExpressDeliveryStartAndEnd { get; }
+        private bool HasExpressDeliveryStartAndEnd { get; set; }
 
         /// <summary>
         /// True only when the store offers express delivery and both express bounds were parsed;
@@ -178,8 +178,8 @@ namespace Lanmerio.Common.Ecom.Address.Models
 
         /// <summary>
         /// Overwrites this instance in place so existing references see the new store.
-        /// HasStorePickupPoint and HasExpressDeliveryStartAndEnd are not copied, so the target
-        /// keeps its own values for them.
+        /// HasStorePickupPoint and HasExpressDeliveryStartAndEnd are copied as well, so the target
+        /// takes the source's values for them.
         /// </summary>
         public void Copy(Store from)
         {
@@ -213,6 +213,8 @@ namespace Lanmerio.Common.Ecom.Address.Models
             DistanceFromUserLocation = from.DistanceFromUserLocation;
             DeliveryStandardWeight = from.DeliveryStandardWeight;
             HasDeliveryToDoor = from.HasDeliveryToDoor;
+            HasStorePickupPoint = from.HasStorePickupPoint;
+            HasExpressDeliveryStartAndEnd = from.HasExpressDeliveryStartAndEnd;
         }
 
         /// <summary>
