@@ -56,6 +56,12 @@ public class AddressContext : IAddressContext
         }
 
         var stores = storesResult.Value;
+        // The method chosen in an earlier setup, so it can be carried over to the new models.
+        var previousMethod = SelectedReceivingMethod == null ? ReceivingMethod.Pickup
+            : ReferenceEquals(SelectedReceivingMethod, ExpressDeliveryData) ? ReceivingMethod.ExpressDelivery
+            : ReferenceEquals(SelectedReceivingMethod, DeliveryData) ? ReceivingMethod.Delivery
+            : ReferenceEquals(SelectedReceivingMethod, CarPickupData) ? ReceivingMethod.CarPickup
+            : ReceivingMethod.Pickup;
         // The active store's city and the store itself seed all four models as the initial
         // selection.
         var selectedStore = _ecomContext.ActiveStore;
@@ -91,6 +97,7 @@ public class AddressContext : IAddressContext
 
         // Called only after all four models exist, since RegionDefault may fall back to
         // PickupData.
+        SetReceivingMethod(previousMethod);
         SetReceivingMethod(preselectedReceivingMethod);
 
         return Result.Success<Unit, DomainError>(Unit.Default);
