@@ -182,7 +182,7 @@ namespace Lanmerio.Common.Ecom.Cart.Managers
 
         private string OnInput(ProductOffer productOffer, string newQtyString)
         {
-            var newQty = string.IsNullOrEmpty(newQtyString) ? 0 : Convert.ToDouble(newQtyString, CultureInfo.InvariantCulture);
+            var newQty = string.IsNullOrEmpty(newQtyString) || newQtyString == Dot.ToString() ? 0 : Convert.ToDouble(newQtyString, CultureInfo.InvariantCulture);
             if (newQty > productOffer.LastKnownStock)
             {
                 newQty = productOffer.LastKnownStock;
@@ -233,7 +233,7 @@ namespace Lanmerio.Common.Ecom.Cart.Managers
             // A comma is turned into a dot before filtering, so both decimal separators survive in
             // weight mode.
             input = input.Replace(Comma, Dot);
-            input = new Regex(!exceptSeparatorChar ? "[^0-9]" : "[^0-9.'\\']", RegexOptions.None, TimeSpan.FromSeconds(60.0)).Replace(input, string.Empty);
+            input = new Regex(!exceptSeparatorChar ? "[^0-9]" : "[^0-9.]", RegexOptions.None, TimeSpan.FromSeconds(60.0)).Replace(input, string.Empty);
             input = input.Replace(Space.ToString(), string.Empty);
 
             // Everything from the second dot on is cut, so "0.8.8" becomes "0.8".
