@@ -3235,7 +3235,7 @@ public sealed class CheckoutViewModel : ScreenViewModel, IYandexMetricaScreenVie
             }
             else
             {
-                _promocodeState.SetState(bonusesResult.Error is CheckoutNoComarchError);
+                _promocodeState.SetState(bonusesResult.IsFailure && bonusesResult.Error is CheckoutNoComarchError);
                 _pointsPaymentState.SetState(false);
             }
         }
