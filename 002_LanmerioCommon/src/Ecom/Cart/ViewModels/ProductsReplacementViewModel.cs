@@ -126,8 +126,7 @@ public class ProductsReplacementViewModel : ScreenViewModel
     }
 
     /// <summary>
-    /// Appends to Items without clearing, so each call adds another copy of every replacement
-    /// entry.
+    /// Appends to Items without clearing; Retry clears them first, so entries do not repeat.
     /// </summary>
     private void Load()
     {
@@ -173,10 +172,11 @@ public class ProductsReplacementViewModel : ScreenViewModel
     }
 
     /// <summary>
-    /// Calls Load again; earlier items are kept, so entries repeat.
+    /// Clears the current items and calls Load again.
     /// </summary>
     public void Retry()
     {
+        Items.Clear();
         Load();
     }
 
