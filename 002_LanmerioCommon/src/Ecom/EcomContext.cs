@@ -257,9 +257,11 @@ namespace Lanmerio.Common.Ecom
 
         public void UpdateDeliveryAddressWithNotify(DeliveryAddress address)
         {
-            // Raising DeliveryAddress again sends the current address through the upload observer,
+            // Storing and raising DeliveryAddress sends the passed address through the upload observer,
             // unless it is the address just taken from the server.
+            _deliveryAddress = PreferencesEx.Set(nameof(DeliveryAddress), address, ECOM_CONTEXT_PREFERENCES);
             AppAnalytics.MindboxSdk.EditCustomerShop(_userContext).SafeFireAndForget();
+            OnPropertyChanged(nameof(ReceivingMethodNotSelected));
             OnPropertyChanged(nameof(DeliveryAddress));
         }
         
