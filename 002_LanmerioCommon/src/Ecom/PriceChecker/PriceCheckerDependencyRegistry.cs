@@ -18,7 +18,7 @@ internal static class PriceCheckerDependencyRegistry
         registrator.RegisterDelegate(
             _ => RestService.For<IPriceCheckerApi>(
                 new EnvironmentHttpClient(
-                    new EcomBaseUrlProvider(),
+                    new PriceCheckerBaseUrlProvider(),
                     _.Resolve<IEnvironmentManager>(),
                     _.Resolve<CoreHttpMessageHandler>()),
                 _.Resolve<RefitSettings>()),
