@@ -248,7 +248,7 @@ public class PopupModificationsViewModel : ScreenViewModel, IModificationsViewMo
             // Above one basket step the line is decremented by the product's step and stays in the
             // cart; at or below it the whole line is removed, so the quantity never drops below
             // the step.
-            if (ItemsInCartCount > productOffer.BasketStep)
+            if (productOffer.Qty > productOffer.BasketStep)
             {
                 OnChangeQtySetVisible();
                 await _cart.DecrementItemQty(productOffer, _product.BasketStep);
