@@ -93,9 +93,8 @@ public static class ProductsConverter
             case ProductUnitType.Kilogram_1:
                 return $"{(stock == 10 ? "10+ " : $"{stock / 100d} ")}кг";
             case ProductUnitType.Gram_100:
-                // (stock * 100) / 100d equals stock, so 5 shows as "5 кг"; stock * 100 overflows
-                // int above about 21 million.
-                return $"{(stock == 1000 ? "10+ " : $"{(stock * 100) / 100d} ")}кг";
+                // Stock counts 100 g units, so 5 shows as half a kilogram.
+                return $"{(stock == 1000 ? "10+ " : $"{stock / 10d} ")}кг";
             default:
                 return $"{(stock == 999 ? "1000+ " : $"{stock} ")}шт";
         }
