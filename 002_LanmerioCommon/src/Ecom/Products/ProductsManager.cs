@@ -35,10 +35,10 @@ public class ProductsManager : IProductsManager
         if (productsResult.IsFailure)
             return Result.Failure<ProductResult, DomainError>(productsResult.Error);
 
-        // A response without Items returns default(Result), not Success or Failure, so callers
-        // must not assume either state.
+        // A response without Items is returned as Success with an empty list, so callers show an
+        // empty page.
         if (productsResult.Value.Items is null)
-            return default;
+            productsResult.Value.Items = new List<Product>();
 
         return Result.Success<ProductResult, DomainError>(productsResult.Value);
     }
