@@ -408,7 +408,7 @@ public sealed class CatalogProductsViewModel
         }
 
         State = VisualState.Default;
-        ProductFilterResult = previousFilterResult = filtersResult.Value;
+        previousFilterResult = filtersResult.Value;
         var parameter = new ProductFiltersViewModel.Parameter(previousFilterResult, _usages,
             Argument.Code);
 
