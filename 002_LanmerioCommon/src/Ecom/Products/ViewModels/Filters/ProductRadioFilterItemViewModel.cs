@@ -81,7 +81,9 @@ namespace Lanmerio.Common.Ecom.Products.ViewModels.Filters
         public override void Restore(KeyValuePair<string, object> selectedFilter)
         {
             var jArray = selectedFilter.Value as Newtonsoft.Json.Linq.JArray;
-            var selectedValues = jArray?.ToObject<string[]>();
+            var selectedValues = jArray != null
+                ? jArray.ToObject<string[]>()?.FirstOrDefault()
+                : selectedFilter.Value as string;
             SetSelectedFilter(Tuple.Create(selectedFilter.Key, (object) selectedValues));
         }
 
