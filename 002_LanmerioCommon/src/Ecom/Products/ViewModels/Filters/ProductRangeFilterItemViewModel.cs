@@ -160,15 +160,8 @@ public class ProductRangeFilterItemViewModel : BaseProductFilterItemViewModel
         // Only a two-element int array is accepted. Any other shape is ignored.
         if (selectedValues.Item2 is int[] { Length: 2 } values)
         {
-            if (_isMinChanged)
-            {
-                SelectedMin = values[0];
-            }
-
-            if (_isMaxChanged)
-            {
-                SelectedMax = values[1];
-            }
+            SelectedMin = values[0];
+            SelectedMax = values[1];
 
             // The texts show values clamped to the limits even when the stored values lie outside
             // them.
