@@ -810,6 +810,9 @@ public class ProductsViewModel : ScreenViewModel, IYandexMetricaScreenViewModel
                 }
             }
         }
+
+        if (products.IsFailure)
+            nextPageCount--;
     }
 
     private async Task<Result<ProductResult, DomainError>> Load(int offset)
