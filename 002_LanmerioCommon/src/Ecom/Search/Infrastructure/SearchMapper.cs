@@ -39,7 +39,7 @@ public static class SearchMapper
 
         foreach (var item in dto.Items)
         {
-            result.Add("blank", item.Map());
+            result.Add(result.Count == 0 ? "blank" : $"blank{result.Count}", item.Map());
         }
         
         return result;
