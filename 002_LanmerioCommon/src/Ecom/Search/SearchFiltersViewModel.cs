@@ -350,7 +350,7 @@ namespace Lanmerio.Common.Ecom.Search
         {
             // Counts above 1000 are shown as "1000+". The noun ending follows the count, for
             // example 1 takes no suffix, 3 takes "а" and 5 takes "ов", as chosen by DeclineNoun.
-            ApplyText = count < 1 ? "Товары не найдены" : $"Показать {(count > 1000 ? "1000+" : count)} товар{GrammarHelper.DeclineNoun(count, "", "а", "ов")}";
+            ApplyText = count < 1 ? "Товары не найдены" : $"Показать {(count > 1000 ? "1000+" : count.ToString())} товар{GrammarHelper.DeclineNoun(count, "", "а", "ов")}";
             // Apply is enabled only for a positive count.
             ApplyAvailable = count > 0;
         }
