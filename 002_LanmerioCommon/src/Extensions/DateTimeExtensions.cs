@@ -63,8 +63,8 @@ public static class DateTimeExtensions
 
     public static int ToTimestamp(this DateTime dateTime)
     {
-        // Uses the current UTC time, not the argument; the int cast overflows after 2038.
-        return (int)(DateTime.UtcNow.Subtract(new DateTime(1970, 1, 1))).TotalSeconds;
+        // Treats the argument as UTC without converting it; the int cast overflows after 2038.
+        return (int)(dateTime.Subtract(new DateTime(1970, 1, 1))).TotalSeconds;
     }
 
     public static string ToMonthAndYear(this DateTime dateTime)
