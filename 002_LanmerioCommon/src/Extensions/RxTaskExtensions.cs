@@ -33,6 +33,7 @@ namespace Lanmerio.Common.Extensions
             // so elements that arrive while a task runs collapse into one run with the latest
             // value.
             Func<Task>? nextTask = null;
+            var gate = new object();
             return source
                 .Where(
                     x =>
@@ -40,15 +41,12 @@ namespace Lanmerio.Common.Extensions
                         // Only an arrival that finds the slot empty passes the filter and queues a
                         // run; later arrivals just replace the closure, so at most one run is
                         // queued per empty slot.
-                        var isNextEmpty = nextTask == null;
-                        nextTask = () =>
+                        lock (gate)
                         {
-                            // Clearing the slot when the run starts, not when it ends, lets an
-                            // element arriving during the task queue exactly one follow-up run.
-                            nextTask = null;
-                            return onNextAsync(x);
-                        };
-                        return isNextEmpty;
+                            var isNextEmpty = nextTask == null;
+                            nextTask = () => onNextAsync(x);
+                            return isNextEmpty;
+                        }
                     })
                 .Select(
                     _ =>
@@ -57,7 +55,15 @@ namespace Lanmerio.Common.Extensions
                             {
                                 // The closure is read when Concat subscribes, so it runs the
                                 // latest element stored by then, not the element that queued it.
-                                return nextTask?.Invoke()!;
+                                // Clearing the slot when the run starts, not when it ends, lets an
+                                // element arriving during the task queue exactly one follow-up run.
+                                Func<Task>? run;
+                                lock (gate)
+                                {
+                                    run = nextTask;
+                                    nextTask = null;
+                                }
+                                return run?.Invoke()!;
                             },
                             scheduler))
                 .Concat();
@@ -109,7 +115,7 @@ namespace Lanmerio.Common.Extensions
                 .Select(
                     _ =>
                         Observable.FromAsync(
-                            nextTask!,
+                            () => nextTask?.Invoke()!,
                             scheduler))
                 .Concat();
         }
