@@ -82,7 +82,7 @@ public class InfoPagesRepository : IInfoPagesRepository
         // call.
         if (cacheResult.IsNotNullOrEmpty())
         {
-            return Result.Success<List<Models.InfoPage>, DomainError>(cacheResult.Select(InfoPageMapper.ToModel).ToList());
+            return Result.Success<List<Models.InfoPage>, DomainError>(cacheResult.Where(IsForCurrentAudience).Select(InfoPageMapper.ToModel).ToList());
         }
 
         var tokenResult = await _authorizer.UdidKey().ConfigureAwait(false);
@@ -97,7 +97,7 @@ public class InfoPagesRepository : IInfoPagesRepository
         // The cache is written before the audience filter runs, so the stored list is the full
         // server response.
         result = await result.Tap(async x => { await _cache.Save(INFO_CACHE_KEY, x).ConfigureAwait(false); })
-            .Tap(dtos => Task.FromResult(Result.Success<List<DTO.InfoResponseDto>, ServiceError>(dtos
+            .Bind(dtos => Task.FromResult(Result.Success<List<DTO.InfoResponseDto>, ServiceError>(dtos
                 .Where(dto =>
                 {
                     // The profile is read per item during filtering. With no profile, only pages
@@ -178,5 +178,13 @@ public class InfoPagesRepository : IInfoPagesRepository
             .Map(dto => dto
                 .Select(x => InfoPageMapper.ToModel(x))
                 .ToList(), err => err.ToNoTutorialsDataError());
+    }
+
+    private bool IsForCurrentAudience(DTO.InfoResponseDto dto)
+    {
+        var profile = _userContext.Profile;
+        return profile is null
+            ? dto.Audience is Common.AudienceType.Clients or Common.AudienceType.All
+            : profile.IsAudienceOf(dto.Audience);
     }
 }
