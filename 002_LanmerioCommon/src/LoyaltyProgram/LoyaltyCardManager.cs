@@ -191,11 +191,11 @@ public class LoyaltyCardManager : ILoyaltyCardManager, IApplicationStateObserver
 
         if (result.IsSuccess)
         {
-            // The number is taken from the card cached before the reissue, not from the cardNumber
-            // argument. CVC, QR and balances are cleared until the next fetch fills them.
+            // The number is taken from the cardNumber argument when given, otherwise from the card
+            // cached before the reissue. CVC, QR and balances are cleared until the next fetch fills them.
             _userContext.LoyaltyCard = new LoyaltyCardEntity
             {
-                CardNumber = _userContext.LoyaltyCard?.CardNumber,
+                CardNumber = string.IsNullOrWhiteSpace(cardNumber) ? _userContext.LoyaltyCard?.CardNumber : cardNumber,
                 CardStatus = LoyaltyCardStatus.Active,
                 Cvc = null,
                 EPointsAmount = 0,
