@@ -94,7 +94,7 @@ public class LoyaltyProgramRequestsProvider : ILoyaltyProgramRequestsProvider
         // is blank. Example: "Ivanova" becomes "I".
         dto.LastName = !string.IsNullOrWhiteSpace(_userContext.Profile?.LastName) 
             ? _userContext.Profile?.LastName.ToArray().FirstOrDefault().ToString() 
-            : _userContext.Profile?.FirstName.ToArray().FirstOrDefault().ToString();
+            : _userContext.Profile?.FirstName?.ToArray().FirstOrDefault().ToString();
 
         // Birth date goes out as ISO text, for example 1990-05-07 becomes "1990-05-07".
         dto.BirthDate = _userContext.Profile?.Birthday?.ToString("yyyy-MM-dd");
