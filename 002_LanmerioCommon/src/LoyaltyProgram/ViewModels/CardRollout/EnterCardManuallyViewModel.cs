@@ -72,11 +72,14 @@ public class EnterCardManuallyViewModel : ScreenViewModel
         // Any change cancels the auto-dismiss timer for good; it is never restarted.
         _disposable?.Dispose();
 
-        // Only a 13-character value is stored. Shorter input leaves the previous CardNumber in
-        // place instead of clearing it.
+        // Only a 13-character value is stored. Any other input clears CardNumber.
         if (!string.IsNullOrWhiteSpace(cardNumber) && cardNumber.Length == 13)
         {
             CardNumber = cardNumber;
+        }
+        else
+        {
+            CardNumber = string.Empty;
         }
     }
 
