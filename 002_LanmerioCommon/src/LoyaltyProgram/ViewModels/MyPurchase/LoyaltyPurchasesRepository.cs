@@ -51,7 +51,7 @@ public class LoyaltyPurchasesRepository(
             return Result.Failure<LoyaltyPurchases, DomainError>(historyFromApiOrCache.Error);
         }
 
-        var filteredHistory = historyFromApiOrCache.Value.Select(ConvertToFeedItem).FilterStamps(includeStamps);
+        var filteredHistory = GetFilteredHistoryFromCache(operationTypes, cancellationToken).FilterStamps(includeStamps);
 
         return Result.Success<LoyaltyPurchases, DomainError>(new LoyaltyPurchases(filteredHistory, await GetCachedDateOfLastComarchResponse(), _isConnectionLost));
     }
