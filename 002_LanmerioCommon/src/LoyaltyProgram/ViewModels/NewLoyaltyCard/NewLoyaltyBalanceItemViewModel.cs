@@ -238,7 +238,7 @@ namespace Lanmerio.Common.LoyaltyProgram.ViewModels.NewLoyaltyCard
                 Marks = $"{(int)balance.Value.StampsAmount}";
                 
                 // IsBalanceEmpty is only ever set to true here; the line after the expiration call
-                // assigns it again, overriding this result whenever that code is reached.
+                // assigns it again from the same balance check whenever that code is reached.
                 if (balance.Value.PointsAmount == decimal.Zero && balance.Value.EPointsAmount == decimal.Zero)
                 {
                     IsBalanceEmpty = true;
@@ -273,9 +273,8 @@ namespace Lanmerio.Common.LoyaltyProgram.ViewModels.NewLoyaltyCard
                 MessageText = $"Потратьте {expirationPoints.Points:N2} {expirationText}до {expirationPoints.ExpirationDate:dd.MM.yy}";
             }
             
-            // This uses the expiration call's result, not the balance, so a failed expiration
-            // lookup marks the tile empty even when points were loaded.
-            IsBalanceEmpty = callResult.IsFailure;
+            // The empty state follows the loaded balance; a failed balance call keeps the previous value.
+            if (balance.IsSuccess) IsBalanceEmpty = balance.Value.PointsAmount == decimal.Zero && balance.Value.EPointsAmount == decimal.Zero;
 
             if (balanceControlType == BalanceControlType.Balance)
             {
