@@ -8,6 +8,7 @@ using System.Threading.Tasks;
 using AsyncAwaitBestPractices;
 using Lanmerio.Common.Base;
 using Lanmerio.Common.Extensions;
+using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.ApplicationModel.Communication;
 
 namespace Lanmerio.Common.LoyaltyProgram.ViewModels.PointsTransfer.Points;
@@ -77,7 +78,7 @@ public class ContactsViewModel : ScreenViewModel
         // throttle waits for typing to pause before searching.
         this.OnPropertyChanges(x => x.SearchString)
             .Throttle(TimeSpan.FromMilliseconds(400))
-            .Subscribe(Search)
+            .Subscribe(text => MainThread.BeginInvokeOnMainThread(() => Search(text)))
             .AddTo(PauseDisposable);
     }
 
@@ -114,9 +115,12 @@ public class ContactsViewModel : ScreenViewModel
 
         // Contacts are appended rather than replaced, so a second call of this method on the same
         // instance would add duplicates.
-        AllContacts.AddRange(_contactsLoader.LoadedContacts);
-        ContactsToDisplay.ReplaceRange(AllContacts);
-        InProgressState = false;
+        await MainThread.InvokeOnMainThreadAsync(() =>
+        {
+            AllContacts.AddRange(_contactsLoader.LoadedContacts);
+            ContactsToDisplay.ReplaceRange(AllContacts);
+            InProgressState = false;
+        });
     }
 
     private void Search(string text)
