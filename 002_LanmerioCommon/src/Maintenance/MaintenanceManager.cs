@@ -30,7 +30,7 @@ public class MaintenanceManager : IMaintenanceManager, IApplicationStateObserver
     {
         // Clearing the stored warning time on start lets the warning show again after every app
         // launch.
-        Preferences.Clear(LastWarningMessageTime);
+        Preferences.Remove(LastWarningMessageTime);
     }
 
     public void OnResumed()
