@@ -136,9 +136,18 @@ public class RequestLoggingProcessor
                 || IsTextBasedContentType(content.Headers))
             {
                 string result = await content.ReadAsStringAsync();
-                // Regex.Unescape throws on an invalid escape sequence, which can make a body fail
-                // to log.
-                return new[] {"Content:", string.Join("", Regex.Unescape(result))};
+                // Regex.Unescape throws on an invalid escape sequence, in which case the body is
+                // logged as read.
+                string body;
+                try
+                {
+                    body = Regex.Unescape(result);
+                }
+                catch (ArgumentException)
+                {
+                    body = result;
+                }
+                return new[] {"Content:", string.Join("", body)};
             }
 
             return Enumerable.Empty<string>();
