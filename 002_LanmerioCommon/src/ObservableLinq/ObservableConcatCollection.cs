@@ -104,29 +104,24 @@ internal class ObservableConcatCollection<T> : ObservableCollection<T>
                 if (Items.Count == source.Count)
                     OnCollectionChanged(new(NotifyCollectionChangedAction.Reset));
                 else if (hasLastCount && hasNewCount)
-                    OnCollectionChanged(new(NotifyCollectionChangedAction.Replace, source, lastRange, indexOffset));
+                    OnCollectionChanged(new(NotifyCollectionChangedAction.Replace, source.ToList(), lastRange, indexOffset));
                 // Если в последний раз размер был не нулевым, а сейчас изменился
                 else if (hasLastCount)
-                    OnCollectionChanged(new(NotifyCollectionChangedAction.Remove, source, indexOffset));
+                    OnCollectionChanged(new(NotifyCollectionChangedAction.Remove, lastRange, indexOffset));
                 // Если в последний раз размер был нулевым и произошло увеличение
                 else if (hasNewCount)
-                    OnCollectionChanged(new(NotifyCollectionChangedAction.Add, source, indexOffset));
+                    OnCollectionChanged(new(NotifyCollectionChangedAction.Add, source.ToList(), indexOffset));
 
                 break;
         }
+
+        // The table is updated after each change is mirrored, so a later Reset knows how many old
+        // entries to remove.
+        _lastCounts[source] = source.Count;
     }
 
     void OnSourcePropertyChanged(object sender, PropertyChangedEventArgs e)
     {
-        // Когда изменилось количество элементов обновляем таблицу количеств
-        if (e.PropertyName == "Count")
-        {
-            var source = (IList<T>)sender;
-            // Count changes keep the table current, so a later Reset knows how many old entries to
-            // remove.
-            _lastCounts[source] = source.Count;
-        }
-
         // Forwards every source property change as this collection's own.
         OnPropertyChanged(e);
     }
