@@ -18,7 +18,7 @@ public static class AuthValidationHelper
     /// The lookahead rejects strings of 65 or more characters; the domain and top-level parts allow
     /// lowercase only.
     /// </summary>
-    private static readonly string _emailPattern = "^(?!.{65})([abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRSTUVWXYZ0-9_\\-.+]+)@([a-z0-9]+)((([.]?|[_-]{0,2})[a-z0-9]+)*)\\.([a-z]{2,})$";
+    private static readonly string _emailPattern = "^(?!.{65})([abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRSTUVWXYZ0-9_\\-.+]+)@([a-z0-9]+)((([.]|[_-]{1,2})[a-z0-9]+)*)\\.([a-z]{2,})$";
 
     /// <summary>
     /// Character classes a new password may draw on; three of the four must be present.
