@@ -328,7 +328,7 @@ public class LoginViewModel : ScreenViewModel
         }
         set
         {
-            if (!string.Equals(_passwordText, value, StringComparison.InvariantCultureIgnoreCase))
+            if (!string.Equals(_passwordText, value, StringComparison.Ordinal))
             {
                 Set(ref _passwordText, value, "CanLoginByEmail", "PasswordText");
             }
