@@ -172,6 +172,10 @@ public class PhoneNotFoundViewModel : ScreenViewModel
         this.OnPropertyChanges(x => x.PhoneNumberFormatted)
             .Subscribe(OnPhoneChanged)
             .AddTo(CloseDisposable);
+        
+        this.OnPropertyChanges(x => x.PhoneIsValid)
+            .Subscribe(_ => OnPhoneChanged(PhoneNumberFormatted))
+            .AddTo(CloseDisposable);
     }
 
     private void OnPhoneChanged(string phone)
@@ -203,8 +207,8 @@ public class PhoneNotFoundViewModel : ScreenViewModel
 
     public Task Register()
     {
-        // Passes false even though the button offers registration with this number.
-        return NavigateAfterLogin(false);
+        // Passes true since the button offers registration with this number.
+        return NavigateAfterLogin(true);
     }
     
     public void SendPin()
