@@ -34,8 +34,9 @@ public class EmailInteractor
                 return Result.Failure<Unit, DomainError>(new UnconfirmedPhoneError());
         }
         
-        // Reached on success with a confirmed phone and also when GetProfile fails, so LogIn runs
-        // before the profile error is passed back.
+        // Reached on success with a confirmed phone; a failed GetProfile returns its error without LogIn.
+        if (profileResult.IsFailure)
+            return profileResult.Map(mdl => Unit.Default, err => err);
         await _userContext.LogIn().ConfigureAwait(false);
         return profileResult.Map(mdl => Unit.Default, err => err);
     }
