@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using Lanmerio.Common.PersonalCabinet.DTO;
 using Lanmerio.Common.PersonalCabinet.DomainModels;
@@ -33,7 +34,7 @@ namespace Lanmerio.Common.PersonalCabinet {
                 Gender = responseDto.Profile?.Sex == null ?
                     Gender.Unknown : ToGender(responseDto.Profile.Sex),
                 Birthday = responseDto.Profile?.Birthday == null ?
-                    (DateTime?) null : DateTime.Parse(responseDto.Profile?.Birthday),
+                    (DateTime?) null : DateTime.Parse(responseDto.Profile?.Birthday, new CultureInfo("ru-RU")),
                 Region = responseDto.Profile?.Region,
                 City = responseDto.Profile?.City,
                 SourceRegistration = responseDto.Profile?.SourceRegistration,
@@ -67,7 +68,7 @@ namespace Lanmerio.Common.PersonalCabinet {
                 Gender = responseDto.Profile?.Sex == null ?
                     Gender.Unknown : ToGender(responseDto.Profile.Sex),
                 Birthday = responseDto.Profile?.Birthday == null ?
-                    (DateTime?) null : DateTime.Parse(responseDto.Profile?.Birthday),
+                    (DateTime?) null : DateTime.Parse(responseDto.Profile?.Birthday, new CultureInfo("ru-RU")),
                 Region = responseDto.Profile?.Region,
                 City = responseDto.Profile?.City,
                 SourceRegistration = responseDto.Profile?.SourceRegistration,
