@@ -50,6 +50,7 @@ namespace Lanmerio.Common.Profile
             _userContext.AfterLoggedOut += () => _favoritesTaskQueue.Enqueue(() =>
             {
                 _productsInFavorites.Clear();
+                UpdateAllHeartsStates?.Invoke();
                 return Task.CompletedTask;
             });
         }
