@@ -773,9 +773,8 @@ public sealed class ProfileViewModel : ScreenViewModel
         _versionClickCount = 0;
         AppAnalytics.Firebase.Screen("profile_auth", "Профиль");
         IsCarsViewVisible = _ecomContext.ActiveStore.HasCarPickup;
-        // Profile is dereferenced without a null check here, unlike the other Profile reads in
-        // this class, so this line assumes a signed-in user when the screen resumes.
-        IsSocialStatusViewVisible = !_userContext.Profile.IsLanmerioEmployee;
+        // A missing profile hides the social status view.
+        IsSocialStatusViewVisible = _userContext.Profile is { IsLanmerioEmployee: false };
     }
 
     public void OnEmailClientsNotFound()
