@@ -68,12 +68,16 @@ public class StoreRepository : IStoreRepository
 			// calls until overwritten.
 			foreach (FullStoreModel item in list)
 			{
-				// Coordinates of zero mean unknown; such stores keep their previous
-				// DistanceFromGeo, so their sort position depends on earlier calls.
+				// Coordinates of zero mean unknown; such stores get the largest distance so they
+				// sort to the end.
 				if (item.Latitude != 0.0 && item.Longitude != 0.0)
 				{
 					Location to = new Location(item.Latitude, item.Longitude);
 					item.DistanceFromGeo = Location.CalculateDistance(geoPosition, to, DistanceUnits.Kilometers);
+				}
+				else
+				{
+					item.DistanceFromGeo = double.MaxValue;
 				}
 			}
 			list = list.OrderBy((FullStoreModel store) => store.DistanceFromGeo);
