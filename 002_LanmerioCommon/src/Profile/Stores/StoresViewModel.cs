@@ -248,8 +248,8 @@ namespace Lanmerio.Common.Profile.Stores
                 return;
             }
 
-            // Empty means the repository returned no stores at all; a filter that removes every
-            // store still ends in Default with an empty list.
+            // Empty here means the repository returned no stores at all; a filter that removes
+            // every store is turned into Empty after filtering.
             if (!result.Value.Any())
             {
                 State = VisualState.Empty;
@@ -279,7 +279,7 @@ namespace Lanmerio.Common.Profile.Stores
                 _mapUpdate.OnNext(_geoPosition);
             }
 
-            State = VisualState.Default;
+            State = Stores.Any() ? VisualState.Default : VisualState.Empty;
         }
 
         public async Task OpenMiniStore(int userData)
