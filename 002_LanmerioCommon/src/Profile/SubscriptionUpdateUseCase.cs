@@ -29,9 +29,12 @@ public class SubscriptionUpdateUseCase
 		SubscriptionModel subscriptionModel = profile.Subscribes.FirstOrDefault((SubscriptionModel x) => x.CommunicationType.Id == item.CommType.Id);
 		if (subscriptionModel == null)
 		{
-			// With no existing record, a new active one is added even when subscribe is false.
-			subscriptionModel = CreateNewSubscription(item);
-			profile.Subscribes.Add(subscriptionModel);
+			// With no existing record, a new active one is added only when subscribing.
+			if (subscribe)
+			{
+				subscriptionModel = CreateNewSubscription(item);
+				profile.Subscribes.Add(subscriptionModel);
+			}
 		}
 		else if (subscribe)
 		{
