@@ -155,10 +155,11 @@ public class SubscriptionsViewModel : ScreenViewModel
 		_deviceService = deviceService;
 		_subscriptionsService = subscriptionsService;
 		_loymaxPushTokenService = loymaxPushTokenService;
-		// Switch changes are debounced by 1000 before saving, so a rapid run of toggles ends in
-		// one save for the last change only, not one per tap. The subscription is tied to
+		// Switch changes are debounced by 1000 per channel before saving, so a rapid run of toggles
+		// on one channel ends in one save for its last change only, not one per tap. Saves of different
+		// channels run one after another, none dropped. The subscription is tied to
 		// CloseDisposable and stops when the screen closes.
-		_onSubscriptionChanged.Debounce(1000).PerformDebouncingTask((Func<(SubscriptionItemViewModel, bool), Task>)(data => OnChanged(data.Item1, data.Item2))).Subscribe().AddTo(CloseDisposable);
+		_onSubscriptionChanged.GroupBy(data => data.Item.CommType.Title).SelectMany(group => group.Debounce(1000)).PerformTask((Func<(SubscriptionItemViewModel, bool), Task>)(data => OnChanged(data.Item1, data.Item2))).Subscribe().AddTo(CloseDisposable);
 	}
 
 	public override async Task OnResumed()
