@@ -205,17 +205,19 @@ public class UserCardsViewModel : ScreenViewModel
     }
 
     /// <summary>
-    /// On failure only a snackbar is shown and State is left as InProgress; on success the list is
-    /// reloaded rather than edited locally.
+    /// On failure a snackbar is shown and State returns to what it was before the delete; on success
+    /// the list is reloaded rather than edited locally.
     /// </summary>
     private async Task DeleteCard(int id)
     {
+        var previousState = State;
         State = VisualState.InProgress;
         
         var result = await _userCardsService.RemoveCard(id);
         if (result.IsFailure)
         {
             _infoMessageService.ShowSnackbar("Произошла ошибка во время удаления карты.", SnackbarImage.Error);
+            State = previousState;
             return;
         }
         
