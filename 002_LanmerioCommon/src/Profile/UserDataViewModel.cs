@@ -66,6 +66,7 @@ public sealed class UserDataViewModel : ScreenViewModel
   private bool _pollsSubscriptionEnabled;
   private bool _hasPollsSubscription;
   private VisualState _state = VisualState.InProgress;
+  private Action _restoreProfile;
 
   private ProfileModel Profile => _userContext.Profile;
 
@@ -596,12 +597,25 @@ public sealed class UserDataViewModel : ScreenViewModel
   }
 
   /// <summary>
-  /// Edits are written straight into the shared Profile instance before the request, so on failure
-  /// only Email is rolled back; the other fields stay as edited in Profile.
+  /// Edits are written straight into the shared Profile instance before the request; on failure
+  /// the previous values are written back to Profile.
   /// </summary>
   private Task SaveProfileChanges()
   {
     var requestProfile = _userContext.Profile;
+    var previousFirstName = requestProfile.FirstName;
+    var previousLastName = requestProfile.LastName;
+    var previousGender = requestProfile.Gender;
+    var previousBirthday = requestProfile.Birthday;
+    var previousEReceiptEnabled = requestProfile.EReceiptEnabled;
+    _restoreProfile = () =>
+    {
+      requestProfile.FirstName = previousFirstName;
+      requestProfile.LastName = previousLastName;
+      requestProfile.Gender = previousGender;
+      requestProfile.Birthday = previousBirthday;
+      requestProfile.EReceiptEnabled = previousEReceiptEnabled;
+    };
 
     requestProfile.FirstName = FirstName;
     requestProfile.LastName = LastName;
@@ -625,6 +639,7 @@ public sealed class UserDataViewModel : ScreenViewModel
     {
       // Restores the shared profile's e-mail, since SaveProfileChanges already overwrote it.
       Profile.Email = _emailInitial;
+      _restoreProfile?.Invoke();
 
       // An address owned by another account is cleared instead of restored, so the user has to
       // enter a different one.
@@ -640,6 +655,9 @@ public sealed class UserDataViewModel : ScreenViewModel
       // change.
       RaisePropertyChanged(nameof(NewEmail));
       RaisePropertyChanged(nameof(Email));
+      RaisePropertyChanged(nameof(IsProfileChanged));
+      RaisePropertyChanged(nameof(IsSaveButtonVisible));
+      RaisePropertyChanged(nameof(IsSaveButtonEnabled));
       HandleError(error);
       return;
     }
