@@ -197,7 +197,8 @@ public class WaitListViewModel : ScreenViewModel, IYandexMetricaScreenViewModel
                     }
                     // Throws if the picker is empty; this call passes onlySelect, so it does not
                     // reload again.
-                    OnCategorySelected(CategoriesItemViewModels.First(), true);
+                    selectedCategoryItemViewModel = CategoriesItemViewModels.First();
+                    OnCategorySelected(selectedCategoryItemViewModel, true);
                 }
                 else if (selectedCategoryName == null
                          && onlyActive
