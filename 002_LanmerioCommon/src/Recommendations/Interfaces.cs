@@ -6,6 +6,7 @@ using Lanmerio.Common.Recommendations.Models;
 using Lanmerio.Common.Recommendations.ViewModels;
 using CSharpFunctionalExtensions;
 using System.Reactive;
+using Unit = System.Reactive.Unit;
 using System.Threading;
 using System.Threading.Tasks;
 using Lanmerio.Common.Base;
