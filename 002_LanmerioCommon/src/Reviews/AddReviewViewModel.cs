@@ -571,7 +571,7 @@ namespace Lanmerio.Common.Reviews
         Rate = new int?(this.Rating),
         Review = this.Comment,
         Images = (IEnumerable<int>) imageIds,
-        AgreementTime = DateTimeOffset.Now.ToString("yyyy-MM-ddTHH:mm:ss.ffffffZ")
+        AgreementTime = DateTimeOffset.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.ffffffZ")
       };
       // The external service is called only after the store backend accepts the review; if the
       // second call fails, the first is not undone.
