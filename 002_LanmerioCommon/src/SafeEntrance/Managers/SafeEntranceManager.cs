@@ -118,6 +118,7 @@ public class SafeEntranceManager : ISafeEntranceManager, INotifyPropertyChanged
     {
         if (_safeEntranceContext.PinCode == pinCode)
         {
+            NumberOfPinCodeReEnters = 3;
             return true;
         }
 
