@@ -157,6 +157,9 @@ public class ApplicationInitializer : IApplicationInitializer
             }
         }
 
+        State = SplashViewModel.VisualState.Default;
+        _appInitializationConfigError = null;
+
         // With a cached config a plain sync is enough. Without one, the full admin initialization
         // also sets up the device key.
         Task syncAppConfig = _adminContext.AppConfigIsNotNull ? _adminContext.SyncAppConfig() : InitializeAdminApiRequest();
@@ -343,6 +346,11 @@ public class ApplicationInitializer : IApplicationInitializer
             var (title, message) = _errorTranslator.Translate(getAppConfigRequest.Error);
             _appInitializationConfigError = new AppInitError(title, message, RetryButtonText);
             State = SplashViewModel.VisualState.Error;
+        }
+        else
+        {
+            State = SplashViewModel.VisualState.Default;
+            _appInitializationConfigError = null;
         }
     }
 
