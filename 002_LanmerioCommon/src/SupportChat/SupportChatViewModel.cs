@@ -482,9 +482,10 @@ public class SupportChatViewModel : ScreenViewModel
             {
                 // NewStartingIndex counts positions among messages only, while ItemViewModels also
                 // holds date headers, so it cannot be used as an insert position directly.
-                var index = args.NewStartingIndex;
+                var messageIndex = args.NewStartingIndex;
                 foreach (CacheMessage message in args.NewItems)
                 {
+                    var index = messageIndex;
                     var messageVM = MessageViewModelFromType(message);
 
                     if (index != 0)
@@ -566,7 +567,7 @@ public class SupportChatViewModel : ScreenViewModel
                     ItemViewModels.Insert(index, messageVM);
                     // Messages in one Add event are consecutive, so each following item goes right
                     // after the previous one.
-                    index++;
+                    messageIndex++;
                 }
             }
             else
