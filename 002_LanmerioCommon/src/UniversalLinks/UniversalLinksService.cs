@@ -189,7 +189,7 @@ namespace Lanmerio.Common.UniversalLinks
         {
             if (!url.StartsWith("lanmerio"))
             {
-                return new Uri(url);
+                return new UriBuilder(url).Uri;
             }
 
             url = url.Insert(url.IndexOf("://") + 3, "host/");
