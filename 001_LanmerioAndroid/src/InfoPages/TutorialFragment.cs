@@ -101,7 +101,7 @@ namespace Lanmerio.Android.InfoPages
             _webView.Settings.DefaultTextEncodingName = "utf-8";
             // The charset is given both in the MIME type and as the encoding so non-ASCII text is
             // not garbled.
-            _webView.LoadData(ViewModel.HtmlWrappedDescription, "text/html; charset=utf-8", "utf-8");
+            _webView.LoadDataWithBaseURL(null, ViewModel.HtmlWrappedDescription, "text/html; charset=utf-8", "utf-8", null);
         }
 
         private void SetupAsWebView()
