@@ -34,7 +34,10 @@ namespace Lanmerio.Tests.Loyalty
             _app.Touch("type outlinedTextInput_inputEditText 100", "tap transfer_button", "tap android:button1");
             Assert.Contains("У вас осталось 1150 баллов", _app.WaitForText("Перевод выполнен успешно"));
 
-            _app.Touch("back", "back", "tap profile_tabbar_item", "tap purchaseView");
+            _app.Touch("back");
+            Assert.DoesNotContain("transfer_button", _app.WaitForText("Правила программы лояльности"));
+
+            _app.Touch("back", "tap profile_tabbar_item", "tap purchaseView");
             Assert.Matches("name TextView \"Перевод баллов\" Visible\\n +purchaseTotal TextView \"-100\"", _app.WaitForText("\"-100\""));
         }
 
