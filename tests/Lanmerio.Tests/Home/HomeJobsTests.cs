@@ -55,7 +55,10 @@ namespace Lanmerio.Tests.Home
 
             app.Touch("tap streamImage 1");
             Assert.NotNull(app.WaitForScreen<Fragment>("Lanmerio.Android.Streams.StreamFragment"));
-            Assert.Contains("html \"Прямой эфир\")", app.WaitForText("Прямой эфир"));
+            var stream = app.WaitForText("Прямой эфир");
+            Assert.Contains("html \"Прямой эфир\")", stream);
+            Assert.Contains("stream_content View Visible", stream);
+            Assert.Contains("content_error FrameLayout Gone", stream);
         }
 
         [Fact]
