@@ -33,7 +33,8 @@ public class WaitListAndFavoritesTests
                 ? throw HttpError(HttpStatusCode.InternalServerError, "{}")
                 : new FavoritesDtos.AddDto()),
             ("DeleteProduct", _ => throw HttpError(HttpStatusCode.InternalServerError, "{}")));
-        var favorites = new Favorites(new FavoritesService(api, Executor()), new SignedInUser(),
+        var user = new SignedInUser();
+        var favorites = new Favorites(new FavoritesService(api, Executor()), user,
             Edge<ILoginManager>.Create().Api, SignedIn(), messages);
 
         favorites.Add(Item("501001"));
@@ -47,6 +48,11 @@ public class WaitListAndFavoritesTests
         await Eventually(() => messages.Shown.Count == 2);
         Assert.True(favorites.IsProductInFavorites(Item("501001")));
         Assert.Equal(new[] { "snackbar Ошибка добавления товара в избранное", "snackbar Ошибка удаления товара из избранного" }, messages.Shown);
+
+        var heart = new FavoritesButtonViewModel(Item("501001"), favorites, Edge<ILoginManager>.Create().Api);
+        Assert.True(heart.ProductInFavorites);
+        await user.LogOut();
+        await Eventually(() => !heart.ProductInFavorites);
     }
 
     [Fact]
