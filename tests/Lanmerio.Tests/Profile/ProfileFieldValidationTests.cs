@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.Net;
+using System.Threading.Tasks;
 using Lanmerio.Common.PersonalCabinet;
 using Lanmerio.Common.PersonalCabinet.DomainModels;
 using Lanmerio.Common.Profile;
@@ -43,6 +45,29 @@ public class ProfileFieldValidationTests
             Assert.False(screen.IsSaveButtonEnabled);
             screen.NewEmail = "anna@mail.example ";
             Assert.True(screen.IsSaveButtonEnabled);
+        }
+        finally
+        {
+            user.Profile = null;
+        }
+    }
+
+    [Fact]
+    public async Task A_save_the_server_refuses_leaves_the_profile_as_it_was_and_the_change_unsaved()
+    {
+        var app = new TestApp();
+        var user = app.Resolve<IUserContext>();
+        await app.Resolve<ITokenService>().SaveToken(new TokenModel("token80", TokenLevel.L80));
+        app.Backend.Answer("/clientprofile/profile", HttpStatusCode.BadRequest, "{\"error\":1,\"Msg\":\"refused\"}");
+        user.Profile = new ProfileModel { FirstName = "Иван", LastName = "Петров", Gender = Gender.Male, Email = "ivan@mail.example", Phone = "79990000001", Subscribes = new List<SubscriptionModel>() };
+        try
+        {
+            var screen = app.Resolve<UserDataViewModel>();
+            screen.Gender = Gender.Female;
+            await screen.SaveChanges();
+
+            Assert.Equal(Gender.Male, user.Profile.Gender);
+            Assert.True(screen.IsSaveButtonVisible);
         }
         finally
         {
