@@ -1,10 +1,12 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Net;
 using System.Threading.Tasks;
 using Lanmerio.Common.PersonalCabinet;
 using Lanmerio.Common.PersonalCabinet.DomainModels;
 using Lanmerio.Common.Profile;
 using Lanmerio.Tests.Core;
+using static Lanmerio.Tests.Profile.Edges;
 using Xunit;
 
 namespace Lanmerio.Tests.Profile;
@@ -68,6 +70,33 @@ public class ProfileFieldValidationTests
 
             Assert.Equal(Gender.Male, user.Profile.Gender);
             Assert.True(screen.IsSaveButtonVisible);
+        }
+        finally
+        {
+            user.Profile = null;
+        }
+    }
+
+    [Fact]
+    public async Task Two_channels_switched_within_a_second_are_both_saved()
+    {
+        var app = new TestApp();
+        var user = app.Resolve<IUserContext>();
+        await app.Resolve<ITokenService>().SaveToken(new TokenModel("token80", TokenLevel.L80));
+        app.Backend.Answer("/clientprofile/profile", async _ =>
+        {
+            await Task.Delay(500);
+            return FakeBackend.Json(HttpStatusCode.BadRequest, "{\"error\":1,\"Msg\":\"refused\"}");
+        });
+        user.Profile = new ProfileModel { FirstName = "Иван", Phone = "79990000001", Subscribes = new List<SubscriptionModel>() };
+        try
+        {
+            var screen = app.Resolve<SubscriptionsViewModel>();
+            var type = new SubscriptionTypeModel { Id = 1, Title = "Акции и скидки" };
+            screen.OnSwitchSubscription(new SubscriptionItemViewModel(new SubscriptionCommunicationModel(6, "sms"), type, false), true);
+            screen.OnSwitchSubscription(new SubscriptionItemViewModel(new SubscriptionCommunicationModel(1, "email"), type, false), true);
+
+            await Eventually(() => app.Backend.Requests.Count(r => r.StartsWith("POST") && r.Contains("/clientprofile/profile")) == 2);
         }
         finally
         {
