@@ -87,6 +87,7 @@ namespace Lanmerio.Common.Profile.WaitList
                 ProductsCountInWaitList = 0;
                 _categoriesPreview.Clear();
                 _categories.Clear();
+                UpdateProductState?.Invoke(null);
                 return Task.CompletedTask;
             });
         }
