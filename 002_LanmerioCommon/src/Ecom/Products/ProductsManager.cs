@@ -68,7 +68,7 @@ public class ProductsManager : IProductsManager
             return Result.Failure<ProductResult, DomainError>(productsResult.Error);
 
         if (productsResult.Value.Items is null)
-            return default;
+            productsResult.Value.Items = new List<Product>();
 
         return Result.Success<ProductResult, DomainError>(productsResult.Value);
     }
@@ -83,7 +83,7 @@ public class ProductsManager : IProductsManager
             return Result.Failure<ProductResult, DomainError>(productsResult.Error);
 
         if (productsResult.Value.Items is null)
-            return default;
+            productsResult.Value.Items = new List<Product>();
 
         return Result.Success<ProductResult, DomainError>(productsResult.Value);
     }
@@ -109,7 +109,7 @@ public class ProductsManager : IProductsManager
             return Result.Failure<ProductResult, DomainError>(productsResult.Error);
 
         if (productsResult.Value.Items is null)
-            return default;
+            productsResult.Value.Items = new List<Product>();
 
         return Result.Success<ProductResult, DomainError>(productsResult.Value);
     }
@@ -129,7 +129,7 @@ public class ProductsManager : IProductsManager
             return Result.Failure<ProductResult, DomainError>(productResult.Error);
 
         if (productResult.Value.Items is null)
-            return default;
+            productResult.Value.Items = new List<Product>();
 
         return Result.Success<ProductResult, DomainError>(productResult.Value);
     }
@@ -152,7 +152,7 @@ public class ProductsManager : IProductsManager
             return Result.Failure<ProductResult, DomainError>(productResult.Error);
 
         if (productResult.Value.Items is null)
-            return default;
+            productResult.Value.Items = new List<Product>();
 
         return Result.Success<ProductResult, DomainError>(productResult.Value);
     }
