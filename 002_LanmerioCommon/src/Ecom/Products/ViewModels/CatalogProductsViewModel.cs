@@ -732,13 +732,15 @@ public sealed class CatalogProductsViewModel
                 }
                 else
                 {
-                    // An empty page is the only thing that stops paging. A failed request leaves
-                    // nextPageCount raised, so that page is skipped and the next call asks for the
-                    // following offset.
+                    // An empty page is the only thing that stops paging. A failed request lowers
+                    // nextPageCount again, so the next call asks for that page once more.
                     _loadedAll = true;
                 }
             }
         }
+
+        if (products.IsFailure)
+            nextPageCount--;
     }
 
     /// <summary>
