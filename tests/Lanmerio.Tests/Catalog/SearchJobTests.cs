@@ -26,6 +26,12 @@ namespace Lanmerio.Tests.Catalog
             Assert.DoesNotContain("Ничего не найдено.", found);
             Assert.DoesNotContain("SearchResults_RecommendationsView", found);
 
+            // A brand's products lie in several categories.
+            _app.Touch("tap SearchEditText", "type search_src_text 2 Lanmerio", "submit search_src_text 2");
+            var brand = _app.WaitForText("Яблоки Гала");
+            Assert.Contains("title_text TextView \"Сыр Российский 45%\"", brand);
+            Assert.Contains("title_text TextView \"Яблоки Гала\"", brand);
+
             _app.Touch("tap SearchEditText", "type search_src_text 2 Ыыы", "submit search_src_text 2");
             var empty = _app.WaitForText("Ничего не найдено.");
             Assert.Contains("SearchResults_RecommendationsView RecommendationsView Visible", empty);
