@@ -34,6 +34,16 @@ namespace Lanmerio.Tests.Cart
         }
 
         [Fact]
+        public void A_weight_quantity_typed_as_a_lone_dot_or_with_an_apostrophe_is_read_as_a_number()
+        {
+            var handler = new Lanmerio.Common.Ecom.Cart.Managers.ManualQtyHandler();
+            var apples = TestData.Offer(3, price: 120, qty: 1, stock: 20, step: 0.5, unit: Lanmerio.Common.Ecom.Products.ProductUnitType.Kilogram_1);
+
+            Assert.Equal("0. кг", handler.OnQtyEnteredManually(apples, "", "."));
+            Assert.Equal("15 кг", handler.OnQtyEnteredManually(apples, "1 кг", "1'5 кг"));
+        }
+
+        [Fact]
         public async Task The_default_store_is_the_default_stores_of_the_default_city_and_unknown_regions_are_left_out()
         {
             var app = await new TestApp().WithStore();
