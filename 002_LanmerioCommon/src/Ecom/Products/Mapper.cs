@@ -24,8 +24,8 @@ namespace Lanmerio.Common.Ecom.Products
         public static ProductResult Map(ProductResultDto dto)
         {
             var isAdult = false;
-            var list = new List<Product>(dto.Items.Count);
-            foreach (var productDto in dto.Items)
+            var list = new List<Product>(dto.Items?.Count ?? 0);
+            foreach (var productDto in dto.Items ?? new List<ProductDto>())
             {
                 // Compared with true because IsAdult is nullable, so null counts as not adult.
                 if (productDto.IsAdult == true)
