@@ -173,6 +173,12 @@ namespace Lanmerio.Tests.Catalog
             Assert.Equal(new[] { "blue M 1", "red M 2" },
                 cart.Items.Select(i => string.Join(" ", i.SelectedModifications.Select(m => m.Value.Key)) + " " + i.Qty));
             Assert.False(popup.CanAddToCart);
+
+            // The first line holds a single step, so removing one takes that line away.
+            popup.RemoveOneItemFromCart();
+            await Task.Delay(200);
+            Assert.Equal(new[] { "red M 2" },
+                cart.Items.Select(i => string.Join(" ", i.SelectedModifications.Select(m => m.Value.Key)) + " " + i.Qty));
         }
     }
 }
