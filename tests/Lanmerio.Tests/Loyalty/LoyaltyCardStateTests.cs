@@ -53,6 +53,7 @@ public class LoyaltyCardStateTests
         Assert.True((await manager.BlockAndReissueCardAsync("2775 0000 1111 2222", "321")).IsSuccess);
         Assert.Equal(new object[] { "2775000011112222", "321" }, calls.Calls[^1].Args);
         Assert.Equal(LoyaltyCardStatus.Active, user.LoyaltyCard.CardStatus);
+        Assert.Equal("2775000011112222", user.LoyaltyCard.CardNumber);
         Assert.Equal((null, null, 0m, 0m), (user.LoyaltyCard.Cvc, user.LoyaltyCard.QrCode, user.LoyaltyCard.PointsAmount, user.LoyaltyCard.StampsAmount));
     }
 
