@@ -35,6 +35,8 @@ public class CashbackPeriodFilterTests
             (model, _) => new TransactionItemViewModel(model), (type, _) => new TransactionTypeItemViewModel(type));
         await screen.Start();
         var opened = DateTime.UtcNow;
+        Assert.True(screen.IsFilterBlockVisible);
+        Assert.Contains(screen.TransactionTypes, t => t.Id == (int)TransactionType.Payment);
 
         var november = new DateTimeInterval(new DateTime(2026, 11, 1), new DateTime(2026, 11, 30));
         screen.SavePeriod(november);
