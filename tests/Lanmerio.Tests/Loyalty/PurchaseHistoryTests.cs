@@ -74,5 +74,10 @@ public class PurchaseHistoryTests
 
         // The kept feed answers the filters: the history was asked for once.
         Assert.Single(edge.Calls, c => c.Method == "Purchases");
+
+        // A feed asked for one kind at its first load answers with that kind only.
+        var fresh = new LoyaltyPurchasesRepository(new LoyaltyProgramPurchasesHistoryService(tokens, api, executor), new MemoryCache(), loyalty);
+        var stampsFirst = await fresh.GetHistoryAsync(new[] { QualifiedLoyaltyOperationType.StampsRecieved }, true, CancellationToken.None);
+        Assert.Equal(new[] { "03.12", "2", "01.12", "5" }, stampsFirst.Value.Items.Select(Row));
     }
 }
