@@ -1,8 +1,11 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
+using System.Globalization;
 using System.Threading.Tasks;
 using Lanmerio.Common.PersonalCabinet;
+using Lanmerio.Common.PersonalCabinet.DTO;
 using Lanmerio.Common.PersonalCabinet.DomainModels;
 using Lanmerio.Common.Profile;
 using Lanmerio.Tests.Core;
@@ -101,6 +104,27 @@ public class ProfileFieldValidationTests
         finally
         {
             user.Profile = null;
+        }
+    }
+
+    [Fact]
+    public async Task A_birthday_the_profile_service_keeps_reads_as_the_same_day_in_a_month_first_culture()
+    {
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("en-US");
+        try
+        {
+            // The app saves the birthday as day.month.year; the seeded account has it as year-month-day.
+            foreach (var birthday in new[] { "14.05.1990", "1990-05-14" })
+            {
+                var (api, _) = Edge<IPersonalCabinetApi>.Create(("GetProfile", _ => new ProfileResponseDto { Profile = new ProfileDto { Birthday = birthday } }));
+                var profile = await new PersonalCabinetService(api, Executor()).GetProfile("token80");
+                Assert.Equal(new DateTime(1990, 5, 14), profile.Value.Birthday);
+            }
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
         }
     }
 }
