@@ -100,22 +100,31 @@ namespace Lanmerio.Common.Extensions
             // Same single-slot scheme as the non-generic overload, with each run producing a
             // result.
             Func<Task<TResult>>? nextTask = null;
+            var gate = new object();
             return source
                 .Where(
                     x =>
                     {
-                        var isNextEmpty = nextTask == null;
-                        nextTask = () =>
+                        lock (gate)
                         {
-                            nextTask = null;
-                            return onNextAsync(x);
-                        };
-                        return isNextEmpty;
+                            var isNextEmpty = nextTask == null;
+                            nextTask = () => onNextAsync(x);
+                            return isNextEmpty;
+                        }
                     })
                 .Select(
                     _ =>
                         Observable.FromAsync(
-                            () => nextTask?.Invoke()!,
+                            () =>
+                            {
+                                Func<Task<TResult>>? run;
+                                lock (gate)
+                                {
+                                    run = nextTask;
+                                    nextTask = null;
+                                }
+                                return run?.Invoke()!;
+                            },
                             scheduler))
                 .Concat();
         }
