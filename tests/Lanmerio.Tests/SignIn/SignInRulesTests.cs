@@ -49,6 +49,25 @@ namespace Lanmerio.Tests.SignIn
         }
 
         [Fact]
+        public async Task A_right_PIN_gives_back_all_three_attempts()
+        {
+            var app = new TestApp();
+            await app.Resolve<ITokenService>().SaveToken(new TokenModel("token80", TokenLevel.L80));
+            var safeEntrance = app.Resolve<ISafeEntranceManager>();
+            safeEntrance.RemovePinCode();
+            await safeEntrance.CreatePinCodeAsync("1234");
+
+            Assert.False(await safeEntrance.ValidateEnteredPinCodeAsync("0000"));
+            Assert.False(await safeEntrance.ValidateEnteredPinCodeAsync("1111"));
+            Assert.True(await safeEntrance.ValidateEnteredPinCodeAsync("1234"));
+            Assert.False(await safeEntrance.ValidateEnteredPinCodeAsync("2222"));
+
+            Assert.True(safeEntrance.IsPinCodeCreated);
+            Assert.Equal(2, safeEntrance.NumberOfPinCodeReEnters);
+            Assert.Equal(0, app.Restart.Count);
+        }
+
+        [Fact]
         public async Task A_token_the_server_refuses_at_the_start_s_profile_sync_is_an_expired_session()
         {
             var app = new TestApp();
