@@ -31,8 +31,14 @@ public class MetricaAndroidSdk : IMetricaPlatformSdk
         // The Name attribute gets LoyaltyId first and falls back to FullName, then to an empty
         // string.
         var fullName = profile?.LoyaltyId ?? profile?.FullName ?? string.Empty;
-        // A null profile or gender, or any unlisted value, takes the default arm and throws
-        // ArgumentOutOfRangeException. InitMetrica therefore needs a profile with a gender set.
+        // Without a profile only the empty profile ID is sent.
+        if (profile == null)
+        {
+            Com.Yandex.Metrica.YandexMetrica.SetUserProfileID("");
+            return;
+        }
+
+        // An unlisted gender value takes the default arm and throws ArgumentOutOfRangeException.
         var gender = profile?.Gender switch
         {
             Gender.Female => GenderAttribute.Gender.Female,
@@ -46,8 +52,8 @@ public class MetricaAndroidSdk : IMetricaPlatformSdk
             throw new InvalidOperationException("dead code");
         }
 
-        // Throws if Birthday has no value, so a birthday is also required.
-        var birthDate = profile!.Birthday!.Value;
+        // The birth date is optional; it is reported only when one has been filled in.
+        var birthDate = profile.Birthday.GetValueOrDefault();
         var day = birthDate.Day;
         var month = birthDate.Month;
         var year = birthDate.Year;
@@ -63,10 +69,12 @@ public class MetricaAndroidSdk : IMetricaPlatformSdk
 
         // Notifications are always reported as disabled. The two custom flags carry the employee
         // and social-status markers.
-        UserProfile userProfile = UserProfile.NewBuilder()
+        var builder = UserProfile.NewBuilder()
             .Apply(Attribute.Name().WithValue(fullName))
-            ?.Apply(Attribute.Gender().WithValue(gender))
-            ?.Apply(birthDateAttr)
+            ?.Apply(Attribute.Gender().WithValue(gender));
+        if (profile.Birthday.HasValue)
+            builder = builder?.Apply(birthDateAttr);
+        UserProfile userProfile = builder
             ?.Apply(Attribute.NotificationsEnabled().WithValue(false))
             ?.Apply(Attribute.CustomBoolean("FLAG_EMPLOYEE").WithValue(hasLanmerioDiscount))
             ?.Apply(Attribute.CustomBoolean("FLAG_SOCIAL").WithValue(hasSocialStatus))
