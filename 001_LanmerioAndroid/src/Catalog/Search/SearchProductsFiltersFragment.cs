@@ -57,7 +57,7 @@ namespace Lanmerio.Android.Catalog.Search
             _filtersRecycler.SetLayoutManager(new AndroidX.RecyclerView.Widget.LinearLayoutManager(Context));
             var filtersAdapter = new ObservableRecyclerAdapter<BaseFilterItemViewModel, CachingViewHolder>
             {
-                GetItemViewTypeDelegate = position => position,
+                GetItemViewTypeDelegate = position => (int)ViewModel.Filters.ElementAt(position).Filter.Type,
                 CreateViewHolderDelegate = OnCreateFilterView,
                 DataSource = ViewModel.Filters,
                 BindViewHolderDelegate = OnBindFilter
@@ -123,17 +123,14 @@ namespace Lanmerio.Android.Catalog.Search
             binding.AddTo(disposables);
         }
 
-        private CachingViewHolder OnCreateFilterView(ViewGroup recyclerView, int position)
+        private CachingViewHolder OnCreateFilterView(ViewGroup recyclerView, int viewType)
         {
-            // The view type is the position, so the filter at that index decides the view.
-            // ElementAtOrDefault returns null past the end rather than throwing, and then no
-            // holder is made.
-            var filter = ViewModel.Filters.ElementAtOrDefault(position);
-            if (filter == null) return null;
+            // The view type is the filter type of the row, so a holder is reused only for a
+            // filter of the same kind.
             CachingViewHolder viewHolder = null;
 
             // A filter type not listed here leaves viewHolder null, and null is returned.
-            switch (filter.Filter.Type)
+            switch ((SearchFilterType)viewType)
             {
                 case SearchFilterType.Range:
                     viewHolder = new CachingViewHolder(new RangeFilterItemView(Context));
