@@ -97,7 +97,7 @@ namespace Lanmerio.Android.Common
             _webView.Settings.DefaultTextEncodingName = "utf-8";
             // The charset is declared in both the MIME type and the encoding argument so non-ASCII
             // text renders correctly.
-            _webView.LoadData(content, "text/html; charset=utf-8", "utf-8");
+            _webView.LoadDataWithBaseURL(null, content, "text/html; charset=utf-8", "utf-8", null);
         }
 
         private void LoadWeb(string url)
