@@ -166,33 +166,33 @@ namespace Lanmerio.Android.Home
             base.OnViewCreated(view, savedInstanceState);
             _swipeRefreshLayout = view.FindViewById<SwipeRefreshLayout>(Resource.Id.swipeRefreshLayout);
 
-            view.RequireView<CoordinatorLayout>(2131297134);
+            view.RequireView<CoordinatorLayout>(Resource.Id.home_root);
             var appBar = view.RequireView<AppBarLayout>(Resource.Id.appBarLayout);
-            var mainScrollView = view.FindViewById<NestedScrollView>(2131298015);
-            var snackPanel = view.FindViewById<View>(2131297799);
-            var retryPanel = view.FindViewById<View>(2131296979);
+            var mainScrollView = view.FindViewById<NestedScrollView>(Resource.Id.scroll_view);
+            var snackPanel = view.FindViewById<View>(Resource.Id.progress);
+            var retryPanel = view.FindViewById<View>(Resource.Id.error_container);
 
-            var errorTitle = retryPanel.FindViewById<TextView>(2131298322);
-            var errorMessage = retryPanel.FindViewById<TextView>(2131297357);
-            var retryButton = retryPanel.FindViewById<Button>(2131296319);
+            var errorTitle = retryPanel.FindViewById<TextView>(Resource.Id.title);
+            var errorMessage = retryPanel.FindViewById<TextView>(Resource.Id.message);
+            var retryButton = retryPanel.FindViewById<Button>(Resource.Id.action_button);
             var helpButton = retryPanel.RequireView<Button>(Resource.Id.supportButton);
 
             var priceCheckerButton = view.FindViewById<ImageView>(Resource.Id.priceCheckerButton);
 
-            var searchView = view.FindViewById<TextView>(2131298018);
-            var receiveMethodSelectView = view.RequireView<ReceiveMethodSelectView>(2131297884);
+            var searchView = view.FindViewById<TextView>(Resource.Id.search_bar);
+            var receiveMethodSelectView = view.RequireView<ReceiveMethodSelectView>(Resource.Id.receive_method_select);
             receiveMethodSelectView.Bind(ViewModel.ReceiveMethodViewModel, ViewLifecycleOwner);
             var loyaltyCardView = view.RequireView<LoyaltyCardView>(Resource.Id.loyaltyCardView);
             loyaltyCardView.SetParentFragment(this);
             loyaltyCardView.Bind(ViewModel.LoyaltyCardViewModel, ViewLifecycleOwner);
 
-            var userNotificationBannerView = view.FindViewById<UserNotificationBannerView>(2131298432);
-            var waitListNotificationBannerView = view.FindViewById<WaitListNotificationBannerView>(2131298448);
-            var charityTitle = view.FindViewById<TextView>(2131296665);
+            var userNotificationBannerView = view.FindViewById<UserNotificationBannerView>(Resource.Id.user_notification_banner);
+            var waitListNotificationBannerView = view.FindViewById<WaitListNotificationBannerView>(Resource.Id.wait_list_notification_banner);
+            var charityTitle = view.FindViewById<TextView>(Resource.Id.charity_title);
 
-            _newYearPlayViewLayout = view.RequireView<ViewGroup>(2131297456);
-            _newYearPlayView = view.RequireView<SkottieAnimationView>(2131297454);
-            _newYearPlayViewImage = view.RequireView<ImageView>(2131297455);
+            _newYearPlayViewLayout = view.RequireView<ViewGroup>(Resource.Id.new_year_play_view_layout);
+            _newYearPlayView = view.RequireView<SkottieAnimationView>(Resource.Id.new_year_play_view);
+            _newYearPlayViewImage = view.RequireView<ImageView>(Resource.Id.new_year_play_view_image);
 
             appBar.AddOnOffsetChangedListener(this);
 
@@ -201,18 +201,18 @@ namespace Lanmerio.Android.Home
 
             _digitalCatalog = view.FindViewById<ImageView>(Resource.Id.digitalCatalogImageView);
 
-            _seasonOffersList = view.RequireView<RecyclerView>(2131298034);
+            _seasonOffersList = view.RequireView<RecyclerView>(Resource.Id.season_offers_list);
             _seasonOffersList.SetLayoutManager(
                 new LinearLayoutManager(Context, LinearLayoutManager.Horizontal, false));
             var seasonOffersAdapter = new ObservableRecyclerAdapter<SeasonOfferItemViewModel, CachingViewHolder>
             {
-                CellLayoutId = 2131493389,
+                CellLayoutId = Resource.Layout.view_season_offer,
                 BindViewHolderDelegate = OnBindSeasonOffers,
                 DataSource = ViewModel.SeasonOffers
             };
             _seasonOffersList.SetAdapter(seasonOffersAdapter);
 
-            var seasonOffersTitle = view.RequireView<TextView>(2131298035);
+            var seasonOffersTitle = view.RequireView<TextView>(Resource.Id.season_offers_title);
             seasonOffersTitle.Text = ViewModel.SeasonOffersTitle;
 
             var repeatCompletedOrderView = view.RequireView<View>(Resource.Id.repeatCompletedOrderView);
@@ -242,25 +242,25 @@ namespace Lanmerio.Android.Home
             searchView.SetOnLongClickListener(new ViewOnLongClickListener(OnOpenSearch));
             searchView.Text = ViewModel.SearchPlaceholder;
 
-            var goToShopsCard = view.FindViewById<ViewGroup>(2131298067);
-            var goToShopsCardTextView = goToShopsCard.RequireView<TextView>(2131298068);
+            var goToShopsCard = view.FindViewById<ViewGroup>(Resource.Id.shops_card);
+            var goToShopsCardTextView = goToShopsCard.RequireView<TextView>(Resource.Id.shops_card_text);
             goToShopsCardTextView.Text = ViewModel.ShopsCardTitle;
 
-            var suggestionCard = view.FindViewById<ViewGroup>(2131298257);
-            var suggestionCardTextView = suggestionCard.RequireView<TextView>(2131298258);
+            var suggestionCard = view.FindViewById<ViewGroup>(Resource.Id.suggestion_card);
+            var suggestionCardTextView = suggestionCard.RequireView<TextView>(Resource.Id.suggestion_card_text);
             suggestionCardTextView.Text = ViewModel.SuggestionCardTitle;
 
-            var salesAndNewsCard = view.FindViewById<ViewGroup>(2131297994);
-            var salesAndNewsCardTextView = salesAndNewsCard.RequireView<TextView>(2131297995);
+            var salesAndNewsCard = view.FindViewById<ViewGroup>(Resource.Id.sales_and_news_card);
+            var salesAndNewsCardTextView = salesAndNewsCard.RequireView<TextView>(Resource.Id.sales_and_news_card_text);
             salesAndNewsCardTextView.Text = ViewModel.SalesAndNewsCardTitle;
 
-            var homeOrdersBlock = view.FindViewById<ConstraintLayout>(2131297130);
-            var homeOrderCard = view.FindViewById<CardView>(2131297131);
-            var openOrdersButton = view.FindViewById<LinearLayout>(2131296391);
-            var repeatOrderButton = view.FindViewById<LinearLayout>(2131297570);
+            var homeOrdersBlock = view.FindViewById<ConstraintLayout>(Resource.Id.home_orders_block);
+            var homeOrderCard = view.FindViewById<CardView>(Resource.Id.home_orders_card);
+            var openOrdersButton = view.FindViewById<LinearLayout>(Resource.Id.all_orders_button);
+            var repeatOrderButton = view.FindViewById<LinearLayout>(Resource.Id.order_repeat_button);
 
             // Orders by self
-            var recommendationsView = view.FindViewById<RecommendationsView>(2131297899);
+            var recommendationsView = view.FindViewById<RecommendationsView>(Resource.Id.recommendations_view);
             SetupOrdersBySelfBlock(view);
             SetupOrderBlock(view);
             SetupGameView();
@@ -343,7 +343,7 @@ namespace Lanmerio.Android.Home
             ViewModel
                 .OrdersHomeViewModel
                 .OnOpenCartCommand
-                .SafeSubscribe(_ => NavigateToTab(2131297428), ViewLifecycleOwner);
+                .SafeSubscribe(_ => NavigateToTab(Resource.Id.basket_tabbar_item), ViewLifecycleOwner);
 
             ViewModel
                 .OpenPaymentCommand
@@ -374,7 +374,7 @@ namespace Lanmerio.Android.Home
             // The padding arguments are in dp: start 20, top 5, end 20, bottom 10. The
             // null-conditional call skips this when the child view is absent.
             recommendationsView
-                .FindViewById(2131297898)
+                .FindViewById(Resource.Id.recommendations_list)
                 ?.SetPaddingDp(20, 5, 20, 10);
 
             ViewModel
@@ -501,7 +501,7 @@ namespace Lanmerio.Android.Home
 
             // Only one cell layout is supported. GetItemViewTypeDelegate always returns this same
             // id, so the throw runs only if the two disagree.
-            if (cellLayoutId == 2131493166)
+            if (cellLayoutId == Resource.Layout.item_home_orders)
             {
                 return new MultiOrdersHomeItemViewHolder(view, Context, ViewModel);
             }
@@ -509,7 +509,7 @@ namespace Lanmerio.Android.Home
             throw new NotImplementedException($"Cannot resolve any ViewHolder for {cellLayoutId} cell layout id");
         }
 
-        private int GetItemViewTypeDelegate(int position) => 2131493166;
+        private int GetItemViewTypeDelegate(int position) => Resource.Layout.item_home_orders;
 
         private void BindViewHolderDelegate(CachingViewHolder holder, PendingOrderViewModel model, int position,
             CompositeDisposable disposable)
@@ -522,7 +522,7 @@ namespace Lanmerio.Android.Home
 
         private void SetupOrderBlock(View view)
         {
-            var ordersBlockTitle = view.RequireView<TextView>(2131297133);
+            var ordersBlockTitle = view.RequireView<TextView>(Resource.Id.home_orders_title);
             ordersBlockTitle.Text = ViewModel.OrdersHomeViewModel.OrdersBlockTitle;
 
             _ordersBlockViewHandler = new OrdersBlockViewHandler(view);
@@ -579,7 +579,7 @@ namespace Lanmerio.Android.Home
             var adapter = new EndlessRecyclerAdapter<BannerItemViewModel>
             {
                 MinItemsForEndless = 3,
-                CellLayoutId = 2131493164,
+                CellLayoutId = Resource.Layout.item_home_banner,
                 BindViewHolderDelegate = OnBindBanner
             };
 
@@ -632,7 +632,7 @@ namespace Lanmerio.Android.Home
         private void OnBindBanner(CachingViewHolder holder, BannerItemViewModel model, int position,
            CompositeDisposable disposable)
         {
-            holder.FindCachedView<ImageView>(2131297152)!
+            holder.FindCachedView<ImageView>(Resource.Id.image)!
                 .FromUrl(model.ImageUrl);
 
             new EBind.EBinding
@@ -773,7 +773,7 @@ namespace Lanmerio.Android.Home
 
         private void NavigateToTab(int resourceId)
         {
-            var bottomNavigationView = this.Activity?.FindViewById<Google.Android.Material.BottomNavigation.BottomNavigationView>(2131296504);
+            var bottomNavigationView = this.Activity?.FindViewById<Google.Android.Material.BottomNavigation.BottomNavigationView>(Resource.Id.tabbar_view);
             if (bottomNavigationView is null)
                 return;
 
@@ -790,15 +790,15 @@ namespace Lanmerio.Android.Home
             // Each tooltip target is listed with its vertical offset. The price checker entry also
             // takes an extra offset of 12. All targets share the same scroll target.
             new TooltipBuilder()
-                .AddView(2131297292, TooltipTargetType.OrderCard, 0, scrollTargetId: 2131296732)
-                .AddView(2131296699, TooltipTargetType.Search, -8, scrollTargetId: 2131296732)
-                .AddView(2131297691, TooltipTargetType.ReceiveMethod, -8, scrollTargetId: 2131296732)
-                .AddView(2131296975, TooltipTargetType.LoyaltyCard, -8, scrollTargetId: 2131296732)
-                .AddView(2131297324, TooltipTargetType.SeasonOffers, -8, scrollTargetId: 2131296732)
-                .AddView(2131296592, TooltipTargetType.RepeatOrder, -8, scrollTargetId: 2131296732)
-                .AddView(Resource.Id.priceCheckerButton, TooltipTargetType.PriceChecker, -8, 12, scrollTargetId: 2131296732)
-                .SetScrollView(2131298015)
-                .SetTargetView(2131297134)
+                .AddView(Resource.Id.last_order_card, TooltipTargetType.OrderCard, 0, scrollTargetId: Resource.Id.content)
+                .AddView(Resource.Id.container_search, TooltipTargetType.Search, -8, scrollTargetId: Resource.Id.content)
+                .AddView(Resource.Id.pickup_method, TooltipTargetType.ReceiveMethod, -8, scrollTargetId: Resource.Id.content)
+                .AddView(Resource.Id.ecard_block, TooltipTargetType.LoyaltyCard, -8, scrollTargetId: Resource.Id.content)
+                .AddView(Resource.Id.layout_season_offers, TooltipTargetType.SeasonOffers, -8, scrollTargetId: Resource.Id.content)
+                .AddView(Resource.Id.card_repeat_order, TooltipTargetType.RepeatOrder, -8, scrollTargetId: Resource.Id.content)
+                .AddView(Resource.Id.priceCheckerButton, TooltipTargetType.PriceChecker, -8, 12, scrollTargetId: Resource.Id.content)
+                .SetScrollView(Resource.Id.scroll_view)
+                .SetTargetView(Resource.Id.home_root)
                 .ShowInQueue(_queueManager, parameter);
         }
 
@@ -831,7 +831,7 @@ namespace Lanmerio.Android.Home
 
         private void OnBindSeasonOffers(CachingViewHolder holder, SeasonOfferItemViewModel model, int position, CompositeDisposable disposable)
         {
-            var offerImageView = holder.RequireCachedView<ImageView>(2131298033);
+            var offerImageView = holder.RequireCachedView<ImageView>(Resource.Id.season_offer_image);
             offerImageView.FromUrl(model.ImageUrl);
 
             new EBind.EBinding
@@ -864,10 +864,10 @@ namespace Lanmerio.Android.Home
 
             public OrdersBlockViewHandler(View parent)
             {
-                _readyButton = parent.RequireView<Button>(2131297582);
-                _icon = parent.RequireView<ImageView>(2131296900);
-                _header = parent.RequireView<LastOrderHeaderLayout>(2131297107);
-                _storeTextView = parent.RequireView<TextView>(2131297584);
+                _readyButton = parent.RequireView<Button>(Resource.Id.orders_ready_button);
+                _icon = parent.RequireView<ImageView>(Resource.Id.drive_icon);
+                _header = parent.RequireView<LastOrderHeaderLayout>(Resource.Id.header);
+                _storeTextView = parent.RequireView<TextView>(Resource.Id.orders_store);
             }
 
             public void Bind(LastOrderViewModel? vm, ILifecycleOwner lifecycleOwner,
