@@ -81,50 +81,50 @@ namespace Lanmerio.Android.Catalog
 
         public ProductItemViewHolder(View itemView) : base(itemView)
         {
-            _favoriteButton = itemView.FindViewById<ImageView>(2131297009)!;
-            _subscribeButton = itemView.FindViewById<ImageView>(2131298247)!;
-            _productImage = itemView.FindViewById<ImageView>(2131297750)!;
-            _ratingLayout = itemView.FindViewById<LinearLayout>(2131297863)!;
-            _starImageView = itemView.FindViewById<ImageView>(2131298155)!;
-            _ratingTextView = itemView.FindViewById<TextView>(2131297864)!;
-            _cloudImageView = itemView.FindViewById<ImageView>(2131296698);
-            _reviewCountTextView = itemView.FindViewById<TextView>(2131297949)!;
-            _hintLabel = itemView.RequireView<HighlightedTextView>(2131297122);
-            _priceSubTotal = itemView.RequireView<TextView>(2131297734);
-            _titleLabel = itemView.RequireView<TextView>(2131298330);
-            _promoLayout = itemView.RequireView<LinearLayout>(2131297811);
-            _defaultStateView = itemView.RequireView<ConstraintLayout>(2131296787);
-            _oldPriceLabel = itemView.RequireView<TextView>(2131297495);
-            _oldPriceCrossingLine = itemView.RequireView<View>(2131297494);
-            _priceLabel = itemView.RequireView<TextView>(2131297733);
-            _actionClickableView = itemView.RequireView<View>(2131296320);
-            _addingStateView = itemView.RequireView<View>(2131296363);
-            _increaseButton = itemView.RequireView<AppCompatImageButton>(2131297165);
-            _countLabel = itemView.RequireView<TextView>(2131296748);
-            _decreaseButton = itemView.RequireView<AppCompatImageButton>(2131296781);
-            _outOfStockStateView = itemView.RequireView<ConstraintLayout>(2131297588);
-            _outOfStockLabel = itemView.RequireView<TextView>(2131297587);
-            _availableInShopLabel = itemView.RequireView<TextView>(2131296435);
-            _weightGoodsBasketStep = itemView.RequireView<TextView>(2131298459);
-            _discountLayout = itemView.RequireView<ConstraintLayout>(2131296874);
-            _discountTextview = itemView.RequireView<TextView>(2131296876);
-            _discountEndDate = itemView.RequireView<TextView>(2131296873);
-            _discountByLoyaltyProgram = itemView.RequireView<TextView>(2131296872);
-            _cashbackLayout = itemView.RequireView<ConstraintLayout>(2131296635);
-            _cashbackTextView = itemView.RequireView<TextView>(2131296636);
-            _delayedCashbackLayout = itemView.FindViewById<View>(2131296789);
-            _delayedCashbackTextView = itemView.FindViewById<TextView>(2131296792);
-            _nPlusOneLayout = itemView.FindViewById<ConstraintLayout>(2131297419);
-            _nPlusOneTextView = itemView.FindViewById<TextView>(2131297421);
-            _nPlusOneBigBadge = itemView.FindViewById<ImageView>(2131297418);
-            _nPlusOneSmallBadge = itemView.FindViewById<ImageView>(2131297420);
-            _stampsLayout = itemView.FindViewById<ConstraintLayout>(2131298143);
-            _stampsTextView = itemView.FindViewById<TextView>(2131298147);
-            _newProductLayout = itemView.RequireView<ConstraintLayout>(2131297452);
-            _newProductTextView = itemView.RequireView<TextView>(2131297453);
-            _priceView = itemView.FindViewById(2131297736);
-            _addingBlockView = itemView.FindViewById(2131296362);
-            _hintLabel = itemView.RequireView<HighlightedTextView>(2131297122);
+            _favoriteButton = itemView.FindViewById<ImageView>(Resource.Id.favoriteButton)!;
+            _subscribeButton = itemView.FindViewById<ImageView>(Resource.Id.subscribe_button)!;
+            _productImage = itemView.FindViewById<ImageView>(Resource.Id.product_image)!;
+            _ratingLayout = itemView.FindViewById<LinearLayout>(Resource.Id.rating_layout)!;
+            _starImageView = itemView.FindViewById<ImageView>(Resource.Id.star)!;
+            _ratingTextView = itemView.FindViewById<TextView>(Resource.Id.rating_textview)!;
+            _cloudImageView = itemView.FindViewById<ImageView>(Resource.Id.cloud_image);
+            _reviewCountTextView = itemView.FindViewById<TextView>(Resource.Id.reviews_count_textview)!;
+            _hintLabel = itemView.RequireView<HighlightedTextView>(Resource.Id.hint_label);
+            _priceSubTotal = itemView.RequireView<TextView>(Resource.Id.price_sub_total);
+            _titleLabel = itemView.RequireView<TextView>(Resource.Id.title_text);
+            _promoLayout = itemView.RequireView<LinearLayout>(Resource.Id.promo_layout);
+            _defaultStateView = itemView.RequireView<ConstraintLayout>(Resource.Id.defaultStateView);
+            _oldPriceLabel = itemView.RequireView<TextView>(Resource.Id.old_price_label);
+            _oldPriceCrossingLine = itemView.RequireView<View>(Resource.Id.old_price_crossing_line);
+            _priceLabel = itemView.RequireView<TextView>(Resource.Id.price_label);
+            _actionClickableView = itemView.RequireView<View>(Resource.Id.action_clickable_view);
+            _addingStateView = itemView.RequireView<View>(Resource.Id.adding_state_view);
+            _increaseButton = itemView.RequireView<AppCompatImageButton>(Resource.Id.increaseButton);
+            _countLabel = itemView.RequireView<TextView>(Resource.Id.count_label);
+            _decreaseButton = itemView.RequireView<AppCompatImageButton>(Resource.Id.decreaseButton);
+            _outOfStockStateView = itemView.RequireView<ConstraintLayout>(Resource.Id.out_of_stock_state);
+            _outOfStockLabel = itemView.RequireView<TextView>(Resource.Id.out_of_stock_label);
+            _availableInShopLabel = itemView.RequireView<TextView>(Resource.Id.available_in_shop_label);
+            _weightGoodsBasketStep = itemView.RequireView<TextView>(Resource.Id.weight_goods_basket_step);
+            _discountLayout = itemView.RequireView<ConstraintLayout>(Resource.Id.discount_layout);
+            _discountTextview = itemView.RequireView<TextView>(Resource.Id.discount_textview);
+            _discountEndDate = itemView.RequireView<TextView>(Resource.Id.discount_end_date);
+            _discountByLoyaltyProgram = itemView.RequireView<TextView>(Resource.Id.discount_by_loyalty_program);
+            _cashbackLayout = itemView.RequireView<ConstraintLayout>(Resource.Id.cashback_badge);
+            _cashbackTextView = itemView.RequireView<TextView>(Resource.Id.cashback_textview);
+            _delayedCashbackLayout = itemView.FindViewById<View>(Resource.Id.delayed_cashback_layout);
+            _delayedCashbackTextView = itemView.FindViewById<TextView>(Resource.Id.delayed_cashback_text);
+            _nPlusOneLayout = itemView.FindViewById<ConstraintLayout>(Resource.Id.n_plus_one_layout);
+            _nPlusOneTextView = itemView.FindViewById<TextView>(Resource.Id.n_plus_one_text);
+            _nPlusOneBigBadge = itemView.FindViewById<ImageView>(Resource.Id.n_plus_one_big_badge);
+            _nPlusOneSmallBadge = itemView.FindViewById<ImageView>(Resource.Id.n_plus_one_small_badge);
+            _stampsLayout = itemView.FindViewById<ConstraintLayout>(Resource.Id.stamps_layout);
+            _stampsTextView = itemView.FindViewById<TextView>(Resource.Id.stamps_text);
+            _newProductLayout = itemView.RequireView<ConstraintLayout>(Resource.Id.new_product_layout);
+            _newProductTextView = itemView.RequireView<TextView>(Resource.Id.new_product_text);
+            _priceView = itemView.FindViewById(Resource.Id.price_view);
+            _addingBlockView = itemView.FindViewById(Resource.Id.adding_block);
+            _hintLabel = itemView.RequireView<HighlightedTextView>(Resource.Id.hint_label);
             // The hint is hidden right away so a freshly created card never starts with it
             // showing; BindData repeats this for recycled cards.
             _hintLabel.DismissImmediate();
@@ -165,7 +165,7 @@ namespace Lanmerio.Android.Catalog
                 // skip this binding.
                 new EBinding
                 {
-                    () => _favoriteButton.SetBackgroundResource(productItemViewModel.FavoritesButtonViewModel.ProductInFavorites ? 2131231151 : 2131231149),
+                    () => _favoriteButton.SetBackgroundResource(productItemViewModel.FavoritesButtonViewModel.ProductInFavorites ? Resource.Drawable.ic_favorites_filled_red : Resource.Drawable.ic_favorites),
                     { _favoriteButton, "Click", productItemViewModel.FavoritesButtonViewModel.OnHeartClicked },
                 }.AddTo(disposable);
             }
@@ -177,7 +177,7 @@ namespace Lanmerio.Android.Catalog
             new EBinding
             {
                 () => _subscribeButton.Visibility == (productItemViewModel.SubscribeProductButtonViewModel.ProductInWaitList || !productItemViewModel.InStock).BoolToVisible(),
-                () => _subscribeButton.SetBackgroundResource(productItemViewModel.SubscribeProductButtonViewModel.ProductInWaitList ? 2131231349 : 2131231332),
+                () => _subscribeButton.SetBackgroundResource(productItemViewModel.SubscribeProductButtonViewModel.ProductInWaitList ? Resource.Drawable.ic_subscribed : Resource.Drawable.ic_subscribe),
                 { _subscribeButton, "Click", productItemViewModel.SubscribeProductButtonViewModel.OnButtonClicked },
 
                 EqualityFlag.Off, // forced update for "not able to collect" case
@@ -301,16 +301,16 @@ namespace Lanmerio.Android.Catalog
                     _availableInShopLabel.Text = availableInShopText;
                     // Colouring starts at character 6 and runs to the end, so the text must be at
                     // least 6 characters long.
-                    _availableInShopLabel.ChangeColorOfPartTextView(availableInShopText, 6, availableInShopText.Length, 2131099838);
+                    _availableInShopLabel.ChangeColorOfPartTextView(availableInShopText, 6, availableInShopText.Length, Resource.Color.available_in_shop_text);
                 }
 
-                _priceLabel.SetTextColor(global::Android.Content.Res.ColorStateList.ValueOf(new global::Android.Graphics.Color(ContextCompat.GetColor(_outOfStockLabel.Context, 2131100546))));
+                _priceLabel.SetTextColor(global::Android.Content.Res.ColorStateList.ValueOf(new global::Android.Graphics.Color(ContextCompat.GetColor(_outOfStockLabel.Context, Resource.Color.price_out_of_stock))));
                 _outOfStockLabel.SetTextSize(global::Android.Util.ComplexUnitType.Dip, 11);
                 _outOfStockLabel.SetTypeface(null, TypefaceStyle.Normal);
             }
             else
             {
-                _priceLabel.SetTextColor(global::Android.Content.Res.ColorStateList.ValueOf(new global::Android.Graphics.Color(ContextCompat.GetColor(_outOfStockLabel.Context, 2131099698))));
+                _priceLabel.SetTextColor(global::Android.Content.Res.ColorStateList.ValueOf(new global::Android.Graphics.Color(ContextCompat.GetColor(_outOfStockLabel.Context, Resource.Color.black))));
                 _outOfStockLabel.SetTextSize(global::Android.Util.ComplexUnitType.Dip, 14);
                 _outOfStockLabel.SetTypeface(null, TypefaceStyle.Bold);
             }
@@ -398,9 +398,9 @@ namespace Lanmerio.Android.Catalog
         /// </summary>
         public static void ShowQtyInputDialog(ProductItemViewModel vm, LayoutInflater layoutInflater, Context ontext)
         {
-            var content = layoutInflater.Inflate(2131492933, null) ??
-                          throw new InvalidOperationException($"can't inflate resource {2131492933}");
-            var input = content.RequireView<TextInputEditText>(2131297846);
+            var content = layoutInflater.Inflate(Resource.Layout.dialog_qty_input, null) ??
+                          throw new InvalidOperationException($"can't inflate resource {Resource.Layout.dialog_qty_input}");
+            var input = content.RequireView<TextInputEditText>(Resource.Id.qty_input);
             // ManualInputQty is seeded with the shown value first, so the handler's early return
             // treats the initial text as unchanged.
             input.Text = vm.ManualInputQty =vm.ItemsInCartCountPresentation;
