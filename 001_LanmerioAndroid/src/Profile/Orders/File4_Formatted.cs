@@ -67,7 +67,7 @@ internal class OrdersFragment : BaseToolbarFragment<OrdersViewModel>
 {
 	private readonly FragmentFactory _fragmentFactory;
 
-	protected override int LayoutId => 2131493020;
+	protected override int LayoutId => Resource.Layout.fragment_orders;
 
 	public OrdersFragment(Func<Fragment, OrdersViewModel> newViewModel, FragmentFactory fragmentFactory)
 		: base(newViewModel)
@@ -94,16 +94,16 @@ internal class OrdersFragment : BaseToolbarFragment<OrdersViewModel>
 	public override void OnViewCreated(View view, Bundle savedInstanceState)
 	{
 		base.OnViewCreated(view, savedInstanceState);
-		View value = view.FindViewById(2131296782);
-		View value2 = view.FindViewById(2131296933);
-		View value3 = view.FindViewById(2131297801);
-		View contentView = view.FindViewById(2131296981);
-		TextView emptyMinPriceForOrder = view.FindViewById<TextView>(2131297576);
-		Button button = view.FindViewById<Button>(2131296931);
-		TextView errorMessage = contentView.FindViewById<TextView>(2131298322);
-		TextView errorHint = contentView.FindViewById<TextView>(2131297357);
-		Button retryButton = contentView.FindViewById<Button>(2131296319);
-		Button linkToCard = contentView.RequireView<Button>(2131298077);
+		View value = view.FindViewById(Resource.Id.defaultLoadingView);
+		View value2 = view.FindViewById(Resource.Id.empty_layout);
+		View value3 = view.FindViewById(Resource.Id.placeholder);
+		View contentView = view.FindViewById(Resource.Id.error_layout);
+		TextView emptyMinPriceForOrder = view.FindViewById<TextView>(Resource.Id.orders_min_price);
+		Button button = view.FindViewById<Button>(Resource.Id.empty_button);
+		TextView errorMessage = contentView.FindViewById<TextView>(Resource.Id.title);
+		TextView errorHint = contentView.FindViewById<TextView>(Resource.Id.message);
+		Button retryButton = contentView.FindViewById<Button>(Resource.Id.action_button);
+		Button linkToCard = contentView.RequireView<Button>(Resource.Id.show_card_button);
 		// Each visual state owns one view and the switch shows only that one; Blank is the initial
 		// state until the view model reports another.
 		VisibilitySwitch.VisibilitySwitch<OrdersViewModel.VisualState> visibilitySwitch = new VisibilitySwitch.VisibilitySwitch<OrdersViewModel.VisualState>(OrdersViewModel.VisualState.Blank)
@@ -136,10 +136,10 @@ internal class OrdersFragment : BaseToolbarFragment<OrdersViewModel>
 
 	private void SetUIProperties(View view)
 	{
-		TextView textView = view.FindViewById<TextView>(2131298347);
-		TextView textView2 = view.FindViewById<TextView>(2131297572);
-		Button button = view.FindViewById<Button>(2131296931);
-		TextView textView3 = view.FindViewById<TextView>(2131297574);
+		TextView textView = view.FindViewById<TextView>(Resource.Id.toolbar_title);
+		TextView textView2 = view.FindViewById<TextView>(Resource.Id.orders_empty_hint);
+		Button button = view.FindViewById<Button>(Resource.Id.empty_button);
+		TextView textView3 = view.FindViewById<TextView>(Resource.Id.orders_empty_title);
 		button.Text = ViewModel!.EmptyPageButtonText;
 		textView3.Text = ViewModel!.EmptyTitleText;
 		textView2.Text = ViewModel!.EmptyHintText;
@@ -148,7 +148,7 @@ internal class OrdersFragment : BaseToolbarFragment<OrdersViewModel>
 
 	private void ConfigureOrdersRecyclerView(View view)
 	{
-		EndlessRecyclerView endlessRecyclerView = view.FindViewById<EndlessRecyclerView>(2131297575);
+		EndlessRecyclerView endlessRecyclerView = view.FindViewById<EndlessRecyclerView>(Resource.Id.orders_list);
 		endlessRecyclerView.SetLayoutManager(new LinearLayoutManager(base.Activity));
 		ObservableRecyclerAdapter<List<OrderItemViewModel>, CachingViewHolder> purchasesAdapter = new ObservableRecyclerAdapter<List<OrderItemViewModel>, CachingViewHolder>
 		{
@@ -177,8 +177,8 @@ internal class OrdersFragment : BaseToolbarFragment<OrdersViewModel>
 		// same id both inflates the cell and selects the holder.
 		return cellLayoutId switch
 		{
-			2131493181 => new OrdersItemViewHolder(itemView, ViewModel), 
-			2131493182 => new MultiOrdersItemViewHolder(itemView, base.Context, ViewModel), 
+			Resource.Layout.item_order => new OrdersItemViewHolder(itemView, ViewModel), 
+			Resource.Layout.item_order_multi => new MultiOrdersItemViewHolder(itemView, base.Context, ViewModel), 
 			_ => throw new NotImplementedException($"Cannot resolve any ViewHolder for {cellLayoutId} cell layout id"), 
 		};
 	}
@@ -190,9 +190,9 @@ internal class OrdersFragment : BaseToolbarFragment<OrdersViewModel>
 		// CreateViewHolderDelegate or creation throws.
 		if (ViewModel.Orders[position].Count != 1)
 		{
-			return 2131493182;
+			return Resource.Layout.item_order_multi;
 		}
-		return 2131493181;
+		return Resource.Layout.item_order;
 	}
 
 	private void BindViewHolderDelegate(CachingViewHolder holder, List<OrderItemViewModel> model, int position, System.Reactive.Disposables.CompositeDisposable disposable)
@@ -239,10 +239,10 @@ internal class OrdersFragment : BaseToolbarFragment<OrdersViewModel>
 	{
 		// Going to the catalog selects its tab in the activity's bottom navigation; without that
 		// view the request does nothing.
-		BottomNavigationView bottomNavigationView = base.Activity.FindViewById<BottomNavigationView>(2131296504);
+		BottomNavigationView bottomNavigationView = base.Activity.FindViewById<BottomNavigationView>(Resource.Id.tabbar_view);
 		if (bottomNavigationView != null)
 		{
-			bottomNavigationView.SelectedItemId = 2131297429;
+			bottomNavigationView.SelectedItemId = Resource.Id.catalog_tabbar_item;
 		}
 	}
 
@@ -290,12 +290,12 @@ public class OrdersItemHeaderLayout : ConstraintLayout
 		: base(context, attrs)
 	{
 		this.InflateFromLayoutAttribute(context, attrs);
-		_statusLayout = this.RequireView<LinearLayout>(2131298169);
-		_statusTextView = this.RequireView<TextView>(2131298171);
-		_isChangedLayout = this.RequireView<LinearLayout>(2131296655);
-		_isChangedTextView = this.RequireView<TextView>(2131296656);
-		_numberTextView = this.RequireView<TextView>(2131297486);
-		_createdAtTextView = this.RequireView<TextView>(2131296755);
+		_statusLayout = this.RequireView<LinearLayout>(Resource.Id.status_layout);
+		_statusTextView = this.RequireView<TextView>(Resource.Id.status_text);
+		_isChangedLayout = this.RequireView<LinearLayout>(Resource.Id.changed_layout);
+		_isChangedTextView = this.RequireView<TextView>(Resource.Id.changed_text);
+		_numberTextView = this.RequireView<TextView>(Resource.Id.number);
+		_createdAtTextView = this.RequireView<TextView>(Resource.Id.created_at);
 	}
 
 	/// <summary>
