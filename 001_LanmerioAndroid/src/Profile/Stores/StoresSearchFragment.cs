@@ -36,11 +36,11 @@ namespace Lanmerio.Android.Profile.Stores
         {
         }
 
-        protected override int LayoutId => 2131493046;
+        protected override int LayoutId => Resource.Layout.fragment_stores_search;
 
         protected override bool HasNavigationButton() => true;
 
-        protected override int GetNavigationButtonId() => 2131296551;
+        protected override int GetNavigationButtonId() => Resource.Id.btn_back;
 
         public ObservableRecyclerAdapter<StoresItemViewModel, CachingViewHolder> StoresAdapter { get; set; } = null!;
 
@@ -48,19 +48,19 @@ namespace Lanmerio.Android.Profile.Stores
         {
             base.OnViewCreated(view, savedInstanceState);
             
-            _searchView = view.FindViewById<CustomSearchView>(2131298031)!;
-            var searchListView = view.FindViewById<RecyclerView>(2131297062)!;
-            var stubEmpty = view.FindViewById<View>(2131296949)!;
-            var stubLoading = view.FindViewById<View>(2131297809)!;
-            var emptyTitleView = view.FindViewById<TextView>(2131296951)!;
-            var emptySubtitleView = view.FindViewById<TextView>(2131296938)!;
+            _searchView = view.FindViewById<CustomSearchView>(Resource.Id.search_view)!;
+            var searchListView = view.FindViewById<RecyclerView>(Resource.Id.fragment_list)!;
+            var stubEmpty = view.FindViewById<View>(Resource.Id.empty_switch)!;
+            var stubLoading = view.FindViewById<View>(Resource.Id.progress_stub)!;
+            var emptyTitleView = view.FindViewById<TextView>(Resource.Id.empty_title)!;
+            var emptySubtitleView = view.FindViewById<TextView>(Resource.Id.empty_subtitle)!;
 
-            _searchView.FindViewById<ImageView>(2131298025)!.SetImageResource(2131231117);
+            _searchView.FindViewById<ImageView>(Resource.Id.search_mag_icon)!.SetImageResource(Resource.Drawable.ic_search);
             _searchView.IsSearchIconVisible = ViewModel.IsSearchIconVisible;
             
             StoresAdapter = new ObservableRecyclerAdapter<StoresItemViewModel, CachingViewHolder>
             {
-                CellLayoutId = 2131493235,
+                CellLayoutId = Resource.Layout.list_item_store,
                 DataSource = ViewModel.SearchProductResults,
                 BindViewHolderDelegate = OnBindStore,
                 ClickCallback = OnItemClick
@@ -74,7 +74,7 @@ namespace Lanmerio.Android.Profile.Stores
             // Passing false fills in the saved query without submitting it.
             _searchView.SetQuery(ViewModel.SearchQuery, false);
 
-            var searchEditText = (EditText)_searchView.FindViewById(2131298030)!;
+            var searchEditText = (EditText)_searchView.FindViewById(Resource.Id.search_src_text)!;
             
             // SetFilters replaces any filters already set on the field, so the length limit and
             // the space filter have to be passed together in one array.
@@ -159,12 +159,12 @@ namespace Lanmerio.Android.Profile.Stores
         /// </summary>
         private void OnBindStore(CachingViewHolder vh, StoresItemViewModel vm, int pos, CompositeDisposable disposable)
         {
-            var name = vh.FindCachedView<TextView>(2131298215);
-            var address = vh.FindCachedView<TextView>(2131298210);
-            var schedule = vh.FindCachedView<TextView>(2131298216);
-            var distanceContainer = vh.FindCachedView<LinearLayout>(2131298214);
-            var distance = vh.FindCachedView<TextView>(2131298213);
-            var locationContainer = vh.FindCachedView<LinearLayout>(2131298212);
+            var name = vh.FindCachedView<TextView>(Resource.Id.store_name);
+            var address = vh.FindCachedView<TextView>(Resource.Id.store_address);
+            var schedule = vh.FindCachedView<TextView>(Resource.Id.store_schedule);
+            var distanceContainer = vh.FindCachedView<LinearLayout>(Resource.Id.store_distance_container);
+            var distance = vh.FindCachedView<TextView>(Resource.Id.store_distance);
+            var locationContainer = vh.FindCachedView<LinearLayout>(Resource.Id.store_location);
 
             distance!.Text = vm.DistanceText;
             // Hides the whole distance row, label included, when the store has no distance.
