@@ -31,8 +31,8 @@ internal sealed class ProductsFilterMulticheckFragment : BaseDialogFragment<Prod
     {
     }
 
-    public override int Theme => 2131951913;
-    protected override int LayoutId => 2131493027;
+    public override int Theme => Resource.Style.BottomSheetDialogTheme;
+    protected override int LayoutId => Resource.Layout.fragment_products_filter;
 
     public override Dialog OnCreateDialog(Bundle? savedInstanceState)
     {
@@ -47,20 +47,20 @@ internal sealed class ProductsFilterMulticheckFragment : BaseDialogFragment<Prod
     {
         base.OnViewCreated(view, savedInstanceState);
 
-        var title = view.RequireView<TextView>(2131298322);
-        var closeButton = view.RequireView<ImageView>(2131296442);
-        var resetButton = view.RequireView<TextView>(2131297939);
-        var searchView = view.RequireView<AndroidX.AppCompat.Widget.SearchView>(2131298031);
+        var title = view.RequireView<TextView>(Resource.Id.title);
+        var closeButton = view.RequireView<ImageView>(Resource.Id.back_button);
+        var resetButton = view.RequireView<TextView>(Resource.Id.reset_button);
+        var searchView = view.RequireView<AndroidX.AppCompat.Widget.SearchView>(Resource.Id.search_view);
         // The editable text lives inside the AppCompat SearchView under the framework id, so the
         // query binding targets this EditText rather than the SearchView itself.
         var searchViewText = searchView.RequireView<EditText>(Resource.Id.search_src_text);
-        var optionsList = view.RequireView<RecyclerView>(2131297906);
-        var applyButton = view.RequireView<Button>(2131296410);
-        var notFoundText = view.RequireView<TextView>(2131297478);
+        var optionsList = view.RequireView<RecyclerView>(Resource.Id.recycler_options);
+        var applyButton = view.RequireView<Button>(Resource.Id.apply_button);
+        var notFoundText = view.RequireView<TextView>(Resource.Id.not_found_text);
 
         var adapter = new ObservableRecyclerAdapter<ProductMultiCheckFilterViewModel.MultiCheckItemViewModel, CachingViewHolder>
         {
-            CellLayoutId = 2131493224, DataSource = ViewModel.Options,
+            CellLayoutId = Resource.Layout.list_item_filter_multicheck, DataSource = ViewModel.Options,
             BindViewHolderDelegate = OnBind
         };
         
@@ -98,9 +98,9 @@ internal sealed class ProductsFilterMulticheckFragment : BaseDialogFragment<Prod
     /// </summary>
     private void OnBind(CachingViewHolder vh, ProductMultiCheckFilterViewModel.MultiCheckItemViewModel vm, int position, System.Reactive.Disposables.CompositeDisposable disposable)
     {
-        var checkbox = vh.RequireCachedView<CheckBox>(2131296671);
-        var count = vh.RequireCachedView<TextView>(2131296751);
-        var unavailable = vh.RequireCachedView<View>(2131296482);
+        var checkbox = vh.RequireCachedView<CheckBox>(Resource.Id.checkbox);
+        var count = vh.RequireCachedView<TextView>(Resource.Id.count_text);
+        var unavailable = vh.RequireCachedView<View>(Resource.Id.blocked_overlay);
 
         unavailable.Visibility = vm.Option.Disabled.ToVisibility();
 
