@@ -29,9 +29,9 @@ internal class ProductsFiltersDialogFragment : BaseBottomSheetDialogFragment<Pro
     {
     }
 
-    public override int Theme => 2131951913;
+    public override int Theme => Resource.Style.BottomSheetDialogTheme;
 
-    protected override int LayoutId => 2131492962;
+    protected override int LayoutId => Resource.Layout.fragment_products_filters_dialog;
 
     /// <summary>
     /// The close subscription is tied to the fragment rather than the view lifecycle, so it is made
@@ -49,11 +49,11 @@ internal class ProductsFiltersDialogFragment : BaseBottomSheetDialogFragment<Pro
     {
         base.OnViewCreated(view, savedInstanceState);
 
-        var titleText = view.FindViewById<TextView>(2131298330);
-        var closeButton = view.FindViewById<TextView>(2131296696);
-        var filterItems = view.FindViewById<RecyclerView>(2131297022);
-        var applyButton = view.FindViewById<Button>(2131296410);
-        var clearButton = view.FindViewById<TextView>(2131296688);
+        var titleText = view.FindViewById<TextView>(Resource.Id.title_text);
+        var closeButton = view.FindViewById<TextView>(Resource.Id.close_button);
+        var filterItems = view.FindViewById<RecyclerView>(Resource.Id.filter_items);
+        var applyButton = view.FindViewById<Button>(Resource.Id.apply_button);
+        var clearButton = view.FindViewById<TextView>(Resource.Id.clear_button);
 
         titleText.Text = ViewModel.Title;
         applyButton.Text = ViewModel.ApplyButtonTitle;
@@ -62,7 +62,7 @@ internal class ProductsFiltersDialogFragment : BaseBottomSheetDialogFragment<Pro
 
         var filteringAdapter = new ObservableRecyclerAdapter<ProductsFilterItemViewModel, CachingViewHolder>
         {
-            CellLayoutId = 2131493150,
+            CellLayoutId = Resource.Layout.item_filter,
             BindViewHolderDelegate = BindFilterOption,
             DataSource = ViewModel.FilterOptions
         };
@@ -82,8 +82,8 @@ internal class ProductsFiltersDialogFragment : BaseBottomSheetDialogFragment<Pro
     /// </summary>
     private void BindFilterOption(CachingViewHolder vh, ProductsFilterItemViewModel item, int index, CompositeDisposable disposable)
     {
-        var checkbox = vh.FindCachedView<AndroidX.AppCompat.Widget.AppCompatCheckBox>(2131296671);
-        var countView = vh.FindCachedView<TextView>(2131297203);
+        var checkbox = vh.FindCachedView<AndroidX.AppCompat.Widget.AppCompatCheckBox>(Resource.Id.checkbox);
+        var countView = vh.FindCachedView<TextView>(Resource.Id.item_count);
 
         checkbox.Text = item.Title;
         countView.Text = item.Count.ToString();
