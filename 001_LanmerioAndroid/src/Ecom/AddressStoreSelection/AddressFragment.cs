@@ -55,8 +55,8 @@ namespace Lanmerio.Android.Ecom.AddressStoreSelection
                 DroidInfoMessageService;
         }
 
-        public override int Theme => 2131951915;
-        protected override int LayoutId => 2131492942;
+        public override int Theme => Resource.Style.BottomSheetModifiedDialogTheme;
+        protected override int LayoutId => Resource.Layout.fragment_address;
 
         public override void OnCreate(Bundle savedInstanceState)
         {
@@ -204,14 +204,14 @@ namespace Lanmerio.Android.Ecom.AddressStoreSelection
         private void OnBindPickupStore(CachingViewHolder holder, StoreItemViewModel model, int position,
             CompositeDisposable disposable)
         {
-            var selectionButton = holder.RequireCachedView<MaterialRadioButton>(2131298049);
-            var nameText = holder.RequireCachedView<TextView>(2131297422);
-            var addressText = holder.RequireCachedView<TextView>(2131296364);
+            var selectionButton = holder.RequireCachedView<MaterialRadioButton>(Resource.Id.selection_button);
+            var nameText = holder.RequireCachedView<TextView>(Resource.Id.name);
+            var addressText = holder.RequireCachedView<TextView>(Resource.Id.address);
             var carPickupAvailableImage =
-                holder.RequireCachedView<View>(2131296568);
+                holder.RequireCachedView<View>(Resource.Id.car_pickup_icon);
             var carPickupAvailableText =
-                holder.RequireCachedView<TextView>(2131296569);
-            var distanceText = holder.RequireCachedView<TextView>(2131296880);
+                holder.RequireCachedView<TextView>(Resource.Id.car_pickup_text);
+            var distanceText = holder.RequireCachedView<TextView>(Resource.Id.distance);
 
             nameText.Text = model.Name;
             addressText.Text = model.Address;
