@@ -23,9 +23,9 @@ class UnconfirmedSocialStatusFragment : BaseBottomSheetDialogFragment<Unconfirme
     {
     }
 
-    public override int Theme => 2131951915;
+    public override int Theme => Resource.Style.BottomSheetModifiedDialogTheme;
 
-    protected override int LayoutId => 2131493373;
+    protected override int LayoutId => Resource.Layout.social_status_unconfirmed;
 
     protected override bool FullScreen => true;
 
@@ -33,10 +33,10 @@ class UnconfirmedSocialStatusFragment : BaseBottomSheetDialogFragment<Unconfirme
     {
         base.OnViewCreated(view, savedInstanceState);
 
-        var closeBtn = view.FindViewById<TextView>(2131296696)!;
-        var toolbarTitle = view.FindViewById<TextView>(2131298348)!;
-        var buttonTitle = view.FindViewById<MaterialButton>(2131298419)!;
-        var webView = view.FindViewById<WebView>(2131298105)!;
+        var closeBtn = view.FindViewById<TextView>(Resource.Id.close_button)!;
+        var toolbarTitle = view.FindViewById<TextView>(Resource.Id.toolbar_title_view)!;
+        var buttonTitle = view.FindViewById<MaterialButton>(Resource.Id.button_title)!;
+        var webView = view.FindViewById<WebView>(Resource.Id.social_status_web_view)!;
 
         toolbarTitle.Text = ViewModel.ToolbarTitle;
         buttonTitle.Text = ViewModel.ButtonText;
