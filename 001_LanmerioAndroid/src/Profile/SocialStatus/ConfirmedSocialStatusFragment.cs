@@ -24,9 +24,9 @@ class ConfirmedSocialStatusFragment : BaseBottomSheetDialogFragment<ConfirmedSoc
     {
     }
 
-    public override int Theme => 2131951915;
+    public override int Theme => Resource.Style.BottomSheetModifiedDialogTheme;
 
-    protected override int LayoutId => 2131493345;
+    protected override int LayoutId => Resource.Layout.social_status_confirmed;
 
     protected override bool FullScreen => true;
 
@@ -34,10 +34,10 @@ class ConfirmedSocialStatusFragment : BaseBottomSheetDialogFragment<ConfirmedSoc
     {
         base.OnViewCreated(view, savedInstanceState);
 
-        var titleView = view.FindViewById<TextView>(2131298330)!;
-        var messageView = view.FindViewById<TextView>(2131297365)!;
-        var toolbarTitle = view.FindViewById<TextView>(2131298348)!;
-        var buttonTitle = view.FindViewById<MaterialButton>(2131298419)!;
+        var titleView = view.FindViewById<TextView>(Resource.Id.title_text)!;
+        var messageView = view.FindViewById<TextView>(Resource.Id.message_text)!;
+        var toolbarTitle = view.FindViewById<TextView>(Resource.Id.toolbar_title_view)!;
+        var buttonTitle = view.FindViewById<MaterialButton>(Resource.Id.button_title)!;
 
         toolbarTitle.Text = ViewModel.ToolbarTitle;
         // Links in the HTML message go to the view model, and what this call returns is disposed
