@@ -66,11 +66,11 @@ namespace Lanmerio.Android.Ecom.AddressStoreSelection
             // AdjustResize shrinks the window around the keyboard so the list and save button stay
             // reachable.
             Dialog.Window.SetSoftInputMode(SoftInput.AdjustResize);
-            var addressInputLayout = view.FindViewById<TextInputLayout>(2131296368);
-            var addressInput = addressInputLayout.FindViewById<TextInputEditText>(2131296366);
-            var suggestionsList = view.FindViewById<RecyclerView>(2131296370);
-            var saveButton = view.FindViewById<TextView>(2131298000);
-            var progress = view.FindViewById<View>(2131297799);
+            var addressInputLayout = view.FindViewById<TextInputLayout>(Resource.Id.address_input_layout);
+            var addressInput = addressInputLayout.FindViewById<TextInputEditText>(Resource.Id.address_input);
+            var suggestionsList = view.FindViewById<RecyclerView>(Resource.Id.address_suggestions_list);
+            var saveButton = view.FindViewById<TextView>(Resource.Id.save_button);
+            var progress = view.FindViewById<View>(Resource.Id.progress);
             this.Dialog.Window.HideKeyboardOnTouchOutside(addressInput, ViewLifecycleOwner, suggestionsList);
             addressInput.Text = ViewModel.Address;
             // Puts the caret at the end of the prefilled text.
