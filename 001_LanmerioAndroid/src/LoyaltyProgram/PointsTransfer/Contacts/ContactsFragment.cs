@@ -23,7 +23,7 @@ namespace Lanmerio.Android.LoyaltyProgram.PointsTransfer.Contacts
 
         public override int Theme => Resource.Style.Theme_Lanmerio_BottomSheetDialog;
 
-        protected override int LayoutId => 2131493346;
+        protected override int LayoutId => Resource.Layout.social_status_contacts;
 
         protected override bool FullScreen => true;
 
@@ -47,9 +47,9 @@ namespace Lanmerio.Android.LoyaltyProgram.PointsTransfer.Contacts
         /// </summary>
         private static void OnBindContact(CachingViewHolder holder, ContactViewModel item, int position, CompositeDisposable disposable)
         {
-            var initialsTextView = holder.FindCachedView<TextView>(2131297189)!;
-            var nameTextView = holder.FindCachedView<TextView>(2131297068)!;
-            var contactTextView = holder.FindCachedView<TextView>(2131297626)!;
+            var initialsTextView = holder.FindCachedView<TextView>(Resource.Id.initials)!;
+            var nameTextView = holder.FindCachedView<TextView>(Resource.Id.full_name)!;
+            var contactTextView = holder.FindCachedView<TextView>(Resource.Id.phone)!;
 
             initialsTextView.Text = item.Initials;
             nameTextView.Text = item.FullName;
