@@ -96,17 +96,17 @@ namespace Lanmerio.Android.Base
             RightButton = null;
         }
 
-        protected virtual int GetToolbarId() => 2131298339;
+        protected virtual int GetToolbarId() => Resource.Id.toolbar;
 
-        protected virtual int GetToolbarTitleId() => 2131298347;
+        protected virtual int GetToolbarTitleId() => Resource.Id.toolbar_title;
 
         protected virtual bool HasNavigationButton() => false;
 
         protected virtual bool HasRightButton() => false;
 
-        protected virtual int GetNavigationButtonId() => 2131296442;
+        protected virtual int GetNavigationButtonId() => Resource.Id.back_button;
 
-        protected virtual int GetRightButtonId() => 2131297962;
+        protected virtual int GetRightButtonId() => Resource.Id.right_button;
 
         /// <summary>
         /// Each button is hidden unless its Has... override returns true, but a click listener is
