@@ -23,7 +23,7 @@ sealed class OrderCannotBeCanceledFragment : BaseBottomSheetDialogFragment<Order
 
     protected override int LayoutId => Resource.Layout.fragment_order_cannot_be_canceled;
 
-    public override int Theme => 2131951630;
+    public override int Theme => Resource.Style.AppBottomSheetDialogTheme;
 
     /// <summary>
     /// Completes only once. The first of a button answer or destruction wins, and later
