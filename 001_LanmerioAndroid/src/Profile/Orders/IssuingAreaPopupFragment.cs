@@ -43,7 +43,7 @@ internal class IssuingAreaPopupFragment : BaseBottomSheetDialogFragment<IssuingA
 
     protected override int LayoutId => Resource.Layout.fragment_issuing_area_popup;
 
-    public override int Theme => 2131951630;
+    public override int Theme => Resource.Style.AppBottomSheetDialogTheme;
 
     public override void OnViewCreated(View view, global::Android.OS.Bundle? savedInstanceState)
     {
