@@ -18,5 +18,5 @@ internal class RegionsHintBottomSheetFragment : BaseBottomSheetDialogFragment<Ne
     /// <summary>
     /// The layout is given as a raw resource id rather than a Resource constant.
     /// </summary>
-    protected override int LayoutId => 2131493022;
+    protected override int LayoutId => Resource.Layout.fragment_regions_hint;
 }
