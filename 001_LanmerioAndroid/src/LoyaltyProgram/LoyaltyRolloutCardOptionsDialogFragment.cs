@@ -72,8 +72,7 @@ public class LoyaltyRolloutCardOptionsDialogFragment :
     {
         get
         {
-            var value = Resource.Style.Theme_Lanmerio_BottomSheetDialog_FullScreen;
-            return value;
+            return Resource.Style.Theme_Lanmerio_BottomSheetDialog_FullScreen;
         }
     }
 
