@@ -87,7 +87,7 @@ namespace Lanmerio.Android.Ecom.AddressStoreSelection
             {
                 // Sizes the sheet to 85% of the screen height, so a 2000 px display gives 1700.
                 // The value stays null only when DisplayMetrics is null.
-                var heightToSet = (int?)(Resources.DisplayMetrics?.HeightPixels * (double)0.85);
+                var heightToSet = (int?)(Resources.DisplayMetrics?.HeightPixels * 0.85);
                 var layoutParams = BottomSheet.LayoutParameters;
                 if (layoutParams is not null && heightToSet is not null)
                 {
