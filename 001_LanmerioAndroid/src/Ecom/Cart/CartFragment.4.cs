@@ -226,13 +226,13 @@ internal sealed partial class CartFragment : BaseFragment<CartScreenViewModel>
     /// Null, empty or whitespace hides the view and leaves the old text in place; any other value
     /// shows it and sets the text.
     /// </summary>
-    private static void HideOrSet(TextView textView, string x)
+    private static void HideOrSet(TextView textView, string text)
     {
-        var empty = string.IsNullOrWhiteSpace(x);
+        var empty = string.IsNullOrWhiteSpace(text);
         textView.Visibility = (!empty).BoolToVisible();
         if (!empty)
         {
-            textView.Text = x;
+            textView.Text = text;
         }
     }
 
@@ -240,13 +240,13 @@ internal sealed partial class CartFragment : BaseFragment<CartScreenViewModel>
     /// Like HideOrSet, but the view also stays hidden when a free-delivery text is present, even
     /// though its text is still updated.
     /// </summary>
-    private static void HideOrSetFreeDeliveryTextView(TextView textView, string x, bool hasFreeDeliveryText)
+    private static void HideOrSetFreeDeliveryTextView(TextView textView, string text, bool hasFreeDeliveryText)
     {
-        var empty = string.IsNullOrWhiteSpace(x);
+        var empty = string.IsNullOrWhiteSpace(text);
         textView.Visibility = (!empty && !hasFreeDeliveryText).BoolToVisible();
         if (!empty)
         {
-            textView.Text = x;
+            textView.Text = text;
         }
     }
 
