@@ -153,10 +153,10 @@ namespace Lanmerio.Android.DynamicFeedback
                 successButton.Text = ViewModel.ContinueText;
                 profileButton.Text = ViewModel.GoToProfileText;
                 
-                var eb2 = new EBinding();
-                eb2.Add(() => profileButton.Visibility == ViewModel.ProfileButtonVisibility.ToInvisibleVisibility());
-                eb2.Add(profileButton, nameof(AndroidX.AppCompat.Widget.AppCompatButton.Click), () => ViewModel.GoToProfile());
-                eb2.AutoDisposeOnDestroy(ViewLifecycleOwner);
+                var profileButtonBindings = new EBinding();
+                profileButtonBindings.Add(() => profileButton.Visibility == ViewModel.ProfileButtonVisibility.ToInvisibleVisibility());
+                profileButtonBindings.Add(profileButton, nameof(AndroidX.AppCompat.Widget.AppCompatButton.Click), () => ViewModel.GoToProfile());
+                profileButtonBindings.AutoDisposeOnDestroy(ViewLifecycleOwner);
             }
             else
             {
