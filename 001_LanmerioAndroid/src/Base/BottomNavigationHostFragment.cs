@@ -179,9 +179,9 @@ class BottomNavigationHostFragment : BaseFragment<BottomNavigationViewModel>
             .AutoDispose(ViewLifecycleOwner, Lifecycle.Event.OnDestroy);
 
         // Reruns UpdateProfileBadge whenever CommonCounter changes, until the view is destroyed.
-        var bind1 = new EBind.EBinding();
-        bind1.Add(() => UpdateProfileBadge(ViewModel.CommonCounter));
-        bind1.AutoDispose(ViewLifecycleOwner, Lifecycle.Event.OnDestroy);
+        var profileBadgeBinding = new EBind.EBinding();
+        profileBadgeBinding.Add(() => UpdateProfileBadge(ViewModel.CommonCounter));
+        profileBadgeBinding.AutoDispose(ViewLifecycleOwner, Lifecycle.Event.OnDestroy);
 
         // Back is intercepted only off the home tab and returns to home. On home, the callback is
         // disabled and back falls through to the activity.
