@@ -40,13 +40,13 @@ namespace Lanmerio.Android.LoyaltyProgram.PointsTransfer
             descriptionLabel.Text = ViewModel.Description;
             okButton.Text = ViewModel.ContinueButtonText;
 
-            var bindings1 = new EBind.EBinding();
+            var bindings = new EBind.EBinding();
 
-            bindings1.Add(okButton, nameof(okButton.Click), ViewModel.OnCloseButtonSelected);
+            bindings.Add(okButton, nameof(okButton.Click), ViewModel.OnCloseButtonSelected);
 
             // The bindings are tied to the view lifecycle, so they are released when the view is
             // destroyed, not when the fragment is.
-            bindings1.AutoDisposeOnDestroy(this.ViewLifecycleOwner);
+            bindings.AutoDisposeOnDestroy(this.ViewLifecycleOwner);
 
             // Closing is driven by the view model: the button only calls OnCloseButtonSelected,
             // and the dialog dismisses when CloseCommand fires.
