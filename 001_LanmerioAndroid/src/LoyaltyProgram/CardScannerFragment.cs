@@ -183,15 +183,15 @@ namespace Lanmerio.Android.LoyaltyProgram
                 .AddTransition(snackTransitionIn)
                 .AddTransition(snackTransitionOut);
 
-            var snackTransitionIn1 = inflater.InflateTransition(Resource.Transition.transition_fade);
-            var snackTransitionOut1 = inflater.InflateTransition(Resource.Transition.transition_slide);
+            var enterButtonFade = inflater.InflateTransition(Resource.Transition.transition_fade);
+            var snackSlide = inflater.InflateTransition(Resource.Transition.transition_slide);
 
-            snackTransitionIn1.AddTarget(_enterButton);
-            snackTransitionOut1.AddTarget(_snackLayout);
+            enterButtonFade.AddTarget(_enterButton);
+            snackSlide.AddTarget(_snackLayout);
 
             _snackTransitionOut = new TransitionSet()
-                .AddTransition(snackTransitionIn1)
-                .AddTransition(snackTransitionOut1);
+                .AddTransition(enterButtonFade)
+                .AddTransition(snackSlide);
         }
     }
 }
