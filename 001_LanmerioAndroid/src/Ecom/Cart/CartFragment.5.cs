@@ -13,28 +13,28 @@ namespace Lanmerio.Android.Ecom.Cart;
 
 internal sealed partial class CartFragment : BaseFragment<CartScreenViewModel>
 {
-    private sealed partial class jc
+    private sealed partial class QtyDoneClickClosure
     {
-        public CartFragment bgm;
+        public CartFragment fragment;
 
         public CartItemViewModel vm;
 
-        internal partial struct yr : global::System.Runtime.CompilerServices.IAsyncStateMachine
+        internal partial struct QtyDoneClickStateMachine : global::System.Runtime.CompilerServices.IAsyncStateMachine
         {
-            public int ctj;
+            public int machineState;
 
-            public global::System.Runtime.CompilerServices.AsyncTaskMethodBuilder ctk;
+            public global::System.Runtime.CompilerServices.AsyncTaskMethodBuilder builder;
 
-            public jc ctl;
+            public QtyDoneClickClosure owner;
 
-            private global::System.Runtime.CompilerServices.TaskAwaiter ctm;
+            private global::System.Runtime.CompilerServices.TaskAwaiter pendingAwaiter;
 
             void global::System.Runtime.CompilerServices.IAsyncStateMachine.MoveNext()
             {
                 // State 0 means an await is pending and this call is a resumption; any other value
                 // means a fresh start that issues the view-model call.
-                int state = ctj;
-                jc closure = ctl;
+                int state = machineState;
+                QtyDoneClickClosure closure = owner;
                 try
                 {
                     global::System.Runtime.CompilerServices.TaskAwaiter awaiter;
@@ -43,26 +43,26 @@ internal sealed partial class CartFragment : BaseFragment<CartScreenViewModel>
                         // Runs OnChangeQtyDoneButtonClick for the captured vm through the owning
                         // fragment's view model; a synchronously completed task skips suspension
                         // and falls through to GetResult.
-                        awaiter = closure.bgm.ViewModel.OnChangeQtyDoneButtonClick(closure.vm).GetAwaiter();
+                        awaiter = closure.fragment.ViewModel.OnChangeQtyDoneButtonClick(closure.vm).GetAwaiter();
                         if (!awaiter.IsCompleted)
                         {
                             // Recording state 0 before scheduling the continuation is required,
                             // since the resumed MoveNext branches on it to reload the stored
                             // awaiter instead of calling the view model again.
-                            int awaitingState = (ctj = 0);
+                            int awaitingState = (machineState = 0);
                             state = awaitingState;
-                            ctm = awaiter;
-                            ctk.AwaitUnsafeOnCompleted(ref awaiter, ref this);
+                            pendingAwaiter = awaiter;
+                            builder.AwaitUnsafeOnCompleted(ref awaiter, ref this);
                             return;
                         }
                     }
                     else
                     {
-                        awaiter = ctm;
+                        awaiter = pendingAwaiter;
                         // Clearing the stored awaiter releases its task reference; -1 marks the
                         // machine as running again.
-                        ctm = default(global::System.Runtime.CompilerServices.TaskAwaiter);
-                        int resumedState = (ctj = -1);
+                        pendingAwaiter = default(global::System.Runtime.CompilerServices.TaskAwaiter);
+                        int resumedState = (machineState = -1);
                         state = resumedState;
                     }
 
@@ -74,19 +74,19 @@ internal sealed partial class CartFragment : BaseFragment<CartScreenViewModel>
                 {
                     // -2 marks completion on both the faulted and the successful path, so the
                     // machine is never resumed afterwards.
-                    ctj = -2;
-                    ctk.SetException(exception);
+                    machineState = -2;
+                    builder.SetException(exception);
                     return;
                 }
 
-                ctj = -2;
-                ctk.SetResult();
+                machineState = -2;
+                builder.SetResult();
             }
 
             [global::System.Diagnostics.DebuggerHidden]
             void global::System.Runtime.CompilerServices.IAsyncStateMachine.SetStateMachine(global::System.Runtime.CompilerServices.IAsyncStateMachine stateMachine)
             {
-                ctk.SetStateMachine(stateMachine);
+                builder.SetStateMachine(stateMachine);
             }
         }
     }
