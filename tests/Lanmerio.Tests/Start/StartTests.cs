@@ -16,7 +16,7 @@ using Fragment = AndroidX.Fragment.App.Fragment;
 
 namespace Lanmerio.Tests.Start
 {
-    /// <summary>The app started as the host starts it (issue 15), its container (11) and its layouts (13).</summary>
+    /// <summary>The app started as the host starts it, its container and its layouts.</summary>
     [Collection(AppCollection.Name)]
     public sealed class StartTests : IDisposable
     {
