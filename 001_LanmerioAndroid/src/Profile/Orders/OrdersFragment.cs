@@ -94,12 +94,12 @@ internal class OrdersFragment : BaseToolbarFragment<OrdersViewModel>
 	public override void OnViewCreated(View view, Bundle savedInstanceState)
 	{
 		base.OnViewCreated(view, savedInstanceState);
-		View value = view.FindViewById(Resource.Id.defaultLoadingView);
-		View value2 = view.FindViewById(Resource.Id.empty_layout);
-		View value3 = view.FindViewById(Resource.Id.placeholder);
+		View loadingView = view.FindViewById(Resource.Id.defaultLoadingView);
+		View emptyView = view.FindViewById(Resource.Id.empty_layout);
+		View placeholderView = view.FindViewById(Resource.Id.placeholder);
 		View contentView = view.FindViewById(Resource.Id.error_layout);
 		TextView emptyMinPriceForOrder = view.FindViewById<TextView>(Resource.Id.orders_min_price);
-		Button button = view.FindViewById<Button>(Resource.Id.empty_button);
+		Button emptyButton = view.FindViewById<Button>(Resource.Id.empty_button);
 		TextView errorMessage = contentView.FindViewById<TextView>(Resource.Id.title);
 		TextView errorHint = contentView.FindViewById<TextView>(Resource.Id.message);
 		Button retryButton = contentView.FindViewById<Button>(Resource.Id.action_button);
@@ -108,10 +108,10 @@ internal class OrdersFragment : BaseToolbarFragment<OrdersViewModel>
 		// state until the view model reports another.
 		VisibilitySwitch.VisibilitySwitch<OrdersViewModel.VisualState> visibilitySwitch = new VisibilitySwitch.VisibilitySwitch<OrdersViewModel.VisualState>(OrdersViewModel.VisualState.Blank)
 		{
-			{ OrdersViewModel.VisualState.Loading, value },
-			{ OrdersViewModel.VisualState.Blank, value3 },
+			{ OrdersViewModel.VisualState.Loading, loadingView },
+			{ OrdersViewModel.VisualState.Blank, placeholderView },
 			{ OrdersViewModel.VisualState.Error, contentView },
-			{ OrdersViewModel.VisualState.Empty, value2 }
+			{ OrdersViewModel.VisualState.Empty, emptyView }
 		};
 		SetUIProperties(view);
 		ConfigureOrdersRecyclerView(view);
@@ -124,7 +124,7 @@ internal class OrdersFragment : BaseToolbarFragment<OrdersViewModel>
 			() => errorHint.Text == ViewModel.ErrorHint,
 			() => retryButton.Text == ViewModel.ErrorButtonText,
 			() => visibilitySwitch.SwitchState(ViewModel.State),
-			{ button, "Click", ViewModel.NavigateToCatalog },
+			{ emptyButton, "Click", ViewModel.NavigateToCatalog },
 			{ retryButton, "Click", delegate
 			{
 				// Retry reloads from the first page rather than the page that failed.
@@ -136,14 +136,14 @@ internal class OrdersFragment : BaseToolbarFragment<OrdersViewModel>
 
 	private void SetUIProperties(View view)
 	{
-		TextView textView = view.FindViewById<TextView>(Resource.Id.toolbar_title);
-		TextView textView2 = view.FindViewById<TextView>(Resource.Id.orders_empty_hint);
-		Button button = view.FindViewById<Button>(Resource.Id.empty_button);
-		TextView textView3 = view.FindViewById<TextView>(Resource.Id.orders_empty_title);
-		button.Text = ViewModel!.EmptyPageButtonText;
-		textView3.Text = ViewModel!.EmptyTitleText;
-		textView2.Text = ViewModel!.EmptyHintText;
-		textView.Text = ViewModel!.Title;
+		TextView toolbarTitle = view.FindViewById<TextView>(Resource.Id.toolbar_title);
+		TextView emptyHint = view.FindViewById<TextView>(Resource.Id.orders_empty_hint);
+		Button emptyButton = view.FindViewById<Button>(Resource.Id.empty_button);
+		TextView emptyTitle = view.FindViewById<TextView>(Resource.Id.orders_empty_title);
+		emptyButton.Text = ViewModel!.EmptyPageButtonText;
+		emptyTitle.Text = ViewModel!.EmptyTitleText;
+		emptyHint.Text = ViewModel!.EmptyHintText;
+		toolbarTitle.Text = ViewModel!.Title;
 	}
 
 	private void ConfigureOrdersRecyclerView(View view)
@@ -252,8 +252,8 @@ internal class OrdersFragment : BaseToolbarFragment<OrdersViewModel>
 		// MultiOrdersItemViewHolder. Rows holding no order open nothing.
 		if (vm.Count == 1)
 		{
-			OrderItemViewModel vm2 = System.Linq.Enumerable.First(vm);
-			ViewModel!.NavigateToDetails(vm2);
+			OrderItemViewModel order = System.Linq.Enumerable.First(vm);
+			ViewModel!.NavigateToDetails(order);
 		}
 	}
 
