@@ -101,7 +101,7 @@ namespace Lanmerio.Android.Authorization
             daysList.SetLayoutManager(new GridLayoutManager(Activity, 7, GridLayoutManager.Vertical, false));
             // The vertical spacing resource is in pixels and is converted back to dp, since the
             // decoration takes both offsets in dp.
-            daysList.AddItemDecoration(new GridSpacesItemDecoration2(verticalOffset.PxToDp(), horizontalOffset));
+            daysList.AddItemDecoration(new EvenSpacesItemDecoration(verticalOffset.PxToDp(), horizontalOffset));
 
             saveButton.Text = ViewModel.SaveButtonTitle;
             cancelButton.Text = ViewModel.CancelButtonTitle;

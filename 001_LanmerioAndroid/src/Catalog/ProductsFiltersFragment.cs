@@ -59,7 +59,7 @@ namespace Lanmerio.Android.Catalog
             };
             // Leaves spacing between the chips, which the Flexbox manager wraps onto several
             // lines.
-            _selectedFiltersRecycler.AddItemDecoration(new GridSpacesItemDecoration2(8, 8));
+            _selectedFiltersRecycler.AddItemDecoration(new EvenSpacesItemDecoration(8, 8));
             _selectedFiltersRecycler.SetAdapter(selectedFiltersAdapter);
             _filtersRecycler = view.RequireView<RecyclerView>(Resource.Id.filters_recycler);
             _filtersRecycler.SetLayoutManager(new LinearLayoutManager(Context));

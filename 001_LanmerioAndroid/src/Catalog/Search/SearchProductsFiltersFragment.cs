@@ -50,7 +50,7 @@ namespace Lanmerio.Android.Catalog.Search
                 DataSource = ViewModel.SelectedFilters,
                 BindViewHolderDelegate = OnBindSelectedFilter
             };
-            _selectedFiltersRecycler.AddItemDecoration(new GridSpacesItemDecoration2(8, 8));
+            _selectedFiltersRecycler.AddItemDecoration(new EvenSpacesItemDecoration(8, 8));
             _selectedFiltersRecycler.SetAdapter(selectedFiltersAdapter);
 
             _filtersRecycler = view.RequireView<RecyclerView>(Resource.Id.filters_recycler_view);

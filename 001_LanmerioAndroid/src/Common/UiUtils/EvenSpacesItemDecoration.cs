@@ -5,12 +5,12 @@ using Lanmerio.Android.Base;
 
 namespace Lanmerio.Android.Common.UiUtils
 {
-    public class GridSpacesItemDecoration2 : RecyclerView.ItemDecoration
+    public class EvenSpacesItemDecoration : RecyclerView.ItemDecoration
     {
         private readonly int _verticalSpaceInPx;
         private readonly int _horizontalSpaceInPx;
 
-        public GridSpacesItemDecoration2(int verticalSpaceInDp, int horizontalSpaceInDp)
+        public EvenSpacesItemDecoration(int verticalSpaceInDp, int horizontalSpaceInDp)
         {
             // Values are halved so neighbours add up to the full gap. The outer edges of the grid
             // get half a gap.

@@ -36,7 +36,7 @@ public class SubscriptionDto
     /// Формат даты ISO-8601 date ("2021-05-30")
     /// </summary>
     [JsonProperty("dateStart")]
-    [JsonConverter(typeof(Iso8601DateTimeConverterType2))]
+    [JsonConverter(typeof(Iso8601OffsetDateTimeConverter))]
     public DateTime StartDate { get; set; }
 
     /// <summary>
@@ -44,6 +44,6 @@ public class SubscriptionDto
     /// Формат даты ISO-8601 date ("2021-05-30")
     /// </summary>
     [JsonProperty("dateEnd")]
-    [JsonConverter(typeof(Iso8601DateTimeConverterType2))]
+    [JsonConverter(typeof(Iso8601OffsetDateTimeConverter))]
     public DateTime? EndDate { get; set; }
 }

@@ -6,7 +6,7 @@ namespace Lanmerio.Common.Recommendations.API;
 /// Конвертер формата даты
 /// Данный настройка устанавливает формат отправки даты и времени в JSON
 /// </summary>
-public class Iso8601DateTimeConverterType2 : IsoDateTimeConverter
+public class Iso8601OffsetDateTimeConverter : IsoDateTimeConverter
 {
     /// <summary>
     /// The format writes seven fractional digits and a numeric offset, for example
@@ -15,7 +15,7 @@ public class Iso8601DateTimeConverterType2 : IsoDateTimeConverter
     private const string DefaultDateTimeFormat = @"yyyy-MM-ddTHH\:mm\:ss.fffffffzzz";
 
     /// <inheritdoc />
-    public Iso8601DateTimeConverterType2() : base()
+    public Iso8601OffsetDateTimeConverter() : base()
     {
         DateTimeFormat = DefaultDateTimeFormat;
     }
