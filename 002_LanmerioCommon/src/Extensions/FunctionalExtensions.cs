@@ -13,19 +13,16 @@ public static class FunctionalExtensions
         this Task<TSource> sourceTask,
         Func<TSource, Task<TResult>> function)
     {
-        var func = function;
         var source = await sourceTask.ConfigureAwait(false);
-        TResult res = await func(source).ConfigureAwait(false);
-        return res;
+        return await function(source).ConfigureAwait(false);
     }
         
     public static async Task<TResult> ToAsync<TSource, TResult>(
         this Task<TSource> sourceTask,
         Func<TSource, TResult> function)
     {
-        var func = function;
         var source = await sourceTask.ConfigureAwait(false);
-        return func(source);
+        return function(source);
     }
 
     public static async Task<TResult> ToAsync<TSource, TResult>(
@@ -48,9 +45,8 @@ public static class FunctionalExtensions
     public static async Task<TSource> DoAsync<TSource>(this Task<TSource> sourceTask, 
         Func<TSource, Task> asyncAction)
     {
-        var action = asyncAction;
         var source = await sourceTask.ConfigureAwait(false);
-        await action(source).ConfigureAwait(false);
+        await asyncAction(source).ConfigureAwait(false);
         return await sourceTask.ConfigureAwait(false);
     }
 }
