@@ -265,9 +265,7 @@ public class AdminContext : IAdminContext, INotifyPropertyChanged
     {
         // Only whether the key exists matters. The stored value is never read.
         var value = PreferencesEx.Get<string>($"VIEWED_MY_OFFER_{id}", null);
-        var res = value != null;
-        
-        return res;
+        return value != null;
     }
 
     /// <summary>
