@@ -15,11 +15,11 @@ namespace Lanmerio.Common.Reviews
     {
       // All files are opened before the upload and kept open for its whole duration; a missing
       // file throws here, before the try.
-      List<FileStream> list = this.MediaFiles.Select<MediaFile, FileStream>((Func<MediaFile, FileStream>)(file => new FileStream(file.Path, FileMode.Open))).ToList<FileStream>();
+      List<FileStream> list = this.MediaFiles.Select(file => new FileStream(file.Path, FileMode.Open)).ToList();
       try
       {
-        List<StreamPart> streamPart = list.Select<FileStream, StreamPart>((Func<FileStream, StreamPart>)(stream => new StreamPart((Stream)stream, stream.Name, "application/x-binary", (string)null))).ToList<StreamPart>();
-        CSharpFunctionalExtensions.Result<UploadImagesResponseDto, Lanmerio.Common.Base.Errors.Domain.DomainError> result = await this._reviewsEcomService.UploadImages((IEnumerable<StreamPart>) streamPart);
+        List<StreamPart> streamPart = list.Select(stream => new StreamPart(stream, stream.Name, "application/x-binary", null)).ToList();
+        CSharpFunctionalExtensions.Result<UploadImagesResponseDto, Lanmerio.Common.Base.Errors.Domain.DomainError> result = await this._reviewsEcomService.UploadImages(streamPart);
         if (result.IsFailure)
         {
           this._infoMessageService.ShowSnackbar("Не удалось загрузить фотографии", SnackbarImage.Error, 0);
@@ -31,12 +31,12 @@ namespace Lanmerio.Common.Reviews
         List<int> intList;
         if (uploadImagesResponseDto == null)
         {
-          intList = (List<int>) null;
+          intList = null;
         }
         else
         {
           IEnumerable<int> images = uploadImagesResponseDto.Data?.Images;
-          intList = images != null ? images.ToList<int>() : (List<int>) null;
+          intList = images != null ? images.ToList<int>() : null;
         }
         // A null response, null data or null image list all become an empty list, which the caller
         // reads as failure.

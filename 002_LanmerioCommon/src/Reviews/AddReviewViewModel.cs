@@ -70,8 +70,8 @@ namespace Lanmerio.Common.Reviews
       this._userContext = userContext;
       this._ecomImageLinkProvider = ecomImageLinkProvider;
       this._adminContext = adminContext;
-      ((IObservable<System.Reactive.Unit>) this.UploadImageCommand).PerformDebouncingTask<System.Reactive.Unit>(new Func<System.Threading.Tasks.Task>(this.UploadImage), (System.Reactive.Concurrency.IScheduler) null).Subscribe<System.Reactive.Unit>().AddTo(this.CloseDisposable);
-      ((IObservable<System.Reactive.Unit>) this.SendReviewCommand).PerformDebouncingTask<System.Reactive.Unit>(new Func<System.Threading.Tasks.Task>(this.SendReview), (System.Reactive.Concurrency.IScheduler) null).Subscribe<System.Reactive.Unit>().AddTo(this.CloseDisposable);
+      this.UploadImageCommand.PerformDebouncingTask<System.Reactive.Unit>(this.UploadImage, null).Subscribe<System.Reactive.Unit>().AddTo(this.CloseDisposable);
+      this.SendReviewCommand.PerformDebouncingTask<System.Reactive.Unit>(this.SendReview, null).Subscribe<System.Reactive.Unit>().AddTo(this.CloseDisposable);
     }
 
     public VisualState State
@@ -184,7 +184,7 @@ namespace Lanmerio.Common.Reviews
     {
       get
       {
-        return string.Format("Комментарий к отзыву должен содержать от {0} до {1} символов", (object) 10, (object) 2000);
+        return string.Format("Комментарий к отзыву должен содержать от {0} до {1} символов", 10, 2000);
       }
     }
 
@@ -202,7 +202,7 @@ namespace Lanmerio.Common.Reviews
       {
         // Below the minimum the counter shows progress toward 10 ("4 / 10"); from 10 on it shows
         // usage against 2000 ("57/2000").
-        return this.CurrentCommentLength >= 10 ? string.Format("{0}/{1}", (object) this.CurrentCommentLength, (object) 2000) : string.Format("{0} / {1}", (object) this.CurrentCommentLength, (object) 10);
+        return this.CurrentCommentLength >= 10 ? string.Format("{0}/{1}", this.CurrentCommentLength, 2000) : string.Format("{0} / {1}", this.CurrentCommentLength, 10);
       }
     }
 
@@ -268,7 +268,7 @@ namespace Lanmerio.Common.Reviews
     {
       get
       {
-        return string.Format("Введите от {0} до {1} символов", (object) 10, (object) 2000);
+        return string.Format("Введите от {0} до {1} символов", 10, 2000);
       }
     }
 
@@ -454,7 +454,7 @@ namespace Lanmerio.Common.Reviews
       }
       set
       {
-        if (object.Equals((object) this.mediaFiles, (object) value))
+        if (object.Equals(this.mediaFiles, value))
           return;
         this.mediaFiles = value;
         this.RaisePropertyChanged("HasMediaFiles");
@@ -495,7 +495,7 @@ namespace Lanmerio.Common.Reviews
       await CrossMedia.Current.Initialize();
       if (!CrossMedia.Current.IsPickPhotoSupported)
         return;
-      MediaFile file = await CrossMedia.Current.PickPhotoAsync((PickMediaOptions) null, new System.Threading.CancellationToken());
+      MediaFile file = await CrossMedia.Current.PickPhotoAsync(null, new System.Threading.CancellationToken());
       if (file == null)
         return;
       Stream stream = file.GetStream();
@@ -511,14 +511,14 @@ namespace Lanmerio.Common.Reviews
         await this._infoMessageService.ShowDialogAsync(this.ErrorTitle, this.ErrorFileTooLargeMessage, new AlertButton()
         {
           Title = this.ErrorCloseButtonText,
-          Action = (Action) null,
+          Action = null,
           Type = ActionType.Positive
         });
       }
       else
       {
         this.MediaFiles.Add(file);
-        if (Lanmerio.Common.Extensions.ListExtensions.IsNullOrEmpty<MediaFile>((IReadOnlyList<MediaFile>) this.MediaFiles))
+        if (Lanmerio.Common.Extensions.ListExtensions.IsNullOrEmpty<MediaFile>(this.MediaFiles))
           return;
         // Raised by hand because HasMediaFiles is derived from the collection count and does not
         // follow Add on its own.
@@ -555,7 +555,7 @@ namespace Lanmerio.Common.Reviews
           await this._infoMessageService.ShowDialogAsync(this.ErrorTitle, this.ErrorPhotosSendingMessage, new AlertButton()
           {
             Title = this.ErrorCloseButtonText,
-            Action = (Action) null,
+            Action = null,
             Type = ActionType.Positive
           });
           // Every failure path returns the state to Default so the form can be retried; the
@@ -570,7 +570,7 @@ namespace Lanmerio.Common.Reviews
         Channel = new Channel?(Channel.Online),
         Rate = new int?(this.Rating),
         Review = this.Comment,
-        Images = (IEnumerable<int>) imageIds,
+        Images = imageIds,
         AgreementTime = DateTimeOffset.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.ffffffZ")
       };
       // The external service is called only after the store backend accepts the review; if the
@@ -581,7 +581,7 @@ namespace Lanmerio.Common.Reviews
         await this._infoMessageService.ShowDialogAsync(this.ErrorTitle, this.ErrorReviewSendingMessage, new AlertButton()
         {
           Title = this.ErrorCloseButtonText,
-          Action = (Action) null,
+          Action = null,
           Type = ActionType.Positive
         });
         this.State = VisualState.Default;
@@ -610,7 +610,7 @@ namespace Lanmerio.Common.Reviews
           await this._infoMessageService.ShowDialogAsync(this.ErrorTitle, this.ErrorReviewSendingMessage, new AlertButton()
           {
             Title = this.ErrorCloseButtonText,
-            Action = (Action) null,
+            Action = null,
             Type = ActionType.Positive
           });
           this.State = VisualState.Default;
@@ -619,7 +619,7 @@ namespace Lanmerio.Common.Reviews
           await this._infoMessageService.ShowDialogAsync(this.SuccessSentTitle, this.SuccessSentMessage, new AlertButton()
           {
             Title = this.SuccessSentButtonText,
-            Action = (Action) (() => this.CloseCommand.Trigger()),
+            Action = () => this.CloseCommand.Trigger(),
             Type = ActionType.Positive
           });
       }
