@@ -170,7 +170,7 @@ namespace Lanmerio.Common.Ecom.Cart.ViewModels
             get => this._openSystemBrowserCommand;
             private set
             {
-                if (object.Equals((object) this._openSystemBrowserCommand, (object) value))
+                if (object.Equals(this._openSystemBrowserCommand, value))
                     return;
                 this._openSystemBrowserCommand = value;
                 this.RaisePropertyChanged(nameof (OpenSystemBrowserCommand));
@@ -182,7 +182,7 @@ namespace Lanmerio.Common.Ecom.Cart.ViewModels
             get => this._openThirdPartyAppCommand;
             private set
             {
-                if (object.Equals((object) this._openThirdPartyAppCommand, (object) value))
+                if (object.Equals(this._openThirdPartyAppCommand, value))
                     return;
                 this._openThirdPartyAppCommand = value;
                 this.RaisePropertyChanged(nameof (OpenThirdPartyAppCommand));
@@ -210,11 +210,11 @@ namespace Lanmerio.Common.Ecom.Cart.ViewModels
 
         public override async Task Start()
         {
-            Lanmerio.Common.Extensions.RxExtensions.AddTo<IDisposable>(Lanmerio.Common.Extensions.RxTaskExtensions.PerformDebouncingTask(this._redirectToResult, new Func<string, Task>(this.OnRedirectToReturnUrl), (IScheduler) null).Subscribe(), this.CloseDisposable);
-            Lanmerio.Common.Extensions.RxExtensions.AddTo<IDisposable>(Lanmerio.Common.Extensions.RxTaskExtensions.PerformDebouncingTask(this._mirPayNotFoundSubject, new Func<Task>(this.OnMirPayNotFound), (IScheduler) null).Subscribe(), this.CloseDisposable);
+            Lanmerio.Common.Extensions.RxExtensions.AddTo<IDisposable>(Lanmerio.Common.Extensions.RxTaskExtensions.PerformDebouncingTask(this._redirectToResult, this.OnRedirectToReturnUrl, null).Subscribe(), this.CloseDisposable);
+            Lanmerio.Common.Extensions.RxExtensions.AddTo<IDisposable>(Lanmerio.Common.Extensions.RxTaskExtensions.PerformDebouncingTask(this._mirPayNotFoundSubject, this.OnMirPayNotFound, null).Subscribe(), this.CloseDisposable);
             // Leaving with the back button counts as a payment failure for every order on this
             // checkout.
-            Lanmerio.Common.Extensions.RxExtensions.AddTo<IDisposable>(this.OnBackCommand.Subscribe<Unit>((Action<Unit>) (_ => this.OnPaymentFailure(this._parameter.OrderIds))), this.CloseDisposable);
+            Lanmerio.Common.Extensions.RxExtensions.AddTo<IDisposable>(this.OnBackCommand.Subscribe<Unit>(_ => this.OnPaymentFailure(this._parameter.OrderIds)), this.CloseDisposable);
             await base.Start();
         }
 
@@ -225,7 +225,7 @@ namespace Lanmerio.Common.Ecom.Cart.ViewModels
             // system-browser links, then the return and failure substrings. A URL matching an
             // earlier rule never reaches a later one. Returning true keeps the web view from
             // loading the page, and false lets it load.
-            if (((IEnumerable<string>) this._urlsToIgnore).Any<string>(new Func<string, bool>(url.Contains)))
+            if (this._urlsToIgnore.Any<string>(url.Contains))
                 return true;
             // Mir Pay links never load in the web view. They open the external app when it is
             // installed, and otherwise show a dialog and then go back to checkout.
@@ -237,7 +237,7 @@ namespace Lanmerio.Common.Ecom.Cart.ViewModels
                     this._mirPayNotFoundSubject.OnNext(Unit.Default);
                 return true;
             }
-            if (((IEnumerable<string>) this._urlsToOpenSystemBrowser).Any<string>(new Func<string, bool>(url.Contains)))
+            if (this._urlsToOpenSystemBrowser.Any<string>(url.Contains))
             {
                 this.OpenSystemBrowserCommand.Trigger(url);
                 return true;
@@ -281,7 +281,7 @@ namespace Lanmerio.Common.Ecom.Cart.ViewModels
             if (string.IsNullOrEmpty(orderId))
                 this._logService.LogError("CheckoutWebViewModel", "Пустой orderId в " + url, LogType.ApiRequest, SystemType.ECom);
             else
-                this._logService.Log("CheckoutWebViewModel", string.Format("Результат оплаты заказа: {0}", (object) CheckoutSuccessType.PaymentCompleted), (await this._checkoutService.OrderData(orderId)).IsSuccess ? LogLevel.Info : LogLevel.Error, LogType.ApiRequest, SystemType.ECom);
+                this._logService.Log("CheckoutWebViewModel", string.Format("Результат оплаты заказа: {0}", CheckoutSuccessType.PaymentCompleted), (await this._checkoutService.OrderData(orderId)).IsSuccess ? LogLevel.Info : LogLevel.Error, LogType.ApiRequest, SystemType.ECom);
             // The success parameter carries the order ids passed to the screen, not the orderId
             // read from the query string.
             this._successfulPaymentSubject.OnNext(new CheckoutSuccessViewModel.Parameter(CheckoutSuccessType.PaymentCompleted, this._parameter.OrderIds, PaymentType.NotDefined));
@@ -319,7 +319,7 @@ namespace Lanmerio.Common.Ecom.Cart.ViewModels
             this._logService.LogInfo(nameof (CheckoutWebViewModel), "OnPageLoaded: " + url, LogType.UserAction, SystemType.MobileApp);
             // The return page stays InProgress because the result is still being processed and
             // success navigation follows.
-            if (((IEnumerable<string>) this._urlsToIgnore).Any<string>(new Func<string, bool>(url.Contains)) || url.Contains(this._parameter.ReturnUrlSubstring))
+            if (this._urlsToIgnore.Any<string>(url.Contains) || url.Contains(this._parameter.ReturnUrlSubstring))
                 return;
             this.State = CheckoutWebViewModel.VisualState.Default;
         }
