@@ -184,7 +184,7 @@ namespace Lanmerio.Common.Reviews
     {
       get
       {
-        return string.Format("Комментарий к отзыву должен содержать от {0} до {1} символов", 10, 2000);
+        return string.Format("Комментарий к отзыву должен содержать от {0} до {1} символов", this.MinCommentLength, this.MaxCommentLength);
       }
     }
 
@@ -202,7 +202,7 @@ namespace Lanmerio.Common.Reviews
       {
         // Below the minimum the counter shows progress toward 10 ("4 / 10"); from 10 on it shows
         // usage against 2000 ("57/2000").
-        return this.CurrentCommentLength >= 10 ? string.Format("{0}/{1}", this.CurrentCommentLength, 2000) : string.Format("{0} / {1}", this.CurrentCommentLength, 10);
+        return this.CurrentCommentLength >= this.MinCommentLength ? string.Format("{0}/{1}", this.CurrentCommentLength, this.MaxCommentLength) : string.Format("{0} / {1}", this.CurrentCommentLength, this.MinCommentLength);
       }
     }
 
@@ -260,7 +260,7 @@ namespace Lanmerio.Common.Reviews
       {
         int commentLength = this.CurrentCommentLength;
         // Valid range is 10 to 2000 text elements inclusive; an empty comment is out of bounds.
-        return commentLength < 10 || commentLength > 2000;
+        return commentLength < this.MinCommentLength || commentLength > this.MaxCommentLength;
       }
     }
 
@@ -268,7 +268,7 @@ namespace Lanmerio.Common.Reviews
     {
       get
       {
-        return string.Format("Введите от {0} до {1} символов", 10, 2000);
+        return string.Format("Введите от {0} до {1} символов", this.MinCommentLength, this.MaxCommentLength);
       }
     }
 
