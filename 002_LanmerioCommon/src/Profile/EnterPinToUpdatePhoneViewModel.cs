@@ -72,7 +72,7 @@ public class EnterPinToUpdatePhoneViewModel : ScreenViewModel, ISmsRetrieverList
         // Verification fires automatically once exactly four characters are entered.
         // PerformSamplingTask is given SendPinAsync for each such change.
         this.OnPropertyChanges(p => p.PinText)
-            .Where(p => p.Length == 4)
+            .Where(p => p.Length == PinLength)
             .PerformSamplingTask(SendPinAsync)
             .Subscribe();
     }
@@ -277,6 +277,6 @@ public class EnterPinToUpdatePhoneViewModel : ScreenViewModel, ISmsRetrieverList
     {
         // Takes the first four characters of the SMS as the code. A message shorter than four
         // characters throws.
-        PinText = sms.Substring(0, 4);
+        PinText = sms.Substring(0, PinLength);
     }
 }
