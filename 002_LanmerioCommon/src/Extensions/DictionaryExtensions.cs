@@ -5,44 +5,44 @@ namespace Lanmerio.Common.Extensions;
 public static class DictionaryExtensions
 {
     /// <summary>
-    /// Entries of b overwrite equal keys in a; a is changed in place and returned.
+    /// Entries of source overwrite equal keys in target; target is changed in place and returned.
     /// </summary>
-    public static IDictionary<TKey, TValue> AddOrReplace<TKey, TValue>(this IDictionary<TKey, TValue> a, IReadOnlyDictionary<TKey, TValue> b)
+    public static IDictionary<TKey, TValue> AddOrReplace<TKey, TValue>(this IDictionary<TKey, TValue> target, IReadOnlyDictionary<TKey, TValue> source)
     {
 
-        foreach(var kv in b)
+        foreach(var kv in source)
         {
-            if (a.ContainsKey(kv.Key))
+            if (target.ContainsKey(kv.Key))
             {
-                a[kv.Key] = kv.Value;
+                target[kv.Key] = kv.Value;
             }
             else
             {
-                a.Add(kv.Key, kv.Value);
+                target.Add(kv.Key, kv.Value);
             }
         }
 
-        return a;
+        return target;
     }
 
     /// <summary>
     /// Overload for IDictionary sources, with the same overwrite rule as above.
     /// </summary>
-    public static IDictionary<TKey, TValue> AddOrReplace<TKey, TValue>(this IDictionary<TKey, TValue> a, IDictionary<TKey, TValue> b)
+    public static IDictionary<TKey, TValue> AddOrReplace<TKey, TValue>(this IDictionary<TKey, TValue> target, IDictionary<TKey, TValue> source)
     {
 
-        foreach(var kv in b)
+        foreach(var kv in source)
         {
-            if (a.ContainsKey(kv.Key))
+            if (target.ContainsKey(kv.Key))
             {
-                a[kv.Key] = kv.Value;
+                target[kv.Key] = kv.Value;
             }
             else
             {
-                a.Add(kv.Key, kv.Value);
+                target.Add(kv.Key, kv.Value);
             }
         }
 
-        return a;
+        return target;
     }
 }
