@@ -297,7 +297,7 @@ public class AppMetrica : IApplicationStateObserver
 
             foreach (var order in orders)
             {
-                  var params_ = new OrderEventBody
+                  var orderEvent = new OrderEventBody
                   {
                         OrderNumber = order.Number,
                         CartItems = allCartItems.Where(x => x.IsAdult == order.IsAdult).ToList(),
@@ -306,17 +306,17 @@ public class AppMetrica : IApplicationStateObserver
                         ReceiveMethodId = $"{(int)_ecomContext.ReceivingMethod}",
                   };
                   // Keyed by order number; a duplicate number overwrites the earlier entry.
-                  ordersAtCheckout[order.Number] = params_;
+                  ordersAtCheckout[order.Number] = orderEvent;
 
                   _metricaPlatformSdk.ReportBeginCheckout(
-                        params_.OrderNumber,
-                        products: params_.CartItems,
-                        screenName: params_.ScreenName,
-                        storeAfilNumber: params_.Afil,
-                        receiveMethodId: params_.ReceiveMethodId
+                        orderEvent.OrderNumber,
+                        products: orderEvent.CartItems,
+                        screenName: orderEvent.ScreenName,
+                        storeAfilNumber: orderEvent.Afil,
+                        receiveMethodId: orderEvent.ReceiveMethodId
                   );
 
-                  var paramsJson = JsonConvert.SerializeObject(params_);
+                  var paramsJson = JsonConvert.SerializeObject(orderEvent);
                   _logService.LogInfo("baseEventSourceData: beginCheckoutEvent", paramsJson, LogType.UserAction, SystemType.YandexAppMetrica);
             }
 
@@ -350,7 +350,7 @@ public class AppMetrica : IApplicationStateObserver
                   // in orderDetails is skipped.
                   if (ordersAtCheckout.TryGetValue(order.Order.Number, out var orderInfo))
                   {
-                        var params_ = new
+                        var purchaseEvent = new
                         {
                               orderNumber = order.Order.Number,
                               coupon = order.Order.Promocode ?? "",
@@ -360,9 +360,9 @@ public class AppMetrica : IApplicationStateObserver
                               receiveMethodId = orderInfo.ReceiveMethodId,
                         };
 
-                        _metricaPlatformSdk.ReportPurchase(params_.orderNumber, params_.cartItems, params_.screenName, params_.afil, params_.receiveMethodId, coupon: params_.coupon);
+                        _metricaPlatformSdk.ReportPurchase(purchaseEvent.orderNumber, purchaseEvent.cartItems, purchaseEvent.screenName, purchaseEvent.afil, purchaseEvent.receiveMethodId, coupon: purchaseEvent.coupon);
 
-                        var paramsJson = JsonConvert.SerializeObject(params_);
+                        var paramsJson = JsonConvert.SerializeObject(purchaseEvent);
                         _logService.LogInfo("baseEventSourceData: purchaseEvent", paramsJson, LogType.UserAction, SystemType.YandexAppMetrica);
 
                   }
