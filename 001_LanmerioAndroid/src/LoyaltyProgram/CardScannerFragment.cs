@@ -173,15 +173,15 @@ namespace Lanmerio.Android.LoyaltyProgram
         private void BuildAnimationSet()
         {
             var inflater = TransitionInflater.From(Activity);
-            var snackTransitionIn = inflater.InflateTransition(Resource.Transition.transition_fade);
-            var snackTransitionOut = inflater.InflateTransition(Resource.Transition.transition_slide);
+            var snackFade = inflater.InflateTransition(Resource.Transition.transition_fade);
+            var enterButtonSlide = inflater.InflateTransition(Resource.Transition.transition_slide);
 
-            snackTransitionIn.AddTarget(_snackLayout);
-            snackTransitionOut.AddTarget(_enterButton);
+            snackFade.AddTarget(_snackLayout);
+            enterButtonSlide.AddTarget(_enterButton);
 
             _snackTransitionIn = new TransitionSet()
-                .AddTransition(snackTransitionIn)
-                .AddTransition(snackTransitionOut);
+                .AddTransition(snackFade)
+                .AddTransition(enterButtonSlide);
 
             var enterButtonFade = inflater.InflateTransition(Resource.Transition.transition_fade);
             var snackSlide = inflater.InflateTransition(Resource.Transition.transition_slide);
