@@ -36,6 +36,10 @@ namespace Lanmerio.Tests.SignIn
             safeEntrance.RemovePinCode();
             await safeEntrance.CreatePinCodeAsync("1234");
 
+            // A right PIN gives back all three attempts.
+            Assert.False(await safeEntrance.ValidateEnteredPinCodeAsync("0000"));
+            Assert.False(await safeEntrance.ValidateEnteredPinCodeAsync("1111"));
+            Assert.True(await safeEntrance.ValidateEnteredPinCodeAsync("1234"));
             Assert.False(await safeEntrance.ValidateEnteredPinCodeAsync("0000"));
             Assert.False(await safeEntrance.ValidateEnteredPinCodeAsync("1111"));
             Assert.True(safeEntrance.IsPinCodeCreated);
@@ -46,25 +50,6 @@ namespace Lanmerio.Tests.SignIn
             Assert.Equal(3, safeEntrance.NumberOfPinCodeReEnters);
             Assert.Contains(app.Backend.Requests, r => r.Contains("/clientauth/logout"));
             Assert.Equal(1, app.Restart.Count);
-        }
-
-        [Fact]
-        public async Task A_right_PIN_gives_back_all_three_attempts()
-        {
-            var app = new TestApp();
-            await app.Resolve<ITokenService>().SaveToken(new TokenModel("token80", TokenLevel.L80));
-            var safeEntrance = app.Resolve<ISafeEntranceManager>();
-            safeEntrance.RemovePinCode();
-            await safeEntrance.CreatePinCodeAsync("1234");
-
-            Assert.False(await safeEntrance.ValidateEnteredPinCodeAsync("0000"));
-            Assert.False(await safeEntrance.ValidateEnteredPinCodeAsync("1111"));
-            Assert.True(await safeEntrance.ValidateEnteredPinCodeAsync("1234"));
-            Assert.False(await safeEntrance.ValidateEnteredPinCodeAsync("2222"));
-
-            Assert.True(safeEntrance.IsPinCodeCreated);
-            Assert.Equal(2, safeEntrance.NumberOfPinCodeReEnters);
-            Assert.Equal(0, app.Restart.Count);
         }
 
         [Fact]
