@@ -23,13 +23,13 @@ public class AndroidBiometricService : BiometricPrompt.AuthenticationCallback, I
         var manager = BiometricManager.From(Microsoft.Maui.ApplicationModel.Platform.CurrentActivity!);
 
         // Any biometric success is reported as Face and every other result, including no
-        // hardware or none enrolled, as Touch.
+        // hardware or none enrolled, as None.
         if (manager.CanAuthenticate() == BiometricManager.BiometricSuccess)
         {
             return BiometryTypes.Face;
         }
 
-        return BiometryTypes.Touch;
+        return BiometryTypes.None;
     }
 
     public Task<bool> AuthenticateAsync()

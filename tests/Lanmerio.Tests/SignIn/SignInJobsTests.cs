@@ -84,7 +84,7 @@ namespace Lanmerio.Tests.SignIn
             _app.Touch("tap useButton");
             _app.Touch("tap 1", "tap 2", "tap 3", "tap 4", "tap 1", "tap 2", "tap 3", "tap 4");
             Assert.Contains("PIN-код сохранен!", _app.WaitForText("PIN-код сохранен!"));
-            _app.Touch("tap ОК", "tap Нет", "tap OK");
+            _app.Touch("tap ОК");
             Assert.NotNull(_app.WaitForScreen<Fragment>("Lanmerio.Android.Home.HomeFragment"));
 
             _app.Touch("link lanmerio://store?id=2");
@@ -119,9 +119,13 @@ namespace Lanmerio.Tests.SignIn
         {
             _app.SignInPastTheTour();
             _app.Touch("tap profile_tabbar_item", "tap userSafeEntranceView", "tap switcher_safe_entrance");
-            _app.Touch("tap 1", "tap 2", "tap 3", "tap 4", "tap 1", "tap 2", "tap 3", "tap 4", "tap ОК", "tap Нет", "tap OK");
+            _app.Touch("tap 1", "tap 2", "tap 3", "tap 4", "tap 1", "tap 2", "tap 3", "tap 4", "tap ОК");
 
-            Assert.Contains("container_safe_entrance_change_pincode LinearLayout Visible", _app.WaitForText("container_safe_entrance_change_pincode LinearLayout Visible"));
+            var screen = _app.WaitForText("container_safe_entrance_change_pincode LinearLayout Visible");
+            Assert.Contains("container_safe_entrance_change_pincode LinearLayout Visible", screen);
+            // This host has no biometric hardware: neither a Touch ID offer nor the biometry switch.
+            Assert.Contains("container_biometry LinearLayout Gone", screen);
+            Assert.DoesNotContain(_app.Shown, shown => shown.StartsWith("Доступен Touch ID"));
         }
 
         [Fact]
