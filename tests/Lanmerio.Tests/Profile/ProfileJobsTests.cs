@@ -113,6 +113,11 @@ namespace Lanmerio.Tests.Profile
             _app.Touch("tap \"Сохранить карту\"");
             Assert.Matches("item_title TextView \"2200[^\"]*\" Visible", _app.WaitForText("item_title"));
             Assert.DoesNotMatch("(У вас нет сохраненных|Карта удалена!).* Visible", _app.Touch("screen"));
+
+            // Confirming the removal shows the cell's delete view in place of its content for a second.
+            _app.Touch("tap deleteLayout", "tap Да");
+            Assert.Equal((ViewStates.Visible, ViewStates.Invisible), _app.OnMain(() => (Cell(Resource.Id.deleteLayout), Cell(Resource.Id.item_constraintlayout))));
+            Assert.Contains("У вас нет сохраненных", _app.WaitForText("У вас нет сохраненных"));
         }
 
         [Fact]
@@ -124,6 +129,8 @@ namespace Lanmerio.Tests.Profile
             _app.Touch("tap \"Купить карту\"");
             Assert.Matches("html \"Ваша подарочная картаНомер \\d{19}, PIN 1234, 1000 ₽\"", _app.WaitForText("Ваша подарочная карта"));
         }
+
+        private static ViewStates Cell(int id) => AndroidHost.CurrentActivity.Window.DecorView.FindViewById<View>(id).Visibility;
 
         private bool SaveEnabled() => _app.OnMain(() =>
             AndroidHost.CurrentActivity.Window.DecorView.FindViewById<View>(Resource.Id.save_changes_button).Enabled);

@@ -4,8 +4,8 @@ namespace Lanmerio.Android.Profile.UserCards
     public static class UserCardsHelper
     {
         /// <summary>
-        /// Hides both views for one second and then shows them again. Does nothing unless both
-        /// views are given.
+        /// Hides the content view and shows the delete view for one second, then shows both. Does
+        /// nothing unless both views are given.
         /// </summary>
         public static async System.Threading.Tasks.Task ShowRemoveLabel(global::Android.Widget.FrameLayout? deleteView = null,
             ConstraintLayout? contentView = null)
@@ -13,7 +13,7 @@ namespace Lanmerio.Android.Profile.UserCards
             if (deleteView != null && contentView != null)
             {
                 contentView.Visibility = global::Android.Views.ViewStates.Invisible;
-                deleteView.Visibility = global::Android.Views.ViewStates.Invisible;
+                deleteView.Visibility = global::Android.Views.ViewStates.Visible;
                 // The awaiting caller is held up for this full second before it continues.
                 await System.Threading.Tasks.Task.Delay(1000);
                 contentView.Visibility = global::Android.Views.ViewStates.Visible;
