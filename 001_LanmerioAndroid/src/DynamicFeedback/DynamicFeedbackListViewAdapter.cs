@@ -23,12 +23,15 @@ namespace Lanmerio.Android.DynamicFeedback
         {
             switch (fieldItemViewModel.FieldType)
             {
-                // A checkbox only gets its hint as text; no value binding is set up here.
+                // A checkbox gets its hint as text, and each tick or clear is kept in the field's
+                // BoolResult, which is what the form sends.
                 case FieldType.Bool:
-                    return new MaterialCheckBox(_context)
+                    var checkBox = new MaterialCheckBox(_context)
                     {
                         Text = fieldItemViewModel.Hint
                     };
+                    checkBox.CheckedChange += (_, e) => fieldItemViewModel.BoolResult = e.IsChecked;
+                    return checkBox;
 
                 // Date and time share the same control.
                 case FieldType.Date:

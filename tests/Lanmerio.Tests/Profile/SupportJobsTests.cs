@@ -73,9 +73,10 @@ namespace Lanmerio.Tests.Profile
             Assert.Contains("(error \"Поле обязательное\")", app.WaitForText("Поле обязательное"));
             Assert.Equal("[]", Received(app, "/_test/feedback"));
 
-            app.Touch("type feedbackFieldInput 3 Не открывается корзина", "tap Отправить");
+            app.Touch("type feedbackFieldInput 3 Не открывается корзина", "tap \"Перезвонить мне\"", "tap Отправить");
             Assert.Contains("Мы получили ваше обращение CAS-000001", app.WaitForText("CAS-000001"));
             Assert.Contains("\"Text\":\"Не открывается корзина\"", Received(app, "/_test/feedback"));
+            Assert.Contains("\"CallBack\":true", Received(app, "/_test/feedback"));
 
             var console = Console.Out;
             var dialled = new StringWriter();
