@@ -86,7 +86,7 @@ internal class SelectCarFragment : BaseDialogFragment<UserCarsViewModel>
             () => viewSwitch.SwitchState(ViewModel.State),
             () => userCarsAdapter.DataSource == ViewModel.UserCars,
             {closeButton, nameof(View.Click), () => Dismiss()},
-            {refreshButton, nameof(View.Click), () => Dismiss()}
+            {refreshButton, nameof(View.Click), async () => { await ViewModel.LoadUserCars(); }}
         }.AutoDisposeOnDestroy(ViewLifecycleOwner);
 
         ViewModel.OpenAddCarCommand

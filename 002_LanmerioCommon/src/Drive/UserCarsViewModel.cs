@@ -149,7 +149,7 @@ public class UserCarsViewModel : ScreenViewModel
         _onEditCar.OnNext(new CarFormViewModel.Parameter(viewModel.Car));
     }
 
-    private async Task LoadUserCars()
+    public async Task LoadUserCars()
     {
         State = VisualState.InProgress;
         // The list itself is filled by the subscription in Start; this call only drives the
