@@ -32,10 +32,10 @@ namespace Lanmerio.Common.Cashback
                 return Result.Failure<CashbackBalance, DomainError>(token.Error);
             }
 
-            var result = new Result<CashbackBalance, DomainError>();
+            var result = Result.Failure<CashbackBalance, DomainError>(new UnknownError());
             
-            // The service is called only when a profile is present; MagentoAccountId identifies
-            // the customer to the balance endpoint.
+            // The service is called only when a profile is present, else the result is a failure;
+            // MagentoAccountId identifies the customer to the balance endpoint.
             if (_userContext.Profile != null)
             {
                 result = await _cahsbackService.GetAwailableCashbackBalanceAsync(token: token.Value.Token,  _userContext.Profile.MagentoAccountId);    
