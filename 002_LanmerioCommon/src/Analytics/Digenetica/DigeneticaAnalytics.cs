@@ -146,9 +146,8 @@ internal class DigeneticaAnalytics : IDigeneticaAnalytics
             dto.OrderId = order.Order.Id.ToString();
             dto.CartId = cartId.ToString();
 
-            // Only the first delivery's products are listed, although product views above cover
-            // every delivery.
-            dto.CartItems = order.Deliveries[0].Products.Select(p => new CartItemDTO
+            // The products of every delivery are listed, as the product views above cover them.
+            dto.CartItems = order.Deliveries.SelectMany(d => d.Products).Select(p => new CartItemDTO
             {
                 ProductId = p.LanmerioCode.ToString(),
                 Price = (p.Price/p.Qty).ToString("F2"),

@@ -44,9 +44,8 @@ public class RocketRetailAnalytics : IRocketRetailAnalytics
         {
             var orderId = orderDetail.Order.Number;
             var shopId = orderDetail.Shop.MerchantId;
-            // Only the first delivery's products are reported; an order with no deliveries throws
-            // here.
-            var products = orderDetail.Deliveries[0].Products;
+            // The products of all the order's deliveries are reported together.
+            var products = orderDetail.Deliveries.SelectMany(d => d.Products).ToArray();
 
             _tracking.Order(products, shopId, orderId).SafeFireAndForget();
         }
