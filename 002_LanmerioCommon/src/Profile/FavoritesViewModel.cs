@@ -254,8 +254,8 @@ public class FavoritesViewModel : ScreenViewModel, IYandexMetricaScreenViewModel
 			select product.CategoryCodes?.FirstOrDefault()?.Name ?? string.Empty into categoryName
 			where !string.IsNullOrWhiteSpace(categoryName)
 			select categoryName).Distinct().ToList();
-		// When no product has a category name, the previous selector entries are kept rather than
-		// cleared.
+		// When no product has a category name, the selector is emptied, so no group is built and
+		// the empty state shows.
 		if (source.Count > 0)
 		{
 			// The "all" entry always comes first and is selected after each rebuild.
@@ -264,6 +264,10 @@ public class FavoritesViewModel : ScreenViewModel, IYandexMetricaScreenViewModel
 			((Collection<CategoryItemViewModel>)(object)CategoriesItemViewModels).Clear();
 			((Collection<CategoryItemViewModel>)(object)CategoriesItemViewModels).Add(categoryItemViewModel);
 			CategoriesItemViewModels.AddRange(source.Select((string x) => new CategoryItemViewModel(x)));
+		}
+		else
+		{
+			((Collection<CategoryItemViewModel>)(object)CategoriesItemViewModels).Clear();
 		}
 	}
 

@@ -83,6 +83,8 @@ namespace Lanmerio.Tests.Catalog
 
             _app.Touch("back", "tap profile_tabbar_item", "tap userFavoritesView");
             Assert.Contains("productTitle TextView \"Молоко 3,2% 1 л\" Visible", _app.WaitForText("productTitle TextView"));
+            _app.Touch("tap favoriteProduct 1");
+            Assert.Contains("empty_container FrameLayout Visible", _app.WaitForText("empty_title_text"));
             _app.Touch("back", "tap userWaitListView");
             Assert.Contains("product_name TextView \"Огурцы короткоплодные\" Visible", _app.WaitForText("product_name TextView"));
         }
