@@ -167,6 +167,13 @@ namespace Lanmerio.Tests.Catalog
 
             _app.Touch("tap catalog_tabbar_item", "tap icon 3", "tap category_title 1", "tap \"Молоко 2,5% 0,9 л\"");
             Assert.Contains("availableInShopLabel TextView \"Есть в 2 магазинах\" Visible", _app.WaitForText("Есть в"));
+
+            _app.Touch("tap subscribeProductButton");
+            _app.WaitForText("\"Отписаться\"");
+            _app.Touch("back", "tap basket_tabbar_item", "tap Самовывоз:", "tap \"Ланмерио Центральный\"", "tap address_save_button");
+            _app.WaitForText("Ланмерио Центральный\" Visible");
+            _app.Touch("tap profile_tabbar_item", "tap userWaitListView", "tap actionClickableView", "tap increaseButton");
+            Assert.Contains("itemCount TextView \"2 шт.\" Visible", _app.WaitForText("itemCount TextView \"2"));
         }
     }
 

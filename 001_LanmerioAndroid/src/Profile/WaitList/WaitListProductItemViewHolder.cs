@@ -212,15 +212,15 @@ internal sealed class WaitListProductItemViewHolder : CachingViewHolder
     // view model always points at the row it was last bound to.
     productItemViewModel.SubscribeProductButtonViewModel.ShowPopup = () => WaitListButtonPopup.Show(_bellButton, true);
 
-    // Bindings added before the OneTime flag are set when the binding is created. Those added
-    // after it keep tracking the view model and re-run when its properties change.
+    // Bindings added after the OneWay flag keep tracking the view model and re-run when its
+    // properties change.
     new EBinding()
         .Add(() => _bellButton.Visibility == (productItemViewModel.SubscribeProductButtonViewModel.ProductInWaitList && productItemViewModel.InStock).BoolToVisible())
         .Add(() => _bellButton.SetBackgroundResource(Lanmerio.Android.Resource.Drawable.ic_bell_filled_green))
         .Add(_bellButton, nameof(_bellButton.Click), productItemViewModel.SubscribeProductButtonViewModel.OnButtonClicked)
         .Add(() => _unsubscribeButton.Text == SubscribeProductButtonViewModel.UnsubscribeText)
         .Add(_unsubscribeButton, nameof(_unsubscribeButton.Click), productItemViewModel.SubscribeProductButtonViewModel.OnButtonClicked)
-        .Add(EBind.EqualityFlag.OneTime)
+        .Add(EBind.EqualityFlag.OneWay)
         .Add(() => _countLabel.Text == productItemViewModel.ItemsInCartCountPresentation)
         .Add(() => _hintLabel.AttributedText == productItemViewModel.NoMoreGoods)
         .Add(() => _priceSubTotal.Text == productItemViewModel.SubTotalPrice)
