@@ -106,8 +106,8 @@ namespace Lanmerio.Common.Profile.SalesAndNews
         }
 
         /// <summary>
-        /// The subscription is tied to CloseDisposable, so each resume adds one more subscription
-        /// until the screen closes.
+        /// The subscription is tied to PauseDisposable, so it ends at each pause and the next resume
+        /// makes a new one.
         /// </summary>
         public override async Task OnResumed()
         {
@@ -119,7 +119,7 @@ namespace Lanmerio.Common.Profile.SalesAndNews
                 .StartWith(_ecomContext.ActiveStore)
                 .PerformDebouncingTask(_ => LoadSalesAndNews())
                 .Subscribe()
-                .AddTo(CloseDisposable);
+                .AddTo(PauseDisposable);
 
             // This count is taken right after subscribing, before any load has updated the list,
             // so it reflects the list as it stood at that moment.
