@@ -43,6 +43,11 @@ public class AvailableShopsPopupViewModel : ScreenViewModel
     /// </summary>
     public class Parameter
     {
+        [Newtonsoft.Json.JsonConstructor]
+        public Parameter()
+        {
+        }
+
         public Parameter(ProductItemViewModel productItem)
         {
             var unitType = productItem.Product.Price?.UnitType ?? ProductUnitType.Unit;
@@ -50,6 +55,6 @@ public class AvailableShopsPopupViewModel : ScreenViewModel
             AvailableShops.ForEach(shop => shop.QtyText ??= ProductsConverter.FromProductToQty(shop.Qty ?? 0, unitType));
         }
 
-        public List<AvailableShop> AvailableShops { get; }
+        public List<AvailableShop> AvailableShops { get; set; }
     }
 }
