@@ -36,6 +36,14 @@ namespace Lanmerio.Tests.Catalog
             var empty = _app.WaitForText("Ничего не найдено.");
             Assert.Contains("SearchResults_RecommendationsView RecommendationsView Visible", empty);
             Assert.DoesNotContain("ProductList", empty);
+
+            // A product out of stock in the store names the stores holding it.
+            _app.Touch("tap basket_tabbar_item", "tap Самовывоз:", "tap \"Ланмерио Южный\"", "tap address_save_button");
+            _app.WaitForText("Ланмерио Южный\" Visible");
+            _app.Touch("tap catalog_tabbar_item", "tap SearchEditText", "type search_src_text 2 Молоко", "submit search_src_text 2");
+            _app.WaitForText("Есть в 2 магазинах");
+            _app.Touch("tap available_in_shop_label");
+            Assert.Contains("qantityTextView TextView \"12 шт\" Visible", _app.WaitForText("Ланмерио Невский"));
         }
     }
 }

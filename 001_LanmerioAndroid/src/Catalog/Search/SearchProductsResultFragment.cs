@@ -261,6 +261,7 @@ internal sealed class SearchProductsResultFragment : BaseToolbarFragment<SearchP
     private void OnBindCategory(
         ProductItemViewHolder vh, ProductItemViewModel vm, int position, CompositeDisposable disposable)
     {
+        vh.AddFragmentManager(ParentFragmentManager);
         vh.BindData(ViewModel, vm, disposable, ViewModel.ShowQtyDialogCommand);
         // The click handler is detached when the holder's disposables are disposed. A recycled
         // holder therefore never keeps the handler of a previous item.
