@@ -132,7 +132,7 @@ namespace Lanmerio.Common.Ecom.Products
         ///  A task that represents the asynchronous operation. The task result contains the product result.
         /// </returns>
         [Post("/products/category/{categoryCode}?storeId={storeId}&offset={offset}")]
-        Task<Lanmerio.Common.Ecom.DTO.ProductResultDto> GetAllProductsByCategoryAsync([Authorize] string accessToken, int storeId, int offset, bool deliveryAddressSelected, string orderField, string orderDirection, [Body(BodySerializationMethod.UrlEncoded, buffered: true)] Lanmerio.Common.Ecom.DTO.ProductRequestDto request, int perPage, CancellationToken cancellationToken = default);
+        Task<Lanmerio.Common.Ecom.DTO.ProductResultDto> GetAllProductsByCategoryAsync([Authorize] string accessToken, string categoryCode, int storeId, int offset, bool deliveryAddressSelected, string orderField, string orderDirection, [Body(BodySerializationMethod.UrlEncoded, buffered: true)] Lanmerio.Common.Ecom.DTO.ProductRequestDto request, int perPage, CancellationToken cancellationToken = default);
 
         /// <param name="brandCode">
         /// Brand code
