@@ -273,6 +273,7 @@ namespace Lanmerio.Android.Recommendations
             }
             else
             {
+                vh.AddFragmentManager(((AndroidX.Fragment.App.FragmentActivity)Context).SupportFragmentManager);
                 vh.BindData(screenViewModel, vm, disposables, _viewModel.ShowQtyDialogCommand);
             }
         }
