@@ -215,6 +215,7 @@ namespace Lanmerio.Android.Catalog
         private void OnBindCategory(ProductItemViewHolder vh, ProductItemViewModel vm, int position,
             System.Reactive.Disposables.CompositeDisposable disposable)
         {
+            vh.AddFragmentManager(ParentFragmentManager);
             vh.BindData(ViewModel, vm, disposable, ViewModel.ShowQtyDialogCommand);
 
             vh.ItemView.Click += new DisposableDelegate<EventHandler>(

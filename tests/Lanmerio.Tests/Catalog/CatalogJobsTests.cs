@@ -165,8 +165,12 @@ namespace Lanmerio.Tests.Catalog
             _app.Touch("tap basket_tabbar_item", "tap Самовывоз:", "tap \"Ланмерио Южный\"", "tap address_save_button");
             _app.WaitForText("Ланмерио Южный\" Visible");
 
-            // The tile's label in the best sellers row and in the list (the second one) lists those stores.
-            _app.Touch("tap catalog_tabbar_item", "tap icon 3", "tap category_title 1");
+            // The tile's label in Суперцены, in the best sellers row and in the list (the second one) lists those stores.
+            _app.Touch("tap catalog_tabbar_item", "tap icon 2");
+            _app.WaitForText("Есть в 2 магазинах");
+            _app.Touch("tap available_in_shop_label");
+            Assert.Contains("qantityTextView TextView \"12 шт\" Visible", _app.WaitForText("Ланмерио Невский"));
+            _app.Touch("tap bottomClosePopupButton", "back", "tap icon 3", "tap category_title 1");
             _app.WaitForText("Есть в 2 магазинах");
             _app.Touch("tap available_in_shop_label");
             Assert.Contains("qantityTextView TextView \"12 шт\" Visible", _app.WaitForText("Ланмерио Невский"));
