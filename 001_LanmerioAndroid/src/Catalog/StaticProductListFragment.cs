@@ -101,6 +101,7 @@ internal class StaticProductListFragment: BaseToolbarFragment<StaticProductListV
     
     void OnBindCategory(ProductItemViewHolder vh, ProductItemViewModel vm, int position, CompositeDisposable disposable)
     {
+        vh.AddFragmentManager(ParentFragmentManager);
         vh.BindData(
             ViewModel,
             vm,
