@@ -262,7 +262,7 @@ namespace Lanmerio.Common.LoyaltyProgram.ViewModels.NewLoyaltyCard
             // expiration or update-time text.
             var callResult = await _loyaltyManager.GetExpirationPointsAndDate(timeout);
 
-            // The expiration message is built only in ExpiringPoints mode; in Balance mode the
+            // The expiration message is built only in Burning mode; in Balance mode the
             // update-time text below is shown instead.
             if (callResult.IsSuccess && balanceControlType == BalanceControlType.Burning)
             {
