@@ -13,12 +13,12 @@ public class SearchSpaceInputFilter : Java.Lang.Object, IInputFilter
     /// </summary>
     public ICharSequence FilterFormatted(ICharSequence source, int start, int end, ISpanned dest, int dstart, int dend)
     {
-        var newContent = dest.ToString().Insert(dstart, source.ToString());
+        var newContent = dest.ToString().Remove(dstart, dend - dstart).Insert(dstart, source.ToString().Substring(start, end - start));
 
         var isNeedToFilter = newContent.StartsWith(" ") || newContent.Contains("  ");
 
-        // An empty result cancels the insertion, and null keeps the source as typed.
-        return isNeedToFilter ? new String(string.Empty) : null;
+        // Returning the replaced text cancels the edit, and null keeps the source as typed.
+        return isNeedToFilter ? dest.SubSequenceFormatted(dstart, dend) : null;
     }
 
     #endregion
