@@ -10,6 +10,8 @@ using Lanmerio.Common.Ecom.ProducModels.ViewModels;
 using Lanmerio.Common.Ecom.Reviews.ViewModels;
 using AsyncAwaitBestPractices;
 using CSharpFunctionalExtensions;
+using EBind;
+using Lanmerio.Common.Extensions;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -112,7 +114,8 @@ public class FavoritesViewModel : ScreenViewModel, IYandexMetricaScreenViewModel
 		_favorites = favorites;
 		_dataBroker = dataBroker;
 		_viewModelFactory = viewModelFactory;
-		_favorites.UpdateAllHeartsStates += delegate
+		// Detached when the screen is closed, so a closed screen no longer rebuilds its lists.
+		_favorites.UpdateAllHeartsStates += new DisposableDelegate<Action>(delegate
 		{
 			// Hearts changed elsewhere: rebuild from the in-memory list instead of calling the
 			// API. The refresh is queued so it cannot interleave with a refresh started after a
@@ -121,7 +124,7 @@ public class FavoritesViewModel : ScreenViewModel, IYandexMetricaScreenViewModel
 			Action<Exception> onException = null;
 			bool configureAwait = false;
 			SafeFireAndForgetExtensions.SafeFireAndForget(task, ref onException, ref configureAwait);
-		};
+		}, h => _favorites.UpdateAllHeartsStates -= h).AddTo(CloseDisposable);
 		OpenSortCommand = new UICommand<BrokerToken, ProductsOrderViewModel.Parameter>((Func<ProductsOrderViewModel.Parameter, BrokerToken>)((ProductsOrderViewModel.Parameter p) => _dataBroker.Push(p)));
 	}
 

@@ -1,6 +1,7 @@
 using System.Linq;
 using System.Net;
 using System.Threading.Tasks;
+using Lanmerio.Common.Common;
 using Lanmerio.Common.Ecom;
 using Lanmerio.Common.Ecom.Address.Models;
 using Lanmerio.Common.Ecom.ProducModels;
@@ -53,6 +54,21 @@ public class WaitListAndFavoritesTests
         Assert.True(heart.ProductInFavorites);
         await user.LogOut();
         await Eventually(() => !heart.ProductInFavorites);
+    }
+
+    [Fact]
+    public async Task A_closed_favourites_screen_no_longer_rebuilds_when_a_heart_changes()
+    {
+        var (api, _) = Edge<IFavoritesApi>.Create(("AddProduct", _ => new FavoritesDtos.AddDto()));
+        var favorites = new Favorites(new FavoritesService(api, Executor()), new SignedInUser(),
+            Edge<ILoginManager>.Create().Api, SignedIn(), new RecordingMessages());
+        var closed = new FavoritesViewModel(favorites, Edge<IDataBroker>.Create().Api, (_, _) => null!);
+        var open = new FavoritesViewModel(favorites, Edge<IDataBroker>.Create().Api, (_, _) => null!);
+        closed.Dispose();
+
+        favorites.Add(Item("501001"));
+        await Eventually(() => open.State == FavoritesViewModel.VisualState.Empty);
+        Assert.Equal(FavoritesViewModel.VisualState.InProgress, closed.State);
     }
 
     [Fact]
