@@ -99,6 +99,8 @@ namespace Lanmerio.Android.Profile
             }
             .AutoDisposeOnDestroy(ViewLifecycleOwner);
 
+            ViewModel.NavigateToSettingsCommand.SafeSubscribe(_ => GoToSettings(), ViewLifecycleOwner);
+
             ToolbarTitle = ViewModel.ScreenTitle;
         }
 
@@ -157,8 +159,6 @@ namespace Lanmerio.Android.Profile
                     ViewModel.OnSwitchSubscription(item, args.IsChecked);
                 },
                 d => subSwitch.CheckedChange -= d).AddTo(disposable);
-
-            ViewModel.NavigateToSettingsCommand.SafeSubscribe(_ => GoToSettings(), disposable);
         }
 
         private void GoToSettings()
