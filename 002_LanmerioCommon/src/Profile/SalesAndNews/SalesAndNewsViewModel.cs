@@ -121,8 +121,8 @@ namespace Lanmerio.Common.Profile.SalesAndNews
                 .Subscribe()
                 .AddTo(PauseDisposable);
 
-            // This count is taken right after subscribing, before any load has updated the list,
-            // so it reflects the list as it stood at that moment.
+            // This count is taken right after subscribing and shows the list as it stands; each
+            // load that updates the list sets it again.
             NewOffersCountText = SalesAndNewsList.Count.ToString();
         }
 
@@ -194,6 +194,7 @@ namespace Lanmerio.Common.Profile.SalesAndNews
             // The existing collection is updated in place, so SalesAndNewsList keeps the same
             // instance and bindings keep working.
             SalesAndNewsList.SetState(salesAndNews);
+            NewOffersCountText = SalesAndNewsList.Count.ToString();
             // An empty filtered result shows the same ErrorOrEmpty state as a failed request.
             State = SalesAndNewsList.Any() ? VisualState.Default : VisualState.ErrorOrEmpty;
         }
