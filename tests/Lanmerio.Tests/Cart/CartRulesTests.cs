@@ -1,9 +1,12 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Lanmerio.Common.Ecom;
 using Lanmerio.Common.Ecom.Address;
 using Lanmerio.Common.Ecom.AddressStoreSelection;
+using Lanmerio.Common.Ecom.Cart;
 using Lanmerio.Common.Ecom.Cart.ViewModels;
+using Lanmerio.Common.PersonalCabinet;
 using Lanmerio.Tests.Core;
 using Xunit;
 
@@ -31,6 +34,25 @@ namespace Lanmerio.Tests.Cart
             Assert.True((await cart.DecrementItemQty(halves, 0.5)).IsSuccess);
             Assert.Equal(0, halves.Qty);
             Assert.Equal(200, cart.Total);
+        }
+
+        [Fact]
+        public async Task A_guest_cart_stores_a_quantity_change_on_the_modification_changed()
+        {
+            var app = new TestApp();
+            var cart = app.Resolve<Lanmerio.Common.Ecom.Cart.Cart>();
+            await cart.Clear();
+
+            Assert.True(await cart.AddItem(TestData.Offer(6, price: 599, qty: 1, stock: 5, size: "S")));
+            Assert.True(await cart.AddItem(TestData.Offer(6, price: 599, qty: 1, stock: 5, size: "L")));
+            Assert.True((await cart.IncrementItemQty(cart.Items[1], 1)).IsSuccess);
+
+            var stored = await app.Resolve<IPersistence>().TryGet<List<ProductOffer>>("ITEMS_PERSISTENCE_KEY_0");
+            Assert.Equal(new[] { ("S", 1d), ("L", 2d) }, stored.Select(i => (i.SelectedModifications[0].Value.Key, i.Qty)));
+
+            Assert.True((await cart.RemoveItem(cart.Items[1])).IsSuccess);
+            stored = await app.Resolve<IPersistence>().TryGet<List<ProductOffer>>("ITEMS_PERSISTENCE_KEY_0");
+            Assert.Equal("S", Assert.Single(stored).SelectedModifications[0].Value.Key);
         }
 
         [Fact]

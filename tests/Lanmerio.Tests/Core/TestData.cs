@@ -21,8 +21,9 @@ namespace Lanmerio.Tests.Core
             + "{\"merchant_id\":21,\"name\":\"Невский\",\"region_id\":2," + Week + ",\"receive_methods\":[2],\"payment_methods\":[2],\"default\":true},"
             + "{\"merchant_id\":99,\"name\":\"Неизвестный\",\"region_id\":9," + Week + ",\"receive_methods\":[2],\"payment_methods\":[2],\"default\":true}]}";
 
-        public static ProductOffer Offer(long id, double price, double qty, double stock, double step = 1, double? oldPrice = null, ProductUnitType unit = ProductUnitType.Piece) =>
+        public static ProductOffer Offer(long id, double price, double qty, double stock, double step = 1, double? oldPrice = null, ProductUnitType unit = ProductUnitType.Piece, string size = null) =>
             new ProductOffer(id, id, qty, "Товар " + id, price, oldPrice, oldPrice != null, null, 0.5, null, stock, null,
-                unit, step, "code" + id, id.ToString(), false, false, new List<SelectedModification>(), null, null, null);
+                unit, step, "code" + id, id.ToString(), false, false, size == null ? new List<SelectedModification>()
+                    : new List<SelectedModification> { new("size", "Размер", new ProductModificationValue { Key = size }) }, null, null, null);
     }
 }

@@ -378,10 +378,9 @@ namespace Lanmerio.Common.Ecom.Cart
                         var persistedItems = await LoadFromPersistence().ConfigureAwait(false);
                         if (persistedItems.Count > 0)
                         {
-                            // Stored items are matched by Id only, so with several modifications
-                            // of one product the first stored entry with that Id gets the new
-                            // quantity.
-                            var firstItem = persistedItems.FirstOrDefault(p => { return p.Id == product.Id; });
+                            // Stored items are matched as GetFirst matches the in-memory ones, so
+                            // each modification of one product keeps its own stored entry.
+                            var firstItem = GetFirst(persistedItems, product);
                             if (firstItem != null)
                             {
                                 firstItem.Qty = productInCart.Qty;
@@ -477,9 +476,9 @@ namespace Lanmerio.Common.Ecom.Cart
                         var items = await LoadFromPersistence().ConfigureAwait(false);
                         if (items.Count > 0)
                         {
-                            // Stored items are matched by GimaId here, not by Id as in
-                            // ChangeItemQty.
-                            var firstItem = items.FirstOrDefault(p => p.GimaId.Equals(product.GimaId));
+                            // Stored items are matched as in ChangeItemQty, so removing one
+                            // modification leaves the others stored.
+                            var firstItem = GetFirst(items, product);
                             if (firstItem != null)
                             {
                                 items.Remove(firstItem);
