@@ -1,12 +1,16 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
 using System.Threading.Tasks;
 using Lanmerio.Common.Ecom;
 using Lanmerio.Common.Ecom.Address;
 using Lanmerio.Common.Ecom.AddressStoreSelection;
 using Lanmerio.Common.Ecom.Cart;
 using Lanmerio.Common.Ecom.Cart.ViewModels;
+using Lanmerio.Common.Ecom.DTO;
 using Lanmerio.Common.PersonalCabinet;
+using Lanmerio.Tests.Profile;
+using Newtonsoft.Json;
 using Lanmerio.Tests.Core;
 using Xunit;
 
@@ -53,6 +57,46 @@ namespace Lanmerio.Tests.Cart
             Assert.True((await cart.RemoveItem(cart.Items[1])).IsSuccess);
             stored = await app.Resolve<IPersistence>().TryGet<List<ProductOffer>>("ITEMS_PERSISTENCE_KEY_0");
             Assert.Equal("S", Assert.Single(stored).SelectedModifications[0].Value.Key);
+        }
+
+        // A signed-in cart whose only line, cucumbers, is out of stock.
+        private static readonly string CucumbersOutOfStock = JsonConvert.SerializeObject(new CartDto
+        {
+            Summary = new Summary { Sum = new Money { Value = 0 }, Total = new Money { Value = 0 }, Discounts = new(), PromoCodes = new() },
+            Items = new(),
+            ItemsUnavailable = new() { new CartItemDto { Count = 1, Product = new CartProductDto
+            {
+                Id = 1005, ProductId = "1005", GimaId = "501005", Name = "Огурцы короткоплодные", Code = "cucumber",
+                SaleActive = true, Weight = 1, BasketStep = 1, Image = new Image { Id = 10051 }
+            } } },
+            MinCart = new MinCart()
+        });
+
+        private static Lanmerio.Common.Ecom.Cart.Cart CartOf(TestApp app, SignedInUser user) =>
+            new(new RemoteCartService(app.Resolve<IEcomApi>(), Edges.Executor()), app.Resolve<IPersistence>(), app.Resolve<IEcomSettings>(),
+                user, app.Resolve<IEcomContext>(), app.Messages, app.Resolve<Lanmerio.Common.Managers.Dialogs.ICurrentStoreSelectDialog>(), app.Resolve<CashbackLimitNotifier>());
+
+        [Fact]
+        public async Task An_unavailable_item_the_server_fails_to_remove_stays_unavailable()
+        {
+            var app = new TestApp();
+            var user = new SignedInUser { Authorized = false };
+            var cart = CartOf(app, user);
+            await cart.ClearCache();
+            app.Backend.Answer("/cart/data", HttpStatusCode.OK, CucumbersOutOfStock);
+            app.Backend.Answer("/cart/item", HttpStatusCode.InternalServerError, "{}");
+            await user.LogIn();
+            try
+            {
+                var cucumbers = Assert.Single(cart.ItemsUnavailable);
+                Assert.True((await cart.RemoveUnavailableItem(cucumbers)).IsFailure);
+                Assert.Same(cucumbers, Assert.Single(cart.ItemsUnavailable));
+                Assert.Empty(cart.Items);
+            }
+            finally
+            {
+                await user.LogOut();
+            }
         }
 
         [Fact]

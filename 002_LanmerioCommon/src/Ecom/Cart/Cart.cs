@@ -427,7 +427,7 @@ namespace Lanmerio.Common.Ecom.Cart
 
             await SaveToPersistence().ConfigureAwait(false);
 
-            return await RemoveRemoteItem(product);
+            return await RemoveRemoteItem(product, _items);
         }
 
         public async Task<Result<ProductOffer, DomainError>> RemoveUnavailableItem(ProductOffer product)
@@ -437,7 +437,7 @@ namespace Lanmerio.Common.Ecom.Cart
             _itemsUnavailable.Remove(productInCart);
             _cashbackLimitNotifier.RemoveProductNotificationFromCache(product);
 
-            return await RemoveRemoteItem(product);
+            return await RemoveRemoteItem(product, _itemsUnavailable);
         }
 
         /// <summary>
@@ -463,10 +463,10 @@ namespace Lanmerio.Common.Ecom.Cart
         }
 
         /// <summary>
-        /// Does the storage or server half of a removal after the in-memory list has already been
-        /// changed by the caller.
+        /// Does the storage or server half of a removal after the caller has already taken the item
+        /// out of the in-memory list removedFrom.
         /// </summary>
-        private async Task<Result<ProductOffer, DomainError>> RemoveRemoteItem(ProductOffer product)
+        private async Task<Result<ProductOffer, DomainError>> RemoveRemoteItem(ProductOffer product, ObservableRangeCollection<ProductOffer> removedFrom)
         {
             var state = State.Value;
             switch (state)
@@ -499,9 +499,9 @@ namespace Lanmerio.Common.Ecom.Cart
 
                         if (remoteRemoveResult.IsFailure)
                         {
-                            // The passed product is put back at the end of the list, so its
-                            // earlier position is not kept.
-                            _items.Add(product);
+                            // The passed product is put back at the end of the list it was
+                            // taken from, so its earlier position is not kept.
+                            removedFrom.Add(product);
 
                             _infoMessageService.ShowSnackbar("Не удалось удалить товар");
 
