@@ -100,6 +100,27 @@ namespace Lanmerio.Tests.Cart
         }
 
         [Fact]
+        public async Task A_guest_basket_the_server_fails_to_take_at_sign_in_is_kept()
+        {
+            var app = new TestApp();
+            var user = new SignedInUser { Authorized = false };
+            var cart = CartOf(app, user);
+            await cart.ClearCache();
+            Assert.True(await cart.AddItem(TestData.Offer(1, price: 100, qty: 1, stock: 2)));
+            app.Backend.Answer("/cart/data", HttpStatusCode.OK, CucumbersOutOfStock);
+            app.Backend.Answer("/cart/item", HttpStatusCode.InternalServerError, "{}");
+            await user.LogIn();
+            try
+            {
+                Assert.Equal(1, Assert.Single(cart.Items).Id);
+            }
+            finally
+            {
+                await user.LogOut();
+            }
+        }
+
+        [Fact]
         public void A_weight_quantity_typed_as_a_lone_dot_or_with_an_apostrophe_is_read_as_a_number()
         {
             var handler = new Lanmerio.Common.Ecom.Cart.Managers.ManualQtyHandler();

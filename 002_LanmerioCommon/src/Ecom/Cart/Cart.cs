@@ -770,10 +770,15 @@ namespace Lanmerio.Common.Ecom.Cart
 
         private async Task SetOnlineState()
         {
-            await SyncWithRemote();
-            State.OnNext(CartState.Online);
             // The guest basket is posted to the server before the state flips to Online, so the
-            // server already holds those items when Update pulls the server version.
+            // server already holds those items when Update pulls the server version; if the post
+            // fails, the cart stays offline with the guest basket, and the next start posts it again.
+            if ((await SyncWithRemote()).IsFailure)
+            {
+                return;
+            }
+
+            State.OnNext(CartState.Online);
             await Update(); // Это надо обязательно. Очень костыльный момент, но без этого локальные и серверные кэши перезаписываются // убирать нельзя!
         }
 
@@ -811,16 +816,16 @@ namespace Lanmerio.Common.Ecom.Cart
         /// <summary>
         /// An empty store posts nothing, so an empty guest basket leaves the server cart unchanged.
         /// </summary>
-        private async Task SyncWithRemote()
+        private async Task<Result<Unit, DomainError>> SyncWithRemote()
         {
             var persistedItems = await LoadFromPersistence().ConfigureAwait(false);
 
             if (persistedItems.Count == 0)
             {
-                return;
+                return Result.Success<Unit, DomainError>(new Unit());
             }
 
-            await _remoteCartService.PostCart(persistedItems).ConfigureAwait(false);
+            return await _remoteCartService.PostCart(persistedItems).ConfigureAwait(false);
         }
 
         private async Task<List<ProductOffer>> LoadFromPersistence()
