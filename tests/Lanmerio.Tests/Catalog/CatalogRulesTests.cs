@@ -91,6 +91,42 @@ namespace Lanmerio.Tests.Catalog
             Assert.False(screen.ApplyAvailable);
         }
 
+        private static async Task<ProductFiltersViewModel> TwoCheckFilters(TestApp app, int delay)
+        {
+            app.Backend.Answer("/catalog/filter", async request =>
+            {
+                var body = await request.Content.ReadAsStringAsync();
+                await Task.Delay(delay);
+                var count = 12 - (body.Contains("in_stock") ? 4 : 0) - (body.Contains("promo_only") ? 3 : 0);
+                return FakeBackend.Json(HttpStatusCode.OK, "{\"productCounter\":" + count + "}");
+            });
+            ProductFilter Check(string name, string code, int sort) => new(name, code, null, ProductFilterType.Check, false, false, -1, sort, null, null, null, true, Array.Empty<ProductFilterMultiItem>());
+            var parameter = new ProductFiltersViewModel.Parameter(
+                new ProductFilterResult(new[] { Check("в наличии", "in_stock", 1), Check("со скидкой", "promo_only", 2) }, Array.Empty<RequestRedirect>(), 12, new Dictionary<string, object>()), null, "milk");
+            var screen = app.Resolve<Func<BrokerToken, ProductFiltersViewModel>>()(app.Resolve<IDataBroker>().Push(parameter));
+            await screen.Start();
+            return screen;
+        }
+
+        [Fact]
+        public async Task Remove_all_with_two_filters_chosen_recounts_once_with_none_chosen()
+        {
+            var app = await new TestApp().WithStore();
+            var screen = await TwoCheckFilters(app, 100);
+            foreach (var check in screen.Filters.Cast<ProductCheckFilterItemViewModel>())
+            {
+                check.IsChecked = true;
+                await Task.Delay(400);
+            }
+            Assert.Equal("Показать 5 товаров", screen.ApplyText);
+            var sent = app.Backend.Requests.Count;
+
+            screen.SelectedFilterSelectedCommand.Trigger(screen.SelectedFilters.Last());
+            await Task.Delay(1000);
+            Assert.Equal("Показать 12 товаров", screen.ApplyText);
+            Assert.Single(app.Backend.Requests.Skip(sent), r => r.Contains("/catalog/filter"));
+        }
+
         [Theory]
         [InlineData(ReceivingMethod.Pickup, 3, null, "1\u00A0234,50 ₽")]
         [InlineData(ReceivingMethod.Pickup, 0, 99.9, "от 99,90 ₽")]

@@ -195,11 +195,12 @@ namespace Lanmerio.Common.Ecom.Products.ViewModels.Filters
 
         private Task RemoveFilterAsync(SelectedFilterItemViewModel ivm)
         {
-            // Removing everything resets every item and clears the list directly. Removing one
-            // entry resets only its filter and drops that entry. Both paths then reload.
+            // Removing everything resets every item without a reload of its own and clears the list
+            // directly. Removing one entry resets only its filter and drops that entry. Both paths
+            // then reload.
             if (ivm.IsDeleteAll)
             {
-                Filters.ForEach(f => f.ResetFilter(raiseFilterChanged: true));
+                Filters.ForEach(f => f.ResetFilter(raiseFilterChanged: false));
                 SelectedFilters.Clear();
             }
             else
