@@ -127,6 +127,21 @@ namespace Lanmerio.Tests.Catalog
             Assert.Single(app.Backend.Requests.Skip(sent), r => r.Contains("/catalog/filter"));
         }
 
+        [Fact]
+        public async Task A_filter_chosen_while_a_count_is_pending_is_counted_once_that_returns()
+        {
+            var app = await new TestApp().WithStore();
+            var screen = await TwoCheckFilters(app, 300);
+            var checks = screen.Filters.Cast<ProductCheckFilterItemViewModel>().ToList();
+
+            checks[0].IsChecked = true;
+            await Task.Delay(100);
+            checks[1].IsChecked = true;
+            await Task.Delay(1000);
+            Assert.Equal("Показать 5 товаров", screen.ApplyText);
+            Assert.True(screen.ApplyAvailable);
+        }
+
         [Theory]
         [InlineData(ReceivingMethod.Pickup, 3, null, "1\u00A0234,50 ₽")]
         [InlineData(ReceivingMethod.Pickup, 0, 99.9, "от 99,90 ₽")]

@@ -29,6 +29,8 @@ namespace Lanmerio.Common.Ecom.Products.ViewModels.Filters
 
         private bool _dismissing;
 
+        private bool _filtersChangedWhileWaiting;
+
         /// <summary>
         /// Events are raised for each change rather than deferred.
         /// </summary>
@@ -215,13 +217,26 @@ namespace Lanmerio.Common.Ecom.Products.ViewModels.Filters
         private async Task LoadFiltersAsync(CancellationToken cancellationToken = default)
         {
             // Only one request runs at a time. A change made while a request is pending starts no
-            // new request of its own; the running request reads the filters as they stood when it
-            // was built.
-            if (IsWaitingForResponse) return;
+            // new request of its own; it is noted, and when the pending request returns, its result,
+            // built from the filters as they stood before, is dropped and a new request is sent.
+            if (IsWaitingForResponse)
+            {
+                _filtersChangedWhileWaiting = true;
+                return;
+            }
             IsWaitingForResponse = true;
+            // Changes raised while the last result was applied came from the server's selection.
+            _filtersChangedWhileWaiting = false;
 
             ApplyAvailable = false;
             var result = await _productsManager.GetFiltersAsync(Argument.CategoryCode, CreateFilterRequestDto(), cancellationToken);
+
+            if (_filtersChangedWhileWaiting)
+            {
+                IsWaitingForResponse = false;
+                await LoadFiltersAsync(cancellationToken);
+                return;
+            }
 
             // The count is passed as a delegate so result.Value is read only when the call
             // succeeded.
