@@ -45,5 +45,16 @@ namespace Lanmerio.Tests.Catalog
             _app.Touch("tap available_in_shop_label");
             Assert.Contains("qantityTextView TextView \"12 шт\" Visible", _app.WaitForText("Ланмерио Невский"));
         }
+
+        [Fact]
+        public void AHintPickedOnTheResultsIsKeptInTheHistory()
+        {
+            _app.SignInPastTheTour();
+            _app.Touch("tap catalog_tabbar_item", "tap search_view", "type search_src_text 2 Сыр", "submit search_src_text 2");
+            _app.WaitForText("AutocompleteText_TextView TextView \"Сыр Российский 45%\" Visible");
+
+            _app.Touch("tap AutocompleteText_TextView", "tap SearchClearImageView");
+            Assert.Contains("itemTitle TextView \"Сыр Российский 45%\" Visible", _app.WaitForText("historyTitle TextView \"История\" Visible"));
+        }
     }
 }

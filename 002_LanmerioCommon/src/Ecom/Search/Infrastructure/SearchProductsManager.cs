@@ -85,7 +85,7 @@ namespace Lanmerio.Common.Ecom.Search.Infrastructure
 
 		public Task<Result<SearchProducts, DomainError>> ProductsBySearchQuery(string query) => ProductsBySearchQuery(query, true);
 
-		public Task<Result<SearchProducts, DomainError>> ProductsBySearchQuery(string query, bool saveQuery) => ProductsBySearchQuery(query, null, saveQuery, false);
+		public Task<Result<SearchProducts, DomainError>> ProductsBySearchQuery(string query, bool saveQuery) => ProductsBySearchQuery(query, null, sendAnalytics: false, saveQuery: saveQuery);
 
 		/// <summary>
 		/// Parameters are passed on by name order: this overload takes sendAnalytics before
