@@ -16,7 +16,7 @@ namespace Lanmerio.Common.Ecom
         /// <returns>
         /// A task representing the asynchronous operation that returns the brand information.
         /// </returns>
-        [Get("/product_brand?{brand}")]
+        [Get("/product_brand?brand={brand}")]
         Task<Lanmerio.Common.Ecom.DTO.BrandResponseDto> Brand(int storeId, string brand, CancellationToken cancellationToken = default);
 
         /// <returns>
